@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using DevExpress.Xpf.Docking;
+using DevExpress.Xpf.Bars;
+using DevExpress.Xpf.Core;
+
+namespace BeldeVik
+{
+    public partial class ThemeResources : ResourceDictionary
+    {
+        /// <summary>
+        /// Empty constructor; the XAML dictionary declares no resources for the generated
+        /// InitializeComponent to load.
+        /// </summary>
+        public ThemeResources()
+        {
+        }
+
+    }
+}
