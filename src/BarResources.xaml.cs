@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using DevExpress.Xpf.Docking;
-using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.Core;
 
 namespace BeldeVik
 {

@@ -1,6 +1,6 @@
-using MileLio.Commons.Interfaces;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Interfaces;
+using IPoint.Commons.Interfaces;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Interfaces;
 
 namespace BeldeVik
 {

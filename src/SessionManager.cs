@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using MileLio.Commons.UI.BaseWindows.Busquedas;
-using MileLio.Commons.UI.BaseWindows.Observaciones;
-using MileLio.Commons.UI.Interfaces;
-using MileLio.Entities;
-using MileLio.Commons.Utils;
-using MileLio.Server.BL;
-using MileLio.Common.BL.Model;
-using MileLio.Common.BL;
+using IPoint.Commons.UI.BaseWindows.Busquedas;
+using IPoint.Commons.UI.BaseWindows.Observaciones;
+using IPoint.Commons.UI.Interfaces;
+using IPoint.Entities;
+using IPoint.Commons.Utils;
+using IPoint.Server.BL;
+using IPoint.Common.BL.Model;
+using IPoint.Common.BL;
 using System.Windows;
 
 
@@ -49,7 +49,7 @@ namespace BeldeVik
             }
         }
 
-        public MileLio.Common.BL.CommonFacade FacadeMainServerConnection
+        public IPoint.Common.BL.CommonFacade FacadeMainServerConnection
         {
             get
             {
@@ -99,11 +99,11 @@ namespace BeldeVik
             LogHelper.LogLogout(Usuario.IDUsuario, Usuario.NombreUsuario);
         }
 
-        public MileLio.Commons.Interfaces.ISTEntity GetEntidadParaPermisoSeguridad()
+        public IPoint.Commons.Interfaces.ISTEntity GetEntidadParaPermisoSeguridad()
         {
             // Picks the most specific scope: branch, then company, then commercial group; null if
             // none is set.
-            return (MileLio.Commons.Interfaces.ISTEntity)Sucursal ?? Empresa ?? (MileLio.Commons.Interfaces.ISTEntity)GrupoComercial;
+            return (IPoint.Commons.Interfaces.ISTEntity)Sucursal ?? Empresa ?? (IPoint.Commons.Interfaces.ISTEntity)GrupoComercial;
         }
     }
 }

@@ -1,7 +1,7 @@
-using MileLio.Commons.Utils;
-using MileLio.Commons.UI.Util;
-using MileLio.Entities;
-using MileLio.Server.BL;
+using IPoint.Commons.Utils;
+using IPoint.Commons.UI.Util;
+using IPoint.Entities;
+using IPoint.Server.BL;
 using BeldeVik.Misc;
 using BeldeVik.Properties;
 using DevExpress.Xpf.Grid;
@@ -12,14 +12,14 @@ using System.Windows.Controls;
 using DevExpress.Xpf.Printing;
 using DevExpress.XtraPrinting;
 using BeldeVik.Pagos;
-using MileLio.Commons.Exceptions;
+using IPoint.Commons.Exceptions;
 using System.Windows;
-using MileLio.Common.BL;
-using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Interfaces;
+using IPoint.Common.BL;
+using IPoint.Commons.UI.Controls;
+using IPoint.Commons.UI.Interfaces;
 using DevExpress.Xpf.Bars;
 using DevExpress.Data;
-using EntradaSalida = MileLio.Entities.EntradaSalida;
+using EntradaSalida = IPoint.Entities.EntradaSalida;
 
 namespace BeldeVik.Busquedas
 {

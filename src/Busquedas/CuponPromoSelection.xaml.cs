@@ -5,18 +5,18 @@ using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
-using MileLio.Commons.Exceptions;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.Misc;
-using MileLio.Commons.Utils;
-using MileLio.Common.BL.Utils;
-using MileLio.Commons.Interfaces;
-using MileLio.Commons.Properties;
-using MileLio.Entities;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Controls;
+using IPoint.Commons.UI.Interfaces;
+using IPoint.Commons.UI.Misc;
+using IPoint.Commons.Utils;
+using IPoint.Common.BL.Utils;
+using IPoint.Commons.Interfaces;
+using IPoint.Commons.Properties;
+using IPoint.Entities;
 using BeldeVik.Properties;
-using MileLio.Server.BL;
+using IPoint.Server.BL;
 
 namespace BeldeVik.Busquedas
 {

@@ -1,13 +1,13 @@
-using MileLio.Commons;
-using MileLio.Commons.Exceptions;
-using MileLio.Commons.UI;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.Utils;
-using MileLio.Common.BL;
-using MileLio.Common.BL.Utils;
-using MileLio.Entities;
-using MileLio.Server.BL;
+using IPoint.Commons;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.UI;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Interfaces;
+using IPoint.Commons.Utils;
+using IPoint.Common.BL;
+using IPoint.Common.BL.Utils;
+using IPoint.Entities;
+using IPoint.Server.BL;
 using BeldeVik.Configuracion;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +38,7 @@ namespace BeldeVik.Busquedas
             
             // The searches below cast Facade to ServerFacade, so any other facade is rejected here
             // before the window is built.
-            if (!(Facade is MileLio.Server.BL.ServerFacade)) throw new ErrorDeProgramacionException("Facade debe ser ServerFacade");
+            if (!(Facade is IPoint.Server.BL.ServerFacade)) throw new ErrorDeProgramacionException("Facade debe ser ServerFacade");
 
             // Loaded before InitializeComponent so the branch list exists when the XAML bindings
             // first read it.
@@ -57,7 +57,7 @@ namespace BeldeVik.Busquedas
 
         }
 
-        public override EntitySelectionData CreateDataFromEntity(MileLio.Commons.Interfaces.ISTEntity entity)
+        public override EntitySelectionData CreateDataFromEntity(IPoint.Commons.Interfaces.ISTEntity entity)
         {
             Deposito deposito = entity as Deposito;
 

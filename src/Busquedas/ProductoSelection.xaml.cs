@@ -1,18 +1,18 @@
 using DevExpress.Xpf.Grid;
-using MileLio.Common.BL;
-using MileLio.Common.BL.Utils;
-using MileLio.Commons;
-using MileLio.Commons.Exceptions;
-using MileLio.Commons.UI;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Configuracion;
-using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.Misc;
-using MileLio.Commons.Utils;
-using MileLio.Entities;
-using MileLio.Entities.ExcelImport;
-using MileLio.Server.BL;
+using IPoint.Common.BL;
+using IPoint.Common.BL.Utils;
+using IPoint.Commons;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.UI;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Configuracion;
+using IPoint.Commons.UI.Controls;
+using IPoint.Commons.UI.Interfaces;
+using IPoint.Commons.UI.Misc;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using IPoint.Entities.ExcelImport;
+using IPoint.Server.BL;
 using BeldeVik.Configuracion;
 using BeldeVik.Import.Excel;
 using BeldeVik.ProductManagement;
@@ -44,7 +44,7 @@ namespace BeldeVik.Busquedas
         {
             
             // ServerFacade is required because the delete calls below cast Facade to it.
-            if (!(Facade is MileLio.Server.BL.ServerFacade)) throw new ErrorDeProgramacionException("Facade debe ser ServerFacade");
+            if (!(Facade is IPoint.Server.BL.ServerFacade)) throw new ErrorDeProgramacionException("Facade debe ser ServerFacade");
 
             this.InitializeComponent();
             // These flags are set after InitializeComponent, so they override any values the base
@@ -84,7 +84,7 @@ namespace BeldeVik.Busquedas
             if (ProductoFilter != null) ProductoFilter.ClearFilter(true);
         }
 
-        public override EntitySelectionData CreateDataFromEntity(MileLio.Commons.Interfaces.ISTEntity entity)
+        public override EntitySelectionData CreateDataFromEntity(IPoint.Commons.Interfaces.ISTEntity entity)
         {
             Producto prod = entity as Producto;
 

@@ -1,10 +1,10 @@
 using DevExpress.Mvvm.Native;
-using MileLio.Common.BL.Utils;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.Utils;
-using MileLio.Entities;
-using MileLio.Server.BL;
+using IPoint.Common.BL.Utils;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Interfaces;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using IPoint.Server.BL;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -23,7 +23,7 @@ namespace BeldeVik.Mantenimientos
         /// These fields are set by Controls_Loaded from each control's Tag, so each stays null
         /// until its control has loaded.
         /// </summary>
-        MileLio.Commons.UI.Controls.LookUpEditExtended CmbRol, CmbSigno;
+        IPoint.Commons.UI.Controls.LookUpEditExtended CmbRol, CmbSigno;
         DevExpress.Xpf.Editors.TextEdit TxtCodigo;
         DevExpress.Xpf.Editors.CheckEdit ChkInterno;
         public ServerFacade ServerFacade => Facade as ServerFacade;
@@ -79,10 +79,10 @@ namespace BeldeVik.Mantenimientos
                 switch ((sender as FrameworkElement).Tag.ToString())
                 {
                     case "CmbRol":
-                        CmbRol = sender as MileLio.Commons.UI.Controls.LookUpEditExtended;
+                        CmbRol = sender as IPoint.Commons.UI.Controls.LookUpEditExtended;
                         break;
                     case "CmbSigno":
-                        CmbSigno = sender as MileLio.Commons.UI.Controls.LookUpEditExtended;
+                        CmbSigno = sender as IPoint.Commons.UI.Controls.LookUpEditExtended;
                         break;
                     case "TxtCodigo":
                         TxtCodigo = sender as DevExpress.Xpf.Editors.TextEdit;

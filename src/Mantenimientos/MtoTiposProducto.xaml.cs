@@ -1,10 +1,10 @@
 using DevExpress.Mvvm.Native;
-using MileLio.Common.BL.Utils;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.Utils;
-using MileLio.Entities;
-using MileLio.Server.BL;
+using IPoint.Common.BL.Utils;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Interfaces;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using IPoint.Server.BL;
 using System.Collections.Generic;
 using System.ComponentModel;
 namespace BeldeVik.Mantenimientos

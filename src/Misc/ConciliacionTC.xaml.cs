@@ -1,16 +1,16 @@
-using MileLio.Common.BL;
-using MileLio.Common.DL.EF;
-using MileLio.Commons.Interfaces;
-using MileLio.Commons.Properties;
-using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Extensions;
-using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.Util;
-using MileLio.Commons.UI.Util.BarItemsHandlers;
-using MileLio.Commons.UI.Util.ExportHelper;
-using MileLio.Commons.Utils;
-using MileLio.Entities;
-using MileLio.Server.BL;
+using IPoint.Common.BL;
+using IPoint.Common.DL.EF;
+using IPoint.Commons.Interfaces;
+using IPoint.Commons.Properties;
+using IPoint.Commons.UI.Controls;
+using IPoint.Commons.UI.Extensions;
+using IPoint.Commons.UI.Interfaces;
+using IPoint.Commons.UI.Util;
+using IPoint.Commons.UI.Util.BarItemsHandlers;
+using IPoint.Commons.UI.Util.ExportHelper;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using IPoint.Server.BL;
 using BeldeVik.Properties;
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Bars;
 using System.Collections.ObjectModel;
-using MileLio.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.BaseWindows;
 
 namespace BeldeVik.Misc {
     /// <summary>
@@ -58,7 +58,7 @@ namespace BeldeVik.Misc {
         }
 
         bool _ChangingFocusedRow = false;
-        MileLio.Entities.CuponesConciliacion _ConciliandoManual = null;
+        IPoint.Entities.CuponesConciliacion _ConciliandoManual = null;
 
         public ServerFacade Facade => base.Facade as ServerFacade;
         public List<Moneda> MonedaLookup { get; set; }
@@ -212,7 +212,7 @@ namespace BeldeVik.Misc {
         private void bRemoveData_ItemClick(object sender, ItemClickEventArgs e) {
             // The focused coupon only supplies a file name; every coupon imported from that same
             // file is deleted on the server right away, without waiting for Save.
-            var cupon = GridCupones.GetFocusedRow() as MileLio.Entities.CuponesConciliacion;
+            var cupon = GridCupones.GetFocusedRow() as IPoint.Entities.CuponesConciliacion;
             if (cupon == null) {
                 MessageHandler.ShowInformationMessage(base.ContainerWindow, "Seleccione un cupón para tomar de ejemplo de nombre de Archivo");
                 return;
@@ -420,7 +420,7 @@ namespace BeldeVik.Misc {
                     else
                         return;
 
-                    var focused = conciliarL?(MileLio.Entities.CuponesConciliacion)GridCupones.GetFocusedRow():(MileLio.Entities.CuponesConciliacion)GridPagos.GetFocusedRow();
+                    var focused = conciliarL?(IPoint.Entities.CuponesConciliacion)GridCupones.GetFocusedRow():(IPoint.Entities.CuponesConciliacion)GridPagos.GetFocusedRow();
                     if (focused == null)
                         return;
 

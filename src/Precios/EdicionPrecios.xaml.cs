@@ -1,15 +1,15 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
-using MileLio.Commons.Exceptions;
-using MileLio.Commons.Extensions;
-using MileLio.Commons.UI;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.Interfaces;
-using MileLio.Commons.UI.Util;
-using MileLio.Commons.Utils;
-using MileLio.Entities;
-using MileLio.Server.BL;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.Extensions;
+using IPoint.Commons.UI;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Controls;
+using IPoint.Commons.UI.Interfaces;
+using IPoint.Commons.UI.Util;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using IPoint.Server.BL;
 using BeldeVik.Properties;
 using System;
 using System.Collections.Generic;
@@ -52,10 +52,10 @@ namespace BeldeVik.Precios
             _UnidadesGestionLookup = PrincipalBase.SKUFilterUnidadesGestionAllConEstructuraYValoresCategorias.ToDictionary(x => x.ID);
 
             InitializeComponent();
-            SKUFilterControl.Init((MileLio.Common.BL.CommonFacade)Facade, base._QueryHelper, base.App);
+            SKUFilterControl.Init((IPoint.Common.BL.CommonFacade)Facade, base._QueryHelper, base.App);
 
             // Only active price lists of the session's company can be chosen.
-            ListasPrecios = ((MileLio.Common.BL.CommonFacade)Facade).GetAllEmptyObject<ListaPrecio>(base._QueryHelper, true)
+            ListasPrecios = ((IPoint.Common.BL.CommonFacade)Facade).GetAllEmptyObject<ListaPrecio>(base._QueryHelper, true)
                 .Where(x => x.IDEmpresa == base.App.SessionManager.Empresa.ID && x.Activa).ToList();
 
             // Maps a data row index to its variant data through the row's ID_SKUEMPRESA.
@@ -94,7 +94,7 @@ namespace BeldeVik.Precios
                 if (changes == null) return true;
                 EnumerableRowCollection<DataRow> rows = changes.AsEnumerable();
 
-                List<MileLio.Common.BL.ParamObjects.SKUPrecioEdit> result = new List<MileLio.Common.BL.ParamObjects.SKUPrecioEdit>();
+                List<IPoint.Common.BL.ParamObjects.SKUPrecioEdit> result = new List<IPoint.Common.BL.ParamObjects.SKUPrecioEdit>();
                 foreach (DataRow row in rows)
                 {
                     foreach (ListaPrecio lp in ListasSelected)
@@ -112,7 +112,7 @@ namespace BeldeVik.Precios
                             long idPrecioSKU = row.Field<long>("IDPRECIOSKU_" + lp.ID.ToString());
                             bool esHeredado = row.Field<bool>("ESHEREDADO_" + lp.ID.ToString());
 
-                            MileLio.Common.BL.ParamObjects.SKUPrecioEdit paramPrecio = new MileLio.Common.BL.ParamObjects.SKUPrecioEdit()
+                            IPoint.Common.BL.ParamObjects.SKUPrecioEdit paramPrecio = new IPoint.Common.BL.ParamObjects.SKUPrecioEdit()
                             {
                                 IDPrecioSKU = idPrecioSKU,
                                 IDListaPrecio = lp.ID,
@@ -178,7 +178,7 @@ namespace BeldeVik.Precios
                         if (changes != null && changes.AsEnumerable().Any())
                         {
                             MessageConfirmationResult result = MessageHandler.ShowConfirmationMessageCancel(base.ContainerWindow,
-                                MileLio.Commons.Properties.Messages.Confimation_SaveBeforeExit, wait);
+                                IPoint.Commons.Properties.Messages.Confimation_SaveBeforeExit, wait);
                             switch (result)
                             {
                                 case MessageConfirmationResult.Yes:
@@ -224,13 +224,13 @@ namespace BeldeVik.Precios
 
                             List<EntityID<ListaPrecio>> idsListasPrecio = this.ListasSelected.Select(p => new EntityID<ListaPrecio>(p.IDListaPrecio)).ToList();
 
-                            List<MileLio.Common.BL.ParamObjects.SKUPrecioEdit> list = Facade.GetPreciosSKU(selectedSKUsData, idsListasPrecio, base._QueryHelper);
-                            foreach (MileLio.Common.BL.ParamObjects.SKUPrecioEdit precio in list)
+                            List<IPoint.Common.BL.ParamObjects.SKUPrecioEdit> list = Facade.GetPreciosSKU(selectedSKUsData, idsListasPrecio, base._QueryHelper);
+                            foreach (IPoint.Common.BL.ParamObjects.SKUPrecioEdit precio in list)
                             {
                                 if (!this.SKUsEmpresaDatas.ContainsKey(precio.IDSKUEmpresa))
                                     this.SKUsEmpresaDatas.Add(precio.IDSKUEmpresa, precio.SKU);
                             }
-                            List<IGrouping<SKUEmpresaSelectionData, MileLio.Common.BL.ParamObjects.SKUPrecioEdit>> preciosGroup = list.GroupBy(x => x.SKU).ToList();
+                            List<IGrouping<SKUEmpresaSelectionData, IPoint.Common.BL.ParamObjects.SKUPrecioEdit>> preciosGroup = list.GroupBy(x => x.SKU).ToList();
                             foreach (var by in preciosGroup)
                             {
                                 // Values are placed by position, so this must follow the column
@@ -486,7 +486,7 @@ namespace BeldeVik.Precios
                         if (changes != null && changes.AsEnumerable().Any())
                         {
                             MessageConfirmationResult result = MessageHandler.ShowConfirmationMessageCancel(base.ContainerWindow,
-                                MileLio.Commons.Properties.Messages.Confimation_SaveBeforeExit, wait);
+                                IPoint.Commons.Properties.Messages.Confimation_SaveBeforeExit, wait);
                             switch (result)
                             {
                                 case MessageConfirmationResult.Yes:

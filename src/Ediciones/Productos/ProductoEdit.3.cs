@@ -3,20 +3,20 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using DevExpress.Xpf.Grid;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Util;
-using MileLio.Commons.UI.Util.Avalon;
-using MileLio.Common.BL.ParamObjects;
-using MileLio.Commons.Utils;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Util;
+using IPoint.Commons.UI.Util.Avalon;
+using IPoint.Common.BL.ParamObjects;
+using IPoint.Commons.Utils;
 using System;
 using System.Windows;
-using MileLio.Entities;
+using IPoint.Entities;
 using System.Windows.Controls;
-using MileLio.Commons.UI;
+using IPoint.Commons.UI;
 using DevExpress.Xpf.Core;
 using BeldeVik.Busquedas;
 using DevExpress.Data;
-using MileLio.Commons.UI.BaseControls;
+using IPoint.Commons.UI.BaseControls;
 using DevExpress.Xpf.Bars;
 #endregion
 

@@ -1,5 +1,5 @@
-using MileLio.Commons.Utils;
-using MileLio.Entities;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,7 +64,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             InitializeComponent();
 
             // Only level 1 business units are offered.
-            this.cmbUnidadGestion.ItemsSource = MileLio.Commons.UI.BaseWindows.PrincipalBase.SKUFilterUnidadesGestionAll.Where(x => x.Nivel == 1).ToList();
+            this.cmbUnidadGestion.ItemsSource = IPoint.Commons.UI.BaseWindows.PrincipalBase.SKUFilterUnidadesGestionAll.Where(x => x.Nivel == 1).ToList();
             this.txtBoxTalleria.IsEnabled = false;
             this.chkboxColorNeeded.IsEnabled = false;
         }
@@ -216,7 +216,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
         {
             // The duplicate check runs on every focus loss; a match clears the code and tells the
             // user.
-            using (MileLio.Commons.Utils.WaitCursorHelper wcutils = MainWizard.WaitCursor())
+            using (IPoint.Commons.Utils.WaitCursorHelper wcutils = MainWizard.WaitCursor())
             {
                 if (isInternalCodeInUse())
                 {

@@ -1,9 +1,9 @@
-using MileLio.Commons.UI;
-using MileLio.Commons.UI.BaseWindows;
-using MileLio.Commons.UI.Controls;
-using MileLio.Commons.UI.CUtils;
-using MileLio.Commons.Utils;
-using MileLio.Entities;
+using IPoint.Commons.UI;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.UI.Controls;
+using IPoint.Commons.UI.CUtils;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
 using BeldeVik.Ediciones;
 using BeldeVik.Utils;
 using System;

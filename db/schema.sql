@@ -1,0 +1,1 @@
+-- schema: one table per stored entity (see DESIGN.md)

@@ -1,0 +1,1 @@
+-- seed: what a first start needs
