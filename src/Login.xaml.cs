@@ -21,8 +21,6 @@ using BeldeVik.Misc;
 using System.Threading;
 using System.Windows.Threading;
 using IPoint.Entities.Rules;
-using DevExpress.Xpf.Docking.VisualElements;
-using DevExpress.Utils.Extensions;
 using System.Windows.Media.Animation;
 using PropertiesUI = IPoint.Commons.UI.Properties;
 

@@ -18,15 +18,12 @@ using System.IO;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Ribbon;
 using DevExpress.Xpf.Layout.Core;
-using DevExpress.Xpf.Editors.Filtering;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Docking.Base;
 using DevExpress.Xpf.Dashboard;
 using DevExpress.Xpf.PivotGrid;
-using DevExpress.DataAccess.Sql;
 using DevExpress.Xpf.Core;
 
 using IPoint.Entities;

@@ -29,7 +29,6 @@ using IPoint.Entities.Arqueos;
 using IPoint.Commons.UI.Properties;
 using PromocionesCommons;
 using DevExpress.Xpf.Bars;
-using DevExpress.XtraReports.UI;
 using IPoint.Entities.Facturacion;
 using IPoint.Commons.Preferences;
 using IPoint.Commons.UI.Misc.WebImagesSearch;

@@ -20,7 +20,6 @@ using IPoint.Entities;
 using IPoint.Entities.Workflow;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.PivotGrid;
-using DevExpress.XtraReports.UI;
 using NuGet;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
@@ -44,7 +43,6 @@ using System.Linq.Expressions;
 using BeldeVik.Controls;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Docking;
-using DevExpress.Xpf.Data;
 using IPoint.Reports.Commons;
 using DevExpress.Xpf.Map;
 

@@ -9,8 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using DevExpress.Xpf.Printing;
-using DevExpress.XtraPrinting;
 using BeldeVik.Pagos;
 using IPoint.Commons.Exceptions;
 using System.Windows;

@@ -27,7 +27,6 @@ using DevExpress.Xpf.Core;
 using System.Linq.Expressions;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Editors;
-using DevExpress.XtraReports.UI;
 
 namespace BeldeVik.Busquedas
 {

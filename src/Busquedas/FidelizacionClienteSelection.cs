@@ -11,7 +11,6 @@ using IPoint.Commons.Utils;
 using IPoint.Commons.UI.Properties;
 using IPoint.Server.BL;
 using IPoint.Commons.Exceptions;
-using DevExpress.Data.Filtering;
 using IPoint.Commons.UI.Misc;
 using IPoint.Commons.UI.Controls;
 using IPoint.Commons.Properties;

@@ -1,7 +1,6 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Grid.Serialization;
 using DevExpress.XtraEditors.DXErrorProvider;
 using IPoint.Commons.Utils;
 using IPoint.Commons.UI;
@@ -24,7 +23,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using MtoActualChangeUpdate = IPoint.Commons.UI.BaseWindows.CasoUso.MtoActualChangeUpdate;
 using IPoint.Server.BL;
-using DevExpress.XtraReports.UI;
 using IPoint.Reports;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.Util;

@@ -7,7 +7,6 @@ using System.Windows;
 using DevExpress.Xpf.Editors;
 using System.Windows.Controls;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Ribbon;
 using DevExpress.Xpf.Editors.Settings;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;

@@ -13,7 +13,6 @@ using IPoint.Common.BL;
 using IPoint.Commons.UI.Popups;
 using IPoint.Server.BL.Models;
 using IPoint.Server.BL;
-using DevExpress.Xpf.Printing;
 using System.Windows.Input;
 
 namespace BeldeVik.Mantenimientos

@@ -27,10 +27,7 @@ using IPoint.Entities.Utils;
 using IPoint.Commons.WCFBase;
 using DevExpress.Data;
 using System.Reflection;
-using DevExpress.Xpf.Grid.Printing;
-using DevExpress.XtraReports.UI;
 using BeldeVik.Reports;
-using DevExpress.XtraPrinting;
 
 namespace BeldeVik.Mantenimientos
 {

@@ -1,5 +1,3 @@
-using DevExpress.Mvvm.Native;
-using DevExpress.Utils.Extensions;
 using IPoint.Common.BL;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;

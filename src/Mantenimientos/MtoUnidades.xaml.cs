@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.Native;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;

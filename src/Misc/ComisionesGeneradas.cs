@@ -1,6 +1,5 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Printing;
 using System.Linq;
 using System;
 using System.Collections.Generic;
@@ -20,7 +19,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Layout.Native;
 using IPoint.Common.BL;
 using PromocionesCommons.DTOS;
 using IPoint.Commons.UI.Busquedas;

@@ -1,6 +1,4 @@
 using DevExpress.DashboardCommon;
-using DevExpress.Xpf.Printing;
-using DevExpress.XtraPrinting;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Utils;
@@ -16,9 +14,7 @@ using System.Runtime.Remoting.Contexts;
 using System.Runtime;
 using System.Net.NetworkInformation;
 using System.Security.Policy;
-using DevExpress.XtraPrintingLinks;
 using System.Windows;
-using DevExpress.XtraGrid.Export;
 using DevExpress.Xpf.Editors;
 
 namespace BeldeVik.Misc

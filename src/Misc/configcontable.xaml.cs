@@ -18,7 +18,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using BeldeVik.Properties;
 using DevExpress.Xpf.Grid;
-using DevExpress.XtraPrinting;
 using System.Windows.Input;
 using Entities.Extensions;
 using IPoint.Commons.UI.Controls;

@@ -34,7 +34,6 @@ namespace BeldeVik.Precios
     using IPoint.Commons.UI;
     using System.Collections.ObjectModel;
     using IPoint.Commons.UI.Migrations;
-    using DevExpress.Xpf.Grid.ConditionalFormattingDialog;
     using DevExpress.Xpf.Editors;
     using System.Windows.Input;
     using IPoint.Commons.Geometry;

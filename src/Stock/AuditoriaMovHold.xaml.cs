@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Carousel.Commands;
 using IPoint.Commons;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;

@@ -1,5 +1,3 @@
-using DevExpress.Mvvm.UI.Interactivity;
-using DevExpress.XtraPrinting;
 using IPoint.Commons.Data;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;

@@ -31,8 +31,6 @@ using BeldeVik.Busquedas;
 using DevExpress.Xpf.Bars;
 using System.Xml.Serialization;
 using System.Xml;
-using DevExpress.Export;
-using DevExpress.XtraPrinting;
 using IPoint.Commons.Exceptions;
 using IPoint.Common.BL;
 using IPoint.Common.BL.Model;

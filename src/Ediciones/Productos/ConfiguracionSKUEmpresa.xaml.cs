@@ -2,7 +2,6 @@ using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Carousel;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Grid.Core.Native;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Busquedas;
@@ -34,12 +33,9 @@ using DevExpress.XtraEditors.DXErrorProvider;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using IPoint.Commons.Reporting;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraPrinting.Preview;
 using IPoint.Common.BL.ParamObjects;
 using IPoint.Entities.Base;
 using BeldeVik.Reports;
-using DevExpress.XtraReports.UI;
 using IPoint.Commons.Utils.XtraReports;
 
 namespace BeldeVik.Ediciones.Productos

@@ -1,4 +1,3 @@
-using DevExpress.Utils.Extensions;
 using DevExpress.Xpf.Editors;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;

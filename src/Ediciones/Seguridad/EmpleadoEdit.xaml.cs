@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.ExpressionEditor;
 using DevExpress.XtraEditors.DXErrorProvider;
 using IPoint.Common.BL;
 using IPoint.Commons.Exceptions;

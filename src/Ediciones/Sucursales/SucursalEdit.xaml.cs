@@ -1,6 +1,4 @@
-using DevExpress.Utils.MVVM;
 using DevExpress.Xpf.Core;
-using DevExpress.Xpf.Layout.Native;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.Properties;
@@ -31,7 +29,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using DevExpress.Xpf.Map;
-using DevExpress.Map;
 
 namespace BeldeVik.Ediciones.Sucursales
 {

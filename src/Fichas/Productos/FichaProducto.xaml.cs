@@ -1,7 +1,3 @@
-using DevExpress.Data.Linq.Helpers;
-using DevExpress.Data.PivotGrid;
-using DevExpress.Utils.About;
-using DevExpress.Xpf.Controls;
 using DevExpress.Xpf.Grid;
 using IPoint.Btw.CommisionsEngine;
 using IPoint.Common.BL;
