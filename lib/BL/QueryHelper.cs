@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using Npgsql;
+
+namespace IPoint.Common.BL.Utils
+{
+    /// <summary>
+    /// What a screen's queries share: one open connection, the running transaction, and the
+    /// entities already read (a row read twice gives the same object, refreshed).
+    /// </summary>
+    public class QueryHelper : IDisposable
+    {
+        NpgsqlConnection _connection;
+
+        internal NpgsqlTransaction Transaction { get; set; }
+        internal Dictionary<(Type, long), EntityBase> Entities { get; } = new Dictionary<(Type, long), EntityBase>();
+
+        internal NpgsqlConnection Connection
+        {
+            get
+            {
+                if (_connection == null)
+                {
+                    var c = new NpgsqlConnection(PropertiesManager.GetConnectionString());
+                    c.Open();
+                    _connection = c;
+                }
+                return _connection;
+            }
+        }
+
+        public void Dispose()
+        {
+            Transaction?.Dispose();
+            Transaction = null;
+            _connection?.Dispose();
+            _connection = null;
+            Entities.Clear();
+        }
+    }
+}

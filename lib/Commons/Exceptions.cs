@@ -1,0 +1,24 @@
+using System;
+
+namespace IPoint.Commons.Exceptions
+{
+    public enum ExceptionType { ERROR, Warning, BusinessRulesViolatedException }
+
+    /// <summary>A broken business rule, shown to the user as a message.</summary>
+    public class BusinessException : Exception
+    {
+        public ExceptionType ExceptionType { get; }
+
+        public BusinessException(string message, ExceptionType type = ExceptionType.BusinessRulesViolatedException, Exception inner = null)
+            : base(message, inner)
+        {
+            ExceptionType = type;
+        }
+    }
+
+    /// <summary>A state the code should never reach.</summary>
+    public class ErrorDeProgramacionException : Exception
+    {
+        public ErrorDeProgramacionException(string message) : base(message) { }
+    }
+}

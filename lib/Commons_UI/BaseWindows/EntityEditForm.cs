@@ -1,0 +1,17 @@
+using IPoint.Commons.Interfaces;
+using IPoint.Commons.UI.Interfaces;
+
+namespace IPoint.Commons.UI.BaseWindows
+{
+    /// <summary>Base of the screens that edit one entity (its typed forms come with the edit screens).</summary>
+    public abstract class EntityEditForm : CasoUso
+    {
+        protected EntityEditForm(IIPointApp app) : base(app) { }
+
+        /// <summary>Shows the entity without letting it be changed.</summary>
+        public bool IsReadOnly { get; set; }
+
+        /// <summary>The entity being edited; the main window uses it to find a form already open for it.</summary>
+        public abstract ISTEntity EditedEntity { get; }
+    }
+}
