@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IPoint.Commons.UI.BaseWindows.Busquedas;
-using IPoint.Commons.UI.BaseWindows.Observaciones;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Entities;
 using IPoint.Commons.Utils;

@@ -12,7 +12,7 @@ using IPoint.Entities;
 namespace IPoint.Commons.UI
 {
     /// <summary>The program that hosts the screens.</summary>
-    public enum ApplicationID { IPoint, Manager, Comercial }
+    public enum ApplicationID { IPoint, Manager, Comercial, BELDEVIK }
 
     /// <summary>
     /// Base of the program object handed to every screen: the facade of the session, and the windows

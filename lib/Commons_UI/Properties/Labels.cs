@@ -7,6 +7,7 @@ namespace IPoint.Commons.UI.Properties
     {
         public static ResourceManager ResourceManager { get; } = new ResourceManager("IPoint.Commons.UI.Properties.Labels", typeof(Labels).Assembly);
         static string Get(string key) => ResourceManager.GetString(key);
+        public static string ApplicationHelper_LowResolution => Get(nameof(ApplicationHelper_LowResolution));
         public static string Mto_ValidationErrors => Get(nameof(Mto_ValidationErrors));
         public static string Message_ErrorTitle => Get(nameof(Message_ErrorTitle));
         public static string Message_WarningTitle => Get(nameof(Message_WarningTitle));
