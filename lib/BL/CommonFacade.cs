@@ -15,7 +15,7 @@ namespace IPoint.Common.BL
     /// The facade the screens call. Each method takes an optional QueryHelper; without one it
     /// opens its own connection for the call.
     /// </summary>
-    public class CommonFacade
+    public partial class CommonFacade
     {
         DateTime? _fechaActual;
 

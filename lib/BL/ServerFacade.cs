@@ -12,7 +12,7 @@ using IPoint.Entities;
 namespace IPoint.Server.BL
 {
     /// <summary>The facade of a signed-in user, on a company and branch or on the commercial group.</summary>
-    public class ServerFacade : CommonFacade
+    public partial class ServerFacade : CommonFacade
     {
         public Usuario CallerUser { get; private set; }
         public Empresa Empresa { get; private set; }

@@ -18,7 +18,7 @@ namespace IPoint.Commons.UI
     /// Base of the program object handed to every screen: the facade of the session, and the windows
     /// that the framework itself provides. The program adds its own screens by overriding.
     /// </summary>
-    public abstract class CommonApp : IIPointApp
+    public abstract partial class CommonApp : IIPointApp
     {
         readonly CommonFacade _facade;
 

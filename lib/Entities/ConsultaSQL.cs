@@ -5,7 +5,7 @@ using System.Globalization;
 namespace IPoint.Entities
 {
     /// <summary>A stored SQL query with its parameters, run from the queries screen.</summary>
-    public class ConsultaSQL : NombreEntity
+    public partial class ConsultaSQL : NombreEntity
     {
         public static readonly List<string> GRUPOS = new List<string> { "VENTAS", "STOCK", "COMPRAS", "PRODUCTOS", "CLIENTES", "CAJA", "OTROS" };
         public string Descripcion { get; set; }
@@ -20,7 +20,7 @@ namespace IPoint.Entities
         public TrackableCollection<Rol> RolesAutorizados { get; } = new TrackableCollection<Rol>();
     }
 
-    public class ConsultaSQLParam : EntityBase
+    public partial class ConsultaSQLParam : EntityBase
     {
         string _nombre, _entidad, _valorDefecto, _dato4;
         int _orden, _tTipo;
@@ -61,7 +61,7 @@ namespace IPoint.Entities
         }
     }
 
-    public class ConsultaSQLView : NombreEntity
+    public partial class ConsultaSQLView : NombreEntity
     {
         public TipoViewConsultaSQL TipoView { get; set; }
     }

@@ -20,7 +20,7 @@ namespace IPoint.Entities
 {
     public enum ObjectState { Unchanged = 1, Added = 2, Modified = 4, Deleted = 8 }
 
-    public class ObjectChangeTracker
+    public partial class ObjectChangeTracker
     {
         public ObjectState State { get; set; } = ObjectState.Added;
         public bool ChangeTrackingEnabled { get; set; }
@@ -35,7 +35,7 @@ namespace IPoint.Entities
     /// Base of every stored entity. The key column is ID&lt;Class&gt;; columns named ID&lt;X&gt; are
     /// references kept in a key table, so a reference that was not loaded keeps its key.
     /// </summary>
-    public abstract class EntityBase : ISTEntity, IObjectWithChangeTracker, INotifyPropertyChanged
+    public abstract partial class EntityBase : ISTEntity, IObjectWithChangeTracker, INotifyPropertyChanged
     {
         readonly Dictionary<string, EntityBase> _refs = new Dictionary<string, EntityBase>();
         readonly Dictionary<string, long?> _fks = new Dictionary<string, long?>();
@@ -117,14 +117,14 @@ namespace IPoint.Entities
     }
 
     /// <summary>An entity with a name.</summary>
-    public abstract class NombreEntity : EntityBase
+    public abstract partial class NombreEntity : EntityBase
     {
         string _nombre;
         public string Nombre { get => _nombre; set => Set(ref _nombre, value); }
     }
 
     /// <summary>An entity with a code and a name.</summary>
-    public abstract class CodigoNombreEntity : NombreEntity
+    public abstract partial class CodigoNombreEntity : NombreEntity
     {
         string _codigo;
         public string Codigo { get => _codigo; set => Set(ref _codigo, value); }
@@ -139,7 +139,7 @@ namespace IPoint.Entities
     }
 
     /// <summary>A child collection that remembers what was added and removed since it was loaded.</summary>
-    public class TrackableCollection<T> : ObservableCollection<T>, ITrackableCollection where T : class
+    public partial class TrackableCollection<T> : ObservableCollection<T>, ITrackableCollection where T : class
     {
         readonly List<T> _added = new List<T>(), _removed = new List<T>();
         bool _loading;
@@ -205,7 +205,7 @@ namespace IPoint.Entities
     }
 
     /// <summary>A row of a selection list: the key of an entity and what is shown of it.</summary>
-    public class EntitySelectionData
+    public partial class EntitySelectionData
     {
         public long ID { get; set; }
         public string Codigo { get; set; }
@@ -213,7 +213,7 @@ namespace IPoint.Entities
         public override string ToString() => Nombre ?? Codigo ?? ID.ToString();
     }
 
-    public class EntitySelectionData<T> : EntitySelectionData { }
+    public partial class EntitySelectionData<T> : EntitySelectionData { }
 
-    public class ListaPrecioSelectionData : EntitySelectionData<ListaPrecio> { }
+    public partial class ListaPrecioSelectionData : EntitySelectionData<ListaPrecio> { }
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace IPoint.Entities
 {
-    public class CuentaContable : CodigoNombreEntity
+    public partial class CuentaContable : CodigoNombreEntity
     {
         string _nombreAuxiliar, _numeroAuxiliar, _numeroCentroCostos;
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
@@ -14,13 +14,13 @@ namespace IPoint.Entities
         public bool MuevePorCCSucursal { get; set; }
     }
 
-    public class Impuesto : CodigoNombreEntity
+    public partial class Impuesto : CodigoNombreEntity
     {
         public decimal Tasa { get; set; }
         public CuentaContable CuentaContable { get => Ref<CuentaContable>(); set => Ref(value); }
     }
 
-    public class TerminoPago : CodigoNombreEntity
+    public partial class TerminoPago : CodigoNombreEntity
     {
         int _diasVencimientoFactura;
         /// <summary>One of "MORA", "FACTURACION", "COMPRA".</summary>
@@ -30,13 +30,13 @@ namespace IPoint.Entities
         public TrackableCollection<TerminoPagoEmpresa> Empresas { get; } = new TrackableCollection<TerminoPagoEmpresa>();
     }
 
-    public class TerminoPagoEmpresa : EntityBase
+    public partial class TerminoPagoEmpresa : EntityBase
     {
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
         public long IDEmpresa { get => Fk() ?? 0; set => Fk(value); }
     }
 
-    public class TipoMedioPago : CodigoNombreEntity
+    public partial class TipoMedioPago : CodigoNombreEntity
     {
         public TipoMPago TipoMPago { get; set; }
         public bool HabilitadoCobranza { get; set; }
@@ -45,7 +45,7 @@ namespace IPoint.Entities
     }
 
     /// <summary>A payment method enabled for a company in a currency.</summary>
-    public class TipoMedioPagoEmpresa : EntityBase
+    public partial class TipoMedioPagoEmpresa : EntityBase
     {
         bool _remesaAutomatica;
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
@@ -53,7 +53,7 @@ namespace IPoint.Entities
         public bool RemesaAutomatica { get => _remesaAutomatica; set => Set(ref _remesaAutomatica, value); }
     }
 
-    public class TipoMovimientoCaja : EntityBase
+    public partial class TipoMovimientoCaja : EntityBase
     {
         public string Codigo { get; set; }
         public string Descripcion { get; set; }
@@ -63,7 +63,7 @@ namespace IPoint.Entities
     }
 
     /// <summary>A cash movement of a branch (only what the payment-method rules read).</summary>
-    public class MovimientoCaja : EntityBase
+    public partial class MovimientoCaja : EntityBase
     {
         public DateTime Fecha { get; set; }
         public decimal Monto { get; set; }
@@ -73,11 +73,11 @@ namespace IPoint.Entities
         public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
     }
 
-    public class Banco : NombreEntity { }
-    public class TarjetaCredito : NombreEntity { }
+    public partial class Banco : NombreEntity { }
+    public partial class TarjetaCredito : NombreEntity { }
 
     /// <summary>Tells a bank's card apart by its number prefix.</summary>
-    public class IdentificacionTarjetaBanco : CodigoNombreEntity
+    public partial class IdentificacionTarjetaBanco : CodigoNombreEntity
     {
         public string Descripcion { get; set; }
         public Pais Pais { get => Ref<Pais>(); set => Ref(value); }
@@ -85,27 +85,27 @@ namespace IPoint.Entities
         public Banco Banco { get => Ref<Banco>(); set => Ref(value); }
     }
 
-    public class TarjetaFidelizacion : CodigoNombreEntity
+    public partial class TarjetaFidelizacion : CodigoNombreEntity
     {
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
     }
 
-    public class ListaPrecio : CodigoNombreEntity { }
+    public partial class ListaPrecio : CodigoNombreEntity { }
 
-    public class CategoriaClienteRetail : CodigoNombreEntity
+    public partial class CategoriaClienteRetail : CodigoNombreEntity
     {
         public ListaPrecio ListaPrecio { get => Ref<ListaPrecio>(); set => Ref(value); }
         public TrackableCollection<CategoriaClienteRetailSucursal> Sucursales { get; } = new TrackableCollection<CategoriaClienteRetailSucursal>();
     }
 
     /// <summary>The price list a retail customer category uses in one branch.</summary>
-    public class CategoriaClienteRetailSucursal : EntityBase
+    public partial class CategoriaClienteRetailSucursal : EntityBase
     {
         public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
         public ListaPrecio ListaPrecio { get => Ref<ListaPrecio>(); set => Ref(value); }
     }
 
-    public class CanalVenta : CodigoNombreEntity { }
-    public class MotivoReimpresionDocumento : CodigoNombreEntity { }
-    public class TipoAsuntoCliente : NombreEntity { }
+    public partial class CanalVenta : CodigoNombreEntity { }
+    public partial class MotivoReimpresionDocumento : CodigoNombreEntity { }
+    public partial class TipoAsuntoCliente : NombreEntity { }
 }

@@ -2,35 +2,35 @@ using System;
 
 namespace IPoint.Entities
 {
-    public class GrupoComercial : NombreEntity { }
+    public partial class GrupoComercial : NombreEntity { }
 
-    public class Pais : NombreEntity
+    public partial class Pais : NombreEntity
     {
         public long IDPais { get => ID; set => ID = value; }
     }
 
-    public class Moneda : CodigoNombreEntity
+    public partial class Moneda : CodigoNombreEntity
     {
         public long IDMoneda { get => ID; set => ID = value; }
         public string Simbolo { get; set; }
     }
 
-    public class TipoDocumentoIdentidad : CodigoNombreEntity { }
+    public partial class TipoDocumentoIdentidad : CodigoNombreEntity { }
 
-    public class Direccion : EntityBase
+    public partial class Direccion : EntityBase
     {
         public string Calle { get; set; }
         public string Numero { get; set; }
         public string Ciudad { get; set; }
     }
 
-    public class Imagen : NombreEntity
+    public partial class Imagen : NombreEntity
     {
         public byte[] Image { get; set; }
         public CategoriaImagen Categoria { get; set; }
     }
 
-    public class Empresa : NombreEntity
+    public partial class Empresa : NombreEntity
     {
         public long IDEmpresa { get => ID; set => ID = value; }
         public string RazonSocial { get; set; }
@@ -52,21 +52,21 @@ namespace IPoint.Entities
         public TrackableCollection<Sucursal> Sucursales { get; } = new TrackableCollection<Sucursal>();
     }
 
-    public class Sucursal : CodigoNombreEntity
+    public partial class Sucursal : CodigoNombreEntity
     {
         public long IDSucursal { get => ID; set => ID = value; }
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
         public long? IDEmpresa { get => Fk(); set => Fk(value); }
     }
 
-    public class GrupoSucursales : NombreEntity
+    public partial class GrupoSucursales : NombreEntity
     {
         public TrackableCollection<Sucursal> Sucursales { get; } = new TrackableCollection<Sucursal>();
     }
 
-    public class Zona : CodigoNombreEntity { }
+    public partial class Zona : CodigoNombreEntity { }
 
-    public class CotizacionInterbancaria : EntityBase
+    public partial class CotizacionInterbancaria : EntityBase
     {
         DateTime _fecha;
         public DateTime Fecha { get => _fecha; set => Set(ref _fecha, value); }
@@ -74,21 +74,21 @@ namespace IPoint.Entities
         public Moneda Moneda { get => Ref<Moneda>(); set => Ref(value); }
     }
 
-    public class SistemaExterno : CodigoNombreEntity
+    public partial class SistemaExterno : CodigoNombreEntity
     {
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
         public Imagen Imagen { get => Ref<Imagen>(); set => Ref(value); }
     }
 
     // Picked in selection windows; stored by later jobs.
-    public class Deposito : CodigoNombreEntity
+    public partial class Deposito : CodigoNombreEntity
     {
         public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
     }
 
-    public class Cliente : NombreEntity { }
+    public partial class Cliente : NombreEntity { }
 
-    public class ProductoEmpresa : EntityBase
+    public partial class ProductoEmpresa : EntityBase
     {
         public Producto Producto { get => Ref<Producto>(); set => Ref(value); }
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }

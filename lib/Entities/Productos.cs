@@ -2,31 +2,31 @@ using System;
 
 namespace IPoint.Entities
 {
-    public class Talle : CodigoNombreEntity
+    public partial class Talle : CodigoNombreEntity
     {
         public long IDTalle { get => ID; set => ID = value; }
         public int Orden { get; set; }
     }
 
     /// <summary>A named set of sizes.</summary>
-    public class TalleriaProducto : CodigoNombreEntity
+    public partial class TalleriaProducto : CodigoNombreEntity
     {
         public TrackableCollection<Talle> Talles { get; } = new TrackableCollection<Talle>();
     }
 
-    public class Calidad : CodigoNombreEntity { }
-    public class Temporada : CodigoNombreEntity { }
-    public class TipoProducto : CodigoNombreEntity { }
-    public class Unidad : CodigoNombreEntity { }
-    public class LugarExhibicion : CodigoNombreEntity { }
-    public class TipoFalla : CodigoNombreEntity { }
+    public partial class Calidad : CodigoNombreEntity { }
+    public partial class Temporada : CodigoNombreEntity { }
+    public partial class TipoProducto : CodigoNombreEntity { }
+    public partial class Unidad : CodigoNombreEntity { }
+    public partial class LugarExhibicion : CodigoNombreEntity { }
+    public partial class TipoFalla : CodigoNombreEntity { }
 
-    public class FallaMercaderia : CodigoNombreEntity
+    public partial class FallaMercaderia : CodigoNombreEntity
     {
         public TipoFalla TipoFalla { get => Ref<TipoFalla>(); set => Ref(value); }
     }
 
-    public class TipoMovimientoStock : EntityBase
+    public partial class TipoMovimientoStock : EntityBase
     {
         public string Codigo { get; set; }
         public string Descripcion { get; set; }
@@ -36,7 +36,7 @@ namespace IPoint.Entities
     }
 
     /// <summary>A management unit: a node of the product tree.</summary>
-    public class UnidadGestion : CodigoNombreEntity
+    public partial class UnidadGestion : CodigoNombreEntity
     {
         public int Nivel { get; set; }
         public bool CodigoProducoAutomatico { get; set; }
@@ -51,13 +51,13 @@ namespace IPoint.Entities
         public TrackableCollection<PermisoSeguridad> PermisosSeguridad { get; } = new TrackableCollection<PermisoSeguridad>();
     }
 
-    public class Producto : CodigoNombreEntity
+    public partial class Producto : CodigoNombreEntity
     {
         public UnidadGestion UnidadGestion { get => Ref<UnidadGestion>(); set => Ref(value); }
     }
 
     /// <summary>A stock count of a management unit.</summary>
-    public class Inventario : EntityBase
+    public partial class Inventario : EntityBase
     {
         public DateTime Fecha { get; set; }
     }

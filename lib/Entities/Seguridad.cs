@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace IPoint.Entities
 {
-    public class Usuario : EntityBase
+    public partial class Usuario : EntityBase
     {
         public long IDUsuario { get => ID; set => ID = value; }
         public string NombreUsuario { get; set; }
@@ -12,7 +12,7 @@ namespace IPoint.Entities
         public override string ToString() => NombreUsuario;
     }
 
-    public class Empleado : NombreEntity
+    public partial class Empleado : NombreEntity
     {
         public int NumeroEmpleado { get; set; }
         public bool Borrado { get; set; }
@@ -20,20 +20,20 @@ namespace IPoint.Entities
         public Usuario User { get => Ref<Usuario>(); set => Ref(value); }
     }
 
-    public class TipoEmpleado : NombreEntity { }
+    public partial class TipoEmpleado : NombreEntity { }
 
-    public class Area : NombreEntity
+    public partial class Area : NombreEntity
     {
         public TrackableCollection<Empleado> Empleados { get; } = new TrackableCollection<Empleado>();
     }
 
-    public class Rol : NombreEntity
+    public partial class Rol : NombreEntity
     {
         public TrackableCollection<Funcion> Funciones { get; } = new TrackableCollection<Funcion>();
     }
 
     /// <summary>A function of the program that roles grant.</summary>
-    public class Funcion : NombreEntity
+    public partial class Funcion : NombreEntity
     {
         bool _enRol;
         public string Descripcion { get; set; }
@@ -47,7 +47,7 @@ namespace IPoint.Entities
     }
 
     /// <summary>A group of functions; groups nest.</summary>
-    public class FuncionAgrupador : EntityBase
+    public partial class FuncionAgrupador : EntityBase
     {
         bool? _enRol;
         public string Descripcion { get; set; }
@@ -78,7 +78,7 @@ namespace IPoint.Entities
     }
 
     /// <summary>A role given to a user on one level (commercial group, company, branch, ...).</summary>
-    public class PermisoSeguridad : EntityBase
+    public partial class PermisoSeguridad : EntityBase
     {
         public Entidad Entidad { get; set; }
         public long IDEntidad { get => Fk() ?? 0; set => Fk(value); }

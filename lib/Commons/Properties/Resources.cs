@@ -3,7 +3,7 @@ using System.Resources;
 namespace IPoint.Commons.Properties
 {
     /// <summary>Texts of Messages.resx.</summary>
-    public static class Messages
+    public static partial class Messages
     {
         public static ResourceManager ResourceManager { get; } = new ResourceManager("IPoint.Commons.Properties.Messages", typeof(Messages).Assembly);
         static string Get(string key) => ResourceManager.GetString(key);
@@ -15,7 +15,7 @@ namespace IPoint.Commons.Properties
     }
 
     /// <summary>Display names of entities and fields (EntitiesFields.resx).</summary>
-    public static class EntitiesFields
+    public static partial class EntitiesFields
     {
         public static ResourceManager ResourceManager { get; } = new ResourceManager("IPoint.Commons.Properties.EntitiesFields", typeof(EntitiesFields).Assembly);
         public static string Entity_Empresa => ResourceManager.GetString(nameof(Entity_Empresa));

@@ -24,7 +24,7 @@ namespace IPoint.Commons.UI.BaseWindows
     /// Base of every screen (use case): shown as a document of the main window or as a modal popup.
     /// Its DataContext is itself, so views bind to the screen's properties.
     /// </summary>
-    public abstract class CasoUso : UserControl, INotifyPropertyChanged
+    public abstract partial class CasoUso : UserControl, INotifyPropertyChanged
     {
         public enum PromptSaveResult { Yes, No, Cancel, NoChanges, Canceled = Cancel }
 

@@ -10,7 +10,7 @@ using IPoint.Entities;
 namespace IPoint.Commons.UI.Interfaces
 {
     /// <summary>The signed-in session: user, company, branch and the facade built for them.</summary>
-    public interface ISessionManager
+    public partial interface ISessionManager
     {
         CommonFacade Facade { get; }
         CommonFacade FacadeMainServerConnection { get; }
@@ -28,7 +28,7 @@ namespace IPoint.Commons.UI.Interfaces
     }
 
     /// <summary>What a screen asks of the program that hosts it.</summary>
-    public interface IIPointApp
+    public partial interface IIPointApp
     {
         CommonFacade Facade { get; }
         ISessionManager SessionManager { get; }

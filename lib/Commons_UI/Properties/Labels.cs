@@ -3,7 +3,7 @@ using System.Resources;
 namespace IPoint.Commons.UI.Properties
 {
     /// <summary>Texts of the framework's screens (Labels.resx).</summary>
-    public static class Labels
+    public static partial class Labels
     {
         public static ResourceManager ResourceManager { get; } = new ResourceManager("IPoint.Commons.UI.Properties.Labels", typeof(Labels).Assembly);
         static string Get(string key) => ResourceManager.GetString(key);
