@@ -11,14 +11,9 @@ using IPoint.Commons.Utils;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Threading;
-using IPoint.Commons.UI.Stock;
 using IPoint.Commons.UI.BaseWindows;
-using BeldeVik.Fichas.Productos;
 using IPoint.Commons.UI.Busquedas;
 using IPoint.Entities;
-using BeldeVik.Ediciones.Productos;
-using BeldeVik.Ediciones.Sucursales;
-using BeldeVik.Busquedas;
 using IPoint.BL;
 
 namespace BeldeVik

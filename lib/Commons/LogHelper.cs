@@ -4,7 +4,7 @@ using System.IO;
 namespace IPoint.Commons.Utils
 {
     /// <summary>Appends lines to BeldeVik/log.txt under the user's application data folder.</summary>
-    public static class LogHelper
+    public static partial class LogHelper
     {
         static readonly object _lock = new object();
 
@@ -27,6 +27,8 @@ namespace IPoint.Commons.Utils
         }
 
         public static void LogError(Exception ex) => Log("ERROR " + ex);
+        public static void LogMessage(string message) => Log(message);
+        public static void LogUnhandledException(Exception ex, object source = null) => Log("UNHANDLED " + (source != null ? source.GetType().Name + " " : "") + ex);
         public static void LogLogin(long idUsuario, string nombreUsuario) => Log($"LOGIN {idUsuario} {nombreUsuario}");
         public static void LogLogout(long idUsuario, string nombreUsuario) => Log($"LOGOUT {idUsuario} {nombreUsuario}");
     }
