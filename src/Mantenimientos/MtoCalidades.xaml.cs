@@ -1,14 +1,11 @@
 using DevExpress.Xpf.Grid;
-using IPoint.Commons.Entities;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Busquedas;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.Entities.Collections;
 using IPoint.Server.BL;
-using PromocionesCommons.Licensing;
 using System.Collections.Generic;
 using System.Windows;
 

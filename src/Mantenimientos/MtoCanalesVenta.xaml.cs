@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using System.Windows;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.MessageWindow;
-using IPoint.Commons.UI.Resources;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
-using IPoint.Server.BL.Exceptions;
 
 namespace BeldeVik.Mantenimientos
 {

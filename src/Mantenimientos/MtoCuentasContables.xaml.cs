@@ -1,6 +1,5 @@
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;
-using IPoint.Commons.UI.Facades;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
 using IPoint.Entities;

@@ -11,7 +11,6 @@ using IPoint.Commons.UI.Configuracion;
 using IPoint.Commons.Utils;
 using IPoint.Common.BL;
 using IPoint.Commons.UI.Popups;
-using IPoint.Server.BL.Models;
 using IPoint.Server.BL;
 using System.Windows.Input;
 

@@ -6,7 +6,6 @@ using IPoint.Commons.Utils;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Server.BL;
 using System.Collections.Generic;
-using IPoint.Server.BL.Models;
 
 #endregion
 

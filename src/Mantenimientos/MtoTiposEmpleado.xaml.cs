@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Server.BL;
 using IPoint.Commons.Utils;
-using IPoint.Entities.Settings;
 using IPoint.Common.BL.Utils;
 
 using IPoint.Commons.UI.BaseWindows;

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Windows;
 using IPoint.Server.BL;
 using System.Collections.Generic;
-using IPoint.Server.BL.Models;
 
 #endregion
 

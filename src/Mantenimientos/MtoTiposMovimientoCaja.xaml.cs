@@ -10,7 +10,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using static BeldeVik.ExportExcelCsv;
 namespace BeldeVik.Mantenimientos
 {
     /// <summary>

@@ -4,7 +4,6 @@ using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.Entities.Utils;
 using IPoint.Server.BL;
 using System;
 using System.Collections.Generic;
