@@ -279,6 +279,23 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void MaintenanceRules_LoadedDetailsAndNames()
+        {
+            // MtoUnidadesGestion refuses deleting a unit that has products: it reads them from the loaded unit.
+            var unidad = new UnidadGestion { Codigo = U(), Nombre = "Pantalones", Nivel = 1 };
+            var producto = new Producto { Codigo = U(), Nombre = "Jean", UnidadGestion = unidad };
+            F.SaveObject(producto);
+            var u = F.GetObjectByID<UnidadGestion>(unidad.ID);
+            Assert.Equal((1, 0, 0, 0), (u.Productos.Count, u.Inventarios.Count, u.PermisosSeguridad.Count, u.SubUnidadesGestion.Count));
+            Assert.Throws<BusinessException>(() => F.DeleteUnidadGestion(u));
+            F.DeleteObject(producto);
+            F.DeleteUnidadGestion(u);
+
+            // MtoRoles' report names a column after each role, without spaces, dots, dashes or accents.
+            Assert.Equal("JefeDepositoNorte", "Jefe Depósito-Norte.".QuitSpaces_Dots_Dash().ToUniversalCharacters());
+        }
+
+        [Fact]
         public void Login_ChecksUserAndPassword()
         {
             CommonFacade.CheckUser("admin", StringUtils.EncryptMD5("TEST"));
