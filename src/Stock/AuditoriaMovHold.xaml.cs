@@ -1,7 +1,6 @@
 using IPoint.Commons;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;
-using IPoint.Commons.UI.Encoders;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
