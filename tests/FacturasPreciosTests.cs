@@ -76,5 +76,20 @@ namespace BeldeVik.Tests
             Assert.Equal(F.GetTipoMovimientoResolucionDeHold().ID, hijo.TipoMovimientoStock.ID);
             Assert.Equal(3, hijo.Cantidad);
         }
+
+        [Fact]
+        public void SimulacionFacturaSelection_FindsSimulatedInvoicesByDaySerieAndNumber()
+        {
+            var serie = U();
+            var sim = new Factura { SerieInterna = serie, NumeroInterno = 7, FechaDocumento = DateTime.Today.AddHours(15), EsSimulacion = true, TotalFinalIVAInc = 121 };
+            var real = new Factura { SerieInterna = serie, NumeroInterno = 7, FechaDocumento = DateTime.Today, EsSimulacion = false };
+            F.SaveObject(sim);
+            F.SaveObject(real);
+            var row = Assert.Single(F.GetFacturasSimulacion(DateTime.Today, DateTime.Today, serie, 7));
+            Assert.Equal(sim.ID, row.ID);
+            Assert.Equal(121, row.Total);
+            Assert.Empty(F.GetFacturasSimulacion(DateTime.Today, DateTime.Today, serie, 8));
+            Assert.Empty(F.GetFacturasSimulacion(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2), serie, null));
+        }
     }
 }

@@ -7,7 +7,6 @@ using DevExpress.Xpf.Bars;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.Misc;
 using IPoint.Commons.Utils;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.Interfaces;
