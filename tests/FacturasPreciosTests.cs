@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using IPoint.Common.BL.ParamObjects;
 using IPoint.Commons.Exceptions;
 using IPoint.Entities;
 using IPoint.Server.BL;
@@ -90,6 +92,85 @@ namespace BeldeVik.Tests
             Assert.Equal(121, row.Total);
             Assert.Empty(F.GetFacturasSimulacion(DateTime.Today, DateTime.Today, serie, 8));
             Assert.Empty(F.GetFacturasSimulacion(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2), serie, null));
+        }
+
+        SKUEmpresa Sku()
+        {
+            var s = new SKUEmpresa();
+            F.SaveObject(s);
+            return s;
+        }
+
+        ListaPrecio Lista(ListaPrecio listaBase, params (SKUEmpresa sku, decimal precio)[] precios)
+        {
+            var l = new ListaPrecio { Codigo = U(), Nombre = "Lista " + U(), IDEmpresa = 1 };
+            if (listaBase != null) l.ListaBase = new ListaPrecioBase { ListaPrecio = listaBase };
+            F.SaveObject(l);
+            foreach (var p in precios) F.SaveObject(new PrecioSKU { IDListaPrecio = l.ID, IDSKUEmpresa = p.sku.ID, Precio = p.precio });
+            return l;
+        }
+
+        [Fact]
+        public void MtoListaPrecios_ListLoadsOwnAndInheritedPricesOfAllSKUs()
+        {
+            SKUEmpresa a = Sku(), b = Sku();
+            var padre = Lista(null, (a, 100m), (b, 50m));
+            var hija = Lista(padre, (a, 120m));
+            var data = F.GetListaPreciosWithAllSKUsLoaded(hija.ID, true);
+            Assert.Equal(2, data.Precios.Count);
+            Assert.False(data.Precios[a.ID].EsHeredado);
+            Assert.Equal(120m, data.Precios[a.ID].Precio);
+            Assert.True(data.Precios[b.ID].EsHeredado);
+            Assert.Equal(50m, data.Precios[b.ID].Precio);
+            Assert.Equal(padre.ID, data.ListaPrecioBase.ID);
+            Assert.Equal(padre.Nombre, data.ListaPrecioBaseNombre);
+            Assert.Null(F.GetListaPreciosWithAllSKUsLoaded(hija.ID, false).ListaPrecioBase);
+            Assert.Equal(padre.ID, F.GetListaPreciosByID(hija.ID).ListaBase.ListaPrecio.ID);
+        }
+
+        [Fact]
+        public void GetPrecioRealSKUEmpresa_OwnPriceWinsThenBaseChainThenNull()
+        {
+            SKUEmpresa a = Sku(), b = Sku(), c = Sku();
+            var abuela = Lista(null, (b, 30m));
+            var padre = Lista(abuela, (a, 100m));
+            var hija = Lista(padre, (a, 120m));
+            var data = F.GetListaPreciosWithAllSKUsLoaded(hija.ID, true);
+            Assert.Equal(120m, F.GetPrecioRealSKUEmpresa(data, a.ID));
+            Assert.Equal(100m, F.GetPrecioRealSKUEmpresa(data.ListaPrecioBase, a.ID));
+            Assert.Equal(30m, F.GetPrecioRealSKUEmpresa(data, b.ID));
+            Assert.Null(F.GetPrecioRealSKUEmpresa(data, c.ID));
+            Assert.Null(F.GetPrecioRealSKUEmpresa(null, a.ID));
+        }
+
+        [Fact]
+        public void ListaPrecios_BaseChainThatComesBackIsRefused()
+        {
+            var uno = Lista(null);
+            var dos = Lista(uno);
+            var l = F.GetListaPreciosByID(uno.ID);
+            l.ListaBase = new ListaPrecioBase { ListaPrecio = dos };
+            F.SaveObject(l);
+            Assert.Throws<BusinessException>(() => F.GetListaPreciosWithAllSKUsLoaded(dos.ID, true));
+        }
+
+        [Fact]
+        public void EdicionPrecios_UpdatesOwnPricesAndTurnsInheritedOnesIntoOwn()
+        {
+            SKUEmpresa a = Sku(), b = Sku();
+            var padre = Lista(null, (a, 100m), (b, 50m));
+            var hija = Lista(padre, (a, 120m));
+            var data = F.GetListaPreciosWithAllSKUsLoaded(hija.ID, false);
+            F.SaveEdicionPrecios(new List<SKUPrecioEdit>
+            {
+                new SKUPrecioEdit { IDPrecioSKU = data.Precios[a.ID].ID, IDListaPrecio = hija.ID, IDSKUEmpresa = a.ID, Precio = 130m },
+                new SKUPrecioEdit { IDPrecioSKU = data.Precios[b.ID].ID, IDListaPrecio = hija.ID, IDSKUEmpresa = b.ID, Precio = 60m, EsHeredado = true }
+            });
+            var hijaDespues = F.GetListaPreciosWithAllSKUsLoaded(hija.ID, false);
+            Assert.Equal(130m, hijaDespues.Precios[a.ID].Precio);
+            Assert.Equal(60m, hijaDespues.Precios[b.ID].Precio);
+            Assert.False(hijaDespues.Precios[b.ID].EsHeredado);
+            Assert.Equal(50m, F.GetListaPreciosWithAllSKUsLoaded(padre.ID, false).Precios[b.ID].Precio);
         }
     }
 }
