@@ -48,6 +48,9 @@ namespace BeldeVik.Tests
             Assert.Equal(m.ID, row.ID);
             Assert.Equal(m.SKUEmpresa.CodigoInterno.CodigoBarras, row.SKUEmpresa.CodigoInterno.CodigoBarras);
             Assert.Empty(F.GetAllMovimientosHoldSinAuditar(m.Fecha.AddDays(1), null, m.Deposito.GetEntityID(), null));
+            // the screen's deposit list: the company's branches with their deposits
+            var empresa = F.GetEmptyObjectByID<Empresa>(1, null, true, x => x.Sucursales[0].Depositos);
+            Assert.Contains(empresa.Sucursales.SelectMany(x => x.Depositos), x => x.ID == m.Deposito.ID);
             Assert.Equal(m.SKUEmpresa.ProductoEmpresa.ID, F.GetProductoEmpresaByCodigo(m.SKUEmpresa.ProductoEmpresa.Producto.Codigo, false, null).ID);
         }
 
