@@ -175,5 +175,45 @@ namespace BeldeVik.Tests
             Assert.False(hijaDespues.Precios[b.ID].EsHeredado);
             Assert.Equal(50m, F.GetListaPreciosWithAllSKUsLoaded(padre.ID, false).Precios[b.ID].Precio);
         }
+
+        [Fact]
+        public void ReciboSelection_FindsSalesReceiptsByDayNumberAndKey()
+        {
+            var dia = new DateTime(2020, 3, 10);
+            var r = new Recibo { Fecha = dia.AddHours(18), Numero = 4711, Total = 10 };
+            var compra = new Recibo { Fecha = dia, Numero = 4711, EsCompra = true };
+            F.SaveObject(r);
+            F.SaveObject(compra);
+            Assert.Equal(new[] { r.ID }, F.GetRecibosByFilter(dia, dia, 4711).Select(x => x.ID));
+            Assert.Equal(new[] { r.ID }, F.GetRecibosByFilter(recibo_ID: r.GetEntityID()).Select(x => x.ID));
+            Assert.Empty(F.GetRecibosByFilter(recibo_ID: compra.GetEntityID()));
+            Assert.Empty(F.GetRecibosByFilter(dia.AddDays(1), null, 4711));
+        }
+
+        [Fact]
+        public void FacturaCompraSelection_FindsPurchaseInvoicesByDayNumberAndKey()
+        {
+            var dia = new DateTime(2020, 4, 2);
+            var f = new FacturaCompra { Fecha = dia, Numero = 99, ProveedorNombre = "Prov", Total = 5 };
+            F.SaveObject(f);
+            var row = Assert.Single(F.GetFacturasCompraByFilter(facturaCompra_ID: f.GetEntityID()));
+            Assert.Equal("Prov", row.Nombre);
+            Assert.Contains(F.GetFacturasCompraByFilter(dia, dia, 99), x => x.ID == f.ID);
+            Assert.DoesNotContain(F.GetFacturasCompraByFilter(dia, dia, 98), x => x.ID == f.ID);
+        }
+
+        [Fact]
+        public void ArqueoSelection_FindsCashCountsOfTheDayInTheBranch()
+        {
+            var dia = new DateTime(2020, 5, 20);
+            var sucursal = new Sucursal { Codigo = U(), Nombre = "Suc", IDEmpresa = 1 };
+            var caja = new Caja { NombreCaja = "Caja 1", Sucursal = sucursal };
+            var a = new ArqueoCaja { Fecha = dia.AddHours(9), EsApertura = true, Caja = caja };
+            F.SaveObject(a);
+            var row = Assert.Single(F.GetArqueosCajaByFilter(dia, dia, sucursal.GetEntityID()));
+            Assert.Equal(a.ID, row.ID);
+            Assert.True(row.EsApertura);
+            Assert.DoesNotContain(F.GetArqueosCajaByFilter(dia, dia, new EntityID<Sucursal>(1)), x => x.ID == a.ID);
+        }
     }
 }
