@@ -16,7 +16,6 @@ using IPoint.Commons.UI.Controls;
 using IPoint.Commons.Properties;
 using DevExpress.Xpf.Editors;
 using IPoint.Common.BL;
-using IPoint.Commons.UI.Utils;
 using DevExpress.Xpf.Bars;
 
 namespace BeldeVik.Busquedas

@@ -217,6 +217,7 @@ namespace IPoint.Commons.UI.BaseWindows
                 catch (Exception ex) { ExceptionHandler.HandleException(ex, Application.Current?.MainWindow); }
             };
             _popupWindow = win;
+            win.Loaded += (s, e) => Opened?.Invoke(this, EventArgs.Empty);
             try
             {
                 using (WaitCursorHelper.Suspend(wait))

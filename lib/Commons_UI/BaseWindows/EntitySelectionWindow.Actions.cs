@@ -1,0 +1,29 @@
+using DevExpress.Xpf.Grid;
+using IPoint.Commons.Interfaces;
+using IPoint.Commons.Utils;
+
+namespace IPoint.Commons.UI.BaseWindows
+{
+    public abstract partial class EntitySelectionWindow<T>
+    {
+        /// <summary>Whether the rows can be edited in the grid.</summary>
+        public bool AllowEdit
+        {
+            get => (SelectionControl?.Grid.View as TableView)?.AllowEditing ?? false;
+            set { if (SelectionControl?.Grid.View is TableView v) v.AllowEditing = value; }
+        }
+
+        /// <summary>Whether the window offers to create a new entity; the base window offers none.</summary>
+        public bool ShowNewEntityControl { get; set; }
+
+        /// <summary>Shows again the rows of the last search, with the changes made to them.</summary>
+        public void RefreshGridData() => SelectionControl?.Grid.RefreshData();
+
+        public void ExecuteSearch(WaitCursorHelper wait) => Search(wait);
+    }
+
+    public partial class EntitySelection
+    {
+        public GridControl GridData => Grid;
+    }
+}

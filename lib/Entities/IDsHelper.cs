@@ -1,0 +1,10 @@
+namespace IPoint.Entities
+{
+    public static partial class IDsHelper
+    {
+        /// <summary>The entity's key, or null for no entity.</summary>
+        public static EntityID<T> GetEntityID<T>(this T entity) where T : EntityBase => entity == null ? null : new EntityID<T>(entity.ID);
+
+        public static long? IdOrNull(this EntityBase entity) => entity?.ID;
+    }
+}
