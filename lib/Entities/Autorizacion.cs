@@ -7,7 +7,7 @@ namespace IPoint.Entities
     {
         public DateTime Fecha { get; set; }
         public string Entidad { get; set; }
-        public long IDEntidad { get; set; }
+        public long IDEntidad { get => Fk() ?? 0; set => Fk(value); }
         public string Motivo { get; set; }
         public string Funcion { get; set; }
         public Usuario Usuario { get => Ref<Usuario>(); set => Ref(value); }

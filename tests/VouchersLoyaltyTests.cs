@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using IPoint.Commons.Exceptions;
+using IPoint.Entities;
+using IPoint.Server.BL;
+using Xunit;
+
+namespace BeldeVik.Tests
+{
+    /// <summary>The facade paths of vouchers, authorizations and loyalty cards (issue 11), on the CI PostgreSQL.</summary>
+    [Collection("db")]
+    public class VouchersLoyaltyTests
+    {
+        readonly ServerFacade F;
+        public VouchersLoyaltyTests(DbFixture db) { F = db.Facade; }
+
+        static readonly Random Rnd = new Random();
+        static long N() => Rnd.Next(1, int.MaxValue);
+
+        Vale NewVale(string serie)
+        {
+            var v = new Vale { Serie = serie, Numero = N(), Monto = 100, IDCliente = N(), IDSucursal = 1, FechaCreacion = DateTime.Now, Vencimiento = DateTime.Today.AddMonths(1) };
+            F.SaveObject(v);
+            return v;
+        }
+
+        [Fact]
+        public void Vales_ListedAndCancelled_NotCancelledTwice()
+        {
+            var serie = Guid.NewGuid().ToString("N").Substring(0, 6);
+            var vale = NewVale(serie);
+            var pendientes = F.GetVales(null, new EntityID<Sucursal>(1), false, false, null, DateTime.Today.AddMonths(-5), null, null, null, serie, null);
+            Assert.Equal(vale.ID, pendientes.Single().ID);
+
+            var cur = pendientes.Single();
+            cur.StartNulleableTracking();
+            cur.FechaCancelacion = DateTime.Now;
+            cur.ComentariosCancelacion = "anulado";
+            F.UpdateVale(cur);
+            Assert.Empty(F.GetVales(null, null, null, false, null, null, null, null, null, serie, null));
+            var cancelado = F.GetVales(vale.ID, null, null, true, null, null, null, null, null, null, null).Single();
+            Assert.Equal("anulado", cancelado.ComentariosCancelacion);
+
+            // The row on another screen still shows it pending; cancelling it there is refused.
+            vale.FechaCancelacion = DateTime.Now.AddMinutes(1);
+            Assert.Throws<BusinessException>(() => F.UpdateVale(vale));
+        }
+
+        [Fact]
+        public void Vales_FiltersAndDirectChanges()
+        {
+            var serie = Guid.NewGuid().ToString("N").Substring(0, 6);
+            var vale = NewVale(serie);
+            Assert.Single(F.GetVales(null, null, null, null, new EntityID<Cliente>(vale.IDCliente), null, null, null, null, null, vale.Numero));
+            Assert.Empty(F.GetVales(null, null, true, null, null, null, null, null, null, serie, null));
+            Assert.Empty(F.GetVales(null, null, null, null, null, DateTime.Today.AddDays(1), null, null, null, serie, null));
+            Assert.Empty(F.GetVales(null, null, null, null, null, null, null, null, DateTime.Today, serie, null));
+
+            var nuevo = DateTime.Today.AddDays(7);
+            F.CambiarVencimientoVale(new EntityID<Vale>(vale.ID), nuevo);
+            F.AsociarGiftCardVale(new EntityID<Vale>(vale.ID), "GC-1");
+            var leido = F.GetObjectByID<Vale>(vale.ID);
+            Assert.Equal((nuevo, "GC-1"), (leido.Vencimiento.Value, leido.CodigoGiftCard));
+            Assert.Throws<BusinessException>(() => F.AsociarGiftCardVale(new EntityID<Vale>(-1), "x"));
+        }
+
+        [Fact]
+        public void AutorizacionesFactura_ListsTheDocumentsAuthorizations()
+        {
+            long doc = N();
+            F.SaveAutorizacion(new Autorizacion { Fecha = DateTime.Now, Entidad = "Factura", IDEntidad = doc, Motivo = "descuento", Usuario = F.CallerUser });
+            F.SaveAutorizacion(new Autorizacion { Fecha = DateTime.Now, Entidad = "Vale", IDEntidad = doc, Usuario = F.CallerUser });
+            var aut = F.GetAutorizacionesFactura(doc).Single();
+            Assert.Equal(("descuento", "Admin"), (aut.Motivo, aut.Usuario));
+        }
+
+        [Fact]
+        public void Fidelizacion_SearchMovementsAndCardNumber()
+        {
+            var tarjeta = new TarjetaFidelizacion { Codigo = "T" + N(), Nombre = "Tarjeta" };
+            F.SaveObject(tarjeta);
+            var cliente = new ClienteRetail { Nombre = "Ana", Apellido = "Pérez", NumeroDocumento = N().ToString() };
+            var a = new FidelizacionCliente { Numero = N(), Puntos = 10, ClienteRetail = cliente, TarjetaFidelizacion = tarjeta };
+            var b = new FidelizacionCliente { Numero = N(), Puntos = 50, TarjetaFidelizacion = tarjeta };
+            F.SaveObject(a);
+            F.SaveObject(b);
+            var idT = new EntityID<TarjetaFidelizacion>(tarjeta.ID);
+
+            var todas = F.GetFidelizacionesClientes(idT, null, null, null);
+            Assert.Equal((2, 60m), (todas.Item1.Count, todas.Item2));
+            Assert.Equal("Ana Pérez", F.GetFidelizacionesClientes(idT, new EntityID<ClienteRetail>(cliente.ID), null, null).Item1.Single().Cliente);
+            Assert.Equal(b.ID, F.GetFidelizacionesClientes(idT, null, 20, 60).Item1.Single().ID);
+            Assert.Equal(cliente.ID, F.GetClientesRetail(cliente.NumeroDocumento).Single().ID);
+
+            var idA = new EntityID<FidelizacionCliente>(a.ID);
+            F.MovimientoFidelizacionManual(idA, 5, true, "bono");
+            F.MovimientoFidelizacionManual(idA, 15, false, "canje");
+            Assert.Equal(0m, F.GetObjectByID<FidelizacionCliente>(a.ID).Puntos);
+            Assert.Throws<BusinessException>(() => F.MovimientoFidelizacionManual(idA, 1, false, "sin saldo"));
+            Assert.Equal(0m, F.GetObjectByID<FidelizacionCliente>(a.ID).Puntos);
+
+            Assert.Throws<BusinessException>(() => F.UpdateNumeroTarjetaFidelizacion(a.Numero, b.Numero));
+            long nuevo = N();
+            F.UpdateNumeroTarjetaFidelizacion(a.Numero, nuevo);
+            Assert.Equal(nuevo, F.GetObjectByID<FidelizacionCliente>(a.ID).Numero);
+        }
+
+        [Fact]
+        public void UsuarioTieneFuncion_ByRole()
+        {
+            Assert.False(F.UsuarioTieneFuncion(F.CallerUser.ID, new[] { "NO_EXISTE_" + N() }));
+        }
+    }
+}
