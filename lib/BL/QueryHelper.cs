@@ -10,7 +10,7 @@ namespace IPoint.Common.BL.Utils
     /// What a screen's queries share: one open connection, the running transaction, and the
     /// entities already read (a row read twice gives the same object, refreshed).
     /// </summary>
-    public class QueryHelper : IDisposable
+    public partial class QueryHelper : IDisposable
     {
         NpgsqlConnection _connection;
 

@@ -10,6 +10,7 @@ namespace IPoint.Server.BL
     public partial class ServerFacade
     {
         protected override long? IDUsuarioActual => CallerUser?.ID;
+        protected override long? IDEmpresaActual => Empresa?.ID;
 
         /// <summary>The loyalty cards of the card type (of the customer, within the points range), and their total points.</summary>
         public Tuple<List<FidelizacionClienteSelectionData>, decimal> GetFidelizacionesClientes(EntityID<TarjetaFidelizacion> tarjeta,

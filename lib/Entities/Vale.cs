@@ -24,8 +24,5 @@ namespace IPoint.Entities
         public long IDCliente { get => Fk() ?? 0; set => Fk(value); }
         public long IDSucursal { get => Fk() ?? 0; set => Fk(value); }
         public long? IDMoneda { get => Fk(); set => Fk(value); }
-
-        /// <summary>Starts tracking changes, nulls included, before the screen edits the voucher.</summary>
-        public void StartNulleableTracking() => StartTracking();
     }
 }

@@ -680,6 +680,8 @@ namespace DevExpress.Xpf.Grid
         public event CellValueChangedEventHandler CellValueChanged;
         public event CellValueChangedEventHandler CellValueChanging;
         public event InitNewRowEventHandler InitNewRow;
+        /// <summary>Raises InitNewRow for a row added by code, as the new-item row does for a typed one.</summary>
+        public void RaiseInitNewRow(int rowHandle) => InitNewRow?.Invoke(this, new InitNewRowEventArgs(this, rowHandle));
         public event GridRowValidationEventHandler ValidateRow;
         public event InvalidRowExceptionEventHandler InvalidRowException;
         public event RowEventHandler RowUpdated;

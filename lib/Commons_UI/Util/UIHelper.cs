@@ -46,6 +46,7 @@ namespace IPoint.Commons.UI
             object item = Activator.CreateInstance(type);
             list.Add(item);
             grid.RefreshData();
+            (grid.View as GridViewBase)?.RaiseInitNewRow(grid.GetRowHandleByListIndex(list.IndexOf(item)));
             grid.SelectedItem = item;
             grid.View?.ShowEditor();
         }
