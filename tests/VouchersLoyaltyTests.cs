@@ -110,5 +110,31 @@ namespace BeldeVik.Tests
         {
             Assert.False(F.UsuarioTieneFuncion(F.CallerUser.ID, new[] { "NO_EXISTE_" + N() }));
         }
+        [Fact]
+        public void ConfiguracionContable_SavedPerCompany_RowsAddedAndDeleted()
+        {
+            var f = new ServerFacade("Admin", IPoint.Commons.Utils.StringUtils.EncryptMD5("TEST"), new Empresa { ID = 1 }, null, false, null);
+            var cuenta = new CuentaContable { Codigo = "C" + N(), Nombre = "Tarjetas", IDEmpresa = 1 };
+            var tarjeta = new TarjetaCredito { Nombre = "Visa " + N() };
+            f.SaveObject(cuenta);
+            f.SaveObject(tarjeta);
+            var empresa = f.GetObjectByID<Empresa>(1);
+            var config = new ConfiguracionContableEmpresa { CuentaDescuentos = cuenta };
+            var fila = new ConfiguracionContableTarjetaCredito { Empresa = empresa, Moneda = empresa.Moneda, TarjetaCredito = tarjeta, CuentaContable = cuenta };
+            var sucursal = f.GetObjectByID<Sucursal>(1);
+            sucursal.StartTracking();
+            sucursal.NumeroAuxiliar = "AUX-" + N();
+            var tcs = new System.Collections.Generic.List<ConfiguracionContableTarjetaCredito> { fila };
+            f.SaveConfiguracionContable(config, null, null, tcs, null, null, null, null, new System.Collections.Generic.List<Sucursal> { sucursal });
+
+            Assert.Equal(config.ID, f.GetObjectByID<Empresa>(1).ConfiguracionContable.ID);
+            Assert.Equal(cuenta.ID, f.GetObjectByID<ConfiguracionContableEmpresa>(config.ID).CuentaDescuentos.ID);
+            Assert.Equal(tarjeta.ID, f.GetAllObject<ConfiguracionContableTarjetaCredito>().Single(x => x.ID == fila.ID).TarjetaCredito.ID);
+            Assert.Equal(sucursal.NumeroAuxiliar, f.GetObjectByID<Sucursal>(1).NumeroAuxiliar);
+
+            fila.MarkAsDeleted();
+            f.SaveConfiguracionContable(config, null, null, tcs, null, null, null, null, null);
+            Assert.DoesNotContain(f.GetAllObject<ConfiguracionContableTarjetaCredito>(), x => x.ID == fila.ID);
+        }
     }
 }
