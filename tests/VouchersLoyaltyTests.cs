@@ -136,5 +136,44 @@ namespace BeldeVik.Tests
             f.SaveConfiguracionContable(config, null, null, tcs, null, null, null, null, null);
             Assert.DoesNotContain(f.GetAllObject<ConfiguracionContableTarjetaCredito>(), x => x.ID == fila.ID);
         }
+
+        static void Sql(string sql, params object[] args)
+        {
+            using (var c = new Npgsql.NpgsqlConnection(Environment.GetEnvironmentVariable("BELDEVIK_CONNECTION")))
+            {
+                c.Open();
+                using (var cmd = new Npgsql.NpgsqlCommand(sql, c))
+                {
+                    for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("p" + i, args[i]);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        [Fact]
+        public void CampaniaWpp_PreparedForCustomersWithMobile_AndSent()
+        {
+            var nombre = "HSM" + N();
+            Sql("INSERT INTO \"HsmTemplate\" (\"Nombre\", \"Texto\") VALUES (@p0, 'Hola')", nombre);
+            var template = F.GetHsmTemplates().Single(x => x.Nombre == nombre);
+            var con = new ClienteRetail { Nombre = "Con", Celular = "099" + N() };
+            var sin = new ClienteRetail { Nombre = "Sin" };
+            F.SaveObject(con);
+            F.SaveObject(sin);
+            var prep = F.PrepararCampaniaWpp(new System.Collections.Generic.List<long> { con.ID, sin.ID, con.ID });
+            Assert.Equal((con.ID, 1), (prep.Item1.Single().ID, prep.Item2));
+            Assert.Equal(1, F.EnviarCampaniaWpp("Primavera", template, prep.Item1));
+        }
+
+        [Fact]
+        public void RecalculoComisiones_ListedAllOrOne()
+        {
+            Sql("INSERT INTO \"RecalculoComision\" (\"FechaDesde\", \"FechaHasta\", \"IDUsuario\", \"IDSucursal\", \"CantidadComisiones\") " +
+                "VALUES (@p0, @p1, 1, 1, 3)", DateTime.Today.AddDays(-30), DateTime.Today);
+            var todos = F.GetRecalculoComisiones(null);
+            var ultimo = todos.First();
+            Assert.Equal((3, "Admin", "Casa Central"), (ultimo.CantidadComisiones, ultimo.Usuario, ultimo.Sucursal));
+            Assert.Equal(ultimo.IDRecalculo, F.GetRecalculoComisiones(ultimo.IDRecalculo).Single().IDRecalculo);
+        }
     }
 }
