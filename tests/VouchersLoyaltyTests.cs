@@ -175,5 +175,26 @@ namespace BeldeVik.Tests
             Assert.Equal((3, "Admin", "Casa Central"), (ultimo.CantidadComisiones, ultimo.Usuario, ultimo.Sucursal));
             Assert.Equal(ultimo.IDRecalculo, F.GetRecalculoComisiones(ultimo.IDRecalculo).Single().IDRecalculo);
         }
+
+        [Fact]
+        public void ReportFilters_SucursalesAndCashMovements()
+        {
+            Assert.Contains(F.SearchSucursales(null, null, null, null), x => x.ID == 1 && x.Empresa == "BeldeVik");
+            Assert.Empty(F.SearchSucursales("zz" + N(), null, null, null));
+            Assert.Single(F.SearchSucursales("01", "central", new EntityID<Empresa>(1), null), x => x.ID == 1);
+
+            var dia = new DateTime(2001, 1, 1).AddDays(Rnd.Next(0, 3000));
+            var comun = new TipoMovimientoCaja { Codigo = "C" + N(), Descripcion = "Venta" };
+            var interno = new TipoMovimientoCaja { Codigo = "I" + N(), Descripcion = "Ajuste", InternoSistema = true };
+            var medio = new TipoMedioPago { Codigo = "V" + N(), Nombre = "Vale", TipoMPago = TipoMPago.Vale };
+            var suc = F.GetObjectByID<Sucursal>(1);
+            F.SaveObject(new MovimientoCaja { Fecha = dia.AddHours(10), Monto = 100, TipoMovimientoCaja = comun, TipoMedioPago = medio, Sucursal = suc });
+            F.SaveObject(new MovimientoCaja { Fecha = dia.AddHours(11), Monto = 5, TipoMovimientoCaja = interno, Sucursal = suc });
+            var todos = F.GetMovimientosCajaByFilter(dia, dia.AddDays(1), null, null, null, new EntityID<Sucursal>(1), null, null, true);
+            Assert.Equal(new[] { 100m, 5m }, todos.Select(x => x.Monto));
+            Assert.Equal((int)TipoMPago.Vale, todos[0].Tipo_Medio_Pago_Medio_Pago);
+            Assert.Single(F.GetMovimientosCajaByFilter(dia, dia.AddDays(1), null, null, null, null, null, null, false));
+            Assert.Single(F.GetMovimientosCajaByFilter(dia, dia.AddDays(1), null, null, null, null, 50, null, true));
+        }
     }
 }
