@@ -196,5 +196,18 @@ namespace BeldeVik.Tests
             Assert.Single(F.GetMovimientosCajaByFilter(dia, dia.AddDays(1), null, null, null, null, null, null, false));
             Assert.Single(F.GetMovimientosCajaByFilter(dia, dia.AddDays(1), null, null, null, null, 50, null, true));
         }
+
+        [Fact]
+        public void ReporteLayouts_SearchedByNameAndType_SavedAndDeleted()
+        {
+            var nombre = "Vale " + N();
+            var r = new ReporteLayout { Nombre = nombre, TipoReporte = IPoint.Commons.Utils.TipoReporte.Generico, Layout = "<report/>" };
+            F.SaveReporteLayout(r);
+            var found = F.GetAllReprteLayout(nombre.Substring(2).ToUpper(), IPoint.Commons.Utils.TipoReporte.Generico, true).Single();
+            Assert.Equal("<report/>", found.Layout);
+            Assert.Contains(F.GetAllReprteLayout(null, null, false), x => x.Nombre == nombre);
+            F.DeleteReporteLayout(r);
+            Assert.Empty(F.GetAllReprteLayout(nombre, null, true));
+        }
     }
 }
