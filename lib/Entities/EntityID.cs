@@ -5,5 +5,6 @@ namespace IPoint.Entities
     {
         public EntityID(long id) { ID = id; }
         public long ID { get; set; }
+        public override string ToString() => ID.ToString();
     }
 }

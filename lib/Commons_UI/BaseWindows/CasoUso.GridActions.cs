@@ -1,28 +1,34 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
+using IPoint.Commons.UI.Controls;
 using IPoint.Commons.Utils;
 using Microsoft.Win32;
 
 namespace IPoint.Commons.UI.BaseWindows
 {
-    // The list actions of a screen's bar (print, export, add a column) act on the screen's grid.
+    // The list actions of a screen's bar (print preview, export, extra column) act on the grid
+    // that shares the bar's BarManager.
     public abstract partial class CasoUso
     {
-        protected GridControl FindGrid() => FindGrid(this);
-
-        static GridControl FindGrid(object node)
+        protected GridControl GridOfBarItem(object sender)
         {
-            if (node is GridControl g) return g;
-            if (!(node is DependencyObject d)) return null;
-            foreach (var child in LogicalTreeHelper.GetChildren(d))
-                if (FindGrid(child) is GridControl found) return found;
+            DependencyObject d = sender as DependencyObject;
+            while (d != null && !(d is BarManager)) d = LogicalTreeHelper.GetParent(d);
+            return Find(d ?? this);
+        }
+
+        static GridControl Find(DependencyObject root)
+        {
+            if (root is GridControl g) return g;
+            foreach (var child in LogicalTreeHelper.GetChildren(root).OfType<DependencyObject>())
+                if (Find(child) is GridControl found) return found;
             return null;
         }
 
@@ -30,52 +36,52 @@ namespace IPoint.Commons.UI.BaseWindows
         {
             try
             {
-                var grid = FindGrid();
+                var grid = GridOfBarItem(sender);
                 var dlg = new PrintDialog();
                 if (grid != null && dlg.ShowDialog() == true) dlg.PrintVisual(grid, Titulo ?? "");
             }
             catch (Exception ex) { ExceptionHandler.HandleException(ex, this); }
         }
 
-        /// <summary>Saves the grid's visible columns and rows as a CSV file that Excel opens.</summary>
+        /// <summary>Writes the grid's visible columns and rows to a CSV file that Excel opens.</summary>
         protected void ExportExcelGrid_ItemClick(object sender, ItemClickEventArgs e)
         {
             try
             {
-                var grid = FindGrid();
-                var dlg = new SaveFileDialog { Filter = "CSV (*.csv)|*.csv", FileName = (Titulo ?? "Lista") + ".csv" };
-                if (grid == null || dlg.ShowDialog() != true) return;
-                using (WaitCursorHelper wait = WaitCursor())
+                var grid = GridOfBarItem(sender);
+                if (grid == null) return;
+                var dlg = new SaveFileDialog { Filter = "CSV (*.csv)|*.csv", FileName = (Titulo ?? "Export") + ".csv" };
+                if (dlg.ShowDialog() != true) return;
+                using (WaitCursor())
                 {
-                    var cols = grid.Columns.Where(c => c.Visible && c.FieldName != null).ToList();
+                    var cols = grid.Columns.Where(c => c.Visible && !string.IsNullOrEmpty(c.FieldName)).ToList();
+                    string Cell(object v) => "\"" + Convert.ToString(v)?.Replace("\"", "\"\"") + "\"";
                     var sb = new StringBuilder();
-                    Func<object, string> cell = v => "\"" + (v?.ToString() ?? "").Replace("\"", "\"\"") + "\"";
-                    sb.AppendLine(string.Join(";", cols.Select(c => cell(c.Header ?? c.FieldName))));
-                    int n = (grid.ItemsSource as IList)?.Count ?? 0;
-                    for (int i = 0; i < n; i++)
-                        sb.AppendLine(string.Join(";", cols.Select(c => cell(grid.GetCellValue(i, c)))));
+                    sb.AppendLine(string.Join(";", cols.Select(c => Cell(c.Header ?? c.FieldName))));
+                    for (int i = 0; grid.GetRowHandleByVisibleIndex(i) != DataControlBase.InvalidRowHandle; i++)
+                    {
+                        int h = grid.GetRowHandleByVisibleIndex(i);
+                        sb.AppendLine(string.Join(";", cols.Select(c => Cell(grid.GetCellValue(h, c)))));
+                    }
                     File.WriteAllText(dlg.FileName, sb.ToString(), Encoding.UTF8);
                 }
             }
             catch (Exception ex) { ExceptionHandler.HandleException(ex, this); }
         }
 
-        /// <summary>Offers the row properties that the grid does not show; the one picked becomes a column.</summary>
+        /// <summary>Adds an editable text column, named by the user, that is not stored.</summary>
         protected void AddUnboundColumn_ItemClick(object sender, ItemClickEventArgs e)
         {
             try
             {
-                var grid = FindGrid();
-                var row = (grid?.ItemsSource as IEnumerable)?.Cast<object>().FirstOrDefault();
-                if (row == null) return;
-                var menu = new ContextMenu();
-                foreach (var p in row.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0 && grid.Columns[p.Name] == null))
-                {
-                    var item = new MenuItem { Header = p.Name };
-                    item.Click += (s, a) => grid.Columns.Add(new GridColumn { FieldName = p.Name, Header = p.Name });
-                    menu.Items.Add(item);
-                }
-                menu.IsOpen = true;
+                var grid = GridOfBarItem(sender);
+                if (grid == null) return;
+                const string nombre = "Nombre";
+                var popup = new MessageInputPopup(Titulo ?? "", null, true, true);
+                popup.AddTextField(nombre, null, true);
+                if (popup.ShowWindowDialog() != true) return;
+                var header = popup.GetFieldValue(nombre).ToString();
+                grid.Columns.Add(new GridColumn { FieldName = "Unbound" + grid.Columns.Count, Header = header, UnboundType = DevExpress.Data.UnboundColumnType.String });
             }
             catch (Exception ex) { ExceptionHandler.HandleException(ex, this); }
         }

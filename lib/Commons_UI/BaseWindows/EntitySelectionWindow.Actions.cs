@@ -1,0 +1,22 @@
+using DevExpress.Xpf.Grid;
+using IPoint.Commons.Interfaces;
+using IPoint.Commons.Utils;
+
+namespace IPoint.Commons.UI.BaseWindows
+{
+    public abstract partial class EntitySelectionWindow<T>
+    {
+        /// <summary>Whether the window offers to create a new entity; the base window offers none.</summary>
+        public bool ShowNewEntityControl { get; set; }
+
+        /// <summary>Shows again the rows of the last search, with the changes made to them.</summary>
+        public void RefreshGridData() => SelectionControl?.Grid.RefreshData();
+
+        public void ExecuteSearch(WaitCursorHelper wait) => Search(wait);
+    }
+
+    public partial class EntitySelection
+    {
+        public GridControl GridData => Grid;
+    }
+}
