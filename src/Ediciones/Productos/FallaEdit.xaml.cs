@@ -11,7 +11,6 @@ using IPoint.Server.BL;
 using DevExpress.Xpf.Grid;
 using IPoint.Commons;
 using IPoint.Commons.UI.BaseWindows;
-using IPoint.Common.BL.Facades;
 
 namespace BeldeVik.Ediciones.Productos
 {
