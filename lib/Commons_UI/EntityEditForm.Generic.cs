@@ -69,7 +69,7 @@ namespace IPoint.Commons.UI.BaseWindows
         #endregion
 
         /// <summary>Shows the entity with this key (read through RetrieveSelectedEntity) or, for null, a new one; false when cancelled.</summary>
-        public virtual bool Select<TS>(long? id, WaitCursorHelper wait) where TS : ISTEntity
+        public override bool Select<TS>(long? id, WaitCursorHelper wait)
         {
             T item = id.HasValue ? RetrieveSelectedEntity(id.Value) : NewItem(wait);
             if (item == null) return false;

@@ -15,6 +15,9 @@ namespace IPoint.Commons.UI.BaseWindows
         /// <summary>The entity being edited; the main window uses it to find a form already open for it.</summary>
         public abstract ISTEntity EditedEntity { get; }
 
+        /// <summary>Shows the entity with this key or, for null, a new one; false when cancelled.</summary>
+        public abstract bool Select<TS>(long? id, IPoint.Commons.Utils.WaitCursorHelper wait) where TS : ISTEntity;
+
         /// <summary>Raised when an edit form created, saved or removed an entity.</summary>
         public static event EventHandler<EntityNotifiedEventArgs> EntityNotified;
 
