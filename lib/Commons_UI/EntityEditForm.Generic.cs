@@ -114,9 +114,6 @@ namespace IPoint.Commons.UI.BaseWindows
 
         protected override bool CanTrackChange(FrameworkElement source) => IsLoaded && !_loading && _actual != null;
 
-        /// <summary>Saves; false leaves the form as it is (invalid data or a refused save).</summary>
-        public bool Save(bool closing, WaitCursorHelper wait) => DoSave(closing, wait);
-
         protected override bool DoSave(bool closing, WaitCursorHelper wait)
         {
             if (_actual == null || IsReadOnly) return true;
@@ -129,7 +126,14 @@ namespace IPoint.Commons.UI.BaseWindows
             SaveEntity(wait);
             IsModified = false;
             OnNotify(_actual, isNew, false, wait);
-            if (!closing && _actual.ID != 0) SetActual(RetrieveSelectedEntity(_actual.ID) ?? _actual, EditState.EDIT, wait);
+            if (closing) return true;
+            if (IsPopup)
+            {
+                // A form shown as a popup closes once saved.
+                CasoResult = true;
+                Close(wait);
+            }
+            else if (_actual.ID != 0) SetActual(RetrieveSelectedEntity(_actual.ID) ?? _actual, EditState.EDIT, wait);
             return true;
         }
 
@@ -141,23 +145,6 @@ namespace IPoint.Commons.UI.BaseWindows
             if (FindName("BtnSave") is Button save) save.Click += Save_Click;
             if (FindName("BtnClose") is Button close) close.Click += Close_Click;
             if (DeleteButton != null) DeleteButton.Click += Delete_Click;
-        }
-
-        protected void Save_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                using (WaitCursorHelper wait = WaitCursor())
-                    if (Save(false, wait) && IsPopup)
-                    {
-                        CasoResult = true;
-                        Close(wait);
-                    }
-            }
-            catch (Exception ex)
-            {
-                ExceptionHandler.HandleException(ex, this);
-            }
         }
 
         protected void Delete_Click(object sender, RoutedEventArgs e)
@@ -180,18 +167,6 @@ namespace IPoint.Commons.UI.BaseWindows
             }
         }
 
-        protected void Close_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                using (WaitCursorHelper wait = WaitCursor())
-                    Close(wait);
-            }
-            catch (Exception ex)
-            {
-                ExceptionHandler.HandleException(ex, this);
-            }
-        }
         #endregion
     }
 }

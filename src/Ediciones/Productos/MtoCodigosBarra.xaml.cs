@@ -8,14 +8,12 @@ using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
-using IPoint.Server.BL.ParamObjects;
 
 using DevExpress.Xpf.Grid;
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons;
 using IPoint.Commons.Exceptions;
-using IPoint.Common.BL.Facades;
 using IPoint.Commons.UI.BaseWindows;
 
 namespace BeldeVik.Ediciones.Productos

@@ -1,0 +1,8 @@
+namespace IPoint.Commons.Utils
+{
+    public static partial class StringUtils
+    {
+        /// <summary>The text without surrounding blanks; "" for null.</summary>
+        public static string TrimOrEmpty(string s) => (s ?? "").Trim();
+    }
+}

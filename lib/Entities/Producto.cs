@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+
+namespace IPoint.Entities
+{
+    /// <summary>A product: its sizes and category values make its SKUs; each company that sells it has a ProductoEmpresa.</summary>
+    public partial class Producto
+    {
+        string _descripcion;
+        bool _requiereTalle, _temporadaANivelProducto;
+        DateTime? _fechaCreacion, _fechaModificacion;
+
+        public long IDProducto { get => ID; set => ID = value; }
+        /// <summary>The product's own code (stored as Codigo).</summary>
+        public string CodigoInterno { get => Codigo; set => Codigo = value; }
+        public string Descripcion { get => _descripcion; set => Set(ref _descripcion, value); }
+        public bool RequiereTalle { get => _requiereTalle; set => Set(ref _requiereTalle, value); }
+        /// <summary>Whether the season is set on the product (true) or on each SKU.</summary>
+        public bool TemporadaANivelProducto { get => _temporadaANivelProducto; set => Set(ref _temporadaANivelProducto, value); }
+        public DateTime? FechaCreacion { get => _fechaCreacion; set => Set(ref _fechaCreacion, value); }
+        public DateTime? FechaModificacion { get => _fechaModificacion; set => Set(ref _fechaModificacion, value); }
+
+        public TipoProducto TipoProducto { get => Ref<TipoProducto>(); set => Ref(value); }
+        public Temporada Temporada { get => Ref<Temporada>(); set => Ref(value); }
+        public long? IDTemporada { get => Fk(); set => Fk(value); }
+        public Unidad UnidadMedida { get => Ref<Unidad>(); set => Ref(value); }
+        public TalleriaProducto Talleria { get => Ref<TalleriaProducto>(); set => Ref(value); }
+        public long? IDTalleria { get => Fk(); set => Fk(value); }
+        public Imagen ImagenPrincipal { get => Ref<Imagen>(); set => Ref(value); }
+        public long? IDImagenPrincipal { get => Fk(); set => Fk(value); }
+        public long? IDUnidadGestion { get => Fk(); set => Fk(value); }
+
+        public TrackableCollection<SKU> SKUs { get; } = new TrackableCollection<SKU>();
+        public TrackableCollection<ProductoEmpresa> ProductosEmpresa { get; } = new TrackableCollection<ProductoEmpresa>();
+
+        /// <summary>The season's name when it is set on the product, else "by SKU".</summary>
+        public string tTemporalidad => TemporadaANivelProducto ? Temporada?.Nombre : null;
+
+        public override string ToString() => (CodigoInterno + " " + Nombre).Trim();
+    }
+}
