@@ -112,7 +112,7 @@ namespace IPoint.Commons.UI.BaseWindows
 
         protected override Visual ModificationControlContainer => Content as Visual;
 
-        protected override bool CanTrackChange(FrameworkElement source) => IsLoaded && !_loading && _actual != null;
+        protected override bool CanTrackChange(FrameworkElement source) => base.CanTrackChange(source) && !_loading && _actual != null;
 
         protected override bool DoSave(bool closing, WaitCursorHelper wait)
         {

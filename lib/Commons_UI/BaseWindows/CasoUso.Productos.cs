@@ -6,5 +6,8 @@ namespace IPoint.Commons.UI.BaseWindows
     {
         /// <summary>Saves the screen's changes; false when the save was refused.</summary>
         public bool Save(bool closing, WaitCursorHelper wait) => DoSave(closing, wait);
+
+        /// <summary>Whether the user's edits mark the screen as modified (false for screens that only show data).</summary>
+        public bool IsModificationControlEnabled { get; set; } = true;
     }
 }

@@ -4,7 +4,6 @@ using IPoint.Common.BL;
 using IPoint.Commons.UI.Controls;
 using IPoint.Commons.UI.Misc;
 using IPoint.Entities;
-using Gadget;
 using IPoint.Commons.Utils;
 
 namespace BeldeVik.Ediciones.Productos
