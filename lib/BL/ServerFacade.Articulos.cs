@@ -18,6 +18,57 @@ namespace IPoint.Server.BL
         /// <summary>Deletes the product's row of one company with its SKUs of that company.</summary>
         public void DeleteProductoEmpesa(EntityID<ProductoEmpresa> productoEmpresa) => DeleteObject(new ProductoEmpresa { ID = productoEmpresa.ID });
 
+        // Whether another code of the SKU's company has this text.
+        static bool CodigoBarrasEnUso(QueryHelper q, string codigo, long idCodigo, long idSKUEmpresa)
+            => (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"CodigoBarrasSKU\" cb JOIN \"SKUEmpresa\" se ON se.\"IDSKUEmpresa\" = cb.\"IDSKUEmpresa\" " +
+                "JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" WHERE cb.\"CodigoBarras\" = @p0 AND cb.\"IDCodigoBarrasSKU\" <> @p1 " +
+                "AND pe.\"IDEmpresa\" = (SELECT p2.\"IDEmpresa\" FROM \"SKUEmpresa\" s2 JOIN \"ProductoEmpresa\" p2 ON p2.\"IDProductoEmpresa\" = s2.\"IDProductoEmpresa\" " +
+                "WHERE s2.\"IDSKUEmpresa\" = @p2))", codigo, idCodigo, idSKUEmpresa);
+
+        /// <summary>
+        /// Gives the company the products of asignados (a company row with the VAT and, for each SKU and
+        /// quality the other companies sell, a company SKU; with agregarCodigos also their bar codes)
+        /// and takes away the company rows of desasignados.
+        /// </summary>
+        public void AsignarProductosAEmpresa(List<ProductoSelectionData> asignados, List<ProductoSelectionData> desasignados,
+            EntityID<Empresa> empresa, EntityID<Impuesto> impuestoIVA, bool agregarCodigos)
+        {
+            Run(null, q => Store.InTransaction(q, () =>
+            {
+                foreach (var p in desasignados)
+                    Store.Execute(q, "DELETE FROM \"ProductoEmpresa\" WHERE \"IDProducto\" = @p0 AND \"IDEmpresa\" = @p1", p.ID, empresa.ID);
+                Calidad calidadDefecto = GetAllEmptyObject<Calidad>(q).OrderBy(x => x.Codigo).FirstOrDefault();
+                foreach (var p in asignados)
+                {
+                    var producto = GetObjectByID<Producto>(p.ID, q, false, x => x.ProductosEmpresa[0].SKUsEmpresa[0].CodigosBarras);
+                    if (producto == null || producto.ProductosEmpresa.Any(x => x.IDEmpresa == empresa.ID)) continue;
+                    var otros = producto.ProductosEmpresa.SelectMany(x => x.SKUsEmpresa).ToList();
+                    var nuevo = new ProductoEmpresa { IDProducto = producto.ID, IDEmpresa = empresa.ID };
+                    nuevo.SetFK("IDImpuestoIVA", impuestoIVA?.ID);
+                    foreach (var sku in producto.SKUs)
+                    {
+                        var deSku = otros.Where(x => x.IDSKU == sku.ID).ToList();
+                        var calidades = deSku.Select(x => x.IDCalidad).Distinct().ToList();
+                        if (calidades.Count == 0) calidades.Add(calidadDefecto?.ID);
+                        foreach (var idCalidad in calidades)
+                        {
+                            var se = new SKUEmpresa { IDSKU = sku.ID, IDCalidad = idCalidad };
+                            if (agregarCodigos)
+                                foreach (var cb in deSku.Where(x => x.IDCalidad == idCalidad).SelectMany(x => x.CodigosBarras)
+                                                        .GroupBy(x => x.CodigoBarras).Select(g => g.First()))
+                                {
+                                    var copia = new CodigoBarrasSKU { CodigoBarras = cb.CodigoBarras, EsInterno = cb.EsInterno };
+                                    copia.SetFK("IDProveedor", cb.GetFK("IDProveedor"));
+                                    se.CodigosBarras.Add(copia);
+                                }
+                            nuevo.SKUsEmpresa.Add(se);
+                        }
+                    }
+                    SaveObject(nuevo, q);
+                }
+            }));
+        }
+
         /// <summary>
         /// Stores the edited bar codes of the rows: a new code is added to its SKU, a changed one
         /// replaced, an emptied one removed (internal codes cannot be emptied); codes must be unique.
@@ -30,7 +81,7 @@ namespace IPoint.Server.BL
                     foreach (var c in sku.CodigosBarra.Where(x => x.IsModified))
                     {
                         string codigo = (c.CodigoBarras ?? "").Trim();
-                        if (codigo.Length > 0 && (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"CodigoBarrasSKU\" WHERE \"CodigoBarras\" = @p0 AND \"IDCodigoBarrasSKU\" <> @p1)", codigo, c.IDCodigoBarras))
+                        if (codigo.Length > 0 && CodigoBarrasEnUso(q, codigo, c.IDCodigoBarras, sku.IDSKUEmpresa))
                             throw new BusinessException(string.Format(Messages.CodigoBarras_Repetido, codigo), ExceptionType.BusinessRulesViolatedException);
                         if (c.IDCodigoBarras == 0)
                         {

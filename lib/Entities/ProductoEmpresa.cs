@@ -14,6 +14,8 @@ namespace IPoint.Entities
         /// <summary>Whether "on clearance" is set once for the product instead of on each SKU.</summary>
         public bool SaldoNivelProducto { get => _saldoNivelProducto; set => Set(ref _saldoNivelProducto, value); }
         public bool TagOn { get => _tagOn; set => Set(ref _tagOn, value); }
+        /// <summary>The VAT the company applies to the product.</summary>
+        public Impuesto ImpuestoIVA { get => Ref<Impuesto>(); set => Ref(value); }
         public TrackableCollection<SKUEmpresa> SKUsEmpresa { get; } = new TrackableCollection<SKUEmpresa>();
     }
 }

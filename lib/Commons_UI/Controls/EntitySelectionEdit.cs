@@ -20,7 +20,7 @@ namespace IPoint.Commons.UI.Controls
     /// Editor of a reference to an entity: Enter looks up the typed code, the button opens the search;
     /// the screen's handlers return the entity, which becomes EditValue.
     /// </summary>
-    public class EntitySelectionEdit : ButtonEdit
+    public partial class EntitySelectionEdit : ButtonEdit
     {
         public event SearchEntityByCodeHandler SerachEntityByCode;
         public event SearchButtonClickHandler SearchButtonClick;
@@ -64,6 +64,7 @@ namespace IPoint.Commons.UI.Controls
         protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             base.OnEditValueChanged(oldValue, newValue);
+            if (!Equals(Entity, newValue)) SetCurrentValue(EntityProperty, newValue);
             EntityChanged?.Invoke(this, new EntityChangeEventArgs(oldValue, newValue));
         }
 

@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using IPoint.Server.BL;
 using IPoint.Commons.Exceptions;
-using IPoint.Commons.Extensions;
 using IPoint.Commons.Properties;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
