@@ -16,7 +16,7 @@ namespace IPoint.Commons.UI.BaseWindows
     /// Edit form of one entity: Select loads it (or a new one), the buttons named BtnSave, BtnDelete
     /// and BtnClose in the view save, delete and close; the screen supplies the loading and saving.
     /// </summary>
-    public abstract class EntityEditForm<T> : EntityEditForm where T : EntityBase, new()
+    public abstract partial class EntityEditForm<T> : EntityEditForm where T : EntityBase, new()
     {
         T _actual;
         bool _loading, _hooked;
@@ -56,11 +56,10 @@ namespace IPoint.Commons.UI.BaseWindows
 
         protected virtual void RaiseActualChanged(WaitCursorHelper wait) => RaisePropertyChanged(nameof(Actual));
 
-        /// <summary>Enables the delete button for a stored entity, and the editors unless read-only.</summary>
+        /// <summary>Enables the delete button for a stored entity unless the form is read-only.</summary>
         protected virtual void UpdateControlsStatus(WaitCursorHelper wait)
         {
             if (DeleteButton != null) DeleteButton.IsEnabled = !IsReadOnly && _actual != null && !_actual.IsNewEntity();
-            if (Content is UIElement c) c.IsEnabled = !IsReadOnly || IsPopup;
         }
 
         /// <summary>Tells the other open screens that the entity was created, changed or removed.</summary>

@@ -16,5 +16,7 @@ namespace IPoint.Entities
         public TrackableCollection<CategoriaProducto> CategoriasHijas { get; } = new TrackableCollection<CategoriaProducto>();
         public TrackableCollection<ValorCategoria> Valores { get; } = new TrackableCollection<ValorCategoria>();
         public bool TieneHijasActivas => CategoriasHijas.Any();
+        /// <summary>The name as a grid column name.</summary>
+        public string NombreWithoutSpaces => Nombre?.Replace(" ", "");
     }
 }
