@@ -19,7 +19,7 @@ namespace IPoint.Server.BL
                         " AND (@p2::bigint IS NULL OR \"IDDeposito\" = @p2) AND (@p3::bigint IS NULL OR \"IDSKUEmpresa\" IN" +
                         " (SELECT \"IDSKUEmpresa\" FROM \"SKUEmpresa\" WHERE \"IDProductoEmpresa\" = @p3))";
             return Run(null, q => Store.GetAll<MovimientoStock>(q, true, false, new Expression<Func<MovimientoStock, object>>[]
-                    { x => x.SKUEmpresa.CodigoInterno, x => x.SKUEmpresa.ProductoEmpresa.Producto },
+                    { x => x.SKUEmpresa.CodigosBarras, x => x.SKUEmpresa.ProductoEmpresa.Producto },
                     where, desde, hasta, deposito?.ID, producto?.ID))
                 .Select(m => new MovimientoStockSelectionData
                 {

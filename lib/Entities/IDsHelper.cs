@@ -1,3 +1,6 @@
+using System;
+using System.Linq.Expressions;
+
 namespace IPoint.Entities
 {
     public static partial class IDsHelper
@@ -9,5 +12,9 @@ namespace IPoint.Entities
         public static EntityID<T> GetSelectionEntityID<T>(this EntitySelectionData<T> data) => data == null ? null : new EntityID<T>(data.ID);
 
         public static long? IdOrNull(this EntityBase entity) => entity?.ID;
+
+        /// <summary>The key of the entity's reference read by the lambda (x => x.Ref), loaded or not.</summary>
+        public static long? ReferenceID<T, TR>(T entity, Expression<Func<T, TR>> reference) where T : EntityBase where TR : EntityBase
+            => entity?.GetFK("ID" + ((MemberExpression)reference.Body).Member.Name);
     }
 }
