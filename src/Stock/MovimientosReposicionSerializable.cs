@@ -1,6 +1,3 @@
-using BaseLogin_Manager;
-using Commons;
-using Common_BL;
 using IPoint.Entities;
 using System.Collections.Generic;
 using System.Windows;

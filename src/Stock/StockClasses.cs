@@ -1,5 +1,4 @@
 using DevExpress.Utils.Extensions;
-using IPoint.Commons.BL;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
