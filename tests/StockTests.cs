@@ -106,3 +106,137 @@ namespace BeldeVik.Tests
         }
     }
 }
+
+namespace BeldeVik.Tests
+{
+    using System.Collections.Generic;
+    using IPoint.Commons.Exceptions;
+    using IPoint.Server.BL;
+
+    /// <summary>The stock jobs' facade paths (issue 9), on the CI PostgreSQL.</summary>
+    [Collection("db")]
+    public class StockFacadeTests
+    {
+        readonly ServerFacade F;
+        public StockFacadeTests(DbFixture db) { F = db.Facade; }
+
+        static long NewSku() => Math.Abs(Guid.NewGuid().GetHashCode()) + 1000L;
+
+        Sucursal NewSucursal()
+        {
+            var s = new Sucursal { Codigo = Guid.NewGuid().ToString("N").Substring(0, 6), Nombre = "Suc", IDEmpresa = 1 };
+            F.SaveObject(s);
+            return s;
+        }
+
+        DepositoUbicacion NewUbicacion(Sucursal s)
+        {
+            var u = new DepositoUbicacion { Codigo = "U", Nombre = "Ubic", Deposito = new Deposito { Codigo = "D", Nombre = "Dep", Sucursal = s } };
+            F.SaveObject(u);
+            return u;
+        }
+
+        TipoMovimientoStock NewTipo(Signo signo, bool requiereDocumento = false)
+        {
+            var t = new TipoMovimientoStock { Codigo = Guid.NewGuid().ToString("N").Substring(0, 6), Descripcion = "Ajuste", Signo = signo, RequiereDocumento = requiereDocumento };
+            F.SaveTipoMovimientoStock(t);
+            return t;
+        }
+
+        [Fact]
+        public void MovimientoManual_ChangesStock()
+        {
+            var u = NewUbicacion(NewSucursal());
+            long a = NewSku(), b = NewSku();
+            F.CreateMovimientosStock(new Dictionary<long, double> { { a, 5 }, { b, 2.5 } }, NewTipo(Signo.Positivo).GetEntityID(), u.GetEntityID(), null, DateTime.Today, "alta");
+            F.CreateMovimientosStock(new Dictionary<long, double> { { a, 2 }, { b, 0 } }, NewTipo(Signo.Negativo).GetEntityID(), u.GetEntityID(), null, DateTime.Today, "baja");
+            var stock = F.GetStockSKUsEmpresa(new List<long> { a, b }, u.ID);
+            Assert.Equal((3d, 2.5d), (stock[a], stock[b]));
+        }
+
+        [Fact]
+        public void Transferencia_MovesBetweenLocations()
+        {
+            var s = NewSucursal();
+            DepositoUbicacion u1 = NewUbicacion(s), u2 = NewUbicacion(s);
+            long a = NewSku();
+            var tipo = NewTipo(Signo.Positivo);
+            F.CreateMovimientosStock(new Dictionary<long, double> { { a, 10 } }, tipo.GetEntityID(), u1.GetEntityID(), null, DateTime.Today, null);
+            F.TransferirStockEntreUbicaciones(new Dictionary<long, double> { { a, 4 } }, tipo.GetEntityID(), u1.GetEntityID(), u2.GetEntityID(), null, DateTime.Today, null);
+            Assert.Equal(6, F.GetStockSKUsEmpresa(new List<long> { a }, u1.ID)[a]);
+            Assert.Equal(4, F.GetStockSKUsEmpresa(new List<long> { a }, u2.ID)[a]);
+            Assert.Equal(10, F.GetStockSKUsEmpresa(new List<long> { a }, null, new List<long> { s.ID })[a]);
+            Assert.Throws<BusinessException>(() => F.TransferirStockEntreUbicaciones(new Dictionary<long, double> { { a, 1 } }, tipo.GetEntityID(), u1.GetEntityID(), u1.GetEntityID(), null, DateTime.Today, null));
+        }
+
+        [Fact]
+        public void MovimientoManual_Rules()
+        {
+            var u = NewUbicacion(NewSucursal());
+            long a = NewSku();
+            // A type that needs a document refuses a movement without one, and nothing is stored.
+            Assert.Throws<BusinessException>(() => F.CreateMovimientosStock(new Dictionary<long, double> { { a, 1 } }, NewTipo(Signo.Positivo, true).GetEntityID(), u.GetEntityID(), null, DateTime.Today, null));
+            Assert.Throws<BusinessException>(() => F.CreateMovimientosStock(new Dictionary<long, double> { { a, 0 } }, NewTipo(Signo.Positivo).GetEntityID(), u.GetEntityID(), null, DateTime.Today, null));
+            Assert.Throws<BusinessException>(() => F.CreateMovimientosStock(new Dictionary<long, double> { { a, 1 } }, null, u.GetEntityID(), null, DateTime.Today, null));
+            Assert.Equal(0, F.GetStockSKUsEmpresa(new List<long> { a }, u.ID)[a]);
+            F.CreateMovimientosStock(new Dictionary<long, double> { { a, 1 } }, NewTipo(Signo.Positivo, true).GetEntityID(), u.GetEntityID(), 77, DateTime.Today, null);
+            Assert.Equal(1, F.GetStockSKUsEmpresa(new List<long> { a }, u.ID)[a]);
+        }
+
+        [Fact]
+        public void Reposicion_SentProposalBecomesOrders()
+        {
+            Sucursal o = NewSucursal(), d1 = NewSucursal(), d2 = NewSucursal();
+            long a = NewSku(), b = NewSku();
+            var lineas = new List<Tuple<long, long, double>> { Tuple.Create(a, d1.ID, 3d), Tuple.Create(b, d1.ID, 1d), Tuple.Create(a, d2.ID, 2d), Tuple.Create(b, d2.ID, 0d) };
+            var pedidos = F.CreatePedidosFromReposicionLocales(o.GetEntityID(), lineas);
+            Assert.Equal(2, pedidos.Count);
+            Assert.All(pedidos, p => Assert.Equal((o.ID, EstadoPedido.Nuevo), (p.SucursalOrigen.ID, p.EstadoPedido)));
+            pedidos.ForEach(p => p.EstadoPedido = EstadoPedido.Confirmado);
+            F.SavePedidos(pedidos);
+            var saved = F.GetAllObject<Pedido>().Where(x => x.IDSucursalOrigen == o.ID).OrderBy(x => x.IDSucursalDestino).ToList();
+            Assert.Equal(new[] { d1.ID, d2.ID }, saved.Select(x => x.IDSucursalDestino.Value));
+            Assert.All(saved, p => Assert.Equal(EstadoPedido.Confirmado, p.EstadoPedido));
+            Assert.Equal(new[] { (a, 3d), (b, 1d) }, saved[0].Lineas.OrderBy(x => x.Cantidad).Reverse().Select(x => (x.IDSKUEmpresa, x.Cantidad)));
+            Assert.Equal(new[] { (a, 2d) }, saved[1].Lineas.Select(x => (x.IDSKUEmpresa, x.Cantidad)));
+            Assert.Equal(saved.Select(x => x.ID).OrderBy(x => x), pedidos.Select(x => x.ID).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void Rotacion_MovesBecomeOneOrderPerOriginAndDestination()
+        {
+            Sucursal s1 = NewSucursal(), s2 = NewSucursal(), s3 = NewSucursal();
+            long a = NewSku(), b = NewSku();
+            Func<long, Sucursal, Sucursal, double, Tuple<EntityID<SKUEmpresa>, EntityID<Sucursal>, EntityID<Sucursal>, double>> mv =
+                (sku, from, to, n) => Tuple.Create(new EntityID<SKUEmpresa>(sku), from.GetEntityID(), to.GetEntityID(), n);
+            var pedidos = F.CreatePedidosFromRotacionStock(new List<Tuple<EntityID<SKUEmpresa>, EntityID<Sucursal>, EntityID<Sucursal>, double>>
+                { mv(a, s1, s2, 2), mv(a, s1, s2, 1), mv(b, s1, s3, 4), mv(a, s2, s3, 5) });
+            Assert.Equal(new[] { (s1.ID, s2.ID, 3d), (s1.ID, s3.ID, 4d), (s2.ID, s3.ID, 5d) },
+                pedidos.Select(p => (p.SucursalOrigen.ID, p.SucursalDestino.ID, p.Lineas.Single().Cantidad)));
+            Assert.Equal(pedidos[0].ToString(), pedidos[0].Lineas[0].Pedido);
+            F.SavePedidos(pedidos);
+            Assert.Equal(3, F.GetAllObject<Pedido>().Count(x => x.IDSucursalOrigen == s1.ID || x.IDSucursalOrigen == s2.ID));
+        }
+
+        [Fact]
+        public void Pedidos_Rules()
+        {
+            var s = NewSucursal();
+            Assert.Throws<BusinessException>(() => F.CreatePedidosFromReposicionLocales(s.GetEntityID(), new List<Tuple<long, long, double>> { Tuple.Create(1L, s.ID, 1d) }));
+            var vacio = new PedidoSelectionData { SucursalOrigen = s, SucursalDestino = NewSucursal() };
+            Assert.Throws<BusinessException>(() => F.SavePedidos(new List<PedidoSelectionData> { vacio }));
+            Assert.Equal(0, vacio.ID);
+        }
+
+        [Fact]
+        public void SKUsSucursal_ReadsLevelsOfTheBranches()
+        {
+            Sucursal s1 = NewSucursal(), s2 = NewSucursal();
+            long a = NewSku();
+            F.SaveObject(new SKUSucursal { IDSKUEmpresa = a, IDSucursal = s1.ID, StockMinimo = 2, StockMaximo = 9, PuntoPedido = 4 });
+            F.SaveObject(new SKUSucursal { IDSKUEmpresa = a, IDSucursal = s2.ID, StockMaximo = 5 });
+            var l = F.GetSKUsSucursal(new List<long> { a }, new List<long> { s1.ID });
+            Assert.Equal((2d, 9d, 4d), (l.Single().StockMinimo, l.Single().StockMaximo, l.Single().PuntoPedido));
+        }
+    }
+}

@@ -1,13 +1,8 @@
-using IPoint.Commons.Data;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.Entities.Database;
-using IPoint.Entities.Utils;
-using BeldeVik.AppConfigurations;
-using BeldeVik.PrintReports;
 using System;
 using System.Collections.Generic;
 using System.Linq;

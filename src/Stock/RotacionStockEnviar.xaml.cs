@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using IPoint.Commons.BL;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.Utils;
 using IPoint.Entities;

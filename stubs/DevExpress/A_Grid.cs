@@ -514,6 +514,7 @@ namespace DevExpress.Xpf.Grid
         public void ClearGrouping() { foreach (var c in Columns) c.GroupIndex = -1; }
         public void GroupBy(string fieldName) => GroupBy(Columns[fieldName]);
         public void GroupBy(GridColumn column) { if (column != null) column.GroupIndex = Columns.Max(x => x.GroupIndex) + 1; }
+        public void GroupBy(GridColumn column, bool ungroupOthers) { if (ungroupOthers) ClearGrouping(); GroupBy(column); }
         public void UngroupBy(string fieldName) => UngroupBy(Columns[fieldName]);
         public void UngroupBy(GridColumn column) { if (column != null) column.GroupIndex = -1; }
         public void SortBy(GridColumn column, ColumnSortOrder sortOrder)
