@@ -131,7 +131,7 @@ namespace BeldeVik.Tests
 
         DepositoUbicacion NewUbicacion(Sucursal s)
         {
-            var u = new DepositoUbicacion { Codigo = "U", Nombre = "Ubic", Deposito = new Deposito { Codigo = "D", Nombre = "Dep", Sucursal = s } };
+            var u = new DepositoUbicacion { CodigoBarras = "U1", Deposito = new Deposito { Codigo = "D", Nombre = "Dep", Sucursal = s } };
             F.SaveObject(u);
             return u;
         }

@@ -41,8 +41,8 @@ namespace IPoint.Commons.UI
         public abstract IIPointApp CreateNew(CommonFacade facade, CasoUsoID id);
         public abstract bool Attach(CasoUso casoUso, Window caller, WaitCursorHelper wait);
 
-        /// <summary>The framework has no edit form of its own; null lets the program supply one.</summary>
-        public virtual EntityEditForm NewEditForm<T>() where T : ISTEntity, new() => null;
+        /// <summary>The framework's own edit forms (orders); null lets the program supply one.</summary>
+        public virtual EntityEditForm NewEditForm<T>() where T : ISTEntity, new() => typeof(T) == typeof(Pedido) ? new Stock.PedidoEdit(this) : null;
 
         /// <summary>The framework has no view form of its own; null lets the program supply one.</summary>
         public virtual CasoUso NewViewForm<T>(long id) where T : ISTEntity, new() => null;

@@ -8,14 +8,6 @@ namespace IPoint.Entities
 
     public enum MostrarSKURotStock { Codigo, Nombre, Completo, PorCodigoSku, PorNombreSku, PorTalleColor }
 
-    /// <summary>A place inside a deposit where stock is kept.</summary>
-    public partial class DepositoUbicacion : CodigoNombreEntity
-    {
-        public long IDDepositoUbicacion { get => ID; set => ID = value; }
-        public Deposito Deposito { get => Ref<Deposito>(); set => Ref(value); }
-        public long? IDDeposito { get => Fk(); set => Fk(value); }
-    }
-
     /// <summary>One stock movement of a SKU at a location; Cantidad carries the sign of its type.</summary>
     public partial class MovimientoStock : EntityBase
     {
@@ -39,6 +31,7 @@ namespace IPoint.Entities
         public long? IDSucursalOrigen { get => Fk(); set => Fk(value); }
         public long? IDSucursalDestino { get => Fk(); set => Fk(value); }
         public TrackableCollection<PedidoLinea> Lineas { get; } = new TrackableCollection<PedidoLinea>();
+        public override string ToString() => "Pedido " + ID;
     }
 
     public partial class PedidoLinea : EntityBase
