@@ -240,3 +240,80 @@ namespace BeldeVik.Tests
         }
     }
 }
+
+namespace BeldeVik.Tests
+{
+    using System.Collections.Generic;
+    using BeldeVik.Busquedas;
+    using IPoint.Commons.Exceptions;
+    using IPoint.Server.BL;
+
+    /// <summary>Entries and exits (issue 9): the first commit's summary rows and the facade path on the CI PostgreSQL.</summary>
+    [Collection("db")]
+    public class EntradaSalidaTests
+    {
+        readonly ServerFacade F;
+        public EntradaSalidaTests(DbFixture db) { F = db.Facade; }
+
+        static readonly DateTime D = new DateTime(2024, 3, 4);
+
+        static Usuario U() => new Usuario { ID = 3, NombreUsuario = "ana", Empleado = new Empleado { ID = 4, Nombre = "Ana", Apellido = "Paz", NumeroEmpleado = 12, TipoEmpleado = new TipoEmpleado { ID = 1, Nombre = "Vendedor" } } };
+
+        static EntradaSalida R(Usuario u, double desde, double? hasta, string c = null)
+            => new EntradaSalida { ID = (long)desde, Usuario = u, Entrada = D.AddHours(desde), Salida = hasta.HasValue ? D.AddHours(hasta.Value) : (DateTime?)null, ComentariosRegistro = c };
+
+        [Fact]
+        public void ModelView_OneRecord()
+        {
+            var v = new EntradaSalidaModelView(R(U(), 8, 12.5));
+            Assert.Equal(("Ana Paz", 12L, "Vendedor", 4.5), (v.NombreEmpleado, v.NumeroEmpleado, v.PuestoEmpleado, v.HorasTrabajadas.Value));
+            Assert.Null(new EntradaSalidaModelView(R(U(), 8, null)).HorasTrabajadas);
+        }
+
+        [Fact]
+        public void ModelView_DaySummary_BreaksAndWorkedTime()
+        {
+            var u = U();
+            var v = new EntradaSalidaModelView(new List<EntradaSalida> { R(u, 13, 17, "tarde"), R(u, 8, 12, "mañana"), R(u, 17.5, null) });
+            Assert.Equal(2, v.CantidadDescansos);
+            Assert.Equal(D.AddHours(8), v.Entrada);
+            Assert.Null(v.Salida);
+            Assert.Equal(TimeSpan.FromHours(8), v.TiempoTrabajado);
+            Assert.Equal(new TimeSpan(1, 30, 0), v.TiempoDescanso);
+            Assert.Equal(new DateTime().AddHours(12), v.PrimerDescanso);
+            Assert.Equal(new[] { "tarde", "mañana" }, v.Comentarios.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+            Assert.Equal(new long[] { 13, 8, 17 }, v.IDs);
+            Assert.Throws<ArgumentNullException>(() => new EntradaSalidaModelView(new List<EntradaSalida>()));
+        }
+
+        [Fact]
+        public void Facade_EntradaSalida_RecordQueryCloseDelete()
+        {
+            var usr = new Usuario { NombreUsuario = "es" + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            F.SaveObject(usr);
+            var suc = new Sucursal { Codigo = "ES", Nombre = "Sucursal ES", IDEmpresa = 1 };
+            F.SaveObject(suc);
+            var puesto = new TipoEmpleado { Nombre = "Cajero" };
+            F.SaveObject(puesto);
+            F.SaveEntrada(usr.GetEntityID(), suc.GetEntityID(), D.AddHours(8), D.AddHours(12), puesto.GetEntityID(), "ok");
+            F.SaveEntrada(usr.GetEntityID(), suc.GetEntityID(), D.AddDays(1).AddHours(9), D.AddDays(1).AddHours(9), null, null);
+            Assert.Throws<BusinessException>(() => F.SaveEntrada(usr.GetEntityID(), suc.GetEntityID(), D.AddHours(8), D.AddHours(7), null, null));
+
+            var dia = F.GetEntradasSalidas(suc.GetEntityID(), usr.GetEntityID(), D, D.AddHours(23));
+            var r = dia.Single();
+            Assert.Equal((usr.NombreUsuario, "Cajero", "ok", 4d), (r.Usuario.NombreUsuario, r.TipoEmpleado.Nombre, r.ComentariosRegistro, r.TiempoTrabajado.Value.TotalHours));
+            Assert.Equal(2, F.GetEntradasSalidas(null, usr.GetEntityID(), D, D.AddDays(2)).Count);
+
+            var ultimos = F.GetUltimosRegistrosEntradaSalida(usr.GetEntityID(), suc.GetEntityID(), 10, null);
+            Assert.Equal(new[] { D.AddDays(1).AddHours(9), D.AddHours(8) }, ultimos.Select(x => x.Entrada));
+            F.SaveSalida(ultimos[0].GetEntityID(), D.AddDays(1).AddHours(17), "cierre");
+            Assert.Throws<BusinessException>(() => F.SaveSalida(ultimos[0].GetEntityID(), D, null));
+            var cerrado = F.GetUltimosRegistrosEntradaSalida(usr.GetEntityID(), suc.GetEntityID(), 1, null).Single();
+            Assert.Equal((8d, "cierre"), (cerrado.TiempoTrabajado.Value.TotalHours, cerrado.ComentariosRegistro));
+
+            F.EliminarEntradaSalida(cerrado.GetEntityID());
+            Assert.Single(F.GetUltimosRegistrosEntradaSalida(usr.GetEntityID(), suc.GetEntityID(), 10, null));
+            Assert.Throws<BusinessException>(() => F.EliminarEntradaSalida(cerrado.GetEntityID()));
+        }
+    }
+}

@@ -12,7 +12,7 @@ namespace IPoint.Entities
         public override string ToString() => NombreUsuario;
     }
 
-    public partial class Empleado : NombreEntity
+    public partial class Empleado : ClienteRetail
     {
         public int NumeroEmpleado { get; set; }
         public bool Borrado { get; set; }

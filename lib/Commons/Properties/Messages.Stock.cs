@@ -9,3 +9,12 @@ namespace IPoint.Commons.Properties
         public static string Stock_PedidoSinLineas => Get(nameof(Stock_PedidoSinLineas));
     }
 }
+
+namespace IPoint.Commons.Properties
+{
+    public static partial class Messages
+    {
+        public static string EntradaSalida_NoExiste => Get(nameof(EntradaSalida_NoExiste));
+        public static string EntradaSalida_SalidaAnteriorEntrada => Get(nameof(EntradaSalida_SalidaAnteriorEntrada));
+    }
+}
