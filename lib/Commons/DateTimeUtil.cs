@@ -1,0 +1,12 @@
+using System;
+
+namespace IPoint.Commons.Utils
+{
+    public static partial class DateTimeUtil
+    {
+        /// <summary>The start of the day.</summary>
+        public static DateTime GetDateFloor(DateTime fecha) => fecha.Date;
+        /// <summary>The last instant of the day.</summary>
+        public static DateTime GetDateCeiling(DateTime fecha) => fecha.Date.AddDays(1).AddTicks(-1);
+    }
+}
