@@ -229,6 +229,23 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void GridViews_PublicOrOwn()
+        {
+            var caso = "Preview." + Guid.NewGuid().ToString("N");
+            var otro = new Usuario { NombreUsuario = "gv" + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            F.SaveObject(otro);
+            F.SaveCasoUsoGridView(new CasoUsoGridView { Caso = caso, Nombre = "mia", Layout = "Pedido|True|0|NaN", IDUsuario = 1 });
+            var ajena = new CasoUsoGridView { Caso = caso, Nombre = "ajena", IDUsuario = otro.ID };
+            F.SaveCasoUsoGridView(ajena);
+            Assert.Equal(new[] { "mia" }, F.GetCasoUsoGridViews(caso, 1).Select(x => x.Nombre));
+            ajena.Publica = true;
+            F.SaveCasoUsoGridView(ajena);
+            Assert.Equal(new[] { "ajena", "mia" }, F.GetCasoUsoGridViews(caso, 1).Select(x => x.Nombre));
+            F.DeleteCasoUsoGridView(ajena);
+            Assert.Single(F.GetCasoUsoGridViews(caso, otro.ID).Concat(F.GetCasoUsoGridViews(caso, 1)));
+        }
+
+        [Fact]
         public void SKUsSucursal_ReadsLevelsOfTheBranches()
         {
             Sucursal s1 = NewSucursal(), s2 = NewSucursal();
