@@ -14,6 +14,7 @@ namespace IPoint.Entities
         public long? IDCalidad { get; set; }
         public long? IDTemporada { get; set; }
         public long? IDUnidadGestion { get; set; }
+        public DateTime? FechaInicioVenta { get; set; }
         /// <summary>The product's name.</summary>
         public string Producto { get; set; }
         public string ProductoCodigo { get; set; }
