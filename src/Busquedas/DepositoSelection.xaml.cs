@@ -8,7 +8,6 @@ using IPoint.Common.BL;
 using IPoint.Common.BL.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
-using BeldeVik.Configuracion;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

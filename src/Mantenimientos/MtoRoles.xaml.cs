@@ -2,11 +2,9 @@ using DevExpress.Xpf.Editors;
 using IPoint.Common.BL;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.Main;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
-using BeldeVik.Common;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -14,7 +12,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using WinMain.Commons;
 
 namespace BeldeVik.Mantenimientos
 {

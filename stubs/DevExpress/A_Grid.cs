@@ -513,6 +513,7 @@ namespace DevExpress.Xpf.Grid
         public void ExpandAllGroups() { }
         public void ClearGrouping() { foreach (var c in Columns) c.GroupIndex = -1; }
         public void GroupBy(string fieldName) => GroupBy(Columns[fieldName]);
+        public void GroupBy(string fieldName, bool expand) => GroupBy(Columns[fieldName]);
         public void GroupBy(GridColumn column) { if (column != null) column.GroupIndex = Columns.Max(x => x.GroupIndex) + 1; }
         public void UngroupBy(string fieldName) => UngroupBy(Columns[fieldName]);
         public void UngroupBy(GridColumn column) { if (column != null) column.GroupIndex = -1; }

@@ -1,10 +1,11 @@
+using System;
 using IPoint.Commons.Interfaces;
 using IPoint.Commons.UI.Interfaces;
 
 namespace IPoint.Commons.UI.BaseWindows
 {
     /// <summary>Base of the screens that edit one entity (its typed forms come with the edit screens).</summary>
-    public abstract class EntityEditForm : CasoUso
+    public abstract partial class EntityEditForm : CasoUso
     {
         protected EntityEditForm(IIPointApp app) : base(app) { }
 
@@ -13,5 +14,24 @@ namespace IPoint.Commons.UI.BaseWindows
 
         /// <summary>The entity being edited; the main window uses it to find a form already open for it.</summary>
         public abstract ISTEntity EditedEntity { get; }
+
+        /// <summary>Raised when an edit form created, saved or removed an entity.</summary>
+        public static event EventHandler<EntityNotifiedEventArgs> EntityNotified;
+
+        protected static void RaiseEntityNotified(EntityEditForm sender, EntityNotifiedEventArgs e) => EntityNotified?.Invoke(sender, e);
+    }
+
+    public class EntityNotifiedEventArgs : EventArgs
+    {
+        public EntityNotifiedEventArgs(object entity, bool isCreation, bool isRemoval)
+        {
+            Entity = entity;
+            IsCreation = isCreation;
+            IsRemoval = isRemoval;
+        }
+
+        public object Entity { get; }
+        public bool IsCreation { get; }
+        public bool IsRemoval { get; }
     }
 }

@@ -26,6 +26,14 @@ namespace IPoint.Commons.UI.Controls
         public event SearchButtonClickHandler SearchButtonClick;
         public event EventHandler<EntityChangeEventArgs> EntityChanged;
 
+        /// <summary>The chosen entity; the same value as EditValue, bindable two-way.</summary>
+        public static readonly System.Windows.DependencyProperty SelectedEntityProperty = System.Windows.DependencyProperty.Register(
+            nameof(SelectedEntity), typeof(object), typeof(EntitySelectionEdit),
+            new System.Windows.FrameworkPropertyMetadata(null, System.Windows.FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => ((EntitySelectionEdit)d).EditValue = e.NewValue));
+
+        public object SelectedEntity { get => GetValue(SelectedEntityProperty); set => SetValue(SelectedEntityProperty, value); }
+
         /// <summary>When set, a code that finds nothing gives no message.</summary>
         public bool AvoidNotFoundMessage { get; set; }
 
@@ -64,6 +72,7 @@ namespace IPoint.Commons.UI.Controls
         protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             base.OnEditValueChanged(oldValue, newValue);
+            SelectedEntity = newValue;
             EntityChanged?.Invoke(this, new EntityChangeEventArgs(oldValue, newValue));
         }
 

@@ -10,7 +10,6 @@ using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using BeldeVik.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,0 +1,11 @@
+using System;
+using System.Linq.Expressions;
+
+namespace IPoint.Commons.UI.BaseWindows
+{
+    public abstract partial class CasoUso
+    {
+        public void RaisePropertyChanged<TSender>(TSender sender, Expression<Func<TSender, object>> property) =>
+            RaisePropertyChanged(FirstMember(property.Body));
+    }
+}
