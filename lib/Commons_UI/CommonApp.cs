@@ -52,6 +52,8 @@ namespace IPoint.Commons.UI
         {
             if (typeof(T) == typeof(Sucursal))
                 return SucursalSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
+            if (typeof(T) == typeof(Usuario))
+                return UsuarioSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
             return null;
         }
 
