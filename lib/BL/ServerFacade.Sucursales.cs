@@ -181,6 +181,21 @@ namespace IPoint.Server.BL
 
         #endregion
 
+        #region Tipos de documento
+
+        /// <summary>Saves the document type with its authorized roles; code and name are required and the code is unique.</summary>
+        public void SaveTipoDocumento(TipoDocumento e)
+        {
+            if (string.IsNullOrWhiteSpace(e.Codigo) || string.IsNullOrWhiteSpace(e.Nombre))
+                throw new BusinessException(string.Format(Commons.Properties.Messages.Validation_Empty, Commons.Properties.EntitiesFields.Property_Codigo),
+                    ExceptionType.BusinessRulesViolatedException);
+            if (Filter<TipoDocumento>(null, false, "upper(\"Codigo\") = upper(@p0) AND \"IDTipoDocumento\" <> @p1", e.Codigo.Trim(), e.ID).Any())
+                throw new BusinessException("Ya existe un tipo de documento con el código " + e.Codigo + ".", ExceptionType.BusinessRulesViolatedException);
+            SaveObject(e);
+        }
+
+        #endregion
+
         #region Variables de negocio
 
         /// <summary>Every value (company and start date) of the variable with this name.</summary>

@@ -1,0 +1,14 @@
+namespace IPoint.Commons.Properties
+{
+    public static partial class EntitiesFields
+    {
+        public static string Property_Codigo => ResourceManager.GetString(nameof(Property_Codigo));
+        public static string Property_Prefijo => ResourceManager.GetString(nameof(Property_Prefijo));
+        public static string Property_TipoDocGeneracionVale => ResourceManager.GetString(nameof(Property_TipoDocGeneracionVale));
+        public static string Property_TipoMovimientoCaja => ResourceManager.GetString(nameof(Property_TipoMovimientoCaja));
+        public static string TipoDocumento_Nombre => ResourceManager.GetString(nameof(TipoDocumento_Nombre));
+        public static string TipoDocumento_TipoMovimientoStockEntrada => ResourceManager.GetString(nameof(TipoDocumento_TipoMovimientoStockEntrada));
+        public static string TipoDocumento_TipoMovimientoStockSalida => ResourceManager.GetString(nameof(TipoDocumento_TipoMovimientoStockSalida));
+        public static string Property_TipoRemitoAServir => ResourceManager.GetString(nameof(Property_TipoRemitoAServir));
+    }
+}
