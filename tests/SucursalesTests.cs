@@ -44,7 +44,7 @@ namespace BeldeVik.Tests
 
             Assert.Equal(d.ID, F.GetDeposito(d.Codigo.ToUpper()).ID);
             Assert.Equal(d.ID, F.GetDeposito(nombre: d.Nombre).ID);
-            var found = Assert.Single(F.SearchDepositosByFields(null, d.Codigo, IDsHelper.GetEntityID(new Sucursal { ID = 1 })));
+            var found = Assert.Single(F.SearchDepositosByFields(null, d.Codigo, new Sucursal { ID = 1 }.GetEntityID()));
             Assert.Equal("Casa Central", found.Sucursal);
             Assert.Empty(F.SearchDepositosByFields(null, d.Codigo, new EntityID<Sucursal>(-1)));
         }
