@@ -181,6 +181,33 @@ namespace IPoint.Server.BL
 
         #endregion
 
+        #region Cambios de tipo de empleado
+
+        /// <summary>Saves the changes of employee type; each needs two different types and a positive number of days.</summary>
+        public void SaveCambioTipoEmpleado(List<CambioTipoEmpleado> cambios)
+        {
+            foreach (var c in cambios)
+                if (c.IDTipoEmpleadoDesde == null || c.IDTipoEmpleadoDesde == c.IDTipoEmpleadoHasta || c.DiasCambio <= 0 || (c.TipoSucursal && c.IDSucursal == null))
+                    throw new BusinessException("El cambio de tipo de empleado no es válido.", ExceptionType.BusinessRulesViolatedException);
+            Run(null, q => Store.InTransaction(q, () => cambios.ForEach(c => SaveObject(c, q))));
+        }
+
+        public void DeleteCambioTipoEmpleado(long id)
+            => Run(null, q => Store.Execute(q, "DELETE FROM \"CambioTipoEmpleado\" WHERE \"IDCambioTipoEmpleado\" = @p0", id));
+
+        /// <summary>The changes of employee type, with their types and branch (all branches when none).</summary>
+        public List<CambioTipoEmpleadoSelectionData> GetCambiosTipoEmpleado(QueryHelper qh = null)
+            => GetAllObject<CambioTipoEmpleado>(qh)
+                .OrderBy(c => c.TipoEmpleadoDesde?.Nombre).ThenBy(c => c.Sucursal?.Nombre)
+                .Select(c => new CambioTipoEmpleadoSelectionData
+                {
+                    ID = c.ID, Nombre = c.TipoEmpleadoDesde?.Nombre + " > " + c.TipoEmpleadoHasta?.Nombre,
+                    TipoEmpleadoDesde = c.TipoEmpleadoDesde?.Nombre, TipoEmpleadoHasta = c.TipoEmpleadoHasta?.Nombre,
+                    Sucursal = c.Sucursal?.Nombre, DiasCambio = c.DiasCambio
+                }).ToList();
+
+        #endregion
+
         #region Tipos de documento
 
         /// <summary>Saves the document type with its authorized roles; code and name are required and the code is unique.</summary>

@@ -38,3 +38,33 @@ namespace IPoint.Entities
             : new UsuarioSelectionData { ID = u.ID, Codigo = u.NombreUsuario, NombreUsuario = u.NombreUsuario, Nombre = u.Empleado?.Nombre ?? u.NombreUsuario };
     }
 }
+
+namespace IPoint.Entities
+{
+    public partial class Sucursal
+    {
+        public TrackableCollection<GrupoSucursales> GruposSucursales { get; } = new TrackableCollection<GrupoSucursales>();
+    }
+
+    /// <summary>After DiasCambio days, employees of one type become of another (in a branch, or in all of them).</summary>
+    public partial class CambioTipoEmpleado : EntityBase
+    {
+        public TipoEmpleado TipoEmpleadoDesde { get => Ref<TipoEmpleado>(); set => Ref(value); }
+        public TipoEmpleado TipoEmpleadoHasta { get => Ref<TipoEmpleado>(); set => Ref(value); }
+        public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
+        public long? IDTipoEmpleadoDesde { get => Fk(); set => Fk(value); }
+        public long? IDTipoEmpleadoHasta { get => Fk(); set => Fk(value); }
+        public long? IDSucursal { get => Fk(); set => Fk(value); }
+        public int DiasCambio { get; set; }
+        /// <summary>True when the change applies to one branch, false for all of them.</summary>
+        public bool TipoSucursal { get; set; }
+    }
+
+    public partial class CambioTipoEmpleadoSelectionData : EntitySelectionData<CambioTipoEmpleado>
+    {
+        public string TipoEmpleadoDesde { get; set; }
+        public string TipoEmpleadoHasta { get; set; }
+        public string Sucursal { get; set; }
+        public int DiasCambio { get; set; }
+    }
+}

@@ -57,7 +57,7 @@ namespace BeldeVik.Misc
             CleanAfterSave();
 
             // The branch groups are loaded with the branches because the loop below reads them.
-            var sucursales = Facade.GetAllEmptyObject<Sucursal>(_QueryHelper, true, x => x.GruposSucursales);                                                
+            var sucursales = Facade.GetAllEmptyObject<Sucursal>(_QueryHelper, true, x => x.GruposSucursales[0].Sucursales);                                                
             var lookUpData = new List<MtoCambioTipoEmpleadoSucursalGrupoItem>();
 
             foreach(var sucursal in sucursales)
