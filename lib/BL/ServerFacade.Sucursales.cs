@@ -181,6 +181,23 @@ namespace IPoint.Server.BL
 
         #endregion
 
+        #region Empleados
+
+        /// <summary>Saves the employees with their users (discount caps, limits), in one transaction.</summary>
+        public void SaveEmpleadoList(List<Empleado> empleados)
+        {
+            Run(null, q => Store.InTransaction(q, () =>
+            {
+                foreach (var e in empleados)
+                {
+                    if (e.User != null) SaveObject(e.User, q);
+                    SaveObject(e, q);
+                }
+            }));
+        }
+
+        #endregion
+
         #region Cambios de tipo de empleado
 
         /// <summary>Saves the changes of employee type; each needs two different types and a positive number of days.</summary>

@@ -68,3 +68,15 @@ namespace IPoint.Entities
         public int DiasCambio { get; set; }
     }
 }
+
+namespace IPoint.Entities
+{
+    public partial class Usuario
+    {
+        decimal? _topeLinea, _topeTotal;
+        /// <summary>Highest discount (%) the user may give on an invoice line; null = no cap.</summary>
+        public decimal? TopeDescuentoLineaFacturaDecimal { get => _topeLinea; set => Set(ref _topeLinea, value); }
+        /// <summary>Highest discount (%) the user may give on a whole invoice; null = no cap.</summary>
+        public decimal? TopeDescuentoTotalFacturaDecimal { get => _topeTotal; set => Set(ref _topeTotal, value); }
+    }
+}

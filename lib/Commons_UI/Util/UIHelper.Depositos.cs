@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using DevExpress.Xpf.Editors;
+using IPoint.Commons.Utils;
 
 namespace IPoint.Commons.UI
 {
@@ -17,6 +18,24 @@ namespace IPoint.Commons.UI
                 return;
             }
             Descendants(root).OfType<UIElement>().FirstOrDefault(x => x != root && x.Focusable && x.IsEnabled && x.IsVisible)?.Focus();
+        }
+
+        /// <summary>Sets an error when the value is not a number between min and max (no max when max &lt; min), or is missing and required.</summary>
+        public static bool ValidateFloat(ValidationEventArgs e, object value, string fieldName, decimal min, decimal max, bool required = true)
+        {
+            string name = ResourceHelper.GetEntytyDisplayName(fieldName);
+            if (value == null || string.IsNullOrWhiteSpace(value.ToString()))
+            {
+                if (required) e.SetError(string.Format(IPoint.Commons.Properties.Messages.Validation_Empty, name));
+                return !required;
+            }
+            if (!decimal.TryParse(value.ToString(), out decimal d) || d < min || (max >= min && d > max))
+            {
+                e.SetError(max >= min ? string.Format(IPoint.Commons.Properties.Messages.Validation_Rango, name, min, max)
+                                      : string.Format(IPoint.Commons.Properties.Messages.Validation_Minimo, name, min));
+                return false;
+            }
+            return true;
         }
 
         /// <summary>Validates the editor again (after its value was set by code).</summary>
