@@ -181,6 +181,14 @@ namespace IPoint.Server.BL
 
         #endregion
 
+        #region Sucursales
+
+        /// <summary>Saves the branches (their own columns), in one transaction.</summary>
+        public void SaveSucursalList(List<Sucursal> sucursales)
+            => Run(null, q => Store.InTransaction(q, () => sucursales.ForEach(s => SaveObject(s, q))));
+
+        #endregion
+
         #region Empleados
 
         /// <summary>Saves the employees with their users (discount caps, limits), in one transaction.</summary>

@@ -80,3 +80,13 @@ namespace IPoint.Entities
         public decimal? TopeDescuentoTotalFacturaDecimal { get => _topeTotal; set => Set(ref _topeTotal, value); }
     }
 }
+
+namespace IPoint.Entities
+{
+    public partial class Sucursal
+    {
+        string _mensajeFacturacion;
+        /// <summary>The message the branch prints on its invoices.</summary>
+        public string MensajeFacturacion { get => _mensajeFacturacion; set => Set(ref _mensajeFacturacion, value); }
+    }
+}
