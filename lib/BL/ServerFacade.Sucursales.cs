@@ -187,6 +187,15 @@ namespace IPoint.Server.BL
         public void SaveSucursalList(List<Sucursal> sucursales)
             => Run(null, q => Store.InTransaction(q, () => sucursales.ForEach(s => SaveObject(s, q))));
 
+        /// <summary>Saves the monthly and period targets of the branches; targets are not negative.</summary>
+        public void SaveObjetivosSucursal(List<ObjetivoSucursal> mensuales, List<ObjetivoSucursal> periodos)
+        {
+            var todos = mensuales.Concat(periodos).ToList();
+            if (todos.Any(o => o.ObjetivoMonto < 0 || o.ObjetivoUnidades < 0 || o.GetFK("IDSucursal") == null))
+                throw new BusinessException("Los objetivos deben tener sucursal y no ser negativos.", ExceptionType.BusinessRulesViolatedException);
+            Run(null, q => Store.InTransaction(q, () => todos.ForEach(o => SaveObject(o, q))));
+        }
+
         #endregion
 
         #region Empleados
