@@ -149,5 +149,77 @@ namespace BeldeVik.Tests
             Assert.Empty(F.GetUsuariosByFilters(code: "nadie" + U()));
             Assert.Empty(F.GetUsuariosByFilters(nombreEmpleado: "x" + U()));
         }
+
+        [Fact]
+        public void TipoDocumentoEdit_SavedWithRolesAndUniqueCode()
+        {
+            var rol = new Rol { Nombre = "Rol " + U() };
+            F.SaveRol(rol);
+            var t = new TipoDocumento { Codigo = U(), Nombre = "Factura", Tipo = TipoDoc.Factura, CantViasImprimir = 2, TextoVias = "Original;Copia",
+                TipoDocumentoRemitoDestino = TipoDocumentoRemitoDestino.Cliente, Modo = ModoTipoDocumento.Manual };
+            t.RolesAutorizados.Add(rol);
+            F.SaveTipoDocumento(t);
+            var leido = F.GetObjectByID<TipoDocumento>(t.ID, null, true, x => x.RolesAutorizados, x => x.TipoDocGeneracionVale);
+            Assert.Equal((TipoDoc.Factura, 2, 1, ModoTipoDocumento.Manual), (leido.Tipo, leido.CantViasImprimir, leido.tTipoDocDestino, leido.Modo));
+            Assert.Equal(rol.ID, Assert.Single(leido.RolesAutorizados).ID);
+            Assert.Throws<BusinessException>(() => F.SaveTipoDocumento(new TipoDocumento { Codigo = t.Codigo.ToLower(), Nombre = "Otra" }));
+            Assert.Throws<BusinessException>(() => F.SaveTipoDocumento(new TipoDocumento { Codigo = U() }));
+            leido.Nombre = "Factura A";
+            F.SaveTipoDocumento(leido);
+            Assert.Equal("Factura A", F.GetObjectByID<TipoDocumento>(t.ID).Nombre);
+        }
+
+        [Fact]
+        public void MtoCambioTipoEmpleado_SaveListDelete()
+        {
+            var desde = new TipoEmpleado { Nombre = "Aprendiz " + U() };
+            var hasta = new TipoEmpleado { Nombre = "Vendedor " + U() };
+            F.SaveTipoEmpleado(desde);
+            F.SaveTipoEmpleado(hasta);
+            var c = new CambioTipoEmpleado { IDTipoEmpleadoDesde = desde.ID, IDTipoEmpleadoHasta = hasta.ID, IDSucursal = 1, DiasCambio = 90, TipoSucursal = true };
+            F.SaveCambioTipoEmpleado(new List<CambioTipoEmpleado> { c });
+            var fila = F.GetCambiosTipoEmpleado().Single(x => x.ID == c.ID);
+            Assert.Equal((desde.Nombre, hasta.Nombre, "Casa Central", 90), (fila.TipoEmpleadoDesde, fila.TipoEmpleadoHasta, fila.Sucursal, fila.DiasCambio));
+            F.DeleteCambioTipoEmpleado(c.ID);
+            Assert.DoesNotContain(F.GetCambiosTipoEmpleado(), x => x.ID == c.ID);
+            Assert.Throws<BusinessException>(() => F.SaveCambioTipoEmpleado(new List<CambioTipoEmpleado>
+                { new CambioTipoEmpleado { IDTipoEmpleadoDesde = desde.ID, IDTipoEmpleadoHasta = desde.ID, DiasCambio = 1 } }));
+            Assert.Throws<BusinessException>(() => F.SaveCambioTipoEmpleado(new List<CambioTipoEmpleado>
+                { new CambioTipoEmpleado { IDTipoEmpleadoDesde = desde.ID, IDTipoEmpleadoHasta = hasta.ID, DiasCambio = 1, TipoSucursal = true } }));
+        }
+
+        [Fact]
+        public void TopesDescuentoEmpleados_CapsSavedOnTheUser()
+        {
+            var u = new Usuario { NombreUsuario = "u" + U() };
+            var e = new Empleado { Nombre = "Empleado " + U(), User = u };
+            F.SaveObject(e);
+            var leido = F.GetAllObject<Empleado>(null, true, x => x.User).Single(x => x.ID == e.ID);
+            leido.User.TopeDescuentoLineaFacturaDecimal = 15;
+            leido.User.TopeDescuentoTotalFacturaDecimal = 10;
+            F.SaveEmpleadoList(new List<Empleado> { leido });
+            var user = F.GetObjectByID<Usuario>(u.ID);
+            Assert.Equal((15m, 10m), (user.TopeDescuentoLineaFacturaDecimal, user.TopeDescuentoTotalFacturaDecimal));
+        }
+
+        [Fact]
+        public void MensajesYObjetivosSucursal_Saved()
+        {
+            var s = F.GetAllObject<Sucursal>().Single(x => x.ID == 1);
+            var msg = "Gracias " + U();
+            s.MensajeFacturacion = msg;
+            F.SaveSucursalList(new List<Sucursal> { s });
+            Assert.Equal(msg, F.GetObjectByID<Sucursal>(1).MensajeFacturacion);
+
+            var codigo = U();
+            var mes = new ObjetivoSucursal { Codigo = codigo, Tipo = TipoObjetivo.Mes, Sucursal = s, VigenciaDesde = new DateTime(2030, 1, 1), ObjetivoMonto = 1000 };
+            var periodo = new ObjetivoSucursal { Codigo = codigo, Tipo = TipoObjetivo.Periodo, Sucursal = s, VigenciaDesde = new DateTime(2030, 2, 1), ObjetivoUnidades = 5 };
+            F.SaveObjetivosSucursal(new List<ObjetivoSucursal> { mes }, new List<ObjetivoSucursal> { periodo });
+            var leidos = F.GetAllObject<ObjetivoSucursal>().Where(x => x.Codigo == codigo).ToList();
+            Assert.Equal(new[] { TipoObjetivo.Mes, TipoObjetivo.Periodo }, leidos.Select(x => x.Tipo).OrderBy(x => x).ToArray());
+            Assert.All(leidos, x => Assert.Equal("Casa Central", x.Sucursal.Nombre));
+            mes.ObjetivoMonto = -1;
+            Assert.Throws<BusinessException>(() => F.SaveObjetivosSucursal(new List<ObjetivoSucursal> { mes }, new List<ObjetivoSucursal>()));
+        }
     }
 }
