@@ -1,9 +1,8 @@
 namespace IPoint.Entities
 {
-    // The employee side of a user that the entries/exits read (issue 5 adds Usuario.Empleado too: keep one).
+    // The photo of a user and the usual role of an employee, read by the entries/exits.
     public partial class Usuario
     {
-        public Empleado Empleado { get => Ref<Empleado>(); set => Ref(value); }
         public Imagen Foto { get => Ref<Imagen>(); set => Ref(value); }
     }
 

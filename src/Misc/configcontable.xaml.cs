@@ -19,7 +19,6 @@ using System.Runtime.CompilerServices;
 using BeldeVik.Properties;
 using DevExpress.Xpf.Grid;
 using System.Windows.Input;
-using Entities.Extensions;
 using IPoint.Commons.UI.Controls;
 using DevExpress.XtraEditors.DXErrorProvider;
 using IPoint.Commons.Exceptions;

@@ -11,6 +11,13 @@ namespace IPoint.Commons.UI.Controls
         /// <summary>The chosen entity (the same as EditValue).</summary>
         public object Entity { get => GetValue(EntityProperty); set => SetValue(EntityProperty, value); }
 
+        public static readonly DependencyProperty SelectedEntityProperty = DependencyProperty.Register("SelectedEntity", typeof(object), typeof(EntitySelectionEdit),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => { var s = (EntitySelectionEdit)d; if (!Equals(s.EditValue, e.NewValue)) s.EditValue = e.NewValue; }));
+
+        /// <summary>The chosen entity under its other name (the same as EditValue).</summary>
+        public object SelectedEntity { get => GetValue(SelectedEntityProperty); set => SetValue(SelectedEntityProperty, value); }
+
         /// <summary>Whether an entity must be chosen for the editor to be valid.</summary>
         public bool Required { get; set; }
 

@@ -65,6 +65,7 @@ namespace IPoint.Commons.UI.Controls
         {
             base.OnEditValueChanged(oldValue, newValue);
             if (!Equals(Entity, newValue)) SetCurrentValue(EntityProperty, newValue);
+            if (!Equals(SelectedEntity, newValue)) SetCurrentValue(SelectedEntityProperty, newValue);
             EntityChanged?.Invoke(this, new EntityChangeEventArgs(oldValue, newValue));
         }
 
