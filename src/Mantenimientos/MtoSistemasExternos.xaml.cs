@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using IPoint.Commons.Utils;
 using IPoint.Commons.UI.Configuracion;
 using IPoint.Common.BL.Utils;
-using IPoint.Entities.EntitiesExtensions;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.Interfaces;
-using MtoActualChangeUpdate = IPoint.Commons.UI.BaseWindows.CasoUso.MtoActualChangeUpdate;
 using IPoint.Entities;
 
 namespace BeldeVik.Mantenimientos

@@ -4,7 +4,6 @@ using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
-using BeldeVik.Common;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

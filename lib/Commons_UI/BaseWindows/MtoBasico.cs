@@ -110,7 +110,7 @@ namespace IPoint.Commons.UI.BaseWindows
         /// <summary>Reloads what the screen looks up (combos and the like); the list is reloaded after it.</summary>
         public virtual void ReloadData() { }
 
-        protected virtual bool DoCancel(WaitCursorHelper wait)
+        protected override bool DoCancel(WaitCursorHelper wait)
         {
             if (!ConfirmCancel(wait)) return false;
             long? id = State == EditState.NEW ? (long?)null : _actual?.ID;

@@ -1,0 +1,16 @@
+using IPoint.Commons.Utils;
+
+namespace IPoint.Commons.UI.BaseWindows
+{
+    public abstract partial class CasoUso
+    {
+        /// <summary>Drops the pending edit; false when it was not dropped.</summary>
+        protected virtual bool DoCancel(WaitCursorHelper wait)
+        {
+            IsModified = false;
+            return true;
+        }
+
+        public bool Cancel(WaitCursorHelper wait) => DoCancel(wait);
+    }
+}
