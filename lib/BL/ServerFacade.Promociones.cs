@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Linq;
+using IPoint.BL;
+using IPoint.Common.BL.Utils;
+using IPoint.Commons.Exceptions;
+using IPoint.Entities;
+using IPoint.Promociones.Commons;
+
+namespace IPoint.Server.BL
+{
+    public partial class ServerFacade
+    {
+        #region Promotion and commission rules
+
+        /// <summary>Throws a BusinessException when a text of the rule does not compile.</summary>
+        public void CompilarPromocion(Promocion p, bool checkOperations) => ProcesadorReglas.getInstance().Compilar(p, checkOperations);
+
+        public List<string> GetPromocionesOperacionesValidas() => ProcesadorReglas.getInstance().OperacionesValidas();
+        public List<ReglaFuncion> GetPromocionesFunciones() => ProcesadorReglas.getInstance().GetFunciones(false);
+        public List<ReglaFuncion> GetPromocionesAcciones() => ProcesadorReglas.getInstance().GetFunciones(true);
+
+        /// <summary>Saves the rule after checking that it compiles.</summary>
+        public void SaveReglaPromocion(Promocion p)
+        {
+            CompilarPromocion(p, true);
+            SaveObject(p);
+        }
+
+        /// <summary>Whether a group of rules holds the rule.</summary>
+        public bool IsReglaPromocionUtilizada(long idPromocion, QueryHelper qh = null)
+            => Run(qh, q => (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"PromocionEnGrupo\" WHERE \"IDPromocion\" = @p0)", idPromocion));
+
+        /// <summary>Saves the group with its members; each member's rule must compile.</summary>
+        public void SavePromocionesGrupo(PromocionesGrupo g)
+        {
+            foreach (var m in g.PromocionesEnGrupo.Where(x => x.Promocion != null))
+                CompilarPromocion(m.Promocion, true);
+            SaveObject(g);
+        }
+
+        #endregion
+
+        #region Unit conversions and external codes
+
+        /// <summary>Saves the edited conversions and deletes the removed ones, in one transaction.</summary>
+        public void SaveConversionUnidadList(List<ConversionUnidad> list, List<ConversionUnidad> deleted)
+            => Run(null, q => Store.InTransaction(q, () =>
+            {
+                deleted.Where(x => x.ID != 0).ToList().ForEach(x => Store.Delete(q, x));
+                foreach (var x in list)
+                {
+                    if (x.UnidadOrigen == null || x.UnidadDestino == null || x.UnidadOrigen.ID == x.UnidadDestino.ID)
+                        throw new BusinessException("Conversión de unidades no válida.");
+                    if (list.Any(y => y != x && (y.UnidadOrigen?.ID == x.UnidadOrigen.ID && y.UnidadDestino?.ID == x.UnidadDestino.ID
+                                                 || y.UnidadOrigen?.ID == x.UnidadDestino.ID && y.UnidadDestino?.ID == x.UnidadOrigen.ID)))
+                        throw new BusinessException("Conversión de unidades duplicada: " + x.UnidadOrigen + " - " + x.UnidadDestino);
+                    Store.Save(q, x);
+                }
+            }));
+
+        /// <summary>Saves the edited code mappings and deletes the removed ones, in one transaction.</summary>
+        public void SaveMapeoCodigosSistemaList(List<MapeoCodigosSistema> list, List<MapeoCodigosSistema> deleted)
+            => Run(null, q => Store.InTransaction(q, () =>
+            {
+                deleted.Where(x => x.ID != 0).ToList().ForEach(x => Store.Delete(q, x));
+                list.ForEach(x => Store.Save(q, x));
+            }));
+
+        #endregion
+    }
+}

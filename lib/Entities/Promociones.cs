@@ -1,0 +1,42 @@
+namespace IPoint.Entities
+{
+    // The version names of one kind: promotion rules and commission rules.
+    public enum TipoPromocionComision { PROMOCIONES = 1, PROMOCION = 1, Promociones = 1, COMISIONES = 2, Comisiones = 2 }
+
+    /// <summary>A promotion or commission rule: a condition, an optional CADA selection of articles and the actions.</summary>
+    public partial class Promocion : CodigoNombreEntity
+    {
+        string _textoCondicion, _textoCADA, _textoAccion, _mensajePantalla;
+        bool _habilitada;
+        TipoPromocionComision _tipo = TipoPromocionComision.PROMOCIONES;
+        public long IDPromocion { get => ID; set => ID = value; }
+        public string TextoCondicion { get => _textoCondicion; set => Set(ref _textoCondicion, value); }
+        public string TextoCADA { get => _textoCADA; set => Set(ref _textoCADA, value); }
+        public string TextoAccion { get => _textoAccion; set => Set(ref _textoAccion, value); }
+        public string MensajePantalla { get => _mensajePantalla; set => Set(ref _mensajePantalla, value); }
+        public bool Habilitada { get => _habilitada; set => Set(ref _habilitada, value); }
+        public TipoPromocionComision TipoPromocionComision { get => _tipo; set => Set(ref _tipo, value); }
+        public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
+        public long? IDEmpresa { get => GetFK("IDEmpresa"); set => SetFK("IDEmpresa", value); }
+        public TrackableCollection<PromocionEnGrupo> PromocionesEnGrupo { get; } = new TrackableCollection<PromocionEnGrupo>();
+    }
+
+    /// <summary>A group of rules run together, in the order of its members.</summary>
+    public partial class PromocionesGrupo : CodigoNombreEntity
+    {
+        TipoPromocionComision _tipo = TipoPromocionComision.PROMOCIONES;
+        public TipoPromocionComision TipoPromocionComision { get => _tipo; set => Set(ref _tipo, value); }
+        public TrackableCollection<PromocionEnGrupo> PromocionesEnGrupo { get; } = new TrackableCollection<PromocionEnGrupo>();
+    }
+
+    public partial class PromocionEnGrupo : EntityBase
+    {
+        int _orden;
+        public int Orden { get => _orden; set => Set(ref _orden, value); }
+        public Promocion Promocion { get => Ref<Promocion>(); set => Ref(value); }
+        public long IDPromocion { get => GetFK("IDPromocion") ?? 0; set => SetFK("IDPromocion", value); }
+        public PromocionesGrupo PromocionesGrupo { get => Ref<PromocionesGrupo>(); set => Ref(value); }
+        /// <summary>The rules that stop running once this one gives an action.</summary>
+        public TrackableCollection<Promocion> PromocionesDeshabilita { get; } = new TrackableCollection<Promocion>();
+    }
+}
