@@ -14,12 +14,8 @@ using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.Pos.BL;
 using IPoint.Server.BL;
-using BeldeVik.admin;
-using IPoint.Entities.Enums;
 using IPoint.Commons.UI.Controls;
-using IPoint.Commons.Utils.SecurityHelper;
 using IPoint.Commons.UI;
 
 namespace BeldeVik.Mantenimientos
