@@ -105,5 +105,38 @@ namespace BeldeVik.Tests
             Assert.Equal(queda.ID, F.GetValoCategoriaByID(hijo.GetEntityID()).ValorPadre.ID);
             Assert.Throws<BusinessException>(() => F.UnificarValroresCategorias(queda.ID, queda.ID));
         }
+
+        [Fact]
+        public void Estructuras_SavedWithTheUnit_ValuesInheritedFromTheParent()
+        {
+            var color = Nueva("Color");
+            var rojo = F.AddValorToCategoria(color.GetEntityID(), "R", "Rojo", null, null);
+            var azul = F.AddValorToCategoria(color.GetEntityID(), "A", "Azul", null, null);
+            var padre = new UnidadGestion { Codigo = U(), Nombre = "Ropa", Nivel = 1 };
+            var est = new EstructuraUnidadGestion { Categoria = color, ValorDefecto = rojo, TodosValores = false, OrdenDespliegue = 1 };
+            est.Valores.Add(rojo);
+            padre.EstructurasUnidadesGestion.Add(est);
+            F.SaveUnidadGestion(padre);
+            var hija = new UnidadGestion { Codigo = U(), Nombre = "Camisas", Nivel = 2, UnidadGestionPadre = padre };
+            var estHija = new EstructuraUnidadGestion { Categoria = color, TodosValores = false, OrdenDespliegue = 1 };
+            estHija.Valores.Add(azul);
+            hija.EstructurasUnidadesGestion.Add(estHija);
+            F.SaveUnidadGestion(hija);
+
+            // As MtoEstructuras and UnidadGestionSelection read the units.
+            var unidades = F.GetAllObject<UnidadGestion>(null, true, x => x.EstructurasUnidadesGestion[0].Categoria.Valores,
+                x => x.EstructurasUnidadesGestion[0].ValorDefecto, x => x.EstructurasUnidadesGestion[0].Valores);
+            var leida = unidades.Single(x => x.ID == hija.ID).EstructurasUnidadesGestion.Single();
+            Assert.Equal(new[] { "Azul" }, leida.ValoresReales.Select(x => x.Valor));
+            Assert.Equal(new[] { "Rojo" }, leida.ValoresHeredados.Select(x => x.Valor));
+            Assert.Equal(rojo.ID, unidades.Single(x => x.ID == padre.ID).EstructurasUnidadesGestion.Single().ValorDefecto.ID);
+
+            // Merging Azul into Rojo: the child's structure now allows Rojo, once.
+            F.UnificarValroresCategorias(rojo.ID, azul.ID);
+            Assert.Equal(new[] { rojo.ID }, F.GetObjectByID<EstructuraUnidadGestion>(estHija.ID).Valores.Select(x => x.ID));
+            estHija.Valores.Clear();
+            F.DeleteUnidadGestion(hija);
+            F.DeleteUnidadGestion(padre);
+        }
     }
 }

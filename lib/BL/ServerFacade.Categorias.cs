@@ -103,8 +103,18 @@ namespace IPoint.Server.BL
                                          "JOIN pg_attribute a ON a.attrelid = k.conrelid AND a.attnum = ANY(k.conkey) " +
                                          "WHERE k.contype = 'f' AND k.confrelid = '\"ValorCategoria\"'::regclass");
                 foreach (var r in refs)
+                {
+                    string t = Store.Q((string)r["t"]), c = Store.Q((string)r["c"]);
+                    // In a join table the row that the kept value already has goes instead of being doubled.
+                    var pk = Store.Rows(q, "SELECT a.attname AS c FROM pg_index i JOIN pg_attribute a ON a.attrelid = i.indrelid AND a.attnum = ANY(i.indkey) " +
+                                           "WHERE i.indisprimary AND i.indrelid = @p0::regclass", t).Select(x => (string)x["c"]).ToList();
+                    if (pk.Contains((string)r["c"]) && pk.Count > 1)
+                        Store.Execute(q, "DELETE FROM " + t + " o WHERE o." + c + " = @p1 AND EXISTS (SELECT 1 FROM " + t + " n WHERE n." + c + " = @p0" +
+                                         string.Concat(pk.Where(x => x != (string)r["c"]).Select(x => " AND n." + Store.Q(x) + " = o." + Store.Q(x))) + ")",
+                            idValorDestino, idValorEliminar);
                     Store.Execute(q, "UPDATE " + Store.Q((string)r["t"]) + " SET " + Store.Q((string)r["c"]) + " = @p0 WHERE " + Store.Q((string)r["c"]) + " = @p1",
                         idValorDestino, idValorEliminar);
+                }
                 Store.Execute(q, "DELETE FROM \"ValorCategoria\" WHERE \"IDValorCategoria\" = @p0", idValorEliminar);
             }));
         }
