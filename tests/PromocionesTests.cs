@@ -173,5 +173,22 @@ namespace BeldeVik.Tests
             F.SaveMapeoCodigosSistemaList(new List<MapeoCodigosSistema>(), new List<MapeoCodigosSistema> { m });
             Assert.DoesNotContain(F.GetAllObject<MapeoCodigosSistema>(), x => x.ID == m.ID);
         }
+
+        [Fact]
+        public void PropiedadesDelEditor_SeEvaluanEnLaFactura()
+        {
+            // Every value the rule editor offers reads on the test invoice: invoice names in the
+            // condition, line names inside an aggregate over the lines.
+            var factura = F.GetPromocionesPorpiedadesFactura();
+            var linea = F.GetPromocionesPorpiedadesArticulo();
+            IEnumerable<string> Hojas(IPoint.Commons.BL.Parser.Elements.ReglaPropiedad p)
+                => (p.IsEnabled ? new[] { p.Codigo } : new string[0]).Concat(p.Hijos.SelectMany(Hojas));
+            Assert.Contains("Factura.Total", Hojas(factura));
+            Assert.Contains("Linea.Producto.Codigo", Hojas(linea));
+            foreach (var h in Hojas(factura))
+                Assert.Empty(Ejecutar(Regla(h + " = " + h + " AND 1 = 2", "", "NaDa()"), TestFactura()));
+            foreach (var h in Hojas(linea))
+                Assert.Empty(Ejecutar(Regla("Cantidad(" + h + " = " + h + ") = 3 AND 1 = 2", "", "NaDa()"), TestFactura()));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using IPoint.BL;
+using IPoint.Commons.BL.Parser.Elements;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Entities;
@@ -17,6 +18,8 @@ namespace IPoint.Server.BL
 
         public List<string> GetPromocionesOperacionesValidas() => ProcesadorReglas.getInstance().OperacionesValidas();
         public List<ReglaFuncion> GetPromocionesFunciones() => ProcesadorReglas.getInstance().GetFunciones(false);
+        public ReglaPropiedad GetPromocionesPorpiedadesFactura() => ProcesadorReglas.getInstance().PropiedadesFactura();
+        public ReglaPropiedad GetPromocionesPorpiedadesArticulo() => ProcesadorReglas.getInstance().PropiedadesArticulo();
         public List<ReglaFuncion> GetPromocionesAcciones() => ProcesadorReglas.getInstance().GetFunciones(true);
 
         /// <summary>Saves the rule after checking that it compiles.</summary>

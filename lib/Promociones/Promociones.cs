@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IPoint.Commons.BL.Parser.Elements;
 using IPoint.Commons.Exceptions;
 using IPoint.Entities;
 using IPoint.ParserReglas;
@@ -68,10 +69,11 @@ namespace IPoint.Promociones.Commons
 
         internal T ConArticulo<T>(FacturaLinea linea, Func<T> f)
         {
+            // The current line is named Articulo and Linea.
             Campos.TryGetValue("Articulo", out var antes);
-            Campos["Articulo"] = linea;
+            Campos["Articulo"] = Campos["Linea"] = linea;
             try { return f(); }
-            finally { Campos["Articulo"] = antes; }
+            finally { Campos["Articulo"] = Campos["Linea"] = antes; }
         }
     }
 
@@ -144,6 +146,9 @@ namespace IPoint.Promociones.Commons
             ctx.Acciones.Clear();
             return result;
         }
+
+        public ReglaPropiedad PropiedadesFactura() => ReglaPropiedad.De("Factura", typeof(Factura));
+        public ReglaPropiedad PropiedadesArticulo() => ReglaPropiedad.De("Linea", typeof(FacturaLinea));
 
         public List<string> OperacionesValidas() => Parser.Operadores.ToList();
 

@@ -15,7 +15,7 @@ using BeldeVik.Busquedas;
 using BeldeVik.Misc;
 using BeldeVik.Misc.PromoComisiones;
 using BeldeVik.Properties;
-using Brilania.PromocionesCommons;
+using IPoint.Promociones.Commons;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -14,7 +14,7 @@ using IPoint.Common.BL.Utils;
 using DevExpress.Xpf.Editors;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.UI.Controls;
-using Brilania.PromocionesCommons;
+using IPoint.Promociones.Commons;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
 using System.ComponentModel;

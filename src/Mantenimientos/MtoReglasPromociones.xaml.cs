@@ -12,7 +12,7 @@ using IPoint.Entities;
 using IPoint.Server.BL;
 using BeldeVik.Busquedas;
 using BeldeVik.Misc;
-using Brilania.PromocionesCommons;
+using IPoint.Promociones.Commons;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

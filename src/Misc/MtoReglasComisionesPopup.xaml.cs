@@ -21,7 +21,7 @@ using IPoint.Server.BL;
 using IPoint.Entities;
 using IPoint.Commons.UI.DataControls;
 using IPoint.Commons.UI.Interfaces;
-using Brilania.PromocionesCommons;
+using IPoint.Promociones.Commons;
 using BeldeVik.Mantenimientos;
 
 namespace BeldeVik.Misc

@@ -1,6 +1,5 @@
 using DevExpress.Xpf.Editors;
 using IPoint.Commons.BL.Parser.Elements;
-using IPoint.Common.BL.ParamObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
