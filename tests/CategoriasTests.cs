@@ -37,7 +37,7 @@ namespace BeldeVik.Tests
             Assert.Equal(new[] { tono.ID }, leida.CategoriasHijas.Select(x => x.ID));
             Assert.Same(leida, todas.Single(x => x.ID == tono.ID).CategoriaPadre);
             Assert.Equal(("R", "Rojo", (int?)0xFF0000), leida.Valores.Select(x => (x.Codigo, x.Valor, x.ColorRGB)).Single());
-            Assert.Equal(rojo.ID, F.GetValoCategoriaByID(claro.GetEntityID()).ValorPadre.ID);
+            Assert.Equal(rojo.ID, F.GetValoCategoriaByID(claro.ID).ValorPadre.ID);
 
             // A category with children is not deleted; a value with children is not either.
             Assert.Throws<BusinessException>(() => F.DeleteCategoria(color.GetEntityID()));
@@ -45,7 +45,7 @@ namespace BeldeVik.Tests
 
             // Deleting a value marks it deleted; then its parent can go too.
             F.DeleteValorCategoria(claro.GetEntityID());
-            Assert.True(F.GetValoCategoriaByID(claro.GetEntityID()).Borrado);
+            Assert.True(F.GetValoCategoriaByID(claro.ID).Borrado);
             F.DeleteValorCategoria(rojo.GetEntityID());
             F.DeleteCategoria(tono.GetEntityID());
             F.DeleteCategoria(color.GetEntityID());
@@ -88,7 +88,7 @@ namespace BeldeVik.Tests
             Assert.Throws<BusinessException>(() => F.AddValorToCategoria(hija.GetEntityID(), "X", "Sin padre", null, null));
             var v = F.AddValorToCategoria(padre.GetEntityID(), "P", "Prendas", null, null);
             F.UpdateValorCategoria(v.GetEntityID(), "P", "Prendas de vestir", 255, false);
-            Assert.Equal(("Prendas de vestir", (int?)255), (F.GetValoCategoriaByID(v.GetEntityID()).Valor, F.GetValoCategoriaByID(v.GetEntityID()).ColorRGB));
+            Assert.Equal(("Prendas de vestir", (int?)255), (F.GetValoCategoriaByID(v.ID).Valor, F.GetValoCategoriaByID(v.ID).ColorRGB));
         }
 
         [Fact]
@@ -101,8 +101,8 @@ namespace BeldeVik.Tests
             var hijo = F.AddValorToCategoria(hija.GetEntityID(), "H", "Hijo", sale.ID, null);
 
             F.UnificarValroresCategorias(queda.ID, sale.ID);
-            Assert.Null(F.GetValoCategoriaByID(sale.GetEntityID()));
-            Assert.Equal(queda.ID, F.GetValoCategoriaByID(hijo.GetEntityID()).ValorPadre.ID);
+            Assert.Null(F.GetValoCategoriaByID(sale.ID));
+            Assert.Equal(queda.ID, F.GetValoCategoriaByID(hijo.ID).ValorPadre.ID);
             Assert.Throws<BusinessException>(() => F.UnificarValroresCategorias(queda.ID, queda.ID));
         }
 

@@ -48,7 +48,7 @@ namespace IPoint.Server.BL
             DeleteObject(c);
         }
 
-        public ValorCategoria GetValoCategoriaByID(EntityID<ValorCategoria> id) => GetObjectByID<ValorCategoria>(id.ID);
+        public ValorCategoria GetValoCategoriaByID(long id) => GetObjectByID<ValorCategoria>(id);
 
         // The value's code fits the category's digits and is not repeated (unless allowed); a numeric category takes numbers.
         void CheckValor(CategoriaProducto c, ValorCategoria v)

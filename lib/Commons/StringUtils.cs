@@ -6,7 +6,7 @@ using System.Text;
 
 namespace IPoint.Commons.Utils
 {
-    public static class StringUtils
+    public static partial class StringUtils
     {
         public static bool IsNullOrEmpty(string s) => string.IsNullOrEmpty(s);
         public static bool IsNullOrWhiteSpace(this string s) => string.IsNullOrWhiteSpace(s);

@@ -1,7 +1,6 @@
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.BaseWindows;
-using IPoint.Commons.UI.Facades;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
@@ -15,7 +14,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System;
 using IPoint.Commons.Properties;
-using IPoint.Commons.BL.Facades;
 
 namespace BeldeVik.Mantenimientos
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Linq.Expressions;
+using System.Windows;
 using IPoint.Commons.Utils;
 
 namespace IPoint.Commons.UI.BaseWindows
@@ -12,5 +15,22 @@ namespace IPoint.Commons.UI.BaseWindows
         }
 
         public bool Cancel(WaitCursorHelper wait) => DoCancel(wait);
+
+        protected void Cancel_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                using (WaitCursorHelper wait = WaitCursor())
+                    Cancel(wait);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, this);
+            }
+        }
+
+        /// <summary>Raises the change of the screen property read by the lambda (x => x.Prop).</summary>
+        public void RaisePropertyChanged<TSender>(TSender sender, Expression<Func<TSender, object>> property) =>
+            RaisePropertyChanged<TSender, object>(sender, property);
     }
 }

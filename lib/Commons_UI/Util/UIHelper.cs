@@ -12,7 +12,7 @@ using IPoint.Commons.Utils;
 
 namespace IPoint.Commons.UI
 {
-    public static class UIHelper
+    public static partial class UIHelper
     {
         /// <summary>Validates every editor under the element; false when one of them holds an error.</summary>
         public static bool DoValidateInVisual(DependencyObject root)
