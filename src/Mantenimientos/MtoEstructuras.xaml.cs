@@ -19,15 +19,10 @@ using IPoint.Commons.UI.Util;
 using IPoint.Commons.Properties;
 using IPoint.Commons.UI.Controls;
 using System.Windows.Threading;
-using IPoint.Entities.Common.BL;
-using IPoint.Entities.Common.Utils;
 using DevExpress.Xpf.Editors;
 using IPoint.Commons.Exceptions;
-using IPoint.Entities.Utils;
-using IPoint.Commons.WCFBase;
 using DevExpress.Data;
 using System.Reflection;
-using BeldeVik.Reports;
 
 namespace BeldeVik.Mantenimientos
 {

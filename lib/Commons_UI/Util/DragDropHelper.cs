@@ -1,0 +1,69 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace IPoint.Commons.UI.Util
+{
+    public class DragDropEventArgs : EventArgs
+    {
+        public DragDropEventArgs(object dropTarget, object content)
+        {
+            DropTarget = dropTarget;
+            Content = content;
+        }
+
+        public object DropTarget { get; }
+        public object Content { get; }
+    }
+
+    /// <summary>
+    /// Drags the items of a list marked IsDragSource onto an element marked IsDropTarget; the
+    /// screen that listens to ItemDropped takes the dropped item.
+    /// </summary>
+    public static class DragDropHelper
+    {
+        const string Formato = "IPoint.DragDropHelper";
+        static Point _inicio;
+        static object _item;
+
+        public static event EventHandler<DragDropEventArgs> ItemDropped;
+
+        /// <summary>Forgets the screens listening, so only the next one to subscribe gets the drops.</summary>
+        public static void ClearHelper() => ItemDropped = null;
+
+        public static readonly DependencyProperty IsDragSourceProperty = DependencyProperty.RegisterAttached("IsDragSource", typeof(bool), typeof(DragDropHelper),
+            new PropertyMetadata(false, (d, e) =>
+            {
+                if (!(d is UIElement u) || !(bool)e.NewValue) return;
+                u.PreviewMouseLeftButtonDown += (s, a) => { _inicio = a.GetPosition(null); _item = (a.OriginalSource as FrameworkElement)?.DataContext; };
+                u.PreviewMouseMove += (s, a) =>
+                {
+                    if (a.LeftButton != MouseButtonState.Pressed || _item == null) return;
+                    var v = _inicio - a.GetPosition(null);
+                    if (Math.Abs(v.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(v.Y) < SystemParameters.MinimumVerticalDragDistance) return;
+                    var item = _item;
+                    _item = null;
+                    DragDrop.DoDragDrop(u, new DataObject(Formato, item), DragDropEffects.Copy);
+                };
+            }));
+
+        public static readonly DependencyProperty IsDropTargetProperty = DependencyProperty.RegisterAttached("IsDropTarget", typeof(bool), typeof(DragDropHelper),
+            new PropertyMetadata(false, (d, e) =>
+            {
+                if (!(d is UIElement u) || !(bool)e.NewValue) return;
+                u.AllowDrop = true;
+                u.Drop += (s, a) =>
+                {
+                    if (!a.Data.GetDataPresent(Formato)) return;
+                    a.Handled = true;
+                    ItemDropped?.Invoke(s, new DragDropEventArgs(s, a.Data.GetData(Formato)));
+                };
+            }));
+
+        public static bool GetIsDragSource(DependencyObject d) => (bool)d.GetValue(IsDragSourceProperty);
+        public static void SetIsDragSource(DependencyObject d, bool value) => d.SetValue(IsDragSourceProperty, value);
+        public static bool GetIsDropTarget(DependencyObject d) => (bool)d.GetValue(IsDropTargetProperty);
+        public static void SetIsDropTarget(DependencyObject d, bool value) => d.SetValue(IsDropTargetProperty, value);
+    }
+}
