@@ -49,11 +49,14 @@ namespace BeldeVik.Tests
 
             var g = new PromocionesGrupo { Codigo = U(), Nombre = "Grupo" };
             g.PromocionesEnGrupo.Add(new PromocionEnGrupo { Promocion = p, Orden = 1 });
-            F.SavePromocionesGrupo(g);
+            F.SaveGrupoPromociones(g);
             Assert.True(F.IsReglaPromocionUtilizada(p.ID));
             Assert.Single(F.GetObjectByID<PromocionesGrupo>(g.ID).PromocionesEnGrupo, x => x.IDPromocion == p.ID);
+            // A rule in a group is not deleted.
+            Assert.Throws<BusinessException>(() => F.DeletePromocion(p.GetEntityID()));
             F.DeleteObject(g);
-            F.DeleteObject(p);
+            F.DeletePromocion(p.GetEntityID());
+            Assert.Null(F.GetObjectByID<Promocion>(p.ID));
         }
 
         [Fact]
@@ -120,6 +123,17 @@ namespace BeldeVik.Tests
             // Without CADA a line action takes every line: fixed price 80 on each unit.
             var fijos = Ejecutar(Regla("1=1", "", "PrecioFijo(80)"), TestFactura());
             Assert.Equal(new[] { (1L, 40m), (2L, 220m) }, fijos.Select(x => (x.InvoiceArticleID, x.Discount)).OrderBy(x => x.Item1));
+        }
+
+        [Fact]
+        public void ReglaComision_SavedOnlyWithCommissionActions()
+        {
+            var c = Regla("Factura.Total > 0", "", "Comision(3)");
+            F.SaveReglaComsion(c);
+            Assert.Equal(TipoPromocionComision.COMISIONES, F.GetObjectByID<Promocion>(c.ID).TipoPromocionComision);
+            Assert.Throws<BusinessException>(() => F.SaveReglaComsion(Regla("1=1", "", "Descuento(10)")));
+            F.CompilarComision(Regla("1=1", "", "Descuento(10)"), false);
+            F.DeletePromocion(c.GetEntityID());
         }
 
         [Fact]

@@ -68,6 +68,24 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void Tarjetas_SavedWithPlansAndFinancieraThenRemoved()
+        {
+            var fin = new Financiera { Codigo = U(), Nombre = "Sello " + U() };
+            var t = new TarjetaCredito { Codigo = U(), Nombre = "Master " + U(), TipoTarjeta = TipoTarjeta.DEBIT, CostoTransaccion = 1.5m, Financiera = fin };
+            t.PlanesPagos.Add(new PlanPagos { Cuotas = 1, Empresa = CommonFacadeEmpresa(), ImporteDesde = 0 });
+            F.SaveTarjetaCreditoList(new List<TarjetaCredito> { t }, new List<TarjetaCredito>());
+            var leida = F.GetAllObject<TarjetaCredito>(null, true, x => x.Imagen).Single(x => x.ID == t.ID);
+            Assert.Equal((TipoTarjeta.DEBIT, 1.5m, fin.ID, 1), (leida.TipoTarjeta, leida.CostoTransaccion, leida.Financiera.ID, leida.PlanesPagos.Single().Cuotas));
+
+            var otra = new TarjetaCredito { Codigo = t.Codigo, Nombre = "Otra " + U(), TipoTarjeta = TipoTarjeta.DEBIT };
+            Assert.Throws<BusinessException>(() => F.SaveTarjetaCreditoList(new List<TarjetaCredito> { leida, otra }, new List<TarjetaCredito>()));
+
+            F.SaveTarjetaCreditoList(new List<TarjetaCredito>(), new List<TarjetaCredito> { leida });
+            Assert.DoesNotContain(F.GetAllObject<TarjetaCredito>(), x => x.ID == t.ID);
+            Assert.DoesNotContain(F.GetAllEmptyObject<PlanPagos>(), x => x.TarjetaCredito == null && x.ID == leida.PlanesPagos.Single().ID);
+        }
+
+        [Fact]
         public void PromocionesFinancieras_FilterAndDateUpdate()
         {
             var (t, plan) = TarjetaConPlan();

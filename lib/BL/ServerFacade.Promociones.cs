@@ -33,8 +33,31 @@ namespace IPoint.Server.BL
         public bool IsReglaPromocionUtilizada(long idPromocion, QueryHelper qh = null)
             => Run(qh, q => (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"PromocionEnGrupo\" WHERE \"IDPromocion\" = @p0)", idPromocion));
 
+        /// <summary>A commission rule compiles as a promotion and its actions only give commissions or seller expenses.</summary>
+        public void CompilarComision(Promocion p, bool checkOperations)
+        {
+            CompilarPromocion(p, checkOperations);
+            if (checkOperations && !ProcesadorReglas.getInstance().AccionesSon(p, "Comision", "GastosVendedor", "Mensaje", "NaDa"))
+                throw new BusinessException("Una regla de comisión sólo lleva las acciones Comision, GastosVendedor, Mensaje o NaDa.");
+        }
+
+        public void SaveReglaComsion(Promocion p)
+        {
+            p.TipoPromocionComision = TipoPromocionComision.COMISIONES;
+            CompilarComision(p, true);
+            SaveObject(p);
+        }
+
+        /// <summary>Deletes a rule that no group holds.</summary>
+        public void DeletePromocion(EntityID<Promocion> id)
+        {
+            if (IsReglaPromocionUtilizada(id.ID))
+                throw new BusinessException("La regla está en un grupo: quítela del grupo antes de eliminarla.");
+            DeleteObject(new Promocion { ID = id.ID });
+        }
+
         /// <summary>Saves the group with its members; each member's rule must compile.</summary>
-        public void SavePromocionesGrupo(PromocionesGrupo g)
+        public void SaveGrupoPromociones(PromocionesGrupo g)
         {
             foreach (var m in g.PromocionesEnGrupo.Where(x => x.Promocion != null))
                 CompilarPromocion(m.Promocion, true);

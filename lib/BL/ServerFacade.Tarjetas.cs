@@ -110,6 +110,23 @@ namespace IPoint.Server.BL
         public void DeletePromocionFinanciera(EntityID<PromocionFinanciera> id)
             => Run(null, q => Store.Execute(q, "DELETE FROM \"PromocionFinanciera\" WHERE \"IDPromocionFinanciera\" = @p0", id.ID));
 
+        /// <summary>
+        /// Saves the cards as edited (with their plans, and new financial companies) and deletes
+        /// the removed ones; code and type, and name, are unique among the cards.
+        /// </summary>
+        public void SaveTarjetaCreditoList(List<TarjetaCredito> tarjetas, List<TarjetaCredito> removed)
+        {
+            var dup = tarjetas.GroupBy(x => new { x.Codigo, x.TipoTarjeta }).FirstOrDefault(g => g.Count() > 1)?.Key.Codigo
+                      ?? tarjetas.GroupBy(x => x.Nombre).FirstOrDefault(g => g.Count() > 1)?.Key;
+            if (dup != null) throw new BusinessException("Tarjeta repetida: " + dup);
+            if (tarjetas.Any(x => string.IsNullOrWhiteSpace(x.Nombre))) throw new BusinessException("Falta el nombre de una tarjeta.");
+            Run(null, q => Store.InTransaction(q, () =>
+            {
+                (removed ?? new List<TarjetaCredito>()).Where(x => x.ID != 0).ToList().ForEach(x => Store.Delete(q, x));
+                tarjetas.ForEach(x => Store.Save(q, x));
+            }));
+        }
+
         /// <summary>One promotion per plan with the values given; returns their keys.</summary>
         public List<EntityID<PromocionFinanciera>> CreatePromocionesFinancieras(List<EntityID<PlanPagos>> planes, string nombre, EntityID<Banco> banco,
             double? absorcionBanco, double? absorcionEmpresa, int? diasParaCobro, double? absorcionPromo, double? descuentoEnFactura,

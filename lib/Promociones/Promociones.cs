@@ -121,6 +121,10 @@ namespace IPoint.Promociones.Commons
             });
         }
 
+        /// <summary>Whether every action of the rule is one of those named.</summary>
+        public bool AccionesSon(Promocion p, params string[] acciones)
+            => Parser.Parsear(p.TextoAccion).All(a => a is Llamada l && acciones.Contains(l.Nombre, StringComparer.OrdinalIgnoreCase));
+
         static void Parte(string nombre, Action a)
         {
             try { a(); }
