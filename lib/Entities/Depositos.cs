@@ -111,14 +111,3 @@ namespace IPoint.Entities
     }
 }
 
-namespace IPoint.Entities
-{
-    public static partial class EntityCollectionExtensions
-    {
-        /// <summary>Starts the change tracking of every entity of the list.</summary>
-        public static void StartCollectionTrackings<T>(this System.Collections.Generic.IEnumerable<T> items) where T : EntityBase
-        {
-            foreach (var item in items) item.StartTracking();
-        }
-    }
-}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace IPoint.Entities
 {
@@ -14,5 +15,9 @@ namespace IPoint.Entities
         public Cliente Cliente { get => Ref<Cliente>(); set => Ref(value); }
         public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
         public Moneda Moneda { get => Ref<Moneda>(); set => Ref(value); }
+        public TrackableCollection<FacturaLinea> Lineas { get; } = new TrackableCollection<FacturaLinea>();
+        /// <summary>The invoice discount given by promotion rules.</summary>
+        public double DescuentoPromoReglas { get; set; }
+        public double Total => Lineas.Sum(x => x.Importe);
     }
 }
