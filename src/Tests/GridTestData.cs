@@ -1,6 +1,5 @@
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using BeldeVik.Util;
 
 namespace BeldeVik.Tests
 {

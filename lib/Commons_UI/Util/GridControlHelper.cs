@@ -14,5 +14,12 @@ namespace IPoint.Commons.UI.Util
             grid.RefreshData();
             casoUso.SetModified(grid);
         }
+
+        /// <summary>Locks or unlocks editing; a locked grid is disabled unless canChangeFocus keeps its rows selectable.</summary>
+        public static void SetGridControlReadOnly(GridControl grid, bool readOnly, bool canChangeFocus = false)
+        {
+            if (grid.View != null) grid.View.AllowEditing = !readOnly;
+            grid.IsEnabled = !readOnly || canChangeFocus;
+        }
     }
 }
