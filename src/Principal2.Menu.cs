@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Threading;
+using DevExpress.Xpf.Bars;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.UI;
+using IPoint.Commons.UI.BaseWindows;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using IPoint.Server.BL;
+using BeldeVik.Controls;
+using BeldeVik.Mantenimientos;
+using BeldeVik.Misc;
+using BeldeVik.Util;
+
+namespace BeldeVik
+{
+    // The main window's start and its one dispatch from a menu item to a screen or an action.
+    public partial class Principal2
+    {
+        const string DynamicGadgetWnd_BarButtonName = "SubMenu_GadgetWindow_";
+        const int HomeGadgetWindowNumero = -1111;
+        static readonly object _loadStaticListsLock = new object();
+
+        bool _IsChangingUser;
+        bool CheckingUpdateVersion, ShowingUpdateSuccessfullMsg;
+        Version AppUpdateingVersion;
+        Squirrel.UpdateManager _SquirrelUpdateManager;
+        BackgroundWorker AppUpdateCheck;
+        DispatcherTimer UpdateTimer;
+        readonly List<BarButtonItem> _GadgetBarItemsToAdd = new List<BarButtonItem>();
+        readonly List<NotificacionSelectionData> _Notificaciones = new List<NotificacionSelectionData>();
+
+        public ObservableCollection<NotificationWrapper> Notificaciones { get; } = new ObservableCollection<NotificationWrapper>();
+        public ServerFacade Facade { get; private set; }
+        ParametroInst ParamCheckInterval, NombreEmpresaParam, EnableBetaFunctionsParam;
+
+        public Principal2(bool downloadExtensiones)
+        {
+            SessionManager session = SessionManager.GetInstance();
+            Facade = session.ServerFacade;
+            InitializeComponent();
+            NotificacionesList.ItemsSource = Notificaciones;
+
+            LoadStaticLists();
+            LoadInitParams(session.GrupoComercial, downloadExtensiones);
+
+            sbUser.Content = session.Usuario.NombreUsuario;
+            sbEmpresa.Content = session.Empresa != null ? session.Empresa.Nombre : session.GrupoComercial?.Nombre;
+            sbSucursal.Content = session.Sucursal?.Nombre;
+            sbFechaActual.Content = Facade.GetFechaActual().ToShortDateString();
+
+            AppUpdateCheck = new BackgroundWorker();
+            AppUpdateCheck.DoWork += AppUpdateCheck_DoWork;
+            AppUpdateCheck.RunWorkerCompleted += AppUpdateCheck_RunWorkerCompleted;
+            // The update interval parameter is in minutes; none or 0 checks only at start.
+            int minutes = ParamCheckInterval != null ? ParamCheckInterval.GetInt() : 0;
+            if (minutes > 0)
+            {
+                UpdateTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(minutes) };
+                UpdateTimer.Tick += (s, e) =>
+                {
+                    try { using (WaitCursorHelper wait = new WaitCursorHelper(this)) CheckForUpdates(wait, async: true); }
+                    catch (Exception ex) { LogHelper.LogUnhandledException(ex, this); }
+                };
+                UpdateTimer.Start();
+            }
+        }
+
+        /// <summary>The start-up check: in the background, telling the user only when an update was downloaded.</summary>
+        private void CheckForUpdates(WaitCursorHelper wait, bool? noMessageActualizado)
+        {
+            CheckForUpdates(wait, async: noMessageActualizado == true);
+        }
+
+        protected override CasoUso CreateCasoUso(BarButtonItem item, WaitCursorHelper wait)
+        {
+            BeldeVikApp app = new BeldeVikApp(new CasoUsoID(item));
+            switch (item.Name)
+            {
+                // Maintenance screens
+                case nameof(SubMenu_Areas): return new MtoAreas(app);
+                case nameof(SubMenu_Calidades): return new MtoCalidades(app);
+                case nameof(SubMenu_CanalesVenta): return new MtoCanalesVenta(app);
+                case nameof(SubMenu_TiposClientesRetail): return new MtoCategoriasClientesRetail(app);
+                case nameof(SubMenu_FallasMercaderia): return new MtoFallas(app);
+                case nameof(SubMenu_GruposSucursales): return new MtoGruposSucursales(app);
+                case nameof(SubMenu_IdTarjetasCreditoBanco): return new MtoIdTarjetasBanco(app);
+                case nameof(SubMenu_Impuestos): return new MtoImpuestos(app);
+                case nameof(SubMenu_LugaresExhibicion): return new MtoLugaresExhibicion(app);
+                case nameof(SubMenu_Monedas): return new MtoMonedas(app);
+                case nameof(SubMenu_MotivosReimpresionDocs): return new MtoMotivosReimpresionDocumentos(app);
+                case nameof(SubMenu_Talles): return new MtoTalles(app);
+                case nameof(SubMenu_Tallerias): return new MtoTallerias(app);
+                case nameof(SubMenu_TarjetasFidelizacion): return new MtoTarjetasFidelizacion(app);
+                case nameof(SubMenu_TerminosPago): return new MtoTerminosPago(app);
+                case nameof(SubMenu_TiposAsuntoClientes): return new MtoTiposAsuntoClientes(app);
+                case nameof(SubMenu_TiposEmpleado): return new MtoTiposEmpleado(app);
+                case nameof(SubMenu_TiposFalla): return new MtoTiposFalla(app);
+                case nameof(SubMenu_TiposMediosPago): return new MtoTiposMedioPago(app);
+                case nameof(SubMenu_TiposMovCaja): return new MtoTiposMovimientoCaja(app);
+                case nameof(SubMenu_TiposMovStock): return new MtoTiposMovimientoStock(app);
+                case nameof(SubMenu_TiposProducto): return new MtoTiposProducto(app);
+                case nameof(SubMenu_Unidades): return new MtoUnidades(app);
+                case nameof(SubMenu_Zonas): return new MtoZonas(app);
+                case nameof(SubMenu_RolesAndFunciones): return new MtoRoles(app);
+                case nameof(SubMenu_SistemasExternos): return new MtoSistemasExternos(app);
+                case nameof(SubMenu_CotizacionInterbancaria): return new MtoCotizacionInterbancaria(app);
+
+                // Gadget pages
+                case nameof(SubMenu_Home): return OpenGadgetWindow(HomeGadgetWindowNumero);
+                case nameof(SubMenu_AddGadgetWindow): AddGadgetWindow_MenuClick(wait); return null;
+                case nameof(SubMenu_EditGadgetWindow): EditGadgetWindow_MenuClick(wait); return null;
+                case nameof(SubMenu_RemoveGadgetWindow): RemoveGadgetWindow_MenuClick(wait); return null;
+                case nameof(SubMenu_AddGadget): AddGadget_MenuClick(wait); return null;
+                case nameof(SubMenu_MainDashboard): return new MainDashboard(app, wait);
+
+                // Actions
+                case nameof(SubMenu_Cambio_Usuario): CambiarUsuario(); return null;
+                case nameof(SubMenu_ReloadStaticLists): LoadStaticLists(); return null;
+                case nameof(SubMenu_Update): CheckForUpdates(wait); return null;
+                case nameof(SubMenu_UpdateExtensiones): DownloadExtensions(sbUpdatingApp); return null;
+                case nameof(SubMenu_Notificaciones_Inbox):
+                case nameof(sbNewNotifs):
+                    RefershNotifications();
+                    NewNotificationsPopup.IsOpen = true;
+                    return null;
+                case nameof(SubMenu_ActualizarCostosFacturas): ActualizarCostosFacturas(wait); return null;
+                case nameof(SubMenu_SubdiarioIVA): GenerateSubDiarioIVA(wait); return null;
+                case nameof(SubMenu_SubdiarioIngresosEgresos): GenerateSubDiarioIngresosEgresos(wait); return null;
+                case nameof(SubMenu_VentasMinoristas): GenerateVentasMinoristasReport(wait); return null;
+                case nameof(SubMenu_VerChangeLog): AbrirChangelog(wait); return null;
+                case nameof(SubMenu_CanalYoutube): AbrirCanalYouTube(wait); return null;
+            }
+            if (item.Name.StartsWith(DynamicGadgetWnd_BarButtonName))
+                return OpenGadgetWindow(int.Parse(item.Name.Substring(DynamicGadgetWnd_BarButtonName.Length)));
+            throw new ErrorDeProgramacionException("No hay pantalla para el item de menú " + item.Name);
+        }
+
+        /// <summary>The user's gadget page of this number, its gadgets loaded on first opening.</summary>
+        private GadgetWindow OpenGadgetWindow(int numero)
+        {
+            GadgetWindow wnd = GadgetsContainerWindows.OfType<GadgetWindow>().FirstOrDefault(x => x.NumeroGadgetWindow == numero)
+                ?? throw new BusinessException("No se encontró la página de gadgets " + numero, ExceptionType.Warning);
+            // A page closed before is still the content of its closed panel.
+            foreach (var panel in DockManagerPrincipal.ClosedPanels.Where(x => x.Content == wnd))
+                panel.Content = null;
+            LoadGadgetWindowContent(wnd.GadgetWindowUsr, wnd);
+            return wnd;
+        }
+
+        /// <summary>Opens the login for another user; it closes this window when that user signs in.</summary>
+        private void CambiarUsuario()
+        {
+            _IsChangingUser = true;
+            Login login = new Login();
+            login.Closed += (s, e) => { if (Application.Current.MainWindow == this) _IsChangingUser = false; };
+            login.Show();
+        }
+    }
+}
