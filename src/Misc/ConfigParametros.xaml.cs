@@ -5,7 +5,6 @@ using IPoint.Commons.Interfaces;
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.Utils;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;

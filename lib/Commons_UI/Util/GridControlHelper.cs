@@ -3,7 +3,7 @@ using IPoint.Commons.UI.BaseWindows;
 
 namespace IPoint.Commons.UI.Util
 {
-    public static class GridControlHelper
+    public static partial class GridControlHelper
     {
         /// <summary>The focused row as T, or null.</summary>
         public static T GetFocusedItem<T>(this GridControl grid) where T : class => grid?.GetFocusedRow() as T;
