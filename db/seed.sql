@@ -7,3 +7,19 @@ insert into "Pais" ("Nombre") values ('Uruguay');
 insert into "Empresa" ("Nombre", "RazonSocial", "IDGrupoComercial", "IDMoneda", "IDPais") values ('BeldeVik', 'BeldeVik S.A.', 1, 1, 1);
 insert into "Sucursal" ("Codigo", "Nombre", "IDEmpresa") values ('01', 'Casa Central', 1);
 insert into "Usuario" ("NombreUsuario", "Clave") values ('Admin', '033bd94b1168d7e4f0d644c3c95e35bf');
+-- parameters the main window reads at start (TipoParametro: 0 logical, 2 integer, 4 list, 5 text)
+insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
+  ('CHECK_UPDATE_INTERVAL', 'Intervalo de búsqueda de actualizaciones', 'Sistema', 2), ('WS_USUARIO', 'Usuario de servicios web', 'Sistema', 5),
+  ('DIR_DLLS_EXTENSION', 'Directorio de extensiones', 'Sistema', 5), ('URL_DLLS_EXTENSION', 'URL de extensiones', 'Sistema', 5),
+  ('COMPANY_SUPPORT_MAIL', 'Correo de soporte', 'Correo', 5), ('SHOW_PRODUCT_IMAGES_DEFAULT', 'Mostrar imágenes de productos', 'Productos', 0),
+  ('BUSQUEDA_PROD_INCL_CATEGORIAS', 'Búsqueda incluye categorías', 'Productos', 0), ('BUSQUEDA_PROD_INCL_PRECIOS', 'Búsqueda incluye precios', 'Productos', 0),
+  ('BUSQUEDA_PROD_INCL_STOCK', 'Búsqueda incluye stock', 'Productos', 0), ('ENABLE_BETA_FUNCTIONS', 'Funciones beta', 'Sistema', 0),
+  ('PROMOCIONES_ENABLED', 'Módulo de promociones', 'Otros', 0), ('SELECCION_TIPO_CLIENTE_POR_DEFECTO', 'Tipo de cliente por defecto', 'Clientes', 4),
+  ('MAIL_CONFIG_ADDRESS', 'Dirección de correo', 'Correo', 5), ('MAIL_CONFIG_FROM_DISPLAY_NAME', 'Nombre del remitente', 'Correo', 5),
+  ('MAIL_CONFIG_SMTP_SERVER', 'Servidor SMTP', 'Correo', 5), ('MAIL_CONFIG_SMTP_PORT', 'Puerto SMTP', 'Correo', 2),
+  ('MAIL_CONFIG_SSL', 'SMTP con SSL', 'Correo', 0), ('MAIL_CONFIG_PASSWORD', 'Clave de correo', 'Correo', 5);
+insert into "ParametroValor" ("IDParametro", "Codigo", "Valor")
+  select "IDParametro", v.c, v.n from "Parametro", (values ('EMPLEADO', 'Empleado'), ('CLIENTE_MAYORISTA', 'Mayorista'), ('CLIENTE_RETAIL', 'Minorista')) v(c, n)
+  where "Codigo" = 'SELECCION_TIPO_CLIENTE_POR_DEFECTO';
+insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
+  select "IDParametro", 1, 1, 'CLIENTE_RETAIL' from "Parametro" where "Codigo" = 'SELECCION_TIPO_CLIENTE_POR_DEFECTO';

@@ -14,8 +14,14 @@ namespace IPoint.Common.BL
     {
         /// <summary>The parameters with these codes (all of them for none) with their list values and instances.</summary>
         public List<Parametro> GetParametros(QueryHelper qh, params string[] codigos)
-            => Run(qh, q => Store.GetAll<Parametro>(q, true, false, null,
+        {
+            var list = Run(qh, q => Store.GetAll<Parametro>(q, true, false, null,
                 codigos == null || codigos.Length == 0 ? null : "\"Codigo\" = ANY(@p0)", new object[] { codigos }));
+            // Each value knows its parameter, so list values (GetLOV) resolve.
+            foreach (var p in list)
+                foreach (var i in p.Instanciaciones.Where(x => x.Parametro == null)) i.Parametro = p;
+            return list;
+        }
 
         public ParametroInst GetValorParametro(ISTEntity entidad, string codigo, bool heredar = true)
             => GetValorParametro(entidad, codigo, heredar, (QueryHelper)null);

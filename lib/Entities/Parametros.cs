@@ -40,7 +40,7 @@ namespace IPoint.Entities
     {
         string _valor;
         public Entidad Entidad { get; set; }
-        public long IDEntidadSistema { get; set; }
+        public long IDEntidadSistema { get => Fk() ?? 0; set => Fk(value); }
         public string Valor { get => _valor; set => Set(ref _valor, value); }
         public Parametro Parametro { get => Ref<Parametro>(); set => Ref(value); }
 

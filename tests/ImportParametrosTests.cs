@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.Properties;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using IPoint.Server.BL;
+using Xunit;
+
+namespace BeldeVik.Tests
+{
+    /// <summary>Import formats and the data file parser; parameters by scope (issue 10).</summary>
+    [Collection("db")]
+    public class ImportParametrosTests
+    {
+        readonly ServerFacade F;
+        public ImportParametrosTests(DbFixture db) { F = db.Facade; }
+
+        static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        static DataImportFormat Plan(string fields = "Fecha,CodigoSucursal,Ignorar,Importe,CategoriaPlan1")
+            => new DataImportFormat { Name = "Plan " + U(), Type = DataImportType.PlanDiario, Fields = fields, FieldSeparator = ";" };
+
+        static string Archivo(params string[] lineas)
+        {
+            var path = Path.Combine(Path.GetTempPath(), "plan" + U() + ".csv");
+            File.WriteAllLines(path, lineas);
+            return path;
+        }
+
+        [Fact]
+        public void ImportFormat_SavedAndListedByType()
+        {
+            var f = Plan();
+            F.SaveDataImportFormat(f);
+            Assert.Contains(F.GetAllDataImportFormats(DataImportType.PlanDiario), x => x.ID == f.ID && x.Fields == f.Fields);
+            Assert.DoesNotContain(F.GetAllDataImportFormats(DataImportType.Productos), x => x.ID == f.ID);
+            Assert.Throws<BusinessException>(() => F.SaveDataImportFormat(new DataImportFormat { Type = DataImportType.PlanDiario }));
+            F.DeleteObject(f);
+        }
+
+        [Fact]
+        public void ParseDataFile_GoodRowsParsed_HeaderSkipped_UnofferedColumnIgnored()
+        {
+            var path = Archivo("Fecha;Sucursal;x;Importe;Cat", "01/03/2026;01;zz;1500,50;ROPA", "", "2026-03-02;02;zz;20;");
+            var rows = F.ParseDataFile(path, Plan(), true).Cast<ImportPlanDiarioSelectionData>().ToList();
+            Assert.Equal(2, rows.Count);
+            Assert.Equal((new DateTime(2026, 3, 1), "01", 1500.50m, "ROPA"), (rows[0].Fecha, rows[0].CodigoSucursal, rows[0].Importe, rows[0].VAL_CAT_PLAN_1));
+            Assert.Equal((new DateTime(2026, 3, 2), 20m, (string)null), (rows[1].Fecha, rows[1].Importe, rows[1].VAL_CAT_PLAN_1));
+        }
+
+        [Fact]
+        public void ParseDataFile_BadRowsReportedByLine()
+        {
+            var path = Archivo("01/03/2026;01;z;10;A", "02/03/2026;01;z;diez;A", "03/03/2026;01", "04/03/2026;;z;5;A", "05/03/2026;01;z;7;A");
+            var ex = Assert.Throws<BusinessException>(() => F.ParseDataFile(path, Plan()));
+            var lineas = ex.Message.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            Assert.Equal(3, lineas.Length);
+            Assert.StartsWith("Línea 2:", lineas[0]);
+            Assert.Contains("Importe", lineas[0]);
+            Assert.StartsWith("Línea 3:", lineas[1]);
+            Assert.StartsWith("Línea 4:", lineas[2]);
+            Assert.Contains("CodigoSucursal", lineas[2]);
+            Assert.Throws<BusinessException>(() => F.ParseDataFile(path, Plan("")));
+        }
+
+        Parametro NuevoParametro(TipoParametro tipo)
+        {
+            var p = new Parametro { Codigo = "TEST_" + U(), Nombre = "Prueba", Categoria = "Otros", TipoParametro = tipo };
+            F.SaveObject(p);
+            return F.GetParametros(null, p.Codigo).Single();
+        }
+
+        [Fact]
+        public void Parametros_ValuesByScope_InheritAndOverride()
+        {
+            var gc = ServerFacade.GetCompleteGrupoComercial(false);
+            var emp = gc.Empresas.First();
+            var suc = emp.Sucursales.First();
+            var otraSuc = new Sucursal { Codigo = U(), Nombre = "Otra", Empresa = emp };
+            F.SaveObject(otraSuc);
+            var p = NuevoParametro(TipoParametro.Entero);
+
+            Assert.Null(F.GetValorParametro(suc, p.Codigo));
+            var enGrupo = new ParametroInst(Entidad.GrupoComercial, gc.ID, p) { ValorGenerico = 5 };
+            var enSuc = new ParametroInst(Entidad.Sucursal, suc.ID, p) { ValorGenerico = 9 };
+            F.SaveParametroInstList(new List<ParametroInst> { enGrupo, enSuc }, new List<ParametroInst>());
+
+            var lista = F.GetParametros(null, p.Codigo, ParametrosCodes.SELECCION_TIPO_CLIENTE_POR_DEFECTO);
+            Assert.Equal(9, F.GetValorParametro(suc, p.Codigo, true, lista).GetInt());
+            Assert.Equal(5, F.GetValorParametro(otraSuc, p.Codigo, true, lista).GetInt());
+            Assert.Equal(5, F.GetValorParametro(emp, p.Codigo).GetInt());
+            Assert.Null(F.GetValorParametro(emp, p.Codigo, false, (IPoint.Common.BL.Utils.QueryHelper)null));
+            Assert.Null(F.GetValorParametro(otraSuc, "NO_EXISTE", true, lista));
+
+            // "Heredar" on the branch: its own value is deleted and the group's shows again.
+            F.SaveParametroInstList(new List<ParametroInst>(), new List<ParametroInst> { enSuc });
+            Assert.Equal(5, F.GetValorParametro(suc, p.Codigo).GetInt());
+            F.DeleteObject(otraSuc);
+        }
+
+        [Fact]
+        public void Parametros_TypedValues_AndSeededStartParameter()
+        {
+            var gc = ServerFacade.GetCompleteGrupoComercial(false);
+            var tipoCliente = F.GetValorParametro(gc, ParametrosCodes.SELECCION_TIPO_CLIENTE_POR_DEFECTO, true, F.GetParametros(null, ParametrosCodes.SELECCION_TIPO_CLIENTE_POR_DEFECTO));
+            Assert.Equal(ParametrosValues.CLIENTE_RETAIL, tipoCliente.GetLOV().Codigo);
+
+            var b = NuevoParametro(TipoParametro.Logico);
+            var d = NuevoParametro(TipoParametro.Decimal);
+            var instB = new ParametroInst(Entidad.GrupoComercial, gc.ID, b) { ValorGenerico = true };
+            var instD = new ParametroInst(Entidad.GrupoComercial, gc.ID, d) { ValorGenerico = 12.5m };
+            F.SaveParametroInstList(new List<ParametroInst> { instB, instD }, new List<ParametroInst>());
+            Assert.True(F.GetValorParametro(gc, b.Codigo).GetBoolean());
+            Assert.Equal(12.5m, F.GetValorParametro(gc, d.Codigo).GetDecimal());
+
+            // An entity parameter's query gives the ID/TEXT pairs of its combo.
+            var t = F.ExecuteConsulta(new ConsultaSQL { Query = "SELECT \"IDSucursal\" AS \"ID\", \"Nombre\" AS \"TEXT\" FROM \"Sucursal\"" }, null);
+            Assert.Contains(t.Rows.Cast<System.Data.DataRow>(), r => (string)r["TEXT"] == "Casa Central" && r["ID"] is long);
+        }
+    }
+}
