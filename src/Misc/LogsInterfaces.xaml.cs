@@ -2,7 +2,6 @@ using DevExpress.Xpf.Grid;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
-using IPoint.Configuration.Entities;
 using IPoint.Server.BL;
 using System;
 using System.Collections.Generic;

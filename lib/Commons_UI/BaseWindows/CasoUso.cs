@@ -185,7 +185,7 @@ namespace IPoint.Commons.UI.BaseWindows
         }
 
         /// <summary>Whether a change the user made in an editor counts as a modification now.</summary>
-        protected virtual bool CanTrackChange(FrameworkElement source) => IsLoaded;
+        protected virtual bool CanTrackChange(FrameworkElement source) => IsLoaded && IsModificationControlEnabled;
         #endregion
 
         #region Popup and closing

@@ -7,7 +7,7 @@ namespace IPoint.Commons.Utils
     /// <summary>Shows an exception caught in a handler: rule breaks as warnings, anything else as a logged error.</summary>
     public static class ExceptionHandler
     {
-        public static void HandleException(Exception ex, DependencyObject owner, WaitCursorHelper wait = null)
+        public static void HandleException(this Exception ex, DependencyObject owner, WaitCursorHelper wait = null)
         {
             if (ex == null) return;
             Exception e = ex;
