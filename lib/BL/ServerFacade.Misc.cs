@@ -62,5 +62,18 @@ namespace IPoint.Server.BL
                 }
                 return dt;
             });
+    
+        /// <summary>Saves the points of sale that changed (their background image), in one transaction.</summary>
+        public void SavePOSList(List<IPoint.Entities.POS> list)
+        {
+            Run(null, q => Store.InTransaction(q, () =>
+            {
+                foreach (var p in list.Where(x => x.ChangeTracker.State != IPoint.Entities.ObjectState.Unchanged))
+                {
+                    Store.Save(q, p);
+                    p.AcceptChanges();
+                }
+            }));
+        }
     }
 }

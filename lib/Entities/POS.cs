@@ -4,5 +4,12 @@ namespace IPoint.Entities
     public partial class POS : CodigoNombreEntity
     {
         public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
+        /// <summary>The background image the point of sale shows.</summary>
+        public Imagen ImagenFondo { get => Ref<Imagen>(); set => Ref(value); }
+    }
+
+    public partial class Sucursal
+    {
+        public TrackableCollection<POS> POSs { get; } = new TrackableCollection<POS>();
     }
 }

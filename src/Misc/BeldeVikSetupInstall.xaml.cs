@@ -1,6 +1,3 @@
-using IPoint.Commons.Exceptions;
-using IPoint.Commons.Utils;
-using IPoint.Entities;
 using System.Windows;
 
 namespace BeldeVik.Misc

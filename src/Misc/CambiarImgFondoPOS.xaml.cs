@@ -7,7 +7,6 @@ using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.Entities.Reporting;
 using IPoint.Server.BL;
 using System;
 using System.Collections.Generic;
