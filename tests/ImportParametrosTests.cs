@@ -120,5 +120,55 @@ namespace BeldeVik.Tests
             var t = F.ExecuteConsulta(new ConsultaSQL { Query = "SELECT \"IDSucursal\" AS \"ID\", \"Nombre\" AS \"TEXT\" FROM \"Sucursal\"" }, null);
             Assert.Contains(t.Rows.Cast<System.Data.DataRow>(), r => (string)r["TEXT"] == "Casa Central" && r["ID"] is long);
         }
+        static void Sql(string sql)
+        {
+            using (var c = new Npgsql.NpgsqlConnection(Environment.GetEnvironmentVariable("BELDEVIK_CONNECTION")))
+            {
+                c.Open();
+                using (var cmd = new Npgsql.NpgsqlCommand(sql, c)) cmd.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void EdicionTablasSQL_ListEditSave()
+        {
+            var t = "Tabla_" + U();
+            Sql("CREATE TABLE custom.\"" + t + "\" (\"ID\" serial primary key, \"Nombre\" text); INSERT INTO custom.\"" + t + "\" (\"Nombre\") VALUES ('uno'), ('dos')");
+            Assert.Contains(t, F.GetTablasCustomUsuario());
+            var dt = F.GetDataTableCustom(t);
+            Assert.Equal(2, dt.Rows.Count);
+            dt.Rows.Cast<System.Data.DataRow>().Single(r => (string)r["Nombre"] == "uno")["Nombre"] = "UNO";
+            dt.Rows.Add(null, "tres");
+            F.UpdateTableCustom(dt, t);
+            var nombres = F.GetDataTableCustom(t).Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Nombre"]).OrderBy(x => x).ToList();
+            Assert.Equal(new[] { "UNO", "dos", "tres" }.OrderBy(x => x), nombres);
+            Assert.Throws<BusinessException>(() => F.GetDataTableCustom("Usuario"));
+        }
+
+        [Fact]
+        public void LogsInterfaces_ByInterfaceAndDates()
+        {
+            var i = "INT_" + U();
+            Sql("INSERT INTO \"LOG_INTERFACES\" (\"INTERFAZ\", \"LOG_DATE\", \"MENSAJE\") VALUES ('" + i + "', now(), 'hoy'), ('" + i + "', now() - interval '10 days', 'viejo'), ('otra', now(), 'x')");
+            Assert.Contains(i, F.GetInterfacesLog());
+            var filas = F.GetLogsInterfaz(DateTime.Now.AddDays(-1), DateTime.Now.AddMinutes(1), i);
+            Assert.Equal(new[] { "hoy" }, filas.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["MENSAJE"]));
+            Assert.True(F.GetLogsInterfaz(DateTime.Now.AddDays(-1), DateTime.Now.AddMinutes(1), null).Rows.Count >= 2);
+        }
+
+        [Fact]
+        public void CambiarImgFondoPOS_SavesChangedPOS()
+        {
+            var suc = F.GetAllObject<Sucursal>().First();
+            var pos = new POS { Codigo = U(), Nombre = "Caja", Sucursal = suc };
+            var img = new Imagen { Nombre = "Fondo", Categoria = CategoriaImagen.CONFIGURACION, Image = new byte[] { 1, 2 } };
+            F.SaveObject(pos);
+            F.SaveObject(img);
+            var lista = F.GetAllEmptyObject<POS>(null, true, x => x.Sucursal, x => x.ImagenFondo);
+            lista.Single(x => x.ID == pos.ID).ImagenFondo = F.GetEmptyObjectByID<Imagen>(img.ID);
+            F.SavePOSList(lista);
+            Assert.Equal(img.ID, F.GetObjectByID<POS>(pos.ID).ImagenFondo.ID);
+            Assert.Contains(F.GetObjectByID<Sucursal>(suc.ID).POSs, x => x.ID == pos.ID);
+        }
     }
 }
