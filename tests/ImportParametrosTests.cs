@@ -170,5 +170,36 @@ namespace BeldeVik.Tests
             Assert.Equal(img.ID, F.GetObjectByID<POS>(pos.ID).ImagenFondo.ID);
             Assert.Contains(F.GetObjectByID<Sucursal>(suc.ID).POSs, x => x.ID == pos.ID);
         }
+        [Fact]
+        public void ImportPlanDiario_FileToPlan_SearchAndDelete()
+        {
+            var suc = F.GetAllObject<Sucursal>().Single(x => x.Codigo == "01");
+            var path = Archivo("01/02/2031;01;z;100;ROPA", "02/02/2031;01;z;200;ROPA", "02/02/2031;01;z;250;ROPA", "03/02/2031;01;z;50;CALZADO");
+            var lineas = F.ParseDataFile(path, Plan()).Cast<ImportPlanDiarioSelectionData>().ToList();
+            F.SavePlanVentaDiaria(lineas);
+            var plan = F.GetPlanesVentaByFilter(new DateTime(2031, 2, 1), new DateTime(2031, 2, 28), suc.GetEntityID());
+            // The second line of 02/02 (same branch and category) replaced the first.
+            Assert.Equal(new[] { 100m, 250m, 50m }, plan.Select(x => x.Importe));
+            Assert.Equal("CALZADO", plan.Last().VAL_CAT_PLAN_1);
+            Assert.Equal(2, F.DeletePlanDiario(new DateTime(2031, 2, 1), new DateTime(2031, 2, 2), null));
+            Assert.Single(F.GetPlanesVentaByFilter(new DateTime(2031, 2, 1), new DateTime(2031, 2, 28), null));
+
+            var mala = new ImportPlanDiarioSelectionData { Fecha = new DateTime(2031, 3, 1), CodigoSucursal = "NO" + U(), Importe = 1 };
+            Assert.Throws<BusinessException>(() => F.SavePlanVentaDiaria(new List<ImportPlanDiarioSelectionData> { lineas[0], mala }));
+            Assert.Empty(F.GetPlanesVentaByFilter(new DateTime(2031, 3, 1), new DateTime(2031, 3, 1), null));
+            F.DeletePlanDiario(new DateTime(2031, 1, 1), new DateTime(2031, 12, 31), null);
+        }
+
+        [Fact]
+        public void ImportPlanDiario_ConfigOrderedWithCategory()
+        {
+            var cat = new CategoriaProducto { Codigo = U(), Nombre = "Rubro" };
+            F.SaveObject(cat);
+            var cfg = new PlanVentaDiariaConfig { Orden = 1, Categoria_Producto = cat };
+            F.SaveObject(cfg);
+            var lista = F.GetPlanVentaDiarioConfig(null);
+            Assert.Equal("Rubro", lista.Single(x => x.Orden == 1).Categoria_Producto.Nombre);
+            F.DeleteObject(cfg);
+        }
     }
 }

@@ -7,7 +7,6 @@ using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Misc;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.Reports;
 using IPoint.Server.BL;
 using BeldeVik.Properties;
 using System;
