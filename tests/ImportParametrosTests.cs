@@ -201,5 +201,19 @@ namespace BeldeVik.Tests
             Assert.Equal("Rubro", lista.Single(x => x.Orden == 1).Categoria_Producto.Nombre);
             F.DeleteObject(cfg);
         }
+        [Fact]
+        public void PapeleraDeReciclaje_ListRecoverDelete()
+        {
+            var emp = new Empleado { Nombre = "Borrado " + U(), Borrado = true };
+            F.SaveObject(emp);
+            Assert.Contains(F.GetAllLogicDeletedObjects<Empleado>(), x => x.ID == emp.ID);
+            Assert.Empty(F.GetAllLogicDeletedObjects<Talle>());
+            F.RecoverDeletedEntity(emp);
+            Assert.DoesNotContain(F.GetAllLogicDeletedObjects<Empleado>(), x => x.ID == emp.ID);
+            Assert.False(F.GetObjectByID<Empleado>(emp.ID).Borrado);
+            F.RealDeleteEntity(emp);
+            Assert.Null(F.GetObjectByID<Empleado>(emp.ID));
+            Assert.Throws<BusinessException>(() => F.RecoverDeletedEntity(new Talle { ID = 1 }));
+        }
     }
 }

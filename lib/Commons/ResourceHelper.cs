@@ -2,7 +2,7 @@ using IPoint.Commons.Properties;
 
 namespace IPoint.Commons.Utils
 {
-    public static class ResourceHelper
+    public static partial class ResourceHelper
     {
         /// <summary>The display name of an entity class, from EntitiesFields "Entity_&lt;name&gt;".</summary>
         public static string GetEntytyDisplayName(string entityName)
