@@ -5,7 +5,7 @@ namespace IPoint.Entities
     public static partial class EntityListExtensions
     {
         /// <summary>Starts change tracking on every entity of the list.</summary>
-        public static void StartCollectionTrackings<T>(this IEnumerable<T> list) where T : EntityBase
+        public static void StartCollectionTrackings<T>(this List<T> list) where T : EntityBase
         {
             foreach (var e in list) e.StartTracking();
         }
