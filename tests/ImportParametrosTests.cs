@@ -215,5 +215,25 @@ namespace BeldeVik.Tests
             Assert.Null(F.GetObjectByID<Empleado>(emp.ID));
             Assert.Throws<BusinessException>(() => F.RecoverDeletedEntity(new Talle { ID = 1 }));
         }
+        [Fact]
+        public void MtoCotizaciones_SaveByBranchOrGroup_LastFirst_Delete()
+        {
+            var mon = new Moneda { Codigo = U(), Nombre = "Dólar", Simbolo = "US$" };
+            F.SaveObject(mon);
+            var suc = F.GetAllObject<Sucursal>().First();
+            var grupo = new GrupoSucursales { Nombre = "G" + U() };
+            grupo.Sucursales.Add(suc);
+            F.SaveObject(grupo);
+            F.SaveMonedaCotizacion(mon.GetEntityID(), new DateTime(2030, 1, 1), 39m, 41m, suc.GetEntityID(), null);
+            F.SaveMonedaCotizacion(mon.GetEntityID(), new DateTime(2030, 1, 2), 40m, 42m, null, grupo.GetEntityID());
+            F.SaveMonedaCotizacion(mon.GetEntityID(), new DateTime(2030, 1, 2), 40.5m, 42.5m, suc.GetEntityID(), null);
+            var cot = F.GetLastCotizaciones(mon.GetEntityID(), 100);
+            Assert.Equal(new[] { 40.5m, 39m }, cot.Select(x => x.Compra));
+            Assert.Single(F.GetLastCotizaciones(mon.GetEntityID(), 1));
+            Assert.Throws<BusinessException>(() => F.SaveMonedaCotizacion(mon.GetEntityID(), DateTime.Today, 0m, 1m, suc.GetEntityID(), null));
+            Assert.Throws<BusinessException>(() => F.SaveMonedaCotizacion(mon.GetEntityID(), DateTime.Today, 1m, 1m, null, null));
+            F.DeleteMonedaCotizacion(cot[0]);
+            Assert.Equal(new[] { 39m }, F.GetLastCotizaciones(mon.GetEntityID(), 100).Select(x => x.Compra));
+        }
     }
 }
