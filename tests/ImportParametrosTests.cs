@@ -52,6 +52,16 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void ParseDataFile_GoodRowsAndOneBadRow_BadRowReported()
+        {
+            var path = Archivo("01/03/2026;01;z;10;A", "02/03/2026;01;z;20;A", "03/03/2026;01;z;1O;A", "04/03/2026;01;z;40;A");
+            var ex = Assert.Throws<BusinessException>(() => F.ParseDataFile(path, Plan()));
+            Assert.Equal("Línea 3: Importe: \"1O\" no es un número", ex.Message);
+            File.WriteAllLines(path, File.ReadAllLines(path).Where((l, i) => i != 2));
+            Assert.Equal(new[] { 10m, 20m, 40m }, F.ParseDataFile(path, Plan()).Cast<ImportPlanDiarioSelectionData>().Select(x => x.Importe));
+        }
+
+        [Fact]
         public void ParseDataFile_BadRowsReportedByLine()
         {
             var path = Archivo("01/03/2026;01;z;10;A", "02/03/2026;01;z;diez;A", "03/03/2026;01", "04/03/2026;;z;5;A", "05/03/2026;01;z;7;A");
