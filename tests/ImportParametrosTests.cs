@@ -105,6 +105,15 @@ namespace BeldeVik.Tests
             Assert.Null(F.GetValorParametro(emp, p.Codigo, false, (IPoint.Common.BL.Utils.QueryHelper)null));
             Assert.Null(F.GetValorParametro(otraSuc, "NO_EXISTE", true, lista));
 
+            // A lookup through a screen's helper leaves the values the screen holds unsaved as they are.
+            using (var qh = new IPoint.Common.BL.Utils.QueryHelper())
+            {
+                var enPantalla = F.GetAllObject<ParametroInst>(qh, true).Single(x => x.ID == enSuc.ID);
+                enPantalla.ValorGenerico = 77;
+                Assert.Equal(9, F.GetValorParametro(suc, p.Codigo, false, qh).GetInt());
+                Assert.Equal(77, enPantalla.GetInt());
+            }
+
             // "Heredar" on the branch: its own value is deleted and the group's shows again.
             F.SaveParametroInstList(new List<ParametroInst>(), new List<ParametroInst> { enSuc });
             Assert.Equal(5, F.GetValorParametro(suc, p.Codigo).GetInt());

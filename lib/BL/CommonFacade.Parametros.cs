@@ -26,8 +26,10 @@ namespace IPoint.Common.BL
         public ParametroInst GetValorParametro(ISTEntity entidad, string codigo, bool heredar = true)
             => GetValorParametro(entidad, codigo, heredar, (QueryHelper)null);
 
+        // Read on its own connection: re-reading through the screen's helper would overwrite the
+        // values the screen holds unsaved.
         public ParametroInst GetValorParametro(ISTEntity entidad, string codigo, bool heredar, QueryHelper qh)
-            => GetValorParametro(entidad, codigo, heredar, GetParametros(qh, codigo));
+            => GetValorParametro(entidad, codigo, heredar, GetParametros(null, codigo));
 
         /// <summary>
         /// The value of the parameter on the entity's level; with heredar, the nearest value set on
