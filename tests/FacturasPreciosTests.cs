@@ -31,7 +31,8 @@ namespace BeldeVik.Tests
             var prod = new Producto { Codigo = U(), Nombre = "Prod " + U() };
             var pe = new ProductoEmpresa { Producto = prod };
             pe.SetFK("IDEmpresa", 1);
-            var sku = new SKUEmpresa { ProductoEmpresa = pe, CodigoInterno = new CodigoBarrasSKU { CodigoBarras = U() } };
+            var sku = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
+            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = U(), EsInterno = true });
             var dep = new Deposito { Codigo = U(), Nombre = "Dep" };
             dep.SetFK("IDSucursal", 1);
             var m = new MovimientoStock { Fecha = DateTime.Now, Cantidad = 3, EsHold = true, SKUEmpresa = sku, Deposito = dep, TipoMovimientoStock = Tipo(Signo.Negativo, false, false) };
@@ -99,7 +100,10 @@ namespace BeldeVik.Tests
 
         SKUEmpresa Sku()
         {
-            var s = new SKUEmpresa();
+            var prod = new Producto { Codigo = U(), Nombre = "Prod " + U() };
+            var pe = new ProductoEmpresa { Producto = prod };
+            pe.SetFK("IDEmpresa", 1);
+            var s = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
             F.SaveObject(s);
             return s;
         }
