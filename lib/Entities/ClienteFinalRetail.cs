@@ -1,0 +1,10 @@
+namespace IPoint.Entities
+{
+    /// <summary>A retail end customer.</summary>
+    public partial class ClienteFinalRetail : NombreEntity
+    {
+        public string Apellido { get; set; }
+        public string DocumentoIdentidad { get; set; }
+        public string NumeroRegistroImpositivo { get; set; }
+    }
+}
