@@ -39,11 +39,6 @@ namespace IPoint.Server.BL
     {
         #region Permisos de seguridad
 
-        /// <summary>The commercial group with its companies and their branches (the permission levels).</summary>
-        public static GrupoComercial GetCompleteGrupoComercial(bool startTracking, QueryHelper qh = null)
-            => Run(qh, q => Store.GetAll<GrupoComercial>(q, false, startTracking, new System.Linq.Expressions.Expression<Func<GrupoComercial, object>>[]
-                { x => x.Empresas[0].Sucursales }).FirstOrDefault());
-
         /// <summary>The permission level of a node of the structure.</summary>
         public static Entidad EstructuraToEntidad(ISTEntity e)
         {

@@ -28,7 +28,6 @@ namespace IPoint.Commons.UI.BaseWindows
         protected const int LAST_N_NOTIFICATIONS = 20;
         public const string ReporteCustom_BarButtonName = "ReporteCustom_";
 
-        public static string CompanySupportMail { get; set; }
         public static MailConfig MailConfiguration { get; set; }
 
         readonly BackgroundWorker _notificationsWorker = new BackgroundWorker();

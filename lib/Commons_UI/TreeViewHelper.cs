@@ -4,19 +4,22 @@ namespace IPoint.Commons.UI
 {
     public static partial class TreeViewHelper
     {
-        /// <summary>Selects the tree's item that shows this data (searching the expanded containers); false when not found.</summary>
-        public static bool SelectItem(TreeView tree, object item) => item != null && Select(tree, item);
-
-        static bool Select(ItemsControl parent, object item)
+        /// <summary>Selects (and brings into view) the item's container, searching the expanded levels.</summary>
+        public static bool SelectItem(ItemsControl parent, object item)
         {
-            if (parent.ItemContainerGenerator.ContainerFromItem(item) is TreeViewItem found)
+            if (parent == null || item == null) return false;
+            if (parent.ItemContainerGenerator.ContainerFromItem(item) is TreeViewItem tvi)
             {
-                found.IsSelected = true;
-                found.BringIntoView();
+                tvi.IsSelected = true;
+                tvi.BringIntoView();
                 return true;
             }
-            foreach (object child in parent.Items)
-                if (parent.ItemContainerGenerator.ContainerFromItem(child) is TreeViewItem c && Select(c, item)) return true;
+            foreach (var child in parent.Items)
+                if (parent.ItemContainerGenerator.ContainerFromItem(child) is TreeViewItem c && SelectItem(c, item))
+                {
+                    c.IsExpanded = true;
+                    return true;
+                }
             return false;
         }
     }

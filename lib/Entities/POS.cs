@@ -1,0 +1,15 @@
+namespace IPoint.Entities
+{
+    /// <summary>A point of sale of a branch.</summary>
+    public partial class POS : CodigoNombreEntity
+    {
+        public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
+        /// <summary>The background image the point of sale shows.</summary>
+        public Imagen ImagenFondo { get => Ref<Imagen>(); set => Ref(value); }
+    }
+
+    public partial class Sucursal
+    {
+        public TrackableCollection<POS> POSs { get; } = new TrackableCollection<POS>();
+    }
+}
