@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-using IPoint.Commons.UI.Filters;
 using IPoint.Server.BL;
 using IPoint.Entities;
 using IPoint.Commons.Interfaces;

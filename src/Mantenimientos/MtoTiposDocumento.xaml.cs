@@ -10,8 +10,6 @@ using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Configuracion;
 using IPoint.Commons.UI.Controls;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.Reportes;
-using IPoint.Commons.UI.Utils;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;

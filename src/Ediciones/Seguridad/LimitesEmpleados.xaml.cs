@@ -11,7 +11,6 @@ using System.Linq;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.Utils;
-using IPoint.Commons.UI.TreeNodes;
 using IPoint.Entities;
 using IPoint.Server.BL;
 using IPoint.Commons.UI.Interfaces;

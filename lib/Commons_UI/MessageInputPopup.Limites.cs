@@ -1,0 +1,16 @@
+using DevExpress.Xpf.Editors;
+
+namespace IPoint.Commons.UI.Controls
+{
+    public partial class MessageInputPopup
+    {
+        /// <summary>A text field that may be read-only, with a text shown while it is empty.</summary>
+        public void AddTextField(string label, string toolTip, bool isMandatory, MaskType? maskType, string mask, object value, bool readOnly, string nullText)
+        {
+            AddTextField(label, toolTip, isMandatory, maskType, mask, value);
+            var edit = (TextEdit)_fields.Children[_fields.Children.Count - 1];
+            edit.IsReadOnly = readOnly;
+            if (nullText != null) edit.NullText = nullText;
+        }
+    }
+}
