@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+
+namespace IPoint.Entities
+{
+    public static partial class EntityListExtensions
+    {
+        /// <summary>Starts change tracking on the referenced entities and collections the expressions name.</summary>
+        public static void StartTrackings<T>(this T entity, params Expression<Func<T, object>>[] properties) where T : EntityBase
+        {
+            if (entity == null) return;
+            foreach (var p in properties)
+            {
+                var v = p.Compile()(entity);
+                if (v is EntityBase e) e.StartTracking();
+                else if (v is IEnumerable<EntityBase> list) list.StartCollectionTrackings();
+            }
+        }
+    }
+}
