@@ -42,12 +42,13 @@ namespace IPoint.Server.BL
         }
 
         /// <summary>The employee's limits per management unit, with their units.</summary>
-        public List<EmpleadoLimitesUG> GetLimitesUGEmpleado(long idEmpleado)
-            => Filter<EmpleadoLimitesUG>(null, true, "\"IDEmpleado\" = @p0", idEmpleado).ToList();
+        public List<EmpleadoLimitesUG> GetLimitesUGEmpleado(EntityID<Empleado> empleado)
+            => Filter<EmpleadoLimitesUG>(null, true, "\"IDEmpleado\" = @p0", empleado.ID).ToList();
 
         /// <summary>Replaces the employee's limits per management unit by these lines.</summary>
-        public void SaveLimitesUGEmpleado(long idEmpleado, List<EmpleadoLimitesUG> lineas)
+        public void SaveLimitesUGEmpleado(EntityID<Empleado> empleado, List<EmpleadoLimitesUG> lineas)
         {
+            long idEmpleado = empleado.ID;
             Run(null, q => Store.InTransaction(q, () =>
             {
                 Store.Execute(q, "DELETE FROM \"EmpleadoLimitesUG\" WHERE \"IDEmpleado\" = @p0", idEmpleado);
@@ -58,6 +59,34 @@ namespace IPoint.Server.BL
                     if (l.IDUnidadGestion == null) l.IDUnidadGestion = l.UnidadGestion?.ID;
                     SaveObject(l, q);
                 }
+            }));
+        }
+
+        /// <summary>
+        /// Saves the employee with its user, addresses, areas and wholesale seller data, in one transaction;
+        /// a new employee is placed in the given branch. Name and user name required, user name and number unique.
+        /// </summary>
+        public void SaveEmpleado(Empleado e, EntityID<Sucursal> sucursal)
+        {
+            if (string.IsNullOrWhiteSpace(e.Nombre))
+                throw new BusinessException("Ingrese el nombre del empleado.", ExceptionType.BusinessRulesViolatedException);
+            if (string.IsNullOrWhiteSpace(e.User?.NombreUsuario))
+                throw new BusinessException("Ingrese el usuario del empleado.", ExceptionType.BusinessRulesViolatedException);
+            if (Filter<Usuario>(null, false, "upper(\"NombreUsuario\") = upper(@p0) AND \"IDUsuario\" <> @p1", e.User.NombreUsuario.Trim(), e.User.ID).Any())
+                throw new BusinessException("Ya existe el usuario " + e.User.NombreUsuario + ".", ExceptionType.BusinessRulesViolatedException);
+            if (Filter<Empleado>(null, false, "\"NumeroEmpleado\" = @p0 AND \"IDEmpleado\" <> @p1", e.NumeroEmpleado, e.ID).Any())
+                throw new BusinessException("Ya existe un empleado con el número " + e.NumeroEmpleado + ".", ExceptionType.BusinessRulesViolatedException);
+            Run(null, q => Store.InTransaction(q, () =>
+            {
+                if (sucursal != null) e.Sucursal = GetObjectByID<Sucursal>(sucursal.ID, q);
+                var vendedorBorrado = e.Vendedor?.ChangeTracker.State == ObjectState.Deleted ? e.Vendedor : null;
+                if (vendedorBorrado != null) e.Vendedor = null;
+                else if (e.Vendedor != null) SaveObject(e.Vendedor, q);
+                SaveObject(e.User, q);
+                SaveObject(e, q);
+                e.User.Empleado = e;
+                SaveObject(e.User, q);
+                if (vendedorBorrado != null) DeleteObject(vendedorBorrado, q);
             }));
         }
 

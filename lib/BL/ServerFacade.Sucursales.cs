@@ -76,7 +76,7 @@ namespace IPoint.Server.BL
         {
             Run(null, q => Store.InTransaction(q, () =>
             {
-                if (idsEliminados.Count > 0)
+                if (idsEliminados?.Count > 0)
                     Store.Execute(q, "DELETE FROM \"PermisoSeguridad\" WHERE \"IDPermisoSeguridad\" = ANY(@p0)", idsEliminados.ToArray());
                 foreach (var p in nuevos)
                 {

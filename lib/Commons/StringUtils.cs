@@ -25,7 +25,7 @@ namespace IPoint.Commons.Utils
                 .Where(c => CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark).ToArray());
 
         /// <summary>MD5 of the UTF-8 text, as lowercase hex or, with hexadecimal false, as Base64.</summary>
-        public static string EncryptMD5(string text, bool hexadecimal = true)
+        public static string EncryptMD5(this string text, bool hexadecimal = true)
         {
             using (var md5 = MD5.Create())
             {

@@ -14,3 +14,21 @@ namespace IPoint.Commons.UI.Controls
         }
     }
 }
+
+namespace IPoint.Commons.UI.Controls
+{
+    public partial class MessageInputPopup
+    {
+        /// <summary>Changes the caption of the cancel button.</summary>
+        public void SetCancelButtonText(string text)
+        {
+            var pending = new System.Collections.Generic.Stack<object>(new object[] { Content });
+            while (pending.Count > 0)
+            {
+                var o = pending.Pop();
+                if (o is System.Windows.Controls.Button b && b.IsCancel) { b.Content = text; return; }
+                if (o is System.Windows.Controls.Panel p) foreach (var c in p.Children) pending.Push(c);
+            }
+        }
+    }
+}

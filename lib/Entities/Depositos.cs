@@ -5,12 +5,6 @@ namespace IPoint.Entities
     public enum Lado { Izquierda = 0, Derecha = 1, Izquierdo = Izquierda, Derecho = Derecha }
     public enum TipoVariableNegocio { TEXTO, NUMERO, FECHA }
 
-    public abstract partial class EntityBase
-    {
-        /// <summary>Starts the tracking of an entity that may be null.</summary>
-        public void StartNulleableTracking() => StartTracking();
-    }
-
     public partial class Deposito
     {
         bool _habilitado, _conInterfaz;

@@ -34,7 +34,7 @@ namespace IPoint.Entities
     /// <summary>A line of the employees' limits file.</summary>
     public partial class LimitesEmpleadoDTO : EntitySelectionData
     {
-        public int NroEmpleado { get; set; }
+        public long NroEmpleado { get; set; }
         public decimal LimiteMesMonto { get; set; }
         public decimal LimiteMesUnidades { get; set; }
     }
@@ -56,7 +56,7 @@ namespace IPoint.Entities.Utils.DataImportFormatTypes
 
         public override EntitySelectionData CreateRow(IDictionary<string, string> v) => new LimitesEmpleadoDTO
         {
-            NroEmpleado = (int)Decimal(v, "NroEmpleado").Value,
+            NroEmpleado = (long)Decimal(v, "NroEmpleado").Value,
             LimiteMesMonto = Decimal(v, "LimiteMesMonto").Value,
             LimiteMesUnidades = Decimal(v, "LimiteMesUnidades").Value,
         };

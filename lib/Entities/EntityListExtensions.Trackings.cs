@@ -6,6 +6,9 @@ namespace IPoint.Entities
 {
     public static partial class EntityListExtensions
     {
+        /// <summary>Starts the tracking of an entity that may be null.</summary>
+        public static void StartNulleableTracking(this EntityBase entity) => entity?.StartTracking();
+
         /// <summary>Starts change tracking on the referenced entities and collections the expressions name.</summary>
         public static void StartTrackings<T>(this T entity, params Expression<Func<T, object>>[] properties) where T : EntityBase
         {

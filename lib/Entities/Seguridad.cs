@@ -14,7 +14,7 @@ namespace IPoint.Entities
 
     public partial class Empleado : ClienteRetail
     {
-        public int NumeroEmpleado { get; set; }
+        public long NumeroEmpleado { get; set; }
         public bool Borrado { get; set; }
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
         public Usuario User { get => Ref<Usuario>(); set => Ref(value); }

@@ -440,6 +440,7 @@ namespace DevExpress.Xpf.Editors
             Host(box, box);
         }
         public string Text { get => box.Password; set => EditValue = value; }
+        public string Password { get => box.Password; set => EditValue = value; }
         protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             if (!Syncing) box.Password = newValue as string ?? "";

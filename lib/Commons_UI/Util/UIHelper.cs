@@ -20,6 +20,7 @@ namespace IPoint.Commons.UI
             bool ok = true;
             foreach (DependencyObject d in Descendants(root))
             {
+                if (!GetValidationRulesActive(d)) continue;
                 if (d is BaseEdit edit && edit.IsVisible && !edit.DoValidate()) ok = false;
                 else if (Validation.GetHasError(d)) ok = false;
             }
