@@ -285,8 +285,15 @@ namespace IPoint.BL
             foreach (var p in members)
             {
                 var loaded = LoadMember(qh, m, owners, p);
-                if (include.TryGetValue(p.Name, out var sub) && sub.Count > 0)
+                if (!include.TryGetValue(p.Name, out var sub)) continue;
+                if (sub.Count > 0)
                     LoadGraph(qh, IsEntity(p.PropertyType) ? p.PropertyType : p.PropertyType.GetGenericArguments()[0], loaded, false, sub);
+                else if (IsEntity(p.PropertyType))
+                {
+                    // An included reference comes with its own references, as a root does.
+                    var rm = Map(qh, p.PropertyType);
+                    foreach (var r in rm.Refs) LoadMember(qh, rm, loaded, r);
+                }
             }
         }
 
