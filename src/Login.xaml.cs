@@ -10,17 +10,14 @@ using IPoint.Commons.UI.Controls;
 using IPoint.Commons.Utils;
 using IPoint.Common.BL;
 using IPoint.Entities;
-using BeldeVik.ViewModel.POS;
 using IPoint.Commons.Properties;
 using System.Timers;
 using IPoint.Server.BL;
-using IPoint.Entities.Views;
 using IPoint.Commons.Exceptions;
 using System.Diagnostics;
 using BeldeVik.Misc;
 using System.Threading;
 using System.Windows.Threading;
-using IPoint.Entities.Rules;
 using System.Windows.Media.Animation;
 using PropertiesUI = IPoint.Commons.UI.Properties;
 

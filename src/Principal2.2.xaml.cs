@@ -27,12 +27,10 @@ using DevExpress.Xpf.PivotGrid;
 using DevExpress.Xpf.Core;
 
 using IPoint.Entities;
-using IPoint.Entities.Enums;
 using IPoint.Commons;
 using IPoint.Commons.Utils;
 using IPoint.Common.BL;
 using IPoint.Server.BL;
-using IPoint.Commons.DynamicReports;
 using IPoint.Commons.Interfaces;
 using IPoint.Commons.UI;
 using IPoint.Commons.Properties;
@@ -43,20 +41,11 @@ using IPoint.Commons.UI.Util;
 using BeldeVik.Properties;
 using BeldeVik.Controls;
 using BeldeVik.Misc;
-using BeldeVik.DynamicReports;
-using BeldeVik.Ventas;
-using BeldeVik.DynamicReports.BL;
 using BeldeVik.Util;
-using BeldeVik.UI.Promocion;
-using BeldeVik.UI.Catalogos;
-using BeldeVik.UI.Tasks;
-using BeldeVik.UI.Controles;
 
 using IPoint.Common.Utils;
+using Squirrel;
 
-using BeldeVik.UI.Pricing;
-using IPoint.Commons.UI.BaseWindows.Comun;
-using BeldeVik.Utils;
 
 
 namespace BeldeVik
@@ -536,7 +525,7 @@ namespace BeldeVik
             wnd.LoadLayout(gWindow.Layout);
 
             foreach (var gd in addGadgetsList)
-                wnd.AddGadgetControl(gd);
+                wnd.AddGadgetControl(gd, null);
 
             // Panels saved in the layout whose gadget could not be created are removed.
             wnd.RemoveEmptyPanels();            

@@ -71,12 +71,6 @@ namespace BeldeVik
             }
         }
 
-        /// <summary>The start-up check: in the background, telling the user only when an update was downloaded.</summary>
-        private void CheckForUpdates(WaitCursorHelper wait, bool? noMessageActualizado)
-        {
-            CheckForUpdates(wait, async: noMessageActualizado == true);
-        }
-
         protected override CasoUso CreateCasoUso(BarButtonItem item, WaitCursorHelper wait)
         {
             BeldeVikApp app = new BeldeVikApp(new CasoUsoID(item));

@@ -17,13 +17,10 @@ using System.ComponentModel;
 using System.Data.SqlClient;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Entities;
-using IPoint.Entities.Workflow;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.PivotGrid;
-using NuGet;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
-using CardsUI;
 using IPoint.Commons.Utils;
 using IPoint.Commons.UI.Util;
 using System.Data;
@@ -34,16 +31,12 @@ using IPoint.Server.BL;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.Interfaces;
 using IPoint.Commons.Properties;
-using IPoint.Commons.Data;
 using BeldeVik;
 using BeldeVik.Properties;
-using IPoint.Entities.DomainModel;
-using IPoint.Entities.Service;
 using System.Linq.Expressions;
 using BeldeVik.Controls;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Docking;
-using IPoint.Reports.Commons;
 using DevExpress.Xpf.Map;
 
 
@@ -325,7 +318,7 @@ namespace BeldeVik
 			// from opening.
 			try
 			{
-				CheckForUpdates(wait, noMessageActualizado: true);
+				CheckForUpdates(wait, async: true);
 			}
 			catch { }
 		}

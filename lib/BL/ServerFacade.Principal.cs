@@ -19,6 +19,9 @@ namespace IPoint.Common.BL
         /// <summary>Changes the signed-in user's password (stored as Login encodes it).</summary>
         public virtual void CambiarClaveUsr(string claveNueva, string confirmacion)
             => throw new BusinessException("No hay un usuario en la sesión.", ExceptionType.ERROR);
+
+        public void DeleteUserGadget(long idGadgetUsuario)
+            => Run(null, q => Store.Execute(q, "DELETE FROM \"GadgetUsuario\" WHERE \"IDGadgetUsuario\" = @p0", idGadgetUsuario));
     }
 }
 
@@ -91,8 +94,6 @@ namespace IPoint.Server.BL
 
         public void SaveUserGadget(GadgetUsuario gadget) => SaveObject(gadget);
 
-        public void DeleteUserGadget(long idGadgetUsuario)
-            => Run(null, q => Store.Execute(q, "DELETE FROM \"GadgetUsuario\" WHERE \"IDGadgetUsuario\" = @p0", idGadgetUsuario));
         #endregion
 
         #region Notifications

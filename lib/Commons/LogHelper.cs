@@ -28,7 +28,13 @@ namespace IPoint.Commons.Utils
 
         public static void LogError(Exception ex) => Log("ERROR " + ex);
         public static void LogMessage(string message) => Log(message);
-        public static void LogUnhandledException(Exception ex, object source = null) => Log("UNHANDLED " + (source != null ? source.GetType().Name + " " : "") + ex);
+        /// <summary>Logs the exception; returns its message and the logged text (to send to support).</summary>
+        public static Tuple<string, string> LogUnhandledException(Exception ex, object source = null)
+        {
+            string text = (source != null ? source.GetType().Name + " " : "") + ex;
+            Log("UNHANDLED " + text);
+            return Tuple.Create(ex.Message, text);
+        }
         public static void LogLogin(long idUsuario, string nombreUsuario) => Log($"LOGIN {idUsuario} {nombreUsuario}");
         public static void LogLogout(long idUsuario, string nombreUsuario) => Log($"LOGOUT {idUsuario} {nombreUsuario}");
     }

@@ -3,6 +3,6 @@ namespace IPoint.Commons.Utils
     public static partial class StringUtils
     {
         /// <summary>The text without surrounding blanks; "" for null.</summary>
-        public static string TrimOrEmpty(string s) => (s ?? "").Trim();
+        public static string TrimOrEmpty(this string s) => (s ?? "").Trim();
     }
 }

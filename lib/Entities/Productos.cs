@@ -15,7 +15,7 @@ namespace IPoint.Entities
     }
 
     public partial class Calidad : CodigoNombreEntity { }
-    public partial class Temporada : CodigoNombreEntity { }
+    public partial class Temporada : CodigoNombreEntity { public bool Activo { get; set; } = true; }
     public partial class TipoProducto : CodigoNombreEntity { }
     public partial class Unidad : CodigoNombreEntity { }
     public partial class LugarExhibicion : CodigoNombreEntity { }

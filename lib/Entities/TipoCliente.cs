@@ -1,5 +1,5 @@
 namespace IPoint.Entities
 {
     /// <summary>The kinds of customer a customer filter offers.</summary>
-    public enum TipoCliente { Todos, Registrados }
+    public enum TipoCliente { Todos, Registrados, Empleado, Mayorista, Retail }
 }

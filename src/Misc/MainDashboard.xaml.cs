@@ -1,12 +1,10 @@
 using DevExpress.DashboardCommon;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.Utils;
 using IPoint.Commons.Utils;
 using IPoint.Server.BL;
 using System;
 using System.Linq;
-using Reports.Bases;
 using IPoint.Entities.Utils;
 using System.Windows.Controls;
 using IPoint.Entities;

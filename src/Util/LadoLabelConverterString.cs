@@ -3,6 +3,7 @@ using System.Text;
 using System.Windows.Data;
 using IPoint.Commons.Utils;
 using System.Windows.Markup;
+using IPoint.Entities;
 
 namespace BeldeVik.Util
 {

@@ -66,7 +66,9 @@ namespace IPoint.Commons.UI.BaseWindows
         /// <summary>The window that holds the screen: its popup, else the window it is shown in.</summary>
         public Window ContainerWindow => _popupWindow ?? Window.GetWindow(this) ?? Application.Current?.MainWindow;
 
-        public bool IsPopup => _popupWindow != null;
+        bool _isPopup;
+        /// <summary>Shown in its own window, or marked to be shown so before it is.</summary>
+        public bool IsPopup { get => _popupWindow != null || _isPopup; protected set => _isPopup = value; }
         public bool IsPopupMaximized { get; set; }
         /// <summary>Result of the screen when shown as a popup (true = accepted).</summary>
         public bool CasoResult { get; set; }

@@ -4,7 +4,7 @@ using System.Windows.Media.Imaging;
 
 namespace IPoint.Commons.Utils
 {
-    public static class ImageHelper
+    public static partial class ImageHelper
     {
         /// <summary>The picture stored in the bytes (png, jpg, bmp, gif...); null when there are none.</summary>
         public static BitmapSource ToBitmapSource(byte[] data)

@@ -1,0 +1,8 @@
+namespace IPoint.Gadgets
+{
+    /// <summary>A page that holds gadgets.</summary>
+    public interface IGadgetWindow
+    {
+        int NumeroGadgetWindow { get; }
+    }
+}
