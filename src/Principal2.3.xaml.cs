@@ -15,6 +15,7 @@ using IPoint.Commons.UI.BaseWindows;
 using IPoint.Entities;
 using IPoint.Commons.UI.Misc;
 using IPoint.Commons.UI.Clientes;
+using IPoint.Reports.ReportesLegales;
 using IPoint.Promociones.Commons;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI;
