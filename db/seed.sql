@@ -23,3 +23,8 @@ insert into "ParametroValor" ("IDParametro", "Codigo", "Valor")
   where "Codigo" = 'SELECCION_TIPO_CLIENTE_POR_DEFECTO';
 insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
   select "IDParametro", 1, 1, 'CLIENTE_RETAIL' from "Parametro" where "Codigo" = 'SELECCION_TIPO_CLIENTE_POR_DEFECTO';
+-- values of the commercial group for the parameters the main window reads without a null check
+insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
+  select "IDParametro", 1, 1, case when "TipoParametro" = 0 then 'false' else '' end from "Parametro"
+  where "Codigo" in ('DIR_DLLS_EXTENSION', 'URL_DLLS_EXTENSION', 'COMPANY_SUPPORT_MAIL', 'SHOW_PRODUCT_IMAGES_DEFAULT', 'BUSQUEDA_PROD_INCL_CATEGORIAS',
+    'BUSQUEDA_PROD_INCL_PRECIOS', 'BUSQUEDA_PROD_INCL_STOCK', 'PROMOCIONES_ENABLED');

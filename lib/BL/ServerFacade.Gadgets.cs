@@ -21,7 +21,13 @@ namespace IPoint.Server.BL
 
         static IEnumerable<Type> GadgetTypes()
             => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(LoadableTypes)
-                .Where(t => t.IsClass && !t.IsAbstract && typeof(IGadget).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null);
+                .Where(IsGadget);
+
+        static bool IsGadget(Type t)
+        {
+            try { return t.IsClass && !t.IsAbstract && typeof(IGadget).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null; }
+            catch (Exception) { return false; } // a type whose base can't be loaded here
+        }
 
         static IEnumerable<Type> LoadableTypes(Assembly a)
         {

@@ -1,0 +1,173 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IPoint.Common.BL;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.Interfaces;
+using IPoint.Commons.Properties;
+using IPoint.Commons.Utils;
+using IPoint.Entities;
+using IPoint.Server.BL;
+using Xunit;
+
+namespace BeldeVik.Tests
+{
+    /// <summary>A gadget class of the program, found by its implementation name.</summary>
+    public class RelojTestGadget : IGadget
+    {
+        public string GadgetID => GetType().FullName;
+        public string GadgetName => "Reloj";
+        public byte[] PreviewImage => null;
+        public Hashtable DefaultSettings => new Hashtable();
+        public List<string> RequiredPermissions => null;
+        public bool AllowRefresh => false;
+        public bool HasGadgetSettings => false;
+        public bool CanResize => true;
+        public void CreateFacade() { }
+        public string GetSettingsAsString() => "";
+    }
+
+    /// <summary>The start (issue 7): what the main window loads and the actions of its menu, through the facade.</summary>
+    [Collection("db")]
+    public class ArranqueTests
+    {
+        readonly ServerFacade F;
+        public ArranqueTests(DbFixture db) { F = db.Facade; }
+
+        long Id(string sql) => Convert.ToInt64(F.ExecuteSelectSQL(sql).Rows[0][0]);
+        void Sql(string sql) => F.ExecuteSelectSQL(sql + " RETURNING 1");
+
+        [Fact]
+        public void LoadInitParams_SeededParametersAllHaveValues()
+        {
+            string[] codes = { ParametrosCodes.CHECK_UPDATE_INTERVAL, ParametrosCodes.WS_USUARIO, ParametrosCodes.DIR_DLLS_EXTENSION, ParametrosCodes.URL_DLLS_EXTENSION,
+                ParametrosCodes.COMPANY_SUPPORT_MAIL, ParametrosCodes.SHOW_PRODUCT_IMAGES_DEFAULT, ParametrosCodes.BUSQUEDA_PROD_INCL_CATEGORIAS, ParametrosCodes.BUSQUEDA_PROD_INCL_PRECIOS,
+                ParametrosCodes.BUSQUEDA_PROD_INCL_STOCK, ParametrosCodes.ENABLE_BETA_FUNCTIONS, ParametrosCodes.PROMOCIONES_ENABLED, ParametrosCodes.SELECCION_TIPO_CLIENTE_POR_DEFECTO };
+            List<Parametro> parameters = F.GetParametros(null, codes);
+            Assert.Equal(codes.OrderBy(x => x), parameters.Select(x => x.Codigo).OrderBy(x => x));
+
+            GrupoComercial grupo = F.GetAllEmptyObject<GrupoComercial>().First();
+            Empresa empresa = CommonFacade.GetAllEmpresas().First();
+            // Read with a getter and no null check by LoadInitParams: the group's values, inherited by the company.
+            foreach (string c in new[] { ParametrosCodes.DIR_DLLS_EXTENSION, ParametrosCodes.URL_DLLS_EXTENSION })
+                Assert.Equal("", F.GetValorParametro(grupo, c, true, parameters).GetString());
+            foreach (string c in new[] { ParametrosCodes.SHOW_PRODUCT_IMAGES_DEFAULT, ParametrosCodes.BUSQUEDA_PROD_INCL_CATEGORIAS, ParametrosCodes.BUSQUEDA_PROD_INCL_PRECIOS,
+                ParametrosCodes.BUSQUEDA_PROD_INCL_STOCK, ParametrosCodes.PROMOCIONES_ENABLED })
+                Assert.False(F.GetValorParametro(empresa, c, true, parameters).GetBoolean());
+            Assert.Equal("", F.GetValorParametro(empresa, ParametrosCodes.COMPANY_SUPPORT_MAIL, true, parameters).GetString());
+            Assert.Equal(ParametrosValues.CLIENTE_RETAIL, F.GetValorParametro(empresa, ParametrosCodes.SELECCION_TIPO_CLIENTE_POR_DEFECTO, true, parameters).GetLOV().Codigo);
+        }
+
+        [Fact]
+        public void GetGadget_FoundByImplementationName_NullWhenUnknown()
+        {
+            Assert.IsType<RelojTestGadget>(F.GetGadget(typeof(RelojTestGadget).FullName));
+            Assert.IsType<RelojTestGadget>(F.GetGadget(nameof(RelojTestGadget)));
+            Assert.Null(F.GetGadget("BeldeVik.Gadgets.NoExiste"));
+            Assert.Single(F.GetAllAvailableGadgets().OfType<RelojTestGadget>());
+        }
+
+        [Fact]
+        public void StaticLists_OnlyEnabledUnitsAndQualities()
+        {
+            long cOn = Id("INSERT INTO \"Calidad\" (\"Nombre\") VALUES ('zzOn') RETURNING \"IDCalidad\"");
+            long cOff = Id("INSERT INTO \"Calidad\" (\"Nombre\", \"Habilitado\") VALUES ('zzOff', false) RETURNING \"IDCalidad\"");
+            long uOff = Id("INSERT INTO \"UnidadGestion\" (\"Nombre\", \"Habilitado\") VALUES ('zzOff', false) RETURNING \"IDUnidadGestion\"");
+            try
+            {
+                var calidades = F.GetAllCalidadesHabilitadas();
+                Assert.Contains(calidades, x => x.ID == cOn);
+                Assert.DoesNotContain(calidades, x => x.ID == cOff);
+                var unidades = F.GetAllUnidadGestionYHabilitadas();
+                Assert.Contains(unidades.Item1, x => x.ID == uOff);
+                Assert.DoesNotContain(unidades.Item2, x => x.ID == uOff);
+                Assert.Equal(unidades.Item1.Select(x => x.ID), F.GetAllEstructurasDeUnidadGestionConValores().Select(x => x.ID));
+            }
+            finally
+            {
+                Sql($"DELETE FROM \"Calidad\" WHERE \"IDCalidad\" IN ({cOn}, {cOff})");
+                Sql($"DELETE FROM \"UnidadGestion\" WHERE \"IDUnidadGestion\" = {uOff}");
+            }
+        }
+
+        [Fact]
+        public void Notificacion_MarcadaLeida_SaleDeLasNuevas()
+        {
+            long id = Id($"INSERT INTO \"Notificacion\" (\"Titulo\", \"IDUsuario\") VALUES ('zz', {F.CallerUser.ID}) RETURNING \"IDNotificacion\"");
+            try
+            {
+                int nuevas = F.CountNewNotifications();
+                F.MarcarNotificacionLeida(id);
+                Assert.Equal(nuevas - 1, F.CountNewNotifications());
+                Assert.True(F.GetLastNNotificaciones(50).Single(x => x.ID == id).Leida);
+            }
+            finally
+            {
+                Sql($"DELETE FROM \"Notificacion\" WHERE \"IDNotificacion\" = {id}");
+            }
+        }
+
+        [Fact]
+        public void Ventas_SubdiarioIVA_REGINFO_Y_ActualizacionDeCostos()
+        {
+            long imp = Id("INSERT INTO \"Impuesto\" (\"Nombre\", \"Tasa\") VALUES ('IVA zz', 21) RETURNING \"IDImpuesto\"");
+            long prod = Id("INSERT INTO \"Producto\" (\"Codigo\", \"Nombre\") VALUES ('zzP', 'zz') RETURNING \"IDProducto\"");
+            long pe = Id($"INSERT INTO \"ProductoEmpresa\" (\"IDProducto\", \"IDEmpresa\", \"IDImpuestoIVA\", \"Costo\") VALUES ({prod}, 1, {imp}, 50) RETURNING \"IDProductoEmpresa\"");
+            long fac = Id("INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\") VALUES ('A', 7, '2031-01-15 10:00', 1) RETURNING \"IDFactura\"");
+            long sim = Id("INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\", \"EsSimulacion\") VALUES ('S', 1, '2031-01-16', 1, true) RETURNING \"IDFactura\"");
+            long lin = Id($"INSERT INTO \"FacturaLinea\" (\"IDFactura\", \"IDProducto\", \"Cantidad\", \"PrecioUnitario\") VALUES ({fac}, {prod}, 2, 121) RETURNING \"IDFacturaLinea\"");
+            Sql($"INSERT INTO \"FacturaLinea\" (\"IDFactura\", \"IDProducto\", \"Cantidad\", \"PrecioUnitario\") VALUES ({sim}, {prod}, 1, 100)");
+            string dir = Path.Combine(Path.GetTempPath(), "reginfo_" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                DateTime desde = new DateTime(2031, 1, 1), hasta = new DateTime(2031, 1, 31);
+                var linea = F.GetSubdiarioIVALineas(desde, DateTimeUtil.GetDateCeiling(hasta), null).Single();
+                Assert.Equal(242m, linea.Total);
+                Assert.Equal(42m, linea.IVA);
+                Assert.Equal(200m, linea.Neto);
+                Assert.Equal("A-7", linea.Comprobante);
+                Assert.Empty(F.GetSubdiarioIVALineas(desde, hasta, -1));
+                var sucursal = new SucursalSelectionData { ID = 1, Nombre = "Casa Central" };
+                Assert.Single(F.GenerarSubDiarioIVAReport(desde, hasta, sucursal, 5).Lineas);
+                Assert.Throws<BusinessException>(() => F.GenerarSubDiarioIVAReport(desde, hasta, null, 0));
+
+                Assert.Throws<BusinessException>(() => F.GenerateVentasMinoristasReport(desde, hasta, dir));
+                Directory.CreateDirectory(dir);
+                F.GenerateVentasMinoristasReport(desde, DateTimeUtil.GetDateCeiling(hasta), dir);
+                string cbte = File.ReadAllLines(Path.Combine(dir, "REGINFO_CV_VENTAS_CBTE.txt")).Single();
+                Assert.StartsWith("20310115A    " + "7".PadLeft(20, '0'), cbte);
+                Assert.Contains("000000000024200", cbte);
+                Assert.EndsWith("000000000020000" + "2100" + "000000000004200", File.ReadAllLines(Path.Combine(dir, "REGINFO_CV_VENTAS_ALICUOTAS.txt")).Single());
+
+                string costo() => Convert.ToString(F.ExecuteSelectSQL($"SELECT \"Costo\" FROM \"FacturaLinea\" WHERE \"IDFacturaLinea\" = {lin}").Rows[0][0]);
+                Assert.True(F.ActualizarCostosFacturas(desde, true) >= 1);
+                Assert.Equal(50m, decimal.Parse(costo()));
+                Sql($"UPDATE \"ProductoEmpresa\" SET \"Costo\" = 60 WHERE \"IDProductoEmpresa\" = {pe}");
+                F.ActualizarCostosFacturas(desde, true);
+                Assert.Equal(50m, decimal.Parse(costo()));
+                F.ActualizarCostosFacturas(desde, false);
+                Assert.Equal(60m, decimal.Parse(costo()));
+            }
+            finally
+            {
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+                Sql($"DELETE FROM \"Factura\" WHERE \"IDFactura\" IN ({fac}, {sim})");
+                Sql($"DELETE FROM \"ProductoEmpresa\" WHERE \"IDProductoEmpresa\" = {pe}");
+                Sql($"DELETE FROM \"Producto\" WHERE \"IDProducto\" = {prod}");
+                Sql($"DELETE FROM \"Impuesto\" WHERE \"IDImpuesto\" = {imp}");
+            }
+        }
+
+        [Fact]
+        public void ConfiguracionApp_ConnectionStringItemsAndTry()
+        {
+            Assert.Equal("db", StringUtils.GetItemFromConnectionString("Data Source=srv;Initial Catalog=db", "initial catalog"));
+            Assert.Null(StringUtils.GetItemFromConnectionString("Data Source=srv", "Password"));
+            Assert.True(CommonFacade.TryConnectionString(Environment.GetEnvironmentVariable("BELDEVIK_CONNECTION"), out string ok));
+            Assert.False(CommonFacade.TryConnectionString("Host=127.0.0.1;Port=1;Database=x;Username=y;Timeout=2", out string error));
+            Assert.NotEmpty(error);
+        }
+    }
+}
