@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using IPoint.Entities;
+using IPoint.Server.BL;
+using Xunit;
+
+namespace BeldeVik.Tests
+{
+    /// <summary>The price list editor's load: every priced or inherited SKU with its SKU row.</summary>
+    [Collection("db")]
+    public class ListaPreciosSKUsTests
+    {
+        readonly ServerFacade F;
+        public ListaPreciosSKUsTests(DbFixture db) { F = db.Facade; }
+
+        static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        SKUEmpresa Sku(Producto prod)
+        {
+            var pe = new ProductoEmpresa { Producto = prod };
+            pe.SetFK("IDEmpresa", 1);
+            var s = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
+            F.SaveObject(s);
+            return s;
+        }
+
+        ListaPrecio Lista(ListaPrecio listaBase, params (SKUEmpresa sku, decimal precio)[] precios)
+        {
+            var l = new ListaPrecio { Codigo = U(), Nombre = "Lista " + U(), IDEmpresa = 1 };
+            if (listaBase != null) l.ListaBase = new ListaPrecioBase { ListaPrecio = listaBase };
+            F.SaveObject(l);
+            foreach (var p in precios) F.SaveObject(new PrecioSKU { IDListaPrecio = l.ID, IDSKUEmpresa = p.sku.ID, Precio = p.precio });
+            return l;
+        }
+
+        [Fact]
+        public void MtoListaPrecios_AllSKUsLoadedWithTheirRows()
+        {
+            var prod = new Producto { Codigo = U(), Nombre = "Prod " + U() };
+            SKUEmpresa a = Sku(prod), b = Sku(new Producto { Codigo = U(), Nombre = "Otro" });
+            var padre = Lista(null, (a, 100m), (b, 50m));
+            var hija = Lista(padre, (a, 120m));
+            var data = F.GetListaPreciosWithAllSKUsLoaded(hija.ID, true, null, false);
+            Assert.Equal(2, data.Precios.Count);
+            Assert.Equal(prod.Codigo, data.Precios[a.ID].SKUEmpresa.ProductoCodigo);
+            Assert.Equal(a.ID, data.Precios[a.ID].SKUEmpresa.ID);
+            Assert.True(data.Precios[b.ID].EsHeredado);
+            Assert.Equal(b.ID, data.Precios[b.ID].SKUEmpresa.ID);
+            Assert.Equal(50m, F.GetPrecioRealSKUEmpresa(data.ListaPrecioBase, b.ID));
+            Assert.Empty(F.GetListaPreciosWithAllSKUsLoaded(Lista(null).ID, false, null, true).Precios);
+        }
+    }
+}
