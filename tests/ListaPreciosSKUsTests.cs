@@ -49,5 +49,44 @@ namespace BeldeVik.Tests
             Assert.Equal(50m, F.GetPrecioRealSKUEmpresa(data.ListaPrecioBase, b.ID));
             Assert.Empty(F.GetListaPreciosWithAllSKUsLoaded(Lista(null).ID, false, null, true).Precios);
         }
+            [Fact]
+        public void EdicionPrecios_LoadsPricesOfEachListWithTaxAndCategoryValues()
+        {
+            var cat = new CategoriaProducto { Codigo = U(), Nombre = "Color" };
+            F.SaveObject(cat);
+            var rojo = new ValorCategoria { Codigo = U(), Valor = "Rojo", Categoria = cat };
+            F.SaveObject(rojo);
+            var iva = new Impuesto { Codigo = U(), Nombre = "IVA", Tasa = 22 };
+            F.SaveObject(iva);
+            var prod = new Producto { Codigo = U(), Nombre = "Prod " + U() };
+            var pe = new ProductoEmpresa { Producto = prod, ImpuestoIVA = iva };
+            pe.SetFK("IDEmpresa", 1);
+            var sku = new SKU { Producto = prod, Codigo = U() };
+            sku.ValoresCategoria.Add(rojo);
+            var a = new SKUEmpresa { ProductoEmpresa = pe, SKU = sku };
+            F.SaveObject(a);
+            var b = Sku(new Producto { Codigo = U(), Nombre = "Otro" });
+            var padre = Lista(null, (a, 100m));
+            var hija = Lista(padre);
+            var skus = F.GetSKUsEmpresaByFilter(new ProductoFilterParam(new[] { prod.ID, b.SKU.Producto.ID }.ToList()), listAll: true);
+            var precios = F.GetPreciosSKU(skus, new[] { padre.GetEntityID(), hija.GetEntityID() }.ToList());
+            // b has no price in either list; a has its own in padre and inherits it in hija
+            Assert.Equal(2, precios.Count);
+            Assert.All(precios, x => Assert.Equal(a.ID, x.IDSKUEmpresa));
+            Assert.False(precios.Single(x => x.IDListaPrecio == padre.ID).EsHeredado);
+            var heredado = precios.Single(x => x.IDListaPrecio == hija.ID);
+            Assert.True(heredado.EsHeredado);
+            Assert.Equal(100m, heredado.Precio);
+            Assert.Equal(22d, heredado.SKU.ImpuestoTasa);
+            Assert.Equal(rojo.ID, heredado.SKU.GetValorCategoria(cat.ID).IDValor);
+            Assert.Null(skus.Single(x => x.ID == b.ID).GetValorCategoria(cat.ID).IDValor);
+            // saving the inherited price makes it the list's own
+            heredado.Precio = 90m;
+            F.SaveEdicionPrecios(new[] { heredado }.ToList());
+            var data = F.GetListaPreciosWithAllSKUsLoaded(hija.ID, true, null, false);
+            Assert.False(data.Precios[a.ID].EsHeredado);
+            Assert.Equal(90m, F.GetPrecioRealSKUEmpresa(data, a.ID));
+            Assert.Equal(100m, F.GetPrecioRealSKUEmpresa(data.ListaPrecioBase, a.ID));
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace IPoint.Entities
         public long? IDTalle { get; set; }
         public long? IDCalidad { get; set; }
         public long? IDTemporada { get; set; }
-        public long? IDUnidadGestion { get; set; }
+        public long IDUnidadGestion { get; set; }
         public DateTime? FechaInicioVenta { get; set; }
         /// <summary>The product's name.</summary>
         public string Producto { get; set; }
@@ -44,7 +44,7 @@ namespace IPoint.Entities
             Producto = p?.Nombre;
             Nombre = p?.Nombre;
             ProductoCodigo = p?.CodigoInterno;
-            IDUnidadGestion = p?.IDUnidadGestion;
+            IDUnidadGestion = p?.IDUnidadGestion ?? 0;
             Talle = e.SKU?.Talle;
             IDTalle = e.SKU?.IDTalle;
             IDCalidad = e.IDCalidad;

@@ -1,7 +1,6 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
 using IPoint.Commons.Exceptions;
-using IPoint.Commons.Extensions;
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;
