@@ -27,7 +27,7 @@ namespace IPoint.Entities
     {
         public decimal Precio { get; set; }
         public double Porcentaje { get; set; }
-        public long? IDListaPrecio { get => Fk(); set => Fk(value); }
+        public long IDListaPrecio { get => Fk() ?? 0; set => Fk(value); }
         public long? IDSKUEmpresa { get => Fk(); set => Fk(value); }
     }
 }

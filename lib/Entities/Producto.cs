@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace IPoint.Entities
@@ -6,7 +7,7 @@ namespace IPoint.Entities
     /// <summary>A product: its sizes and category values make its SKUs; each company that sells it has a ProductoEmpresa.</summary>
     public partial class Producto
     {
-        string _descripcion;
+        string _descripcion, _datosTecnicos;
         bool _requiereTalle, _temporadaANivelProducto;
         DateTime? _fechaCreacion, _fechaModificacion;
 
@@ -32,9 +33,21 @@ namespace IPoint.Entities
 
         public TrackableCollection<SKU> SKUs { get; } = new TrackableCollection<SKU>();
         public TrackableCollection<ProductoEmpresa> ProductosEmpresa { get; } = new TrackableCollection<ProductoEmpresa>();
+        /// <summary>Technical data as a XAML flow document.</summary>
+        public string DatosTecnicos { get => _datosTecnicos; set => Set(ref _datosTecnicos, value); }
+        public Producto ProductoSustituto { get => Ref<Producto>(); set => Ref(value); }
+        public TrackableCollection<ValorCategoria> ValoresCategoria { get; } = new TrackableCollection<ValorCategoria>();
+        public TrackableCollection<ProductoRelacionado> ProductosRelacionadosOrigen { get; } = new TrackableCollection<ProductoRelacionado>();
+        /// <summary>The products this one links to.</summary>
+        public List<Producto> ProductosRelacionadosDestino => ProductosRelacionadosOrigen.Select(x => x.ProductoDestino).Where(x => x != null).ToList();
+        public TrackableCollection<ProductoImagen> Imagenes { get; set; } = new TrackableCollection<ProductoImagen>();
 
         /// <summary>The season's name when it is set on the product, else "by SKU".</summary>
         public string tTemporalidad => TemporadaANivelProducto ? Temporada?.Nombre : null;
+
+        /// <summary>The product's value of the category, or null.</summary>
+        public ValorCategoria GetValorCategoria(EntityID<CategoriaProducto> categoria)
+            => ValoresCategoria.FirstOrDefault(x => categoria != null && x.IDCategoria == categoria.ID);
 
         public override string ToString() => (CodigoInterno + " " + Nombre).Trim();
     }

@@ -20,6 +20,7 @@ namespace IPoint.Entities
         public bool Activo { get => _activo; set => Set(ref _activo, value); }
         public bool ContabilizaStock { get => _contabilizaStock; set => Set(ref _contabilizaStock, value); }
         public EstadoSKU EstadoSKU { get => _estadoSKU; set => Set(ref _estadoSKU, value); }
+        public TrackableCollection<PrecioSKU> Precios { get; } = new TrackableCollection<PrecioSKU>();
         public TrackableCollection<CodigoBarrasSKU> CodigosBarras { get; } = new TrackableCollection<CodigoBarrasSKU>();
 
         /// <summary>The internal bar code of the SKU (the one marked EsInterno).</summary>

@@ -6,8 +6,9 @@ namespace IPoint.Entities
         public long IDSKUSucursal { get => ID; set => ID = value; }
         public long IDSKUEmpresa { get => Fk() ?? 0; set => Fk(value); }
         public long IDSucursal { get => Fk() ?? 0; set => Fk(value); }
-        public double StockMinimo { get; set; }
-        public double StockMaximo { get; set; }
-        public double PuntoPedido { get; set; }
+        public double? StockMinimo { get; set; }
+        public double? StockMaximo { get; set; }
+        public double? PuntoPedido { get; set; }
+        public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
     }
 }

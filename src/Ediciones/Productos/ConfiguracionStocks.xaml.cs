@@ -19,7 +19,6 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.LayoutControl;
 using IPoint.Commons.UI.Busquedas;
-using IPoint.Server.BL.ParamObjects;
 using IPoint.Common.BL;
 
 namespace BeldeVik.Ediciones.Productos

@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;
+using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Entities;

@@ -1,9 +1,6 @@
 using DevExpress.Xpf.Grid;
-using IPoint.Btw.CommisionsEngine;
 using IPoint.Common.BL;
 using IPoint.Common.BL.Model;
-using IPoint.Commons.Comm.Results;
-using IPoint.Commons.Comm.WebApiHelpers;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.BaseWindows;
@@ -12,7 +9,6 @@ using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.FormasPago;
 using IPoint.Reports;
 using IPoint.Server.BL;
 using BeldeVik.Properties;

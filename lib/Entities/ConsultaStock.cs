@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace IPoint.Entities
+{
+    /// <summary>Stock of one SKU of a company at one branch: on hand and, when projected, its parts.</summary>
+    public partial class ConsultaStock
+    {
+        public SKUEmpresaSelectionData SKUEmpresaData { get; set; }
+        public Sucursal Sucursal { get; set; }
+        public double CantidadDeposito { get; set; }
+        public double CantidadPedida { get; set; }
+        public double CantidadReservada { get; set; }
+        public double CantidadARemitir { get; set; }
+        public double CantidadTransitoEnviar { get; set; }
+        public double CantidadTransitoRecibir { get; set; }
+        /// <summary>On hand plus ordered and incoming, less reserved, to ship and outgoing.</summary>
+        public double CantidadTeorica => CantidadDeposito + CantidadPedida + CantidadTransitoRecibir - CantidadReservada - CantidadARemitir - CantidadTransitoEnviar;
+    }
+
+    public partial class SKUEmpresaSelectionData
+    {
+        /// <summary>Category values of the SKU (the product's where the SKU has none).</summary>
+        public List<TuplaCategoriaValor> ValoresCategoria { get; set; } = new List<TuplaCategoriaValor>();
+        public string FullNombre => string.Join(" ", new[] { Nombre, Talle?.Nombre, Calidad }.Where(x => !string.IsNullOrEmpty(x)));
+        public TuplaCategoriaValor GetValorCategoria(long idCategoria) => ValoresCategoria.FirstOrDefault(x => x.IDCategoria == idCategoria);
+    }
+}
