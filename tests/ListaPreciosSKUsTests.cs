@@ -62,7 +62,7 @@ namespace BeldeVik.Tests
             var pe = new ProductoEmpresa { Producto = prod, ImpuestoIVA = iva };
             pe.SetFK("IDEmpresa", 1);
             var sku = new SKU { Producto = prod, Codigo = U() };
-            sku.ValoresCategoria.Add(rojo);
+            sku.Valores.Add(rojo);
             var a = new SKUEmpresa { ProductoEmpresa = pe, SKU = sku };
             F.SaveObject(a);
             var b = Sku(new Producto { Codigo = U(), Nombre = "Otro" });

@@ -3,12 +3,6 @@ using System.Linq;
 
 namespace IPoint.Entities
 {
-    public partial class SKU
-    {
-        /// <summary>The variant's values of the categories that define SKUs (e.g. its colour).</summary>
-        public TrackableCollection<ValorCategoria> ValoresCategoria { get; } = new TrackableCollection<ValorCategoria>();
-    }
-
     public partial class EstructuraUnidadGestion
     {
         bool _defineSKU;
@@ -41,7 +35,7 @@ namespace IPoint.Entities
     {
         /// <summary>The product's VAT rate (percent).</summary>
         public double ImpuestoTasa { get; set; }
-        public List<TuplaCategoriaValor> ValoresCategoria { get; } = new List<TuplaCategoriaValor>();
+        public List<TuplaCategoriaValor> ValoresCategoria { get; set; } = new List<TuplaCategoriaValor>();
 
         /// <summary>The SKU's value of the category; one without value when it has none.</summary>
         public TuplaCategoriaValor GetValorCategoria(long idCategoria)

@@ -6,20 +6,16 @@ using IPoint.Common.BL.ParamObjects;
 using IPoint.Common.BL.Utils;
 using IPoint.Entities;
 
-namespace IPoint.Server.BL
+namespace IPoint.Common.BL
 {
-    public partial class ServerFacade
+    public partial class CommonFacade
     {
-        /// <summary>
-        /// The prices of the SKUs in each list (own or inherited from its base chain), SKUs without a price in a list left out.
-        /// The SKU rows get their VAT rate and category values for the bulk price editor.
-        /// </summary>
+        /// <summary>The price of each SKU in each list: the list's own, else the first one up its base chain (marked EsHeredado).</summary>
         public List<SKUPrecioEdit> GetPreciosSKU(List<SKUEmpresaSelectionData> skus, List<EntityID<ListaPrecio>> listas, QueryHelper qh = null)
-        {
-            var res = new List<SKUPrecioEdit>();
-            if (skus == null || skus.Count == 0 || listas == null) return res;
-            Run(qh, q =>
+            => Run(qh, q =>
             {
+                var res = new List<SKUPrecioEdit>();
+                // The SKU rows get their VAT rate and category values for the bulk price editor.
                 var ids = skus.Select(x => x.ID).ToArray();
                 var tasas = Store.Rows(q, "SELECT se.\"IDSKUEmpresa\", i.\"Tasa\" FROM \"SKUEmpresa\" se JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" " +
                     "JOIN \"Impuesto\" i ON i.\"IDImpuesto\" = pe.\"IDImpuestoIVA\" WHERE se.\"IDSKUEmpresa\" = ANY(@p0)", ids)
@@ -34,21 +30,26 @@ namespace IPoint.Server.BL
                     s.ValoresCategoria.AddRange(valores[s.IDSKU].Select(r => new TuplaCategoriaValor
                         { IDCategoria = (long)r["IDCategoria"], IDValor = (long)r["IDValorCategoria"], Codigo = r["Codigo"] as string, Valor = r["Valor"] as string }));
                 }
-                foreach (var l in listas)
+                foreach (var idLista in listas.Where(x => x != null).Select(x => x.ID).Distinct())
                 {
-                    var lista = GetListaPreciosWithAllSKUsLoaded(l.ID, false, q);
+                    var lista = GetObjectByID<ListaPrecio>(idLista, q, false, x => x.Moneda, x => x.ListaBase.ListaPrecio);
                     if (lista == null) continue;
-                    foreach (var s in skus)
-                        if (lista.Precios.TryGetValue(s.ID, out var p))
+                    var pendientes = new HashSet<long>(skus.Select(x => x.ID));
+                    var vistas = new HashSet<long>();
+                    for (var actual = lista; actual != null && pendientes.Count > 0 && vistas.Add(actual.ID);
+                         actual = actual.ListaBase?.ListaPrecio == null ? null : GetObjectByID<ListaPrecio>(actual.ListaBase.ListaPrecio.ID, q, false, x => x.ListaBase.ListaPrecio))
+                        foreach (var p in Store.GetAll<PrecioSKU>(q, false, false, null, "\"IDListaPrecio\" = @p0 AND \"IDSKUEmpresa\" = ANY(@p1)", actual.ID, pendientes.ToArray()))
+                        {
+                            pendientes.Remove(p.IDSKUEmpresa.Value);
                             res.Add(new SKUPrecioEdit
                             {
-                                IDPrecioSKU = p.ID, IDListaPrecio = l.ID, IDSKUEmpresa = s.ID, Precio = p.Precio, EsHeredado = p.EsHeredado,
-                                TipoListaPrecio = lista.TipoListaPrecios, SimboloMoneda = lista.MonedaSimbolo, SKU = s
+                                IDPrecioSKU = p.ID, IDListaPrecio = idLista, IDSKUEmpresa = p.IDSKUEmpresa.Value, Precio = p.Precio,
+                                EsHeredado = actual != lista, TipoListaPrecio = lista.TipoListaPrecios, SimboloMoneda = lista.Moneda?.Simbolo,
+                                SKU = skus.First(x => x.ID == p.IDSKUEmpresa.Value)
                             });
+                        }
                 }
-                return 0;
+                return res;
             });
-            return res;
-        }
     }
 }
