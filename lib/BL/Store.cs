@@ -91,6 +91,8 @@ namespace IPoint.BL
         {
             var item = p.PropertyType.GetGenericArguments()[0];
             var cm = new CollectionMap { Property = p, ItemType = item };
+            if (item == parent) // a list of its own class: join table <Class><Property>
+                return new CollectionMap { Property = p, ItemType = item, JoinTable = parent.Name + p.Name, JoinParent = "ID" + parent.Name, JoinChild = "ID" + p.Name };
             if (tables.TryGetValue(item.Name, out var itemColumns))
             {
                 var back = item.GetProperties().FirstOrDefault(x => x.PropertyType == parent && x.CanWrite);

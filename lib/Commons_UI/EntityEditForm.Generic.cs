@@ -123,6 +123,7 @@ namespace IPoint.Commons.UI.BaseWindows
             }
             bool isNew = _actual.IsNewEntity();
             SaveEntity(wait);
+            SaveDatosX();
             IsModified = false;
             OnNotify(_actual, isNew, false, wait);
             if (closing) return true;

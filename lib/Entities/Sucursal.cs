@@ -1,7 +1,25 @@
+using System;
+
 namespace IPoint.Entities
 {
     public partial class Sucursal
     {
         public TrackableCollection<Deposito> Depositos { get; } = new TrackableCollection<Deposito>();
+        public Zona Zona { get => Ref<Zona>(); set => Ref(value); }
+        public Deposito DepositoVentas { get => Ref<Deposito>(); set => Ref(value); }
+        public Deposito DepositoTransferencias { get => Ref<Deposito>(); set => Ref(value); }
+        public Imagen Imagen { get => Ref<Imagen>(); set => Ref(value); }
+        public Imagen ImagenReportes { get => Ref<Imagen>(); set => Ref(value); }
+        public Direccion Direccion { get => Ref<Direccion>(); set => Ref(value); }
+        decimal? _lat, _lon;
+        public decimal? UbicacionLatitud { get => _lat; set => Set(ref _lat, value); }
+        public decimal? UbicacionLongitud { get => _lon; set => Set(ref _lon, value); }
+        public TrackableCollection<SucursalDatos> Datos { get; } = new TrackableCollection<SucursalDatos>();
+        public TrackableCollection<SucursalEmpleadosFijos> EmpleadosFijos { get; } = new TrackableCollection<SucursalEmpleadosFijos>();
+        public TrackableCollection<SucursalEmpleadosVar> EmpleadosVar { get; } = new TrackableCollection<SucursalEmpleadosVar>();
+        public TrackableCollection<ListaPrecioSucursal> ListasPrecios { get; } = new TrackableCollection<ListaPrecioSucursal>();
+        public TrackableCollection<Caja> Cajas { get; } = new TrackableCollection<Caja>();
+        /// <summary>The other branches whose vouchers this branch accepts.</summary>
+        public TrackableCollection<Sucursal> AutorizaVales2 { get; } = new TrackableCollection<Sucursal>();
     }
 }

@@ -298,7 +298,7 @@ namespace IPoint.Commons.UI.BaseWindows
 
         void ReleaseResources()
         {
-            _queryHelper?.Dispose();
+            if (DisposeContextOnClosed) _queryHelper?.Dispose();
             _queryHelper = null;
         }
         #endregion

@@ -7,14 +7,9 @@ using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Busquedas;
 using IPoint.Commons.UI.Configuracion;
 using IPoint.Commons.UI.Controls;
-using IPoint.Commons.UI.Converters;
-using IPoint.Commons.UI.Factory;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.LookupEnums;
 using IPoint.Commons.UI.Misc;
-using IPoint.Commons.UI.Ordering;
 using IPoint.Commons.UI.Util;
-using IPoint.Commons.UI.ValidationRules;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
@@ -203,7 +198,7 @@ namespace BeldeVik.Ediciones.Sucursales
             {
                 using (WaitCursorHelper wait = WaitCursor())
                 {
-                    MtoImagenes win = new MtoImagenes(App, true, IPoint.Commons.Utils.CategoriaImagen.SUCURSAL, _QueryHelper);
+                    MtoImagenes win = new MtoImagenes(App, true, CategoriaImagen.SUCURSAL, _QueryHelper);
                     if (win.ShowPopup(ContainerWindow, wait))
                     {
                         IPoint.Entities.Imagen img = Facade.GetEmptyObjectByID<Imagen>(win.SelectedItem.ID, _QueryHelper);
@@ -225,7 +220,7 @@ namespace BeldeVik.Ediciones.Sucursales
             {
                 using (WaitCursorHelper wait = WaitCursor())
                 {
-                    MtoImagenes win = new MtoImagenes(App, true, IPoint.Commons.Utils.CategoriaImagen.SUCURSAL, _QueryHelper);
+                    MtoImagenes win = new MtoImagenes(App, true, CategoriaImagen.SUCURSAL, _QueryHelper);
                     if (win.ShowPopup(ContainerWindow, wait))
                     {
                         IPoint.Entities.Imagen img = Facade.GetEmptyObjectByID<Imagen>(win.SelectedItem.ID, _QueryHelper);

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Linq;
+using IPoint.BL;
+using IPoint.Common.BL.Utils;
+using IPoint.Commons.Exceptions;
+using IPoint.Entities;
+
+namespace IPoint.Server.BL
+{
+    public partial class ServerFacade
+    {
+        /// <summary>Saves the branch with its address, figures, employees, price lists, cash registers and POSs.</summary>
+        public void SaveSucursal(Sucursal s)
+        {
+            if (string.IsNullOrWhiteSpace(s.Nombre) || s.GetFK("IDEmpresa") == null)
+                throw new BusinessException("La sucursal debe tener nombre y empresa.", ExceptionType.BusinessRulesViolatedException);
+            if (s.POSs.Count(p => p.EsFijo) > 1)
+                throw new BusinessException("Solo se permite seleccionar un único POS para la facturación web automática.", ExceptionType.BusinessRulesViolatedException);
+            // A new cash register may be stored first as the one a POS accumulates into: it needs its branch then.
+            foreach (var c in s.Cajas) c.Sucursal = s;
+            SaveObject(s);
+        }
+
+        /// <summary>Deletes the branch with its POSs and cash registers; refused while other rows use it.</summary>
+        public void DeleteSucursal(EntityID<Sucursal> id)
+            => Run(null, q => Store.InTransaction(q, () =>
+            {
+                Store.Execute(q, "DELETE FROM \"POS\" WHERE \"IDSucursal\" = @p0", id.ID);
+                Store.Execute(q, "DELETE FROM \"Caja\" WHERE \"IDSucursal\" = @p0", id.ID);
+                var s = GetEmptyObjectByID<Sucursal>(id.ID, q);
+                if (s != null) DeleteObject(s, q);
+            }));
+
+        /// <summary>The stock limits stored from and to the branch, with both branches.</summary>
+        public List<StockSucursalLimite> GetAllLimitesStockSucursal(EntityID<Sucursal> id, QueryHelper qh = null)
+            => Filter<StockSucursalLimite>(qh, true, "\"IDSucursalOrigen\" = @p0 OR \"IDSucursalDestino\" = @p0", id.ID);
+    }
+}
