@@ -91,8 +91,6 @@ namespace IPoint.BL
         {
             var item = p.PropertyType.GetGenericArguments()[0];
             var cm = new CollectionMap { Property = p, ItemType = item };
-            if (item == parent) // a list of its own class: join table <Class><Property>
-                return new CollectionMap { Property = p, ItemType = item, JoinTable = parent.Name + p.Name, JoinParent = "ID" + parent.Name, JoinChild = "ID" + p.Name };
             if (tables.TryGetValue(item.Name, out var itemColumns))
             {
                 var back = item.GetProperties().FirstOrDefault(x => x.PropertyType == parent && x.CanWrite);
@@ -103,6 +101,8 @@ namespace IPoint.BL
                     return cm;
                 }
             }
+            if (item == parent) // a list of its own class, without a parent column: join table <Class><Property>
+                return new CollectionMap { Property = p, ItemType = item, JoinTable = parent.Name + p.Name, JoinParent = "ID" + parent.Name, JoinChild = "ID" + p.Name };
             cm.JoinTable = new[] { parent.Name + item.Name, item.Name + parent.Name }.FirstOrDefault(tables.ContainsKey)
                 ?? throw new ErrorDeProgramacionException("No se sabe cómo guardar " + parent.Name + "." + p.Name + ".");
             cm.JoinParent = "ID" + parent.Name;

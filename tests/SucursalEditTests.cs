@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IPoint.Commons.Exceptions;
+using IPoint.Entities;
+using IPoint.Server.BL;
+using Xunit;
+
+namespace BeldeVik.Tests
+{
+    /// <summary>The branch edit screen (SucursalEdit) through the facade path it takes, on the CI PostgreSQL.</summary>
+    [Collection("db")]
+    public class SucursalEditTests
+    {
+        readonly ServerFacade F;
+        public SucursalEditTests(DbFixture db) { F = db.Facade; }
+
+        static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        Sucursal NuevaSucursal(string calle = null)
+            => new Sucursal { Codigo = U(), Nombre = "Suc " + U(), Empresa = F.GetObjectByID<Empresa>(1, null), Direccion = new Direccion { Calle = calle ?? "Calle " + U(), Numero = "123", Ciudad = "Montevideo", Pais = "Uruguay" } };
+
+        ListaPrecio NuevaLista() { var l = new ListaPrecio { Codigo = U(), Nombre = "LP " + U(), ActiveForReplication = true }; F.SaveObject(l); return l; }
+
+        [Fact]
+        public void SucursalEdit_SavedWithDetailsAndReadBack()
+        {
+            var moneda = F.GetObjectByID<Moneda>(1, null);
+            var tipo = new TipoEmpleado { Nombre = "Vendedor " + U() };
+            var emp = new Empleado { Nombre = "Emp " + U(), NumeroEmpleado = 9000 + new Random().Next(999) };
+            var s = NuevaSucursal();
+            s.UbicacionLatitud = -34.9m; s.UbicacionLongitud = -56.16m;
+            var datos = new SucursalDatos { Superficie = 120, PromedioCantVendedores = 3 };
+            datos.CostosFijos.Add(new SucursalCostoFijo { Nombre = "Alquiler" });
+            s.Datos.Add(datos);
+            s.EmpleadosFijos.Add(new SucursalEmpleadosFijos { Empleado = emp, TipoEmpleado = tipo });
+            s.EmpleadosVar.Add(new SucursalEmpleadosVar { Empleado = emp, FechaDesde = new DateTime(2026, 1, 1), FechaHasta = new DateTime(2026, 2, 1) });
+            s.ListasPrecios.Add(new ListaPrecioSucursal { ListaPrecio = NuevaLista(), Ordenbusqueda = 1 });
+            s.ListasPrecios.Add(new ListaPrecioSucursal { ListaPrecio = NuevaLista(), Ordenbusqueda = 2 });
+            var caja = new Caja { Nombre = "Caja 1" };
+            caja.FondosFijos.Add(new CajaFondoFijo { Moneda = moneda, Monto = 500 });
+            s.Cajas.Add(caja);
+            // The POS is stored before the cash registers list: its new cash register still gets the branch.
+            s.POSs.Add(new POS { Numero = 1, CajaAcumula = caja, MonedaFacturacionDefault = moneda, PuedeCerrarVta = true, EsFijo = true });
+            s.AutorizaVales2.Add(F.GetEmptyObjectByID<Sucursal>(1, null));
+            F.SaveSucursal(s);
+
+            var l = F.GetSucursal(s.ID);
+            Assert.Equal(("Montevideo", "Uruguay", -34.9m), (l.Direccion.Ciudad, l.Direccion.Pais, l.UbicacionLatitud.Value));
+            Assert.Equal("Alquiler", Assert.Single(Assert.Single(l.Datos).CostosFijos).Nombre);
+            var ef = Assert.Single(l.EmpleadosFijos);
+            Assert.Equal((emp.Nombre, tipo.Nombre), (ef.Empleado.Nombre, ef.TipoEmpleado.Nombre));
+            Assert.Equal(new DateTime(2026, 2, 1), Assert.Single(l.EmpleadosVar).FechaHasta);
+            Assert.Equal(new[] { 1, 2 }, l.ListasPrecios.OrderBy(x => x.Ordenbusqueda).Select(x => x.Ordenbusqueda));
+            Assert.True(l.ListasPrecios.All(x => x.ListaPrecio.ActiveForReplication));
+            var c = Assert.Single(l.Cajas);
+            Assert.Equal((500m, "UYU"), (Assert.Single(c.FondosFijos).Monto, c.FondosFijos[0].Moneda.Codigo));
+            var pos = Assert.Single(l.POSs);
+            Assert.Same(c, pos.CajaAcumula);
+            Assert.True(pos.EsFijo);
+            Assert.Equal(1, Assert.Single(l.AutorizaVales2).ID);
+
+            // Removing with delete (as the grids do) removes the row on the next save.
+            l.ListasPrecios.RemoveWithDelete(l.ListasPrecios.First(x => x.Ordenbusqueda == 2));
+            l.AutorizaVales2.Clear();
+            F.SaveSucursal(l);
+            var l2 = F.GetSucursal(s.ID);
+            Assert.Single(l2.ListasPrecios);
+            Assert.Empty(l2.AutorizaVales2);
+        }
+
+        [Fact]
+        public void SucursalEdit_Rules()
+        {
+            // Only one POS invoices web sales automatically; a branch needs a name and a company.
+            var s = NuevaSucursal();
+            var caja = new Caja { Nombre = "C" };
+            s.Cajas.Add(caja);
+            s.POSs.Add(new POS { Numero = 1, CajaAcumula = caja, EsFijo = true });
+            s.POSs.Add(new POS { Numero = 2, CajaAcumula = caja, EsFijo = true });
+            Assert.Throws<BusinessException>(() => F.SaveSucursal(s));
+            Assert.Throws<BusinessException>(() => F.SaveSucursal(new Sucursal { Empresa = s.Empresa }));
+
+            // The map search gives the location stored for the same address (any case), else a business error.
+            var calle = "Av. " + U();
+            var ubicada = NuevaSucursal(calle);
+            ubicada.UbicacionLatitud = -34.5m; ubicada.UbicacionLongitud = -56.25m;
+            F.SaveSucursal(ubicada);
+            Assert.Equal(Tuple.Create(-34.5, -56.25), F.GetCoordenadasDireccion("123", calle.ToUpper(), "montevideo", "Uruguay"));
+            Assert.Throws<BusinessException>(() => F.GetCoordenadasDireccion("124", calle, "Montevideo", "Uruguay"));
+
+            // Stock limits from and to the branch; deposits of the branch.
+            var otra = NuevaSucursal();
+            F.SaveSucursal(otra);
+            F.SaveObject(new StockSucursalLimite { SucursalOrigen = ubicada, SucursalDestino = otra, LimiteCantidad = 5 });
+            F.SaveObject(new StockSucursalLimite { SucursalOrigen = otra, SucursalDestino = ubicada, LimitePorcentaje = 50 });
+            var limites = F.GetAllLimitesStockSucursal(ubicada.GetEntityID());
+            Assert.Equal(5, limites.Single(x => x.IDSucursalOrigen == ubicada.ID).LimiteCantidad);
+            Assert.Equal(otra.Nombre, limites.Single(x => x.IDSucursalDestino == ubicada.ID).SucursalOrigen.Nombre);
+            Assert.Empty(F.GetDepositosSucursal(new EntityID<Sucursal>(0)));
+            var dep = new Deposito { Codigo = U(), Nombre = "Dep " + U(), IDSucursal = otra.ID };
+            F.SaveDeposito(dep);
+            Assert.Equal(dep.ID, Assert.Single(F.GetDepositosSucursal(otra.GetEntityID())).ID);
+
+            // Deleting the branch takes its cash registers and POSs with it.
+            var borrar = NuevaSucursal();
+            var cb = new Caja { Nombre = "B" };
+            borrar.Cajas.Add(cb);
+            borrar.POSs.Add(new POS { Numero = 1, CajaAcumula = cb });
+            F.SaveSucursal(borrar);
+            F.DeleteSucursal(borrar.GetEntityID());
+            Assert.Null(F.GetEmptyObjectByID<Sucursal>(borrar.ID, null));
+        }
+
+        [Fact]
+        public void ReplicarListaDePrecios_ReplacesDestinationsButNotOrigin()
+        {
+            var origen = NuevaSucursal();
+            var destino = NuevaSucursal();
+            origen.ListasPrecios.Add(new ListaPrecioSucursal { ListaPrecio = NuevaLista(), Ordenbusqueda = 1, VigenciaDesde = new DateTime(2026, 3, 1) });
+            origen.ListasPrecios.Add(new ListaPrecioSucursal { ListaPrecio = NuevaLista(), Ordenbusqueda = 2 });
+            destino.ListasPrecios.Add(new ListaPrecioSucursal { ListaPrecio = NuevaLista(), Ordenbusqueda = 1 });
+            F.SaveSucursal(origen);
+            F.SaveSucursal(destino);
+            F.ReplicarListaDePreciosSucursal(origen.GetEntityID(), new List<EntityID<Sucursal>> { origen.GetEntityID(), destino.GetEntityID() });
+            var d = F.GetSucursal(destino.ID).ListasPrecios.OrderBy(x => x.Ordenbusqueda).ToList();
+            Assert.Equal(origen.ListasPrecios.Select(x => x.ListaPrecio.ID), d.Select(x => x.IDListaPrecio.Value));
+            Assert.Equal(new DateTime(2026, 3, 1), d[0].VigenciaDesde);
+            Assert.Equal(2, F.GetSucursal(origen.ID).ListasPrecios.Count);
+        }
+
+        [Fact]
+        public void EmpleadosByFilter_AndExtraFields()
+        {
+            var emp = new Empleado { Nombre = "Zoe " + U(), NumeroEmpleado = 77000 + new Random().Next(999) };
+            F.SaveObject(emp);
+            Assert.Equal(emp.ID, Assert.Single(F.GetEmpleadosByFilter(emp.NumeroEmpleado.ToString())).ID);
+            Assert.Equal(emp.ID, Assert.Single(F.GetEmpleadosByFilter(emp.Nombre.ToUpper())).ID);
+
+            // The "other properties" tab: one value per extra field of the class, stored per entity.
+            var entidad = "Sucursal" + U();
+            F.SaveObject(new DatoX { Entidad = entidad, Nombre = "Horario", Orden = 1 });
+            var nuevos = F.GetDatosX(entidad, 0);
+            Assert.Null(Assert.Single(nuevos).Valor);
+            nuevos[0].Valor = "9 a 18";
+            F.SaveDatosX(nuevos, 1);
+            Assert.Equal("9 a 18", Assert.Single(F.GetDatosX(entidad, 1)).Valor);
+            Assert.Null(Assert.Single(F.GetDatosX(entidad, 2)).Valor);
+        }
+    }
+}
