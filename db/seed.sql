@@ -23,3 +23,6 @@ insert into "ParametroValor" ("IDParametro", "Codigo", "Valor")
   where "Codigo" = 'SELECCION_TIPO_CLIENTE_POR_DEFECTO';
 insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
   select "IDParametro", 1, 1, 'CLIENTE_RETAIL' from "Parametro" where "Codigo" = 'SELECCION_TIPO_CLIENTE_POR_DEFECTO';
+-- the built-in payment methods (TipoMPago: 1 voucher, 2 cash, 3 cheque, 4 credit card, 5 loyalty card)
+insert into "TipoMedioPago" ("Codigo", "Nombre", "TipoMPago") values ('EFE', 'Efectivo', 2), ('CHE', 'Cheque', 3),
+  ('TCR', 'Tarjeta de crédito', 4), ('TFI', 'Tarjeta de fidelización', 5), ('VAL', 'Vale', 1);

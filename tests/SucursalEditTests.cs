@@ -147,5 +147,35 @@ namespace BeldeVik.Tests
             Assert.Equal("9 a 18", Assert.Single(F.GetDatosX(entidad, 1)).Valor);
             Assert.Null(Assert.Single(F.GetDatosX(entidad, 2)).Valor);
         }
+            [Fact]
+        public void MtoMediosPagoSucursal_EnableForBranchOrGroup_Remove()
+        {
+            var efectivo = F.GetTipoMedioPagoEfectivo();
+            Assert.Equal(TipoMPago.Efectivo, efectivo.TipoMPago);
+            var externo = new TipoMedioPago { Codigo = U(), Nombre = "Ext " + U() };
+            F.SaveObject(externo);
+            Assert.Contains(F.GetTiposMediosPagoExternos(), t => t.ID == externo.ID);
+            Assert.DoesNotContain(F.GetTiposMediosPagoExternos(), t => t.ID == F.GetTipoMedioPagoVale().ID);
+
+            var a = NuevaSucursal(); var b = NuevaSucursal(); var c = NuevaSucursal();
+            F.SaveSucursal(a); F.SaveSucursal(b); F.SaveSucursal(c);
+            var grupo = new GrupoSucursales { Nombre = "G " + U() };
+            grupo.Sucursales.Add(a); grupo.Sucursales.Add(b);
+            F.SaveObject(grupo);
+            F.SaveSucursalTiposMedioPago(null, grupo, new List<TipoMedioPago> { efectivo });
+            F.SaveSucursalTiposMedioPago(c, null, new List<TipoMedioPago> { efectivo, externo });
+            F.SaveSucursalTiposMedioPago(c, null, new List<TipoMedioPago> { externo });
+            Assert.Throws<BusinessException>(() => F.SaveSucursalTiposMedioPago(null, null, new List<TipoMedioPago> { externo }));
+            var leidas = F.GetAllObject<Sucursal>(null, x => x.TiposMediosPagoHabilitados, x => x.GruposSucursales).Where(s => s.ID == a.ID || s.ID == b.ID || s.ID == c.ID).ToList();
+            Assert.All(leidas.Where(s => s.ID != c.ID), s => Assert.Equal(efectivo.ID, Assert.Single(s.TiposMediosPagoHabilitados).ID));
+            Assert.Equal(grupo.ID, Assert.Single(leidas.First(s => s.ID == a.ID).GruposSucursales).ID);
+            var lc = leidas.First(s => s.ID == c.ID);
+            Assert.Equal(2, lc.TiposMediosPagoHabilitados.Count);
+
+            // Removing a method from the branch and saving the branch (the grid's remove).
+            lc.TiposMediosPagoHabilitados.Remove(lc.TiposMediosPagoHabilitados.First(t => t.ID == externo.ID));
+            F.SaveSucursal(lc);
+            Assert.Equal(efectivo.ID, Assert.Single(F.GetObjectByID<Sucursal>(c.ID, null).TiposMediosPagoHabilitados).ID);
+        }
     }
 }

@@ -36,3 +36,19 @@ namespace IPoint.Server.BL
             => Filter<StockSucursalLimite>(qh, true, "\"IDSucursalOrigen\" = @p0 OR \"IDSucursalDestino\" = @p0", id.ID);
     }
 }
+
+namespace IPoint.Server.BL
+{
+    public partial class ServerFacade
+    {
+        /// <summary>Enables the payment methods in the branch, or (no branch) in every branch of the group; those already enabled stay.</summary>
+        public void SaveSucursalTiposMedioPago(Sucursal sucursal, GrupoSucursales grupo, List<TipoMedioPago> tipos)
+        {
+            if (sucursal == null && grupo == null)
+                throw new BusinessException("Falta la sucursal o el grupo de sucursales.", ExceptionType.BusinessRulesViolatedException);
+            var ids = tipos.Select(t => t.ID).Distinct().ToArray();
+            Run(null, q => Store.Execute(q, "INSERT INTO \"SucursalTipoMedioPago\" (\"IDSucursal\", \"IDTipoMedioPago\") SELECT s, t FROM unnest(@p0) s, unnest(@p1) t ON CONFLICT DO NOTHING",
+                sucursal != null ? new[] { sucursal.ID } : Filter<GrupoSucursales>(q, true, "\"IDGrupoSucursales\" = @p0", grupo.ID).SelectMany(g => g.Sucursales).Select(s => s.ID).ToArray(), ids));
+        }
+    }
+}

@@ -1,7 +1,7 @@
 namespace IPoint.Entities
 {
     public enum Signo { Negativo = -1, Positivo = 1 }
-    public enum TipoMPago { Comun = 0, Vale = 1 }
+    public enum TipoMPago { Comun = 0, Vale = 1, Efectivo = 2, Cheque = 3, TarjetaCredito = 4, TarjetaFidelizacion = 5 }
     public enum CategoriaImagen { Empresas = 1, Banco = 2, General = 3, Menu = 4, CONFIGURACION = 5, SUCURSAL = 6 }
     /// <summary>The levels a security permission applies to.</summary>
     public enum Entidad { GrupoComercial = 1, Empresa = 2, Sucursal = 3, POS = 4, Deposito = 5 }

@@ -23,3 +23,12 @@ namespace IPoint.Entities
         public TrackableCollection<Sucursal> AutorizaVales2 { get; } = new TrackableCollection<Sucursal>();
     }
 }
+
+namespace IPoint.Entities
+{
+    public partial class Sucursal
+    {
+        /// <summary>The payment methods the branch accepts.</summary>
+        public TrackableCollection<TipoMedioPago> TiposMediosPagoHabilitados { get; } = new TrackableCollection<TipoMedioPago>();
+    }
+}

@@ -5,14 +5,12 @@ using System.Linq;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
-using IPoint.Commons.Enums;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.Entities.Types;
 using IPoint.Server.BL;
 using IPoint.Commons.Properties;
 
