@@ -177,5 +177,42 @@ namespace BeldeVik.Tests
             F.SaveSucursal(lc);
             Assert.Equal(efectivo.ID, Assert.Single(F.GetObjectByID<Sucursal>(c.ID, null).TiposMediosPagoHabilitados).ID);
         }
+            [Fact]
+        public void MtoPlanesPagoSucursal_EnablePlansAndPromotions_ReadIntoTheScreensBranches()
+        {
+            var tarjeta = new TarjetaCredito { Codigo = U(), Nombre = "Visa " + U() };
+            var plan = new PlanPagos { TarjetaCredito = tarjeta, Cuotas = 6, Interes = 10, PorcentajeInteresAbsorcionBanco = 50 };
+            F.SaveObject(plan);
+            var promo = new PromocionFinanciera { Nombre = "Promo " + U(), PlanPagos = plan, VigenciaDesde = DateTime.Today.AddDays(5), PorcentajeAbosrcionPromo = 25 };
+            F.SaveObject(promo);
+            var a = NuevaSucursal(); var b = NuevaSucursal();
+            F.SaveSucursal(a); F.SaveSucursal(b);
+            var grupo = new GrupoSucursales { Nombre = "G " + U() };
+            grupo.Sucursales.Add(a); grupo.Sucursales.Add(b);
+            F.SaveObject(grupo);
+
+            F.SaveSucursalPlanPagos(null, grupo, new List<PlanPagos> { plan });
+            F.SaveSucursalPromociones(new List<EntityID<Sucursal>> { a.GetEntityID() }, new List<EntityID<GrupoSucursales>> { null }, new List<EntityID<PromocionFinanciera>> { promo.GetEntityID() });
+            Assert.Throws<BusinessException>(() => F.SaveSucursalPlanPagos(null, null, new List<PlanPagos> { plan }));
+
+            // The screen reads its branches first, then the plans and promotions into the same context.
+            var qh = new IPoint.Common.BL.Utils.QueryHelper();
+            var sucs = F.GetAllEmptyObject<Sucursal>(qh, true, s => s.GruposSucursales).Where(s => s.ID == a.ID || s.ID == b.ID).ToList();
+            F.GetPlanesYPromosHabilitadasSucursal(null, true, qh);
+            var la = sucs.First(s => s.ID == a.ID);
+            Assert.Equal(tarjeta.Nombre, Assert.Single(la.PlanesPagos).Nombre);
+            var p = Assert.Single(la.PromocionesFinancieras);
+            Assert.Equal(2.5, p.InteresPagaCliente, 6);
+            Assert.True(p.IsVigenteAFuturo && !p.IsVigente);
+            Assert.Equal(5, la.PlanesPagos[0].InteresPagaCliente, 6);
+            Assert.Empty(sucs.First(s => s.ID == b.ID).PromocionesFinancieras);
+            Assert.Single(F.GetPlanesYPromosHabilitadasSucursal(b.GetEntityID(), false));
+
+            // Removing a plan from a branch (the grid's remove) saves the branch.
+            var lb = sucs.First(s => s.ID == b.ID);
+            lb.PlanesPagos.Remove(lb.PlanesPagos[0]);
+            F.SaveSucursal(lb);
+            Assert.Empty(F.GetPlanesYPromosHabilitadasSucursal(b.GetEntityID(), false)[0].PlanesPagos);
+        }
     }
 }

@@ -52,3 +52,32 @@ namespace IPoint.Server.BL
         }
     }
 }
+
+namespace IPoint.Server.BL
+{
+    public partial class ServerFacade
+    {
+        /// <summary>Enables the instalment plans in the branch, or (no branch) in every branch of the group; those already enabled stay.</summary>
+        public void SaveSucursalPlanPagos(Sucursal sucursal, GrupoSucursales grupo, List<PlanPagos> planes)
+        {
+            if (sucursal == null && grupo == null)
+                throw new BusinessException("Falta la sucursal o el grupo de sucursales.", ExceptionType.BusinessRulesViolatedException);
+            Run(null, q => Store.Execute(q, "INSERT INTO \"SucursalPlanPagos\" (\"IDSucursal\", \"IDPlanPagos\") SELECT s, p FROM unnest(@p0) s, unnest(@p1) p ON CONFLICT DO NOTHING",
+                sucursal != null ? new[] { sucursal.ID } : Filter<GrupoSucursales>(q, true, "\"IDGrupoSucursales\" = @p0", grupo.ID).SelectMany(g => g.Sucursales).Select(s => s.ID).ToArray(),
+                planes.Select(p => p.ID).Distinct().ToArray()));
+        }
+
+        /// <summary>
+        /// The branch (every branch for null) with its enabled plans (with their cards) and, when
+        /// asked, its promotions (with their plans); read into the context given, so the branches
+        /// already read there get them too.
+        /// </summary>
+        public List<Sucursal> GetPlanesYPromosHabilitadasSucursal(EntityID<Sucursal> sucursal, bool incluirPromociones, QueryHelper qh = null)
+        {
+            var includes = new List<System.Linq.Expressions.Expression<System.Func<Sucursal, object>>> { x => x.PlanesPagos.FirstOrDefault().TarjetaCredito };
+            if (incluirPromociones) includes.Add(x => x.PromocionesFinancieras.FirstOrDefault().PlanPagos.TarjetaCredito);
+            return Run(qh, q => Store.GetAll<Sucursal>(q, false, false, includes.ToArray(), sucursal == null ? null : "\"IDSucursal\" = @p0",
+                sucursal == null ? new object[0] : new object[] { sucursal.ID }));
+        }
+    }
+}

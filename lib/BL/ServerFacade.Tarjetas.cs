@@ -159,8 +159,8 @@ namespace IPoint.Server.BL
         public void SaveSucursalPromociones(List<EntityID<Sucursal>> sucursales, List<EntityID<GrupoSucursales>> grupos, List<EntityID<PromocionFinanciera>> promos)
             => Run(null, q => Store.InTransaction(q, () =>
             {
-                var ids = sucursales.Select(x => x.ID).ToList();
-                foreach (var g in grupos)
+                var ids = sucursales.Where(x => x != null).Select(x => x.ID).ToList();
+                foreach (var g in grupos.Where(x => x != null))
                     ids.AddRange(Store.GetAll<GrupoSucursales>(q, true, false, null, "\"IDGrupoSucursales\" = @p0", g.ID).SelectMany(x => x.Sucursales).Select(x => x.ID));
                 foreach (var s in ids.Distinct())
                     foreach (var p in promos)

@@ -32,3 +32,13 @@ namespace IPoint.Entities
         public TrackableCollection<TipoMedioPago> TiposMediosPagoHabilitados { get; } = new TrackableCollection<TipoMedioPago>();
     }
 }
+
+namespace IPoint.Entities
+{
+    public partial class Sucursal
+    {
+        /// <summary>The card instalment plans and the bank promotions enabled in the branch.</summary>
+        public TrackableCollection<PlanPagos> PlanesPagos { get; } = new TrackableCollection<PlanPagos>();
+        public TrackableCollection<PromocionFinanciera> PromocionesFinancieras { get; } = new TrackableCollection<PromocionFinanciera>();
+    }
+}

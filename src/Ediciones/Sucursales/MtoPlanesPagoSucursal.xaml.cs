@@ -146,7 +146,7 @@ namespace BeldeVik.Ediciones.Sucursales
                 using (WaitCursor())
                 {
                     var plans = new List<PlanPagos>();
-                    var promocionesIDs = new List<IPoint.Commons.Utils.EntityID<PromocionFinanciera>>();
+                    var promocionesIDs = new List<EntityID<PromocionFinanciera>>();
                     foreach (var item in _listTarjetaPlan)
                     {
                         foreach (var subitem in item.Hijos)
