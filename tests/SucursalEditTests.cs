@@ -214,5 +214,31 @@ namespace BeldeVik.Tests
             F.SaveSucursal(lb);
             Assert.Empty(F.GetPlanesYPromosHabilitadasSucursal(b.GetEntityID(), false)[0].PlanesPagos);
         }
+            [Fact]
+        public void MtoTiposDocumentoPOS_AddToPOSMenus_Remove()
+        {
+            var venta = new TipoDocumento { Codigo = U(), Nombre = "Venta " + U(), Tipo = TipoDoc.Venta };
+            F.SaveObject(venta);
+            Assert.Contains(F.GetTiposDocumento(TipoDoc.Venta), t => t.ID == venta.ID);
+            Assert.DoesNotContain(F.GetTiposDocumento(TipoDoc.Devolucion), t => t.ID == venta.ID);
+            var s = NuevaSucursal();
+            var caja = new Caja { Nombre = "C" };
+            s.Cajas.Add(caja);
+            var pos = new POS { Numero = 1, Nombre = "POS " + U(), CajaAcumula = caja };
+            s.POSs.Add(pos);
+            F.SaveSucursal(s);
+
+            var config = new ConfiguracionMenuPOS { IDPOS = pos.ID, IDMoneda = 1, IDTipoDocumento = venta.ID, Orden = 1 };
+            F.SavePOSTiposDocumento(new List<POS> { pos }, new Dictionary<long, List<ConfiguracionMenuPOS>> { { pos.ID, new List<ConfiguracionMenuPOS> { config } } });
+            Assert.Throws<BusinessException>(() => F.SavePOSTiposDocumento(new List<POS> { pos },
+                new Dictionary<long, List<ConfiguracionMenuPOS>> { { pos.ID, new List<ConfiguracionMenuPOS> { new ConfiguracionMenuPOS { IDPOS = pos.ID } } } }));
+            var leido = F.GetObjectByID<POS>(pos.ID, null, true, x => x.TiposDocumentoUsuarios[0].TipoDocumento, x => x.TiposDocumentoUsuarios[0].Moneda);
+            var c = Assert.Single(leido.TiposDocumentoUsuarios);
+            Assert.Equal((venta.Nombre, "UYU", s.ID), (c.TipoDocumento.Nombre, c.Moneda.Codigo, leido.Sucursal.ID));
+
+            leido.TiposDocumentoUsuarios.RemoveWithDelete(c);
+            F.SavePOS(leido);
+            Assert.Empty(F.GetObjectByID<POS>(pos.ID, null).TiposDocumentoUsuarios);
+        }
     }
 }
