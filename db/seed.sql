@@ -28,3 +28,6 @@ insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valo
   select "IDParametro", 1, 1, case when "TipoParametro" = 0 then 'false' else '' end from "Parametro"
   where "Codigo" in ('DIR_DLLS_EXTENSION', 'URL_DLLS_EXTENSION', 'COMPANY_SUPPORT_MAIL', 'SHOW_PRODUCT_IMAGES_DEFAULT', 'BUSQUEDA_PROD_INCL_CATEGORIAS',
     'BUSQUEDA_PROD_INCL_PRECIOS', 'BUSQUEDA_PROD_INCL_STOCK', 'PROMOCIONES_ENABLED');
+-- the built-in payment methods (TipoMPago: 1 voucher, 2 cash, 3 cheque, 4 credit card, 5 loyalty card)
+insert into "TipoMedioPago" ("Codigo", "Nombre", "TipoMPago") values ('EFE', 'Efectivo', 2), ('CHE', 'Cheque', 3),
+  ('TCR', 'Tarjeta de crédito', 4), ('TFI', 'Tarjeta de fidelización', 5), ('VAL', 'Vale', 1);

@@ -300,7 +300,7 @@ namespace IPoint.Commons.UI.BaseWindows
 
         void ReleaseResources()
         {
-            _queryHelper?.Dispose();
+            if (DisposeContextOnClosed) _queryHelper?.Dispose();
             _queryHelper = null;
         }
         #endregion
