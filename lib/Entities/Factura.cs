@@ -19,5 +19,25 @@ namespace IPoint.Entities
         /// <summary>The invoice discount given by promotion rules.</summary>
         public double DescuentoPromoReglas { get; set; }
         public double Total => Lineas.Sum(x => x.Importe);
+        public TipoDocumento TipoDocumento { get => Ref<TipoDocumento>(); set => Ref(value); }
+        public bool Suspendida { get; set; }
+        public long? IDCliente { get => Fk(); set => Fk(value); }
+        public long? IDCaja { get => Fk(); set => Fk(value); }
+        public POS POS { get => Ref<POS>(); set => Ref(value); }
+        /// <summary>The register the invoice's payments accumulate in.</summary>
+        public Caja Caja { get => Ref<Caja>(); set => Ref(value); }
+        public ArqueoCaja ArqueoApertura { get => Ref<ArqueoCaja>(); set => Ref(value); }
+        public string SeriePreImpresa { get; set; }
+        public long? NumeroPreImpreso { get; set; }
+        public string CanalVenta { get; set; }
+        public DateTime? PeriodoFacturacion { get; set; }
+        public Usuario Vendedor { get => Ref<Usuario>(); set => Ref(value); }
+        public bool EsContado { get; set; } = true;
+        /// <summary>What is still owed on a credit invoice; null on cash ones.</summary>
+        public decimal? ImportePendiente { get; set; }
+        public TrackableCollection<FacturaMedioPago> MediosPago { get; } = new TrackableCollection<FacturaMedioPago>();
+        public TrackableCollection<FacturaVencimiento> Vencimientos { get; } = new TrackableCollection<FacturaVencimiento>();
+        public TrackableCollection<FacturaTerminoPago> TerminosPago { get; } = new TrackableCollection<FacturaTerminoPago>();
+        public TrackableCollection<FacturaImpuesto> Impuestos { get; } = new TrackableCollection<FacturaImpuesto>();
     }
 }

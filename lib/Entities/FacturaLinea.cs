@@ -11,5 +11,8 @@ namespace IPoint.Entities
         /// <summary>The line discount given by promotion rules.</summary>
         public double DescuentoPromoReglas { get; set; }
         public double FactorPuntosGeneradosPromociones { get; set; } = 1;
+        public SKUEmpresa SKUEmpresa { get => Ref<SKUEmpresa>(); set => Ref(value); }
+        public long? IDSKUEmpresa { get => Fk(); set => Fk(value); }
+        public string TextoLote { get; set; }
     }
 }

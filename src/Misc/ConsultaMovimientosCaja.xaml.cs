@@ -9,7 +9,6 @@ using IPoint.Commons.UI.Misc;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
-using IPoint.reports.promociones.Type;
 using BeldeVik.Properties;
 using System;
 using System.Collections.Generic;
