@@ -126,6 +126,18 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void Facturas_CardAuthorisationSwitchesOnlyForExternalOnes()
+        {
+            var f = Nueva(U(), set: x => x.MediosPago.Add(new FacturaMedioPago { Importe = 5, TarjetaCreditoAutorizacionExterna = true, TarjetaCreditoAutorizacionManual = false }));
+            var row = F.GetFactura(f.GetEntityID());
+            var tarjeta = row.AllMediosPago.Single(x => x.TarjetaCreditoAutorizacionExterna);
+            F.ChangeTipoAutorizacionTCExterna(row, tarjeta, true);
+            Assert.True(F.GetFactura(f.GetEntityID()).AllMediosPago.Single(x => x.ID == tarjeta.ID).TarjetaCreditoAutorizacionManual);
+            Assert.Throws<BusinessException>(() => F.ChangeTipoAutorizacionTCExterna(row, row.AllMediosPago.First(x => !x.TarjetaCreditoAutorizacionExterna), true));
+            Assert.Throws<BusinessException>(() => F.ChangeTipoAutorizacionTCExterna(new FacturaSelectionData { ID = -1 }, tarjeta, false));
+        }
+
+        [Fact]
         public void MovimientosCaja_ListedForAnOpening()
         {
             var caja = new Caja { NombreCaja = "C" + U() };

@@ -97,5 +97,14 @@ namespace IPoint.Common.BL
             if (Run(null, q => Store.Execute(q, "UPDATE \"FacturaVencimiento\" SET \"FechaVencimiento\" = @p1 WHERE \"IDFacturaVencimiento\" = @p0", vencimiento.ID, fecha)) == 0)
                 throw new BusinessException("El vencimiento no existe");
         }
+
+        /// <summary>Switches a card payment authorised by an outside system between that authorisation and a manual voucher.</summary>
+        public void ChangeTipoAutorizacionTCExterna(FacturaSelectionData factura, FacturaMedioPagoSelectionData medioPago, bool manual)
+        {
+            if (!medioPago.TarjetaCreditoAutorizacionExterna) throw new BusinessException("El medio de pago no tiene autorización externa");
+            if (Run(null, q => Store.Execute(q, "UPDATE \"FacturaMedioPago\" SET \"TarjetaCreditoAutorizacionManual\" = @p2 WHERE \"IDFacturaMedioPago\" = @p0 " +
+                                               "AND \"IDFactura\" = @p1 AND \"TarjetaCreditoAutorizacionExterna\"", medioPago.ID, factura.ID, manual)) == 0)
+                throw new BusinessException("El medio de pago no existe en la factura");
+        }
     }
 }

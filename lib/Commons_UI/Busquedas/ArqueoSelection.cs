@@ -8,7 +8,7 @@ using IPoint.Entities;
 namespace IPoint.Commons.UI.Busquedas
 {
     /// <summary>Search of cash counts by day range, in the session's branch when there is one.</summary>
-    public class ArqueoSelection : EntitySelectionWindow<ArqueoCaja>
+    public partial class ArqueoSelection : EntitySelectionWindow<ArqueoCaja>
     {
         readonly DocumentoSelectionLayout _layout = new DocumentoSelectionLayout(false, "Fecha", "EsApertura", "Total");
         EntityID<Sucursal> _sucursal;
