@@ -32,6 +32,7 @@ namespace BeldeVik.Tests
                 TipoDocumento = new TipoDocumento { Codigo = U(), Nombre = "Doc", Tipo = tipo }, SeriePreImpresa = "P", NumeroPreImpreso = 99
             };
             f.SetFK("IDSucursal", 1);
+            f.POS = new POS { Codigo = U(), Nombre = "POS", Numero = 3 };
             f.Lineas.Add(new FacturaLinea { SKUEmpresa = sku, Producto = prod, Cantidad = 2, PrecioUnitario = 30, TextoLote = "L-" + serie });
             f.Lineas.Add(new FacturaLinea { SKUEmpresa = sku, Producto = prod, Cantidad = 1, PrecioUnitario = 40 });
             f.Lineas.Add(new FacturaLinea { Producto = prod, Cantidad = 0, PrecioUnitario = 0 });
@@ -59,6 +60,7 @@ namespace BeldeVik.Tests
             Assert.Equal(f.ID, row.ID);
             Assert.Equal(f.Cliente.Nombre, row.Cliente);
             Assert.Equal("Peso", row.Moneda.Nombre);
+            Assert.Equal(3, row.POSNumero);
             Assert.Equal(3, row.Lineas.Count);
             Assert.Equal(new[] { 2.0, 1.0 }, row.LineasReales.Select(x => x.Cantidad));
             var agrupada = Assert.Single(row.LineasRealesAgrupadasPorProducto);

@@ -57,7 +57,7 @@ namespace IPoint.Common.BL
             {
                 ID = f.ID, Codigo = f.SerieInterna + " " + f.NumeroInterno, Nombre = f.Cliente?.Nombre, FechaDocumento = f.FechaDocumento,
                 TipoDocumento = f.TipoDocumento, Sucursal = f.Sucursal, Moneda = f.Moneda, IDCliente = f.IDCliente, Cliente = f.Cliente?.Nombre,
-                IDCajaAcumula = f.IDCaja, SerieInterna = f.SerieInterna, NumeroInterno = f.NumeroInterno, Observaciones = f.Observaciones,
+                IDCajaAcumula = f.IDCaja, POSNumero = f.POS?.Numero, SerieInterna = f.SerieInterna, NumeroInterno = f.NumeroInterno, Observaciones = f.Observaciones,
                 Suspendida = f.Suspendida, CanalVenta = f.CanalVenta, PeriodoFacturacion = f.PeriodoFacturacion, VendedorNombreUsuario = f.Vendedor?.NombreUsuario,
                 EsContado = f.EsContado, TotalFinalIVAInc = f.TotalFinalIVAInc, ImportePendiente = f.ImportePendiente,
                 Lineas = f.Lineas.OrderBy(l => l.ID).Select(l => new FacturaLineaSelectionData

@@ -16,6 +16,7 @@ namespace IPoint.Entities
         public long? IDCliente { get; set; }
         public string Cliente { get; set; }
         public long? IDCajaAcumula { get; set; }
+        public int? POSNumero { get; set; }
         public string SerieInterna { get; set; }
         public int? NumeroInterno { get; set; }
         public string Observaciones { get; set; }
