@@ -140,6 +140,57 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void Facturas_SuspendedInvoiceMovesToAnotherBranchAndPos()
+        {
+            var f = Nueva(U(), set: x => x.Suspendida = true);
+            var pos = new POS { Codigo = U(), Nombre = "P", Numero = 9 };
+            pos.SetFK("IDSucursal", 1);
+            F.SaveObject(pos);
+            F.ReasignarSucursalFacturaSuspendida(f.GetEntityID(), new EntityID<Sucursal>(1), pos.GetEntityID());
+            Assert.Equal(9, F.GetFactura(f.GetEntityID()).POSNumero);
+            var otra = Nueva(U());
+            Assert.Throws<BusinessException>(() => F.ReasignarSucursalFacturaSuspendida(otra.GetEntityID(), new EntityID<Sucursal>(1), null));
+            var ajeno = new POS { Codigo = U(), Nombre = "X" };
+            F.SaveObject(ajeno);
+            Assert.Throws<BusinessException>(() => F.ReasignarSucursalFacturaSuspendida(f.GetEntityID(), new EntityID<Sucursal>(1), ajeno.GetEntityID()));
+        }
+
+        [Fact]
+        public void Facturas_LookupsOfTheRowActions()
+        {
+            var f = Nueva(U(), TipoDoc.NotaDébito, x => x.Cliente.Email = "a@b.uy");
+            Assert.Equal("a@b.uy", F.GetMailCliente(f.IDCliente.Value));
+            Assert.Contains(F.GetTiposDocumento(TipoDoc.FacturaCompraVenta), x => x.ID == f.TipoDocumento.ID);
+            Assert.DoesNotContain(F.GetTiposDocumento(TipoDoc.Factura), x => x.ID == f.TipoDocumento.ID);
+            Assert.Contains(F.GetClientesByNombre(f.Cliente.Nombre.Substring(4)), x => x.ID == f.Cliente.ID);
+            var porDefecto = ((IPoint.Common.BL.CommonFacade)F).GetAllReprteLayout("zz" + U(), IPoint.Commons.Utils.TipoReporte.FacturaCFE, forceDefaulReportIfNotFound: true);
+            Assert.Equal(IPoint.Commons.Utils.TipoReporte.FacturaCFE, Assert.Single(porDefecto).TipoReporte);
+            Assert.Empty(((IPoint.Common.BL.CommonFacade)F).GetAllReprteLayout("zz" + U(), IPoint.Commons.Utils.TipoReporte.FacturaCFE));
+        }
+
+        [Fact]
+        public void Facturas_OutsideServicesRefuseAndChangeNothing()
+        {
+            var f = Nueva(U());
+            Assert.Throws<BusinessException>(() => F.AddFacturaToOMS(f.GetEntityID(), "123", true, new EntityID<Sucursal>(1)));
+            Assert.Throws<BusinessException>(() => F.RechazarEFactura(f.GetEntityID()));
+            Assert.Throws<BusinessException>(() => F.ExecuteAfterFactura(F.GetFactura(f.GetEntityID()), false));
+            Assert.Null(F.GetEmptyObjectByID<Factura>(f.ID).Dato5);
+            var sinCliente = Nueva(U(), set: x => x.Cliente = null);
+            Assert.Throws<BusinessException>(() => F.AddFacturaToOMS(sinCliente.GetEntityID(), "1", false, new EntityID<Sucursal>(1)));
+        }
+
+        [Fact]
+        public void EstadoCuentaCliente_RunsTheBalance()
+        {
+            var f = Nueva(U());
+            var nc = new Factura { FechaDocumento = Dia.AddDays(1), TotalFinalIVAInc = 22, Cliente = f.Cliente, Moneda = f.Moneda, TipoDocumento = new TipoDocumento { Codigo = U(), Nombre = "NC", Tipo = TipoDoc.NotaCrédito } };
+            F.SaveObject(nc);
+            var rows = F.GetEstadoCuentaCliente(f.Cliente.GetEntityID(), f.Moneda.ID);
+            Assert.Equal(new[] { (122m, 0m, 122m), (0m, 22m, 100m) }, rows.Select(x => (x.Debe, x.Haber, x.Saldo)));
+        }
+
+        [Fact]
         public void MovimientosCaja_ListedForAnOpening()
         {
             var caja = new Caja { NombreCaja = "C" + U() };

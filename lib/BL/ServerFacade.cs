@@ -72,9 +72,6 @@ namespace IPoint.Server.BL
         public void SaveTalleriaProducto(TalleriaProducto e) => SaveObject(e);
         public void DeleteTalleriaProducto(TalleriaProducto e) => DeleteObject(e);
 
-        /// <summary>Sales channels with this code, or all of them for a null code.</summary>
-        public List<CanalVenta> GetCanalVenta(string codigo = null)
-            => codigo == null ? GetAllObject<CanalVenta>() : Filter<CanalVenta>(null, true, "\"Codigo\" = @p0", codigo);
         public void SaveCanalVenta(CanalVenta e) => SaveObject(e);
 
         public List<Banco> GetBancos(bool startTracking, QueryHelper qh = null)

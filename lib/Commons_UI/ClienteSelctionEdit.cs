@@ -34,8 +34,11 @@ namespace IPoint.Commons.UI.Controls
 
         public event Action ClienteChanged;
 
-        /// <summary>The kinds of customer offered; registered retail customers are the ones searched.</summary>
-        public TipoCliente[] ClientesMostrados { get; set; }
+        /// <summary>
+        /// The kinds of customer offered: IPoint.Entities.TipoCliente values search registered retail customers,
+        /// IPoint.Commons.UI.Controls.TipoCliente values search customer entities (Cliente).
+        /// </summary>
+        public Array ClientesMostrados { get; set; }
 
         public ClienteRetail ClienteRetail
         {
@@ -62,6 +65,7 @@ namespace IPoint.Commons.UI.Controls
             try
             {
                 if (Facade == null) return;
+                if (ClientesMostrados is TipoCliente[]) { BuscarCliente(); return; }
                 if (string.IsNullOrWhiteSpace(_text.Text)) { ClienteRetail = null; return; }
                 var found = Facade.GetClientesRetail(_text.Text);
                 if (found.Count <= 1) { ClienteRetail = found.FirstOrDefault(); return; }

@@ -23,6 +23,9 @@ namespace IPoint.Entities
         public bool Suspendida { get; set; }
         public long? IDCliente { get => Fk(); set => Fk(value); }
         public long? IDCaja { get => Fk(); set => Fk(value); }
+        public long? IDSucursalFactura { get => GetFK("IDSucursal"); set => SetFK("IDSucursal", value); }
+        /// <summary>Free data field; holds the order number of an order sent to the OMS.</summary>
+        public string Dato5 { get; set; }
         public POS POS { get => Ref<POS>(); set => Ref(value); }
         /// <summary>The register the invoice's payments accumulate in.</summary>
         public Caja Caja { get => Ref<Caja>(); set => Ref(value); }

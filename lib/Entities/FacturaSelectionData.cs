@@ -17,6 +17,8 @@ namespace IPoint.Entities
         public string Cliente { get; set; }
         public long? IDCajaAcumula { get; set; }
         public int? POSNumero { get; set; }
+        /// <summary>The invoice's electronic receipt; null for invoices not sent to the tax authority.</summary>
+        public CFEData CFEData { get; set; }
         public string SerieInterna { get; set; }
         public int? NumeroInterno { get; set; }
         public string Observaciones { get; set; }

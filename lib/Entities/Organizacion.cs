@@ -86,7 +86,7 @@ namespace IPoint.Entities
         public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
     }
 
-    public partial class Cliente : NombreEntity { }
+    public partial class Cliente : NombreEntity { public string Email { get; set; } }
 
     public partial class ProductoEmpresa : EntityBase
     {

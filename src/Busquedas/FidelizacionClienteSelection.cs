@@ -111,7 +111,7 @@ namespace BeldeVik.Busquedas
                 {
                     this.ClienteSel = sender as ClienteSelctionEdit;
                     // Restricts the client filter to the "all" and "registered" client kinds.
-                    this.ClienteSel.ClientesMostrados = new TipoCliente[] { TipoCliente.Todos, TipoCliente.Registrados };
+                    this.ClienteSel.ClientesMostrados = new IPoint.Entities.TipoCliente[] { IPoint.Entities.TipoCliente.Todos, IPoint.Entities.TipoCliente.Registrados };
 
                     // Inicializar el control
                     this.ClienteSel.Init(this);

@@ -345,6 +345,7 @@ namespace DevExpress.Xpf.Grid
         public object CurrentItem { get => GetValue(CurrentItemProperty); set => SetValue(CurrentItemProperty, value); }
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
         public GridSummaryItemCollection TotalSummary { get; } = new GridSummaryItemCollection();
+        public GridSummaryItemCollection GroupSummary { get; } = new GridSummaryItemCollection();
         public AutoGenerateColumnsMode AutoGenerateColumns { get; set; }
         public bool AutoPopulateColumns { get; set; }
         public MultiSelectMode SelectionMode { get => selectionMode; set { selectionMode = value; View?.Refresh(); } }

@@ -2,6 +2,7 @@ namespace IPoint.Commons.UI.Properties
 {
     public static partial class Labels
     {
+        public static string Selection_NoResults => Get(nameof(Selection_NoResults));
         public static string FacturaSelection_RechazarEFactura => Get(nameof(FacturaSelection_RechazarEFactura));
         public static string FacturaSelection_ReAsignarSucursalFacturaSusp => Get(nameof(FacturaSelection_ReAsignarSucursalFacturaSusp));
         public static string FacturaSelection_ModificarCanalVenta => Get(nameof(FacturaSelection_ModificarCanalVenta));
