@@ -1,3 +1,4 @@
+using IPoint.Commons.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;

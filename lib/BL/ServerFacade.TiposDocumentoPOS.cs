@@ -5,16 +5,6 @@ using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Entities;
 
-namespace IPoint.Common.BL
-{
-    public partial class CommonFacade
-    {
-        /// <summary>The document types of this kind, by name.</summary>
-        public List<TipoDocumento> GetTiposDocumento(TipoDoc tipo, QueryHelper qh = null)
-            => Filter<TipoDocumento>(qh, false, "\"Tipo\" = @p0", (int)tipo).OrderBy(t => t.Nombre).ToList();
-    }
-}
-
 namespace IPoint.Server.BL
 {
     public partial class ServerFacade

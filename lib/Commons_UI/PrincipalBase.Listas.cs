@@ -1,3 +1,4 @@
+using IPoint.Commons.UI.Controls;
 using System.Collections.Generic;
 using IPoint.Entities;
 

@@ -72,9 +72,7 @@ namespace IPoint.Entities
 
     public partial class POS
     {
-        int _numero; bool _cierra, _fijo;
-        public int Numero { get => _numero; set => Set(ref _numero, value); }
-        public Caja CajaAcumula { get => Ref<Caja>(); set => Ref(value); }
+        bool _cierra, _fijo;
         public Moneda MonedaFacturacionDefault { get => Ref<Moneda>(); set => Ref(value); }
         public TipoDocumento TipoDocumentoFacturacionDefault { get => Ref<TipoDocumento>(); set => Ref(value); }
         public bool PuedeCerrarVta { get => _cierra; set => Set(ref _cierra, value); }

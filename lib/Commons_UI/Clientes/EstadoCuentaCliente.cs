@@ -27,6 +27,18 @@ namespace IPoint.Commons.UI.Clientes
             _clientes.SelectionChanged += Clientes_SelectionChanged;
         }
 
+        /// <summary>One customer's statement in one currency, as the invoice search opens it.</summary>
+        public EstadoCuentaCliente(IIPointApp app, EntityID<Cliente> cliente, long? idMoneda) : base(app)
+        {
+            foreach (var f in new[] { "Fecha", "Documento", "Debe", "Haber", "Saldo" }) _grid.Columns.Add(new GridColumn { FieldName = f, Header = f });
+            Content = _grid;
+            Loaded += (s, e) =>
+            {
+                try { using (var wait = WaitCursor()) _grid.ItemsSource = Facade.GetEstadoCuentaCliente(cliente, idMoneda, _QueryHelper); }
+                catch (Exception ex) { ExceptionHandler.HandleException(ex, this); }
+            };
+        }
+
         /// <summary>Refuses to open when there is no client to show.</summary>
         public override void OnLoading(CancelLoadingEventArgs args)
         {

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -6,9 +8,8 @@ using System.Net.Mail;
 using IPoint.Common.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;
-using IPoint.Commons.Utils;
 
-namespace IPoint.Commons.UI.Util
+namespace IPoint.Commons.Utils
 {
     /// <summary>Sends mails through the SMTP account of the parameters (PrincipalBase.MailConfiguration).</summary>
     public static class MailUtils
@@ -52,6 +53,25 @@ namespace IPoint.Commons.UI.Util
         public static void LimpiarMailsFolder()
         {
             if (Directory.Exists(MailsFolder)) Directory.Delete(MailsFolder, true);
+        }
+
+        public delegate void AsyncMailSendCompleted(AsyncCompletedEventArgs e);
+
+        /// <summary>
+        /// Sends one mail to the addresses (';'-separated), with the files attached, in the background; copiarRemitente
+        /// adds the sender in blind copy. The callback gets the outcome.
+        /// </summary>
+        public static void SendMailWithMultipleAttachments(MailConfig config, string destinatarios, string asunto, string texto, bool copiarRemitente,
+            List<string> adjuntos, AsyncMailSendCompleted completed)
+        {
+            config.ValidateConfig();
+            var mail = new MailMessage { From = new MailAddress(config.Address, config.FromDisplayName), Subject = asunto, Body = texto, IsBodyHtml = texto != null && texto.Contains("<html") };
+            foreach (var d in destinatarios.Split(';')) if (!string.IsNullOrWhiteSpace(d)) mail.To.Add(d.Trim());
+            if (copiarRemitente) mail.Bcc.Add(config.Address);
+            foreach (var a in adjuntos ?? new List<string>()) mail.Attachments.Add(new Attachment(a));
+            var smtp = new SmtpClient(config.SMTPServer, config.SMTPPort) { EnableSsl = config.SSL, Credentials = new NetworkCredential(config.Address, config.Password) };
+            smtp.SendCompleted += (s, e) => { mail.Dispose(); smtp.Dispose(); completed?.Invoke(e); };
+            smtp.SendAsync(mail, null);
         }
     }
 }
