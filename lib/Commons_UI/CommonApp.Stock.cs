@@ -1,4 +1,5 @@
 using System.Windows;
+using IPoint.Commons.UI.Busquedas;
 using IPoint.Commons.UI.Stock;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
@@ -25,5 +26,28 @@ namespace IPoint.Commons.UI
             edit.Select<Pedido>(pedido.ID, wait);
             edit.ShowPopup(caller, wait);
         }
+
+        /// <summary>A new remito of the document type, sent from a deposit of the signed-in branch.</summary>
+        public virtual RemitoEdit NewRemito(Window caller, long idTipoDocumentu, WaitCursorHelper wait)
+        {
+            var edit = new RemitoEdit(this, idTipoDocumentu, true);
+            edit.Select<Remito>(null, wait);
+            edit.ShowPopup(caller, wait);
+            return edit;
+        }
+
+        /// <summary>Shows a stored remito for the action; with useMainServerConnection it is read and saved through the main server.</summary>
+        public virtual RemitoEdit OpenRemito(Remito remito, AccionRemito accion, Window caller, bool editable, WaitCursorHelper wait, bool useMainServerConnection = false)
+        {
+            var app = useMainServerConnection ? CreateNew(SessionManager.FacadeMainServerConnection, CasoUsoID) : this;
+            var edit = new RemitoEdit(app, remito.IDTipoDocumento, false) { IsReadOnly = !editable, Accion = accion };
+            edit.Select<Remito>(remito.ID, wait);
+            edit.ShowPopup(caller, wait);
+            return edit;
+        }
+
+        /// <summary>The cash counts, filtered on the given one.</summary>
+        public virtual void OpenArqueoCaja(ArqueoCaja arqueo, Window caller, bool editable, WaitCursorHelper wait)
+            => Attach(ArqueoSelection.GetSelectionWithFilter(this, arqueo, wait), caller, wait);
     }
 }

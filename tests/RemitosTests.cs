@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IPoint.Commons.Exceptions;
+using IPoint.Entities;
+using IPoint.Server.BL;
+using Xunit;
+
+namespace BeldeVik.Tests
+{
+    /// <summary>Remitos and receipts of supplier deliveries (issue 9): the facade paths of RemitoEdit and RecepcionOrdenEntregaParcial.</summary>
+    [Collection("db")]
+    public class RemitosTests
+    {
+        readonly ServerFacade F;
+        public RemitosTests(DbFixture db) { F = db.Facade; }
+
+        static string Cod() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        long NewSku()
+        {
+            var prod = new Producto { Codigo = Cod(), Nombre = "Prod" };
+            var pe = new ProductoEmpresa { Producto = prod };
+            pe.SetFK("IDEmpresa", 1);
+            var sku = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = prod.Codigo } };
+            F.SaveObject(sku);
+            return sku.ID;
+        }
+
+        // A deposit with its default location, or none.
+        Deposito NewDeposito(bool conUbicacion = true)
+        {
+            var s = new Sucursal { Codigo = Cod(), Nombre = "Suc", IDEmpresa = 1 };
+            var u = new DepositoUbicacion { CodigoBarras = Cod(), Deposito = new Deposito { Codigo = Cod(), Nombre = "Dep", Sucursal = s } };
+            F.SaveObject(u);
+            if (conUbicacion) { u.Deposito.UbicacionDefault = u; F.SaveObject(u.Deposito); }
+            return u.Deposito;
+        }
+
+        TipoMovimientoStock NewTipo(Signo signo)
+        {
+            var t = new TipoMovimientoStock { Codigo = Cod(), Descripcion = "Remito", Signo = signo };
+            F.SaveTipoMovimientoStock(t);
+            return t;
+        }
+
+        TipoDocumento NewTipoRemito(bool conMovimientos = true)
+        {
+            var t = new TipoDocumento { Codigo = Cod(), Nombre = "Remito", Tipo = TipoDoc.Remito, MueveStock = true };
+            if (conMovimientos) { t.TipoMovimientoStockSalida = NewTipo(Signo.Negativo); t.TipoMovimientoStockEntrada = NewTipo(Signo.Positivo); }
+            F.SaveObject(t);
+            return t;
+        }
+
+        Remito NewRemito(Deposito o, Deposito d, TipoDocumento t, long sku, double cant)
+        {
+            var r = new Remito { Fecha = DateTime.Today, IDTipoDocumento = t.ID, DepositoOrigen = o, DepositoDestino = d };
+            r.Lineas.Add(new RemitoLinea { IDSKUEmpresa = sku, Cantidad = cant });
+            return r;
+        }
+
+        double Stock(long sku, Deposito d) => F.GetStockSKUsEmpresa(new List<long> { sku }, d.UbicacionDefault?.ID ?? -1)[sku];
+
+        [Fact]
+        public void Remito_SentLeavesOriginAndReceivedEntersDestination()
+        {
+            Deposito o = NewDeposito(), d = NewDeposito();
+            long a = NewSku();
+            var r = NewRemito(o, d, NewTipoRemito(), a, 3);
+            F.SaveRemito(r, AccionRemito.Editar);
+            Assert.Equal((-3d, 0d), (Stock(a, o), Stock(a, d)));
+            // Opened to receive it, as OpenRemito does.
+            var stored = F.GetObjectByID<Remito>(r.ID);
+            Assert.Equal(3, stored.Lineas.Single().Cantidad);
+            F.SaveRemito(stored, AccionRemito.Recibir);
+            Assert.Equal((-3d, 3d), (Stock(a, o), Stock(a, d)));
+            Assert.Equal(EstadoRemito.Recibido, F.GetObjectByID<Remito>(r.ID).EstadoRemito);
+            // A received remito does not move stock again.
+            F.SaveRemito(stored, AccionRemito.Recibir);
+            Assert.Equal(3, Stock(a, d));
+        }
+
+        [Fact]
+        public void Remito_Rules()
+        {
+            Deposito o = NewDeposito(), d = NewDeposito();
+            long a = NewSku();
+            var t = NewTipoRemito();
+            Assert.Throws<BusinessException>(() => F.SaveRemito(NewRemito(o, o, t, a, 1), AccionRemito.Editar));
+            Assert.Throws<BusinessException>(() => F.SaveRemito(NewRemito(o, d, t, a, 0), AccionRemito.Editar));
+            Assert.Throws<BusinessException>(() => F.SaveRemito(NewRemito(null, d, t, a, 1), AccionRemito.Editar));
+            // A type without stock movements, or an origin without a default location, stores nothing.
+            var sinTipo = NewRemito(o, d, NewTipoRemito(false), a, 1);
+            Assert.Throws<BusinessException>(() => F.SaveRemito(sinTipo, AccionRemito.Editar));
+            var sinUbicacion = NewRemito(NewDeposito(false), d, t, a, 1);
+            Assert.Throws<BusinessException>(() => F.SaveRemito(sinUbicacion, AccionRemito.Editar));
+            Assert.Equal((0L, 0L), (sinTipo.ID, sinUbicacion.ID));
+            Assert.Equal(0, Stock(a, o));
+        }
+
+        [Fact]
+        public void RecepcionEntregaParcial_PutsDeliveredIntoLocation()
+        {
+            var d = NewDeposito();
+            long a = NewSku(), b = NewSku();
+            var orden = new OrdenEntregaParcial { FechaEstimadaEntrega = DateTime.Today, NroDocProveedor = "F-1", DepositoUbicacionIngreso = d.UbicacionDefault };
+            orden.SKUs.Add(new OrdenEntregaParcialSKU { IDSKUEmpresa = a, CantEstimada = 5, CantEntregada = 0 });
+            orden.SKUs.Add(new OrdenEntregaParcialSKU { IDSKUEmpresa = b, CantEstimada = 2, CantEntregada = 0 });
+            F.SaveObject(orden);
+            var stored = F.GetObjectByID<OrdenEntregaParcial>(orden.ID);
+            var tipo = NewTipo(Signo.Positivo).GetEntityID();
+            Assert.Throws<BusinessException>(() => F.RecibirOrdenEntregaParcial(stored, tipo));
+            stored.SKUs.First(x => x.IDSKUEmpresa == a).CantEntregada = 4;
+            Assert.Throws<BusinessException>(() => F.RecibirOrdenEntregaParcial(stored, null));
+            F.RecibirOrdenEntregaParcial(stored, tipo);
+            Assert.Equal((4d, 0d), (Stock(a, d), Stock(b, d)));
+            Assert.True(F.GetObjectByID<OrdenEntregaParcial>(orden.ID).Recibida);
+            Assert.Throws<BusinessException>(() => F.RecibirOrdenEntregaParcial(stored, tipo));
+            Assert.Equal(4, Stock(a, d));
+        }
+    }
+}
