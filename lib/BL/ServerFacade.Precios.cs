@@ -22,7 +22,7 @@ namespace IPoint.Server.BL
         /// the base list loaded the same way.
         /// </summary>
         public ListaPrecioSelectionData GetListaPreciosWithAllSKUsLoaded(long id, bool cargarListaBase, QueryHelper qh = null)
-            => Run(qh, q => LoadListaPrecios(q, id, cargarListaBase, new HashSet<long>()));
+            => Run(qh, q => CargarTasasIVA(q, LoadListaPrecios(q, id, cargarListaBase, new HashSet<long>())));
 
         ListaPrecioSelectionData LoadListaPrecios(QueryHelper q, long id, bool cargarListaBase, HashSet<long> vistas)
         {

@@ -10,11 +10,9 @@ using IPoint.Server.BL;
 using IPoint.Commons.Utils;
 using IPoint.Commons.UI.Controls;
 using IPoint.Common.BL;
-using IPoint.Server.BL.ParamObjects;
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.Extensions;
 
 namespace BeldeVik.Stock
 {

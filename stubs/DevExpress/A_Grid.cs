@@ -160,7 +160,15 @@ namespace DevExpress.Xpf.Grid
         public string Name { get; set; }
         public object Value { get; internal set; }
     }
-    public class GridSummaryItemCollection : ObservableCollection<GridSummaryItem> { }
+    public class GridSummaryItemCollection : ObservableCollection<GridSummaryItem>
+    {
+        public GridSummaryItem Add(SummaryItemType type, string fieldName)
+        {
+            var item = new GridSummaryItem { SummaryType = type, FieldName = fieldName };
+            Add(item);
+            return item;
+        }
+    }
 
     // Style targets of the real grid's row and cell elements.
     public class RowControl : Control { }

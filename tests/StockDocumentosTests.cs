@@ -8,22 +8,25 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Remitos and receipts of supplier deliveries (issue 9): the facade paths of RemitoEdit and RecepcionOrdenEntregaParcial.</summary>
+    /// <summary>Remitos, receipts of supplier deliveries and availability (issue 9): the facade paths of RemitoEdit, RecepcionOrdenEntregaParcial and Disponible.</summary>
     [Collection("db")]
-    public class RemitosTests
+    public class StockDocumentosTests
     {
         readonly ServerFacade F;
-        public RemitosTests(DbFixture db) { F = db.Facade; }
+        public StockDocumentosTests(DbFixture db) { F = db.Facade; }
 
         static string Cod() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        long NewSku()
+        long NewSku() => NewSku(out _);
+
+        long NewSku(out long idProducto)
         {
             var prod = new Producto { Codigo = Cod(), Nombre = "Prod" };
             var pe = new ProductoEmpresa { Producto = prod };
             pe.SetFK("IDEmpresa", 1);
             var sku = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = prod.Codigo } };
             F.SaveObject(sku);
+            idProducto = prod.ID;
             return sku.ID;
         }
 
@@ -117,6 +120,38 @@ namespace BeldeVik.Tests
             Assert.True(F.GetObjectByID<OrdenEntregaParcial>(orden.ID).Recibida);
             Assert.Throws<BusinessException>(() => F.RecibirOrdenEntregaParcial(stored, tipo));
             Assert.Equal(4, Stock(a, d));
+        }
+    
+        void NewPedido(Sucursal o, Sucursal d, DateTime fecha, long sku, double cant, EstadoPedido estado = EstadoPedido.Pendiente)
+        {
+            var p = new Pedido { Fecha = fecha, EstadoPedido = estado, IDSucursalOrigen = o.ID, IDSucursalDestino = d.ID };
+            p.Lineas.Add(new PedidoLinea { IDSKUEmpresa = sku, Cantidad = cant });
+            F.SaveObject(p);
+        }
+
+        [Fact]
+        public void Disponible_StockPlusPendingEntriesMinusExits()
+        {
+            var dep = NewDeposito();
+            Sucursal s = F.GetObjectByID<Sucursal>(dep.IDSucursal.Value), otra = F.GetObjectByID<Sucursal>(NewDeposito().IDSucursal.Value);
+            long a = NewSku(out long idProd);
+            DateTime mes = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), prox = mes.AddMonths(1);
+            F.CreateMovimientosStock(new Dictionary<long, double> { { a, 10 } }, NewTipo(Signo.Positivo).GetEntityID(), dep.UbicacionDefault.GetEntityID(), null, DateTime.Today, null);
+            NewPedido(otra, s, mes.AddDays(-3), a, 1);
+            NewPedido(otra, s, mes.AddDays(2), a, 4);
+            NewPedido(s, otra, prox.AddDays(1), a, 3);
+            NewPedido(s, otra, prox.AddDays(1), a, 50, EstadoPedido.Cancelado);
+            NewPedido(otra, s, mes.AddMonths(6), a, 50);
+            var orden = new OrdenEntregaParcial { FechaEstimadaEntrega = prox.AddDays(5), DepositoUbicacionIngreso = dep.UbicacionDefault };
+            orden.SKUs.Add(new OrdenEntregaParcialSKU { IDSKUEmpresa = a, CantEstimada = 5 });
+            F.SaveObject(orden);
+
+            var d = Assert.Single(F.GetSKUsEmpresaDisponible(new ProductoFilterParam { IDProducto = idProd }, s.GetEntityID(), null, mes.AddMonths(3).AddDays(-1), null, false));
+            Assert.Equal(10, d.StockActual);
+            Assert.Equal(new[] { 0, mes.Month, prox.Month, mes.AddMonths(2).Month }, d.Disponible.Keys.ToArray());
+            var p = d.Disponible.Select(x => (x.Value.Entradas, x.Value.Salidas, x.Value.Disponible)).ToArray();
+            Assert.Equal(new[] { (1d, 0d, 11d), (4d, 0d, 15d), (5d, 3d, 17d), (0d, 0d, 17d) }, p);
+            Assert.False(d.AreAllZero());
         }
     }
 }
