@@ -153,5 +153,39 @@ namespace BeldeVik.Tests
             Assert.Equal(new[] { (1d, 0d, 11d), (4d, 0d, 15d), (5d, 3d, 17d), (0d, 0d, 17d) }, p);
             Assert.False(d.AreAllZero());
         }
+    
+        [Fact]
+        public void MovimientoManual_ConsultaStockEnUbicacion()
+        {
+            var dep = NewDeposito();
+            Sucursal s = F.GetObjectByID<Sucursal>(dep.IDSucursal.Value), otra = F.GetObjectByID<Sucursal>(NewDeposito().IDSucursal.Value);
+            long a = NewSku(out long idProd);
+            F.CreateMovimientosStock(new Dictionary<long, double> { { a, 8 } }, NewTipo(Signo.Positivo).GetEntityID(), dep.UbicacionDefault.GetEntityID(), null, DateTime.Today, null);
+            NewPedido(s, otra, DateTime.Today, a, 3);
+            NewPedido(s, otra, DateTime.Today, a, 9, EstadoPedido.Cancelado);
+            var c = Assert.Single(F.GetConsultaStockSKUsEmpresaEnUbicacion(new ProductoFilterParam { IDProducto = idProd }, dep.UbicacionDefault.ID, null, null));
+            Assert.Equal((a, 8d, 5d), (c.IDSkuEmpresa, c.Stock, c.StockDisponible));
+            // Types that need a document or resolve held movements are not offered by hand.
+            var manual = NewTipo(Signo.Positivo);
+            var conDoc = new TipoMovimientoStock { Codigo = Cod(), Descripcion = "Doc", Signo = Signo.Positivo, RequiereDocumento = true };
+            F.SaveTipoMovimientoStock(conDoc);
+            var tipos = F.GetAllTipoMovimientoStockParaMovimientoManual().Select(x => x.ID).ToList();
+            Assert.Contains(manual.ID, tipos);
+            Assert.DoesNotContain(conDoc.ID, tipos);
+        }
+
+        [Fact]
+        public void MovimientoManual_ImportaInventario()
+        {
+            var path = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllLines(path, new[] { "779001;3", "779002;2,5" });
+            try
+            {
+                var rows = F.ParseDataFile(path, new DataImportFormat { Type = IPoint.Commons.Utils.DataImportType.INVENTARIO, Fields = "CodigoBarras,Cantidad", FieldSeparator = ";" })
+                    .Cast<InventarioSKUSelectionData>().Select(x => (x.CodigoBarras, x.CantidadContada)).ToArray();
+                Assert.Equal(new[] { ("779001", 3d), ("779002", 2.5d) }, rows);
+            }
+            finally { System.IO.File.Delete(path); }
+        }
     }
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace IPoint.Commons.Exceptions
 {
-    public enum ExceptionType { ERROR, Warning, BusinessRulesViolatedException }
+    public enum ExceptionType { ERROR, Warning, BusinessRulesViolatedException, INVALID_USER_HANDLED }
 
     /// <summary>A broken business rule, shown to the user as a message.</summary>
     public class BusinessException : Exception

@@ -32,6 +32,7 @@ namespace IPoint.Entities
             switch (Type)
             {
                 case DataImportType.PlanDiario: return new PlanDiarioDataImportFormat(categorias);
+                case DataImportType.INVENTARIO: return new InventarioDataImportFormat();
             }
             throw new System.NotSupportedException("No hay definición de importación para el tipo " + Type);
         }

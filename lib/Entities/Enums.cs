@@ -1,6 +1,6 @@
 namespace IPoint.Entities
 {
-    public enum Signo { Negativo = -1, Positivo = 1 }
+    public enum Signo { Negativo = -1, Positivo = 1, NEGATIVO = Negativo, POSITIVO = Positivo }
     public enum TipoMPago { Comun = 0, Vale = 1 }
     public enum CategoriaImagen { Empresas = 1, Banco = 2, General = 3, Menu = 4, CONFIGURACION = 5 }
     /// <summary>The levels a security permission applies to.</summary>

@@ -7,7 +7,7 @@ using DevExpress.Xpf.Editors;
 namespace IPoint.Commons.UI.Controls
 {
     /// <summary>A lookup combo whose value the user can clear with Delete or Backspace.</summary>
-    public class LookUpEditExtended : ComboBoxEdit
+    public partial class LookUpEditExtended : ComboBoxEdit
     {
         /// <summary>Whether the popup builds its columns from the items (the list shows one column here).</summary>
         public bool AutoPopulateColumns { get; set; }
