@@ -14,6 +14,11 @@ namespace IPoint.Entities
         public double CantidadARemitir { get; set; }
         public double CantidadTransitoEnviar { get; set; }
         public double CantidadTransitoRecibir { get; set; }
+        public long IDSkuEmpresa => SKUEmpresaData.ID;
+        public double Stock { get; set; }
+        /// <summary>Stock less what pending orders take out of the branch.</summary>
+        public double StockDisponible { get; set; }
+        public double CantidadAMover { get; set; }
         /// <summary>On hand plus ordered and incoming, less reserved, to ship and outgoing.</summary>
         public double CantidadTeorica => CantidadDeposito + CantidadPedida + CantidadTransitoRecibir - CantidadReservada - CantidadARemitir - CantidadTransitoEnviar;
     }

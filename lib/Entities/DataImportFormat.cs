@@ -33,6 +33,7 @@ namespace IPoint.Entities
             {
                 case DataImportType.PlanDiario: return new PlanDiarioDataImportFormat(categorias);
                 case DataImportType.PlanEmpleados: return new LimitesEmpleadosDataImportFormat();
+                case DataImportType.INVENTARIO: return new InventarioDataImportFormat();
             }
             throw new System.NotSupportedException("No hay definición de importación para el tipo " + Type);
         }
