@@ -32,6 +32,31 @@ namespace IPoint.Entities
 
         public TrackableCollection<SKU> SKUs { get; } = new TrackableCollection<SKU>();
         public TrackableCollection<ProductoEmpresa> ProductosEmpresa { get; } = new TrackableCollection<ProductoEmpresa>();
+        string _datosTecnicos, _urlVideo;
+        bool _habilitadoCanalesWeb, _cambiarDescripcion, _cambiarPrecio, _usaLote, _stockANivelProducto, _temporalidad;
+        public string DatosTecnicos { get => _datosTecnicos; set => Set(ref _datosTecnicos, value); }
+        public string URLVideo { get => _urlVideo; set => Set(ref _urlVideo, value); }
+        public bool HabilitadoCanalesWeb { get => _habilitadoCanalesWeb; set => Set(ref _habilitadoCanalesWeb, value); }
+        public bool CambiarDescripcion { get => _cambiarDescripcion; set => Set(ref _cambiarDescripcion, value); }
+        public bool CambiarPrecio { get => _cambiarPrecio; set => Set(ref _cambiarPrecio, value); }
+        public bool UsaLote { get => _usaLote; set => Set(ref _usaLote, value); }
+        public bool StockANivelProducto { get => _stockANivelProducto; set => Set(ref _stockANivelProducto, value); }
+        public bool Temporalidad { get => _temporalidad; set => Set(ref _temporalidad, value); }
+        public long UsrCreacion { get; set; }
+        public long? UsrModificacion { get; set; }
+        public long? IDTipoProducto { get => Fk(); set => Fk(value); }
+        public long? IDUnidadMedida { get => Fk(); set => Fk(value); }
+        public Unidad UnidadStockDefecto { get => Ref<Unidad>(); set => Ref(value); }
+        public long? IDUnidadStockDefecto { get => Fk(); set => Fk(value); }
+        public Unidad UnidadVtaDefecto { get => Ref<Unidad>(); set => Ref(value); }
+        public long? IDUnidadVtaDefecto { get => Fk(); set => Fk(value); }
+        public Producto ProductoSustituto { get => Ref<Producto>(); set => Ref(value); }
+        public bool TieneSKUs => SKUs.Any();
+        /// <summary>The category values of the product (join table ProductoValorCategoria).</summary>
+        public TrackableCollection<ValorCategoria> ValoresCategoria { get; set; } = new TrackableCollection<ValorCategoria>();
+        public TrackableCollection<ProductoImagen> Imagenes { get; set; } = new TrackableCollection<ProductoImagen>();
+        /// <summary>Links from this product (ProductoOrigen) to others.</summary>
+        public TrackableCollection<ProductoRelacionado> ProductosRelacionadosOrigen { get; } = new TrackableCollection<ProductoRelacionado>();
 
         /// <summary>The season's name when it is set on the product, else "by SKU".</summary>
         public string tTemporalidad => TemporadaANivelProducto ? Temporada?.Nombre : null;

@@ -17,5 +17,10 @@ namespace IPoint.Entities
         /// <summary>The VAT the company applies to the product.</summary>
         public Impuesto ImpuestoIVA { get => Ref<Impuesto>(); set => Ref(value); }
         public TrackableCollection<SKUEmpresa> SKUsEmpresa { get; } = new TrackableCollection<SKUEmpresa>();
+        bool _costoNivelProducto, _precioCompetenciaNivelProducto, _precioProveedorNivelProducto;
+        public bool CostoNivelProducto { get => _costoNivelProducto; set => Set(ref _costoNivelProducto, value); }
+        public bool PrecioCompetenciaNivelProducto { get => _precioCompetenciaNivelProducto; set => Set(ref _precioCompetenciaNivelProducto, value); }
+        public bool PrecioProveedorNivelProducto { get => _precioProveedorNivelProducto; set => Set(ref _precioProveedorNivelProducto, value); }
+        public TrackableCollection<PropiedadProducto> Propiedades { get; } = new TrackableCollection<PropiedadProducto>();
     }
 }

@@ -13,5 +13,7 @@ namespace IPoint.Common.BL.ParamObjects
         public bool EsHeredado { get; set; }
         public TipoListaPrecios TipoListaPrecio { get; set; }
         public string SimboloMoneda { get; set; }
+        /// <summary>The SKU the price belongs to, as the price grids show it.</summary>
+        public SKUEmpresaSelectionData SKU { get; set; }
     }
 }

@@ -11,8 +11,6 @@ using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
-using BeldeVik.Queries;
-using BeldeVik.Reports.Nomencladores;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

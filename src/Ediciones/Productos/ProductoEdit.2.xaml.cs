@@ -17,7 +17,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using IPoint.Common.BL;
 using IPoint.Common.BL.Utils;
-using IPoint.Commons.Helpers;
 
 namespace BeldeVik.Ediciones.Productos
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using DevExpress.Xpf.Grid;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Util;
-using IPoint.Commons.UI.Util.Avalon;
 using IPoint.Common.BL.ParamObjects;
 using IPoint.Commons.Utils;
 using System;
@@ -16,7 +15,6 @@ using IPoint.Commons.UI;
 using DevExpress.Xpf.Core;
 using BeldeVik.Busquedas;
 using DevExpress.Data;
-using IPoint.Commons.UI.BaseControls;
 using DevExpress.Xpf.Bars;
 #endregion
 

@@ -1,6 +1,5 @@
 namespace BeldeVik.Ediciones.Productos
 {
-    using CommisionsEngine;
     using DevExpress.Xpf.Bars;
     using DevExpress.Xpf.Editors;
     using DevExpress.Xpf.Grid;
@@ -15,7 +14,6 @@ namespace BeldeVik.Ediciones.Productos
     using IPoint.Commons.Utils;
     using IPoint.Common.BL.ParamObjects;
     using IPoint.Entities;
-    using IPoint.Reports.Productos;
     using IPoint.Server.BL;
     using BeldeVik.Properties;
     using System;
@@ -29,7 +27,6 @@ namespace BeldeVik.Ediciones.Productos
     using System.Windows.Documents;
     using System.Windows.Media;
     using System.Text;
-    using IPoint.Commons.Enumerations;
     using IPoint.Reports;
 
     public partial class ProductoEdit : IPoint.Commons.UI.BaseWindows.EntityEditForm<IPoint.Entities.Producto>, INotifyPropertyChanged

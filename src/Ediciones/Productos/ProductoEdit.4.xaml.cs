@@ -22,21 +22,18 @@ using IPoint.Common.BL;
 using IPoint.Common.BL.Model;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
-using IPoint.Commons.Filters;
 using IPoint.Commons.Properties;
 using IPoint.Commons.Utils;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.UI.Misc;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;
-using IPoint.Commons.UI.Excel;
 using IPoint.Commons.UI.Configuracion;
 using IPoint.Entities;
 using IPoint.Server.BL;
+using Entities = IPoint.Entities;
 
-using BeldeVik.FormAppender;
 using BeldeVik.Properties;
-using IPoint.Commons.UI.TreeList;
 
 namespace BeldeVik.Ediciones.Productos
 {

@@ -16,30 +16,22 @@ using System.Linq;
 using System.Collections.Generic;
 using IPoint.Common.BL;
 using IPoint.Entities.Utils;
-using IPoint.Commons.Utils.CollectionsUtils;
 using IPoint.Commons.UI.Controls;
 using DevExpress.Xpf.Grid;
-using BeldeVik.UnidadesGestionProductos;
-using IPoint.SharedBL;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using DevExpress.Xpf.Editors;
 using System.Windows.Controls.Primitives;
 using System.Drawing;
-using IPoint.Commons.UI.Extensions;
 using System.Data.SqlClient;
 using System.Data;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using IPoint.Commons.UI.Controls.Values;
 using IPoint.Reports;
-using IPoint.Commons.UI.Reports;
 
-using ISTReport = IPoint.Commons.UI.Reports.ISTReport;
 using Image = System.Windows.Controls.Image;
 using ValorCategoria = IPoint.Entities.ValorCategoria;
 using TextBlock = System.Windows.Controls.TextBlock;
-using IPoint.Commons.Validation;
 
 namespace BeldeVik.Ediciones.Productos
 {
@@ -51,26 +43,7 @@ namespace BeldeVik.Ediciones.Productos
         private const int PANEL_CMB_CAT_EDIT_CAT_BUTTON_IDX = 2;
 
         #region Internal properties
-
-        /// <summary>
-        /// Gets or sets the tipo producto lookup.
-        /// </summary>
-        /// <value>The tipo producto lookup.</value>
-        public List<TipoProducto> TipoProductoLookup { get; set; }
-        /// <summary>
-        /// Gets or sets the temporada lookup.
-        /// </summary>
-        /// <value>The temporada lookup.</value>
-        public List<Temporada> TemporadaLookup { get; set; }
-        /// <summary>
-        /// Gets or sets the unidad lookup.
-        /// </summary>
-        /// <value>The unidad lookup.</value>
-        public List<Unidad> UnidadLookup { get; set; }
-        public ProductoEmpresa ActualEmpresa { get; set; }
         private bool TemporadaNivelProductoOriginal;
-        public List<Impuesto> ImpuestosLookup { get; set; }
-        public List<Moneda> MonedasLookup { get; set; }
         private const int txtWidth = 80;
         private bool originalRequiereTalle = false;
         private List<ValorCategoria> ValoresProducto;
@@ -79,7 +52,6 @@ namespace BeldeVik.Ediciones.Productos
 
         private Dictionary<long, SKUEmpresaSelectionData> SKUsEmpresaDatas;
         private List<ListaPrecio> ListasActivas;
-        public List<ProductoRelacionado> ProductosRelacionados { get; }
         public int CantListasMostrar { get; set; }
         #endregion
 

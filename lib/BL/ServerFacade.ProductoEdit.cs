@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IPoint.BL;
+using IPoint.Common.BL.ParamObjects;
+using IPoint.Common.BL.Utils;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.Properties;
+using IPoint.Entities;
+
+namespace IPoint.Server.BL
+{
+    public partial class ServerFacade
+    {
+        /// <summary>The product as the edit screen shows it: SKUs, category values, related products and, if asked, the gallery.</summary>
+        public Producto GetProductoForEdit(EntityID<Producto> producto, bool cargarImagenes, QueryHelper qh = null)
+            => Run(qh, q =>
+            {
+                var p = GetObjectByID<Producto>(producto.ID, q, true, x => x.UnidadGestion, x => x.ProductosRelacionadosOrigen[0].ProductoDestino);
+                if (p != null && cargarImagenes)
+                    p.Imagenes.Load(Filter<ProductoImagen>(q, true, "\"IDProducto\" = @p0 ORDER BY \"NroImagen\"", p.ID));
+                return p;
+            });
+
+        /// <summary>The product's product key for a company's product record.</summary>
+        public long? GetProductoID(EntityID<ProductoEmpresa> productoEmpresa, QueryHelper qh = null)
+            => Run(qh, q => Store.Scalar(q, "SELECT \"IDProducto\" FROM \"ProductoEmpresa\" WHERE \"IDProductoEmpresa\" = @p0", productoEmpresa.ID) is long id ? id : (long?)null);
+
+        /// <summary>The gallery of a product, with the pictures.</summary>
+        public List<ProductoImagen> GetProductoImagenes(EntityID<Producto> producto)
+            => Run(null, q => Store.GetAll<ProductoImagen>(q, true, false, null, "\"IDProducto\" = @p0 ORDER BY \"NroImagen\"", producto.ID));
+
+        /// <summary>The active price lists, with their currency.</summary>
+        public List<ListaPrecio> GetListasPreciosActivas(QueryHelper qh = null)
+            => Filter<ListaPrecio>(qh, true, "\"Activa\" = true");
+
+        /// <summary>
+        /// One price per SKU and list: the list's own row, else the row of its base list (EsHeredado),
+        /// else 0 with no row.
+        /// </summary>
+        public List<SKUPrecioEdit> GetPreciosSKU(List<SKUEmpresaSelectionData> skus, List<EntityID<ListaPrecio>> listas, QueryHelper qh = null)
+            => Run(qh, q =>
+            {
+                var ret = new List<SKUPrecioEdit>();
+                if (skus.Count == 0 || listas.Count == 0) return ret;
+                var ids = skus.Select(s => s.ID).ToArray();
+                var precios = Store.Rows(q, "SELECT \"IDPrecioSKU\", \"IDListaPrecio\", \"IDSKUEmpresa\", \"Precio\" FROM \"PrecioSKU\" WHERE \"IDSKUEmpresa\" = ANY(@p0)", ids)
+                    .ToDictionary(r => ((long)r["IDListaPrecio"], (long)r["IDSKUEmpresa"]));
+                foreach (var idLista in listas)
+                {
+                    var lista = GetObjectByID<ListaPrecio>(idLista.ID, q, false, x => x.ListaBase.ListaPrecio);
+                    var idBase = lista.ListaBase?.ListaPrecio?.ID;
+                    foreach (var sku in skus)
+                    {
+                        var e = new SKUPrecioEdit { IDListaPrecio = lista.ID, IDSKUEmpresa = sku.ID, SKU = sku, TipoListaPrecio = lista.TipoListaPrecios, SimboloMoneda = lista.Moneda?.Simbolo };
+                        if (precios.TryGetValue((lista.ID, sku.ID), out var r) || idBase != null && precios.TryGetValue((idBase.Value, sku.ID), out r) && (e.EsHeredado = true))
+                        {
+                            e.IDPrecioSKU = (long)r["IDPrecioSKU"];
+                            e.Precio = (decimal)r["Precio"];
+                        }
+                        ret.Add(e);
+                    }
+                }
+                return ret;
+            });
+
+        /// <summary>
+        /// Saves the product with its SKUs, category values, gallery and links in one transaction, then the
+        /// edited prices. With crearSKUs a product that has none gets them: one per size of its size grid, or one.
+        /// </summary>
+        public void SaveProducto(Producto producto, List<SKUPrecioEdit> precios, bool soloPrecios, ProductoEmpresa productoEmpresa,
+                                 bool crearSKUs, List<ProductoImagen> imagenesRemoved)
+            => Run(null, q => Store.InTransaction(q, () =>
+            {
+                if (!soloPrecios)
+                {
+                    if (Convert.ToInt64(Store.Scalar(q, "SELECT count(*) FROM \"Producto\" WHERE upper(\"Codigo\") = upper(@p0) AND \"IDProducto\" <> @p1",
+                                                     producto.CodigoInterno ?? "", producto.ID)) > 0)
+                        throw new BusinessException(string.Format(Messages.Producto_CodigoRepetido, producto.CodigoInterno));
+                    if (producto.IsNewEntity() && producto.FechaCreacion == null) producto.FechaCreacion = DateTime.Now;
+                    if (crearSKUs && !producto.SKUs.Any()) CrearSKUs(q, producto);
+                    foreach (var img in imagenesRemoved ?? new List<ProductoImagen>())
+                        if (img.ID != 0) Store.Execute(q, "DELETE FROM \"ProductoImagen\" WHERE \"IDProductoImagen\" = @p0", img.ID);
+                    Store.Save(q, producto);
+                    if (productoEmpresa != null)
+                    {
+                        productoEmpresa.IDProducto = producto.ID;
+                        Store.Save(q, productoEmpresa);
+                    }
+                }
+                foreach (var e in precios ?? new List<SKUPrecioEdit>())
+                    if (Store.Execute(q, "UPDATE \"PrecioSKU\" SET \"Precio\" = @p0 WHERE \"IDListaPrecio\" = @p1 AND \"IDSKUEmpresa\" = @p2",
+                                      e.Precio, e.IDListaPrecio, e.IDSKUEmpresa) == 0)
+                        Store.Save(q, new PrecioSKU { Precio = e.Precio, IDListaPrecio = e.IDListaPrecio, IDSKUEmpresa = e.IDSKUEmpresa });
+            }));
+
+        // SKU codes are the product code, followed by "-" and the size code when the product has sizes.
+        static void CrearSKUs(QueryHelper q, Producto producto)
+        {
+            var talles = producto.RequiereTalle && producto.IDTalleria != null
+                ? Store.GetAll<TalleriaProducto>(q, true, false, null, "\"IDTalleriaProducto\" = @p0", producto.IDTalleria.Value).Single().Talles.OrderBy(t => t.Orden).ToList()
+                : new List<Talle>();
+            if (producto.RequiereTalle && talles.Count == 0)
+                throw new BusinessException(string.Format(Messages.Producto_SinTalles, producto.CodigoInterno));
+            if (talles.Count == 0)
+                producto.SKUs.Add(new SKU { Codigo = producto.CodigoInterno, Producto = producto, Temporada = producto.Temporada });
+            foreach (var t in talles)
+                producto.SKUs.Add(new SKU { Codigo = producto.CodigoInterno + "-" + t.Codigo, Producto = producto, Talle = t, Temporada = producto.Temporada });
+        }
+    }
+}

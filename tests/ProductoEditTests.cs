@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IPoint.Common.BL.ParamObjects;
+using IPoint.Commons.Exceptions;
+using IPoint.Entities;
+using IPoint.Server.BL;
+using Xunit;
+
+namespace BeldeVik.Tests
+{
+    /// <summary>ProductoEdit's save path: SaveProducto then GetProductoForEdit.</summary>
+    [Collection("db")]
+    public class ProductoEditTests
+    {
+        readonly ServerFacade G;
+
+        public ProductoEditTests(DbFixture db) { G = db.Facade; }
+
+        static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        Producto Nuevo(bool conTalles)
+        {
+            var ug = new UnidadGestion { Codigo = U(), Nombre = "UG " + U(), Nivel = 1 };
+            G.SaveUnidadGestion(ug);
+            var p = new Producto { CodigoInterno = "PE" + U(), Nombre = "Pantalón " + U(), UnidadGestion = ug, RequiereTalle = conTalles };
+            if (conTalles)
+            {
+                var t = new TalleriaProducto { Codigo = U(), Nombre = "Tallería" };
+                t.Talles.Add(new Talle { Codigo = "L" + U(), Nombre = "L", Orden = 2 });
+                t.Talles.Add(new Talle { Codigo = "S" + U(), Nombre = "S", Orden = 1 });
+                G.SaveTalleriaProducto(t);
+                p.IDTalleria = t.ID;
+            }
+            return p;
+        }
+
+        [Fact]
+        public void SaveProducto_CreatesSKUsPerSize_AndReadsBack()
+        {
+            var p = Nuevo(true);
+            var rel = Nuevo(false);
+            G.SaveProducto(rel, null, false, null, true, null);
+            p.DatosTecnicos = "ficha";
+            p.ProductosRelacionadosOrigen.Add(new ProductoRelacionado { ProductoDestino = rel, Descripcion = "Combinación" });
+            G.SaveProducto(p, null, false, null, p.IsNewEntity() || !p.SKUs.Any(), new List<ProductoImagen>());
+
+            var leido = G.GetProductoForEdit(new EntityID<Producto>(p.ID), false);
+            Assert.Equal(p.CodigoInterno, leido.CodigoInterno);
+            Assert.Equal("ficha", leido.DatosTecnicos);
+            Assert.NotNull(leido.FechaCreacion);
+            Assert.Equal(2, leido.SKUs.Count);
+            Assert.All(leido.SKUs, s => Assert.StartsWith(p.CodigoInterno + "-", s.Codigo));
+            Assert.Equal(rel.ID, leido.ProductosRelacionadosOrigen.Single().ProductoDestino.ID);
+        }
+
+        [Fact]
+        public void SaveProducto_Rules()
+        {
+            // Without sizes one SKU with the product's code; saving again adds none.
+            var p = Nuevo(false);
+            G.SaveProducto(p, null, false, null, true, null);
+            G.SaveProducto(p, null, false, null, false, null);
+            Assert.Equal(p.CodigoInterno, G.GetProductoForEdit(new EntityID<Producto>(p.ID), false).SKUs.Single().Codigo);
+
+            // A second product with the same code (any case) is refused.
+            var otro = Nuevo(false);
+            otro.CodigoInterno = p.CodigoInterno.ToLower();
+            Assert.Throws<BusinessException>(() => G.SaveProducto(otro, null, false, null, true, null));
+            Assert.Equal(0, otro.ID);
+
+            // Sizes required with no size grid is refused.
+            var sinTalleria = Nuevo(false);
+            sinTalleria.RequiereTalle = true;
+            Assert.Throws<BusinessException>(() => G.SaveProducto(sinTalleria, null, false, null, true, null));
+        }
+
+        [Fact]
+        public void PreciosSKU_OwnInheritedAndEdited()
+        {
+            var p = Nuevo(false);
+            var pe = new ProductoEmpresa { IDEmpresa = 1 };
+            G.SaveProducto(p, null, false, null, true, null);
+            var se = new SKUEmpresa { SKU = p.SKUs.Single() };
+            pe.SKUsEmpresa.Add(se);
+            G.SaveProducto(p, null, false, pe, false, null);
+
+            var moneda = G.GetAllEmptyObject<Moneda>().First();
+            var baseLista = new ListaPrecio { Codigo = U(), Nombre = "Base", Moneda = moneda };
+            G.SaveObject(baseLista);
+            var lista = new ListaPrecio { Codigo = U(), Nombre = "Hija", Moneda = moneda, ListaBase = new ListaPrecioBase { ListaPrecio = baseLista } };
+            G.SaveObject(lista);
+            G.SaveObject(new PrecioSKU { Precio = 100m, IDListaPrecio = baseLista.ID, IDSKUEmpresa = se.ID });
+
+            var sku = new SKUEmpresaSelectionData { ID = se.ID };
+            var ids = new List<EntityID<ListaPrecio>> { new EntityID<ListaPrecio>(baseLista.ID), new EntityID<ListaPrecio>(lista.ID) };
+            var precios = G.GetPreciosSKU(new List<SKUEmpresaSelectionData> { sku }, ids);
+            Assert.False(precios.Single(x => x.IDListaPrecio == baseLista.ID).EsHeredado);
+            var heredado = precios.Single(x => x.IDListaPrecio == lista.ID);
+            Assert.True(heredado.EsHeredado);
+            Assert.Equal(100m, heredado.Precio);
+            Assert.Same(sku, heredado.SKU);
+
+            // Editing the inherited price gives the list its own row.
+            heredado.Precio = 120m;
+            G.SaveProducto(p, new List<SKUPrecioEdit> { heredado }, true, null, false, null);
+            var nuevos = G.GetPreciosSKU(new List<SKUEmpresaSelectionData> { sku }, ids);
+            Assert.Equal(120m, nuevos.Single(x => x.IDListaPrecio == lista.ID).Precio);
+            Assert.False(nuevos.Single(x => x.IDListaPrecio == lista.ID).EsHeredado);
+            Assert.Equal(100m, nuevos.Single(x => x.IDListaPrecio == baseLista.ID).Precio);
+            Assert.Contains(G.GetListasPreciosActivas(), l => l.ID == lista.ID);
+        }
+    }
+}
