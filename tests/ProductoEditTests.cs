@@ -110,5 +110,41 @@ namespace BeldeVik.Tests
             Assert.Equal(100m, nuevos.Single(x => x.IDListaPrecio == baseLista.ID).Precio);
             Assert.Contains(G.GetListasPreciosActivas(), l => l.ID == lista.ID);
         }
+            [Fact]
+        public void SaveProducto_CompanyCost_ReadBack()
+        {
+            var p = Nuevo(false);
+            var moneda = G.GetAllEmptyObject<Moneda>().First();
+            var pe = new ProductoEmpresa { IDEmpresa = 1, CostoNivelProducto = true, Costo = new Costo { IDEmpresa = 1, Moneda = moneda, CostoValor = 12.5m } };
+            pe.Propiedades.Add(new PropiedadProducto { Nombre = "Material", Valor = "Lana" });
+            G.SaveProducto(p, null, false, pe, true, null);
+
+            var leida = G.GetProductoEmpresa(new EntityID<Producto>(p.ID), null);
+            Assert.True(leida.CostoNivelProducto);
+            Assert.Equal(12.5m, G.GetObjectByID<Costo>(leida.Costo.ID).CostoValor);
+            Assert.Equal("Lana", G.GetObjectByID<ProductoEmpresa>(leida.ID).Propiedades.Single().Valor);
+            Assert.NotNull(G.GetMonedaLocal());
+        }
+        [Fact]
+        public void Estructuras_OwnThenInherited_SKUOnesInOrder()
+        {
+            CategoriaProducto Cat(long id) => new CategoriaProducto { ID = id, Nombre = "C" + id };
+            var padre = new UnidadGestion { ID = 1, Nivel = 1 };
+            var hija = new UnidadGestion { ID = 2, Nivel = 2, UnidadGestionPadre = padre };
+            padre.SubUnidadesGestion.Add(hija);
+            var color = Cat(10); var talle = Cat(11); var marca = Cat(12);
+            padre.EstructurasUnidadesGestion.Add(new EstructuraUnidadGestion { Categoria = color, DefineSKU = true, OrdenDespliegue = 2 });
+            padre.EstructurasUnidadesGestion.Add(new EstructuraUnidadGestion { Categoria = marca });
+            var propia = new EstructuraUnidadGestion { Categoria = color, DefineSKU = true, OrdenDespliegue = 2 };
+            hija.EstructurasUnidadesGestion.Add(propia);
+            hija.EstructurasUnidadesGestion.Add(new EstructuraUnidadGestion { Categoria = talle, DefineSKU = true, OrdenDespliegue = 1 });
+            var todas = new List<UnidadGestion> { padre };
+
+            var est = IPoint.Common.BL.CommonFacade.GetAllEstructurasDeUnidadGestion(new EntityID<UnidadGestion>(2), todas);
+            Assert.Equal(3, est.Count);
+            Assert.Same(propia, est.Single(x => Equals(x.Categoria, color)));
+            Assert.Equal(new[] { talle, color }, IPoint.Common.BL.CommonFacade.GetAllEstructurasUnidadGestionForSKU(new EntityID<UnidadGestion>(2), todas).Select(x => x.Categoria));
+            Assert.Empty(IPoint.Common.BL.CommonFacade.GetAllEstructurasDeUnidadGestion(new EntityID<UnidadGestion>(99), todas));
+        }
     }
 }

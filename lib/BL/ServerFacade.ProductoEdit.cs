@@ -26,6 +26,14 @@ namespace IPoint.Server.BL
         public long? GetProductoID(EntityID<ProductoEmpresa> productoEmpresa, QueryHelper qh = null)
             => Run(qh, q => Store.Scalar(q, "SELECT \"IDProducto\" FROM \"ProductoEmpresa\" WHERE \"IDProductoEmpresa\" = @p0", productoEmpresa.ID) is long id ? id : (long?)null);
 
+        /// <summary>The local currency of the session's company (with none, of the commercial group's first company).</summary>
+        public Moneda GetMonedaLocal(QueryHelper qh = null)
+            => Run(qh, q =>
+            {
+                var empresa = Empresa != null ? GetEmptyObjectByID<Empresa>(Empresa.ID, q) : Filter<Empresa>(q, false, "true").OrderBy(x => x.ID).FirstOrDefault();
+                return empresa?.IDMonedaLocal is long id ? GetEmptyObjectByID<Moneda>(id, q) : null;
+            });
+
         /// <summary>The gallery of a product, with the pictures.</summary>
         public List<ProductoImagen> GetProductoImagenes(EntityID<Producto> producto)
             => Run(null, q => Store.GetAll<ProductoImagen>(q, true, false, null, "\"IDProducto\" = @p0 ORDER BY \"NroImagen\"", producto.ID));

@@ -4,6 +4,7 @@ namespace IPoint.Entities
     public partial class EntityID<T>
     {
         public EntityID(long id) { ID = id; }
+        public EntityID(long? id) : this(id ?? 0) { }
         public long ID { get; set; }
         public override string ToString() => ID.ToString();
     }

@@ -27,6 +27,15 @@ namespace IPoint.Entities
                 .Where(e => e.Categoria != null && Equals(e.Categoria, Categoria)).SelectMany(e => e.ValoresRealesHeredados).Distinct().ToList();
 
         public List<ValorCategoria> ValoresRealesHeredados => ValoresReales.Union(ValoresHeredados).ToList();
+
+        bool _defineSKU, _requerido;
+        public long? IDCategoria { get => Fk(); set => Fk(value); }
+        /// <summary>The category's values make the product's SKUs (one per value) instead of a single pick.</summary>
+        public bool DefineSKU { get => _defineSKU; set => Set(ref _defineSKU, value); }
+        /// <summary>A product of the unit must have a value of the category.</summary>
+        public bool Requerido { get => _requerido; set => Set(ref _requerido, value); }
+        /// <summary>The default value while the unit still allows it, else none.</summary>
+        public ValorCategoria ValorDefectoReal => ValorDefecto != null && ValoresRealesHeredados.Contains(ValorDefecto) ? ValorDefecto : null;
     }
 
     public partial class UnidadGestion

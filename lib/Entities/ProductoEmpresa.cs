@@ -21,6 +21,7 @@ namespace IPoint.Entities
         public bool CostoNivelProducto { get => _costoNivelProducto; set => Set(ref _costoNivelProducto, value); }
         public bool PrecioCompetenciaNivelProducto { get => _precioCompetenciaNivelProducto; set => Set(ref _precioCompetenciaNivelProducto, value); }
         public bool PrecioProveedorNivelProducto { get => _precioProveedorNivelProducto; set => Set(ref _precioProveedorNivelProducto, value); }
+        public Costo Costo { get => Ref<Costo>(); set => Ref(value); }
         public TrackableCollection<PropiedadProducto> Propiedades { get; } = new TrackableCollection<PropiedadProducto>();
     }
 }
