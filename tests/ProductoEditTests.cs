@@ -117,14 +117,40 @@ namespace BeldeVik.Tests
             var moneda = G.GetAllEmptyObject<Moneda>().First();
             var pe = new ProductoEmpresa { IDEmpresa = 1, CostoNivelProducto = true, Costo = new Costo { IDEmpresa = 1, Moneda = moneda, CostoValor = 12.5m } };
             pe.Propiedades.Add(new PropiedadProducto { Nombre = "Material", Valor = "Lana" });
+            pe.PreciosCompetencia.Add(new PrecioCompetencia { Empresa = "Otra", FechaRelevado = DateTime.Today, Moneda = moneda, Precio = 30m });
+            pe.PreciosProveedores.Add(new PrecioProveedor { Proveedor = new Proveedor { Codigo = U(), Nombre = "Prov" }, Fecha = DateTime.Today, Moneda = moneda, Costo = 9m });
             G.SaveProducto(p, null, false, pe, true, null);
 
             var leida = G.GetProductoEmpresa(new EntityID<Producto>(p.ID), null);
             Assert.True(leida.CostoNivelProducto);
             Assert.Equal(12.5m, G.GetObjectByID<Costo>(leida.Costo.ID).CostoValor);
-            Assert.Equal("Lana", G.GetObjectByID<ProductoEmpresa>(leida.ID).Propiedades.Single().Valor);
+            var completa = G.GetObjectByID<ProductoEmpresa>(leida.ID);
+            Assert.Equal("Lana", completa.Propiedades.Single().Valor);
+            Assert.Equal(30m, completa.PreciosCompetencia.Single().Precio);
+            Assert.Equal(9m, completa.PreciosProveedores.Single().Costo);
             Assert.NotNull(G.GetMonedaLocal());
         }
+        [Fact]
+        public void CambiarCodigoYUnidad()
+        {
+            var p = Nuevo(true);
+            G.SaveProducto(p, null, false, null, true, null);
+            var nuevo = "NC" + U();
+            G.CambiarCodigoInternoProducto(new EntityID<Producto>(p.ID), nuevo);
+            var leido = G.GetProductoForEdit(new EntityID<Producto>(p.ID), false);
+            Assert.Equal(nuevo, leido.CodigoInterno);
+            Assert.All(leido.SKUs, s => Assert.StartsWith(nuevo + "-", s.Codigo));
+
+            var otro = Nuevo(false);
+            G.SaveProducto(otro, null, false, null, true, null);
+            Assert.Throws<BusinessException>(() => G.CambiarCodigoInternoProducto(new EntityID<Producto>(otro.ID), nuevo.ToLower()));
+
+            var ug = new UnidadGestion { Codigo = U(), Nombre = "Otra", Nivel = 1 };
+            G.SaveUnidadGestion(ug);
+            G.CambiarUGProducto(new EntityID<Producto>(p.ID), new EntityID<UnidadGestion>(ug.ID));
+            Assert.Equal(ug.ID, G.GetProductoForEdit(new EntityID<Producto>(p.ID), false).IDUnidadGestion);
+        }
+
         [Fact]
         public void Estructuras_OwnThenInherited_SKUOnesInOrder()
         {

@@ -34,6 +34,26 @@ namespace IPoint.Server.BL
                 return empresa?.IDMonedaLocal is long id ? GetEmptyObjectByID<Moneda>(id, q) : null;
             });
 
+        /// <summary>The category values with these keys.</summary>
+        public List<ValorCategoria> GetValoresCategoria(List<long> ids, QueryHelper qh = null)
+            => ids.Count == 0 ? new List<ValorCategoria>() : Filter<ValorCategoria>(qh, true, "\"IDValorCategoria\" = ANY(@p0)", ids.ToArray());
+
+        /// <summary>Gives a stored product another code; its SKU codes that began with the old code follow it.</summary>
+        public void CambiarCodigoInternoProducto(EntityID<Producto> producto, string nuevoCodigo)
+            => Run(null, q => Store.InTransaction(q, () =>
+            {
+                if (Convert.ToInt64(Store.Scalar(q, "SELECT count(*) FROM \"Producto\" WHERE upper(\"Codigo\") = upper(@p0) AND \"IDProducto\" <> @p1", nuevoCodigo, producto.ID)) > 0)
+                    throw new BusinessException(string.Format(Messages.Producto_CodigoRepetido, nuevoCodigo));
+                var viejo = (string)Store.Scalar(q, "SELECT \"Codigo\" FROM \"Producto\" WHERE \"IDProducto\" = @p0", producto.ID) ?? "";
+                Store.Execute(q, "UPDATE \"SKU\" SET \"Codigo\" = @p0 || substr(\"Codigo\", @p1) WHERE \"IDProducto\" = @p2 AND left(\"Codigo\", @p3) = @p4",
+                              nuevoCodigo, viejo.Length + 1, producto.ID, viejo.Length, viejo);
+                Store.Execute(q, "UPDATE \"Producto\" SET \"Codigo\" = @p0 WHERE \"IDProducto\" = @p1", nuevoCodigo, producto.ID);
+            }));
+
+        /// <summary>Moves a stored product to another management unit.</summary>
+        public void CambiarUGProducto(EntityID<Producto> producto, EntityID<UnidadGestion> unidadGestion)
+            => Run(null, q => Store.Execute(q, "UPDATE \"Producto\" SET \"IDUnidadGestion\" = @p0 WHERE \"IDProducto\" = @p1", unidadGestion.ID, producto.ID));
+
         /// <summary>The gallery of a product, with the pictures.</summary>
         public List<ProductoImagen> GetProductoImagenes(EntityID<Producto> producto)
             => Run(null, q => Store.GetAll<ProductoImagen>(q, true, false, null, "\"IDProducto\" = @p0 ORDER BY \"NroImagen\"", producto.ID));

@@ -49,6 +49,8 @@ namespace IPoint.Entities
         public ListaPrecio ListaPrecio { get => Ref<ListaPrecio>(); set => Ref(value); }
         public long? IDPais { get => Fk(); set => Fk(value); }
         public long? IDMonedaLocal => GetFK("IDMoneda");
+        /// <summary>The company's VAT.</summary>
+        public long? IDImpuestoIVA => GetFK("IDImpuesto");
         public TrackableCollection<Sucursal> Sucursales { get; } = new TrackableCollection<Sucursal>();
     }
 

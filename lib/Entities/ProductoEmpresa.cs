@@ -22,6 +22,8 @@ namespace IPoint.Entities
         public bool PrecioCompetenciaNivelProducto { get => _precioCompetenciaNivelProducto; set => Set(ref _precioCompetenciaNivelProducto, value); }
         public bool PrecioProveedorNivelProducto { get => _precioProveedorNivelProducto; set => Set(ref _precioProveedorNivelProducto, value); }
         public Costo Costo { get => Ref<Costo>(); set => Ref(value); }
+        public TrackableCollection<PrecioCompetencia> PreciosCompetencia { get; } = new TrackableCollection<PrecioCompetencia>();
+        public TrackableCollection<PrecioProveedor> PreciosProveedores { get; } = new TrackableCollection<PrecioProveedor>();
         public TrackableCollection<PropiedadProducto> Propiedades { get; } = new TrackableCollection<PropiedadProducto>();
     }
 }
