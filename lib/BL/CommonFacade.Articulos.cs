@@ -41,6 +41,13 @@ namespace IPoint.Common.BL
             return e;
         }
 
+        /// <summary>The T with this code (any case), only its own columns plus the includes; null for none.</summary>
+        public T GetEmptyObjectByCode<T>(string code, QueryHelper qh = null, bool startTracking = false, params Expression<Func<T, object>>[] includes) where T : EntityBase
+        {
+            if (string.IsNullOrWhiteSpace(code)) return null;
+            return Run(qh, q => Store.GetAll<T>(q, false, startTracking, includes, "upper(\"Codigo\") = upper(@p0)", code.Trim()).FirstOrDefault());
+        }
+
         #region Product searches
         // Keys of the management units and all units below them.
         static long[] ConDescendientes(QueryHelper q, IEnumerable<long> ids)

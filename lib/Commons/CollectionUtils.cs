@@ -7,5 +7,8 @@ namespace IPoint.Commons.Utils
     {
         /// <summary>True for a null or empty sequence.</summary>
         public static bool IsEmpty<T>(this IEnumerable<T> list) => list == null || !list.Any();
+
+        /// <summary>The greatest value of the sequence, or 0 for an empty one.</summary>
+        public static int MaxIfAny<T>(this IEnumerable<T> list, System.Func<T, int> selector) => list.Any() ? list.Max(selector) : 0;
     }
 }

@@ -13,6 +13,11 @@ namespace IPoint.Entities
 
         public static long? IdOrNull(this EntityBase entity) => entity?.ID;
 
+        /// <summary>The entity's key, or -1 for no entity (so "none" compares as a key of its own).</summary>
+        public static long IdOrMenos1IfNull(this EntityBase entity) => entity?.ID ?? -1;
+
+        public static long CeroIfNull(long? id) => id ?? 0;
+
         /// <summary>The key of the entity's reference read by the lambda (x => x.Ref), loaded or not.</summary>
         public static long? ReferenceID<T, TR>(T entity, Expression<Func<T, TR>> reference) where T : EntityBase where TR : EntityBase
             => entity?.GetFK("ID" + ((MemberExpression)reference.Body).Member.Name);
