@@ -59,9 +59,19 @@ namespace BeldeVik.Tests
         {
             // Without sizes one SKU with the product's code; saving again adds none.
             var p = Nuevo(false);
+            var cat = new CategoriaProducto { Codigo = U(), Nombre = "Color " + U() };
+            var rojo = new ValorCategoria { Codigo = "R", Valor = "Rojo", Categoria = cat };
+            cat.Valores.Add(rojo);
+            G.SaveObject(cat);
+            p.ValoresCategoria.Add(rojo);
             G.SaveProducto(p, null, false, null, true, null);
+            p.SKUs.Single().Valores.Add(rojo);
             G.SaveProducto(p, null, false, null, false, null);
-            Assert.Equal(p.CodigoInterno, G.GetProductoForEdit(new EntityID<Producto>(p.ID), false).SKUs.Single().Codigo);
+            var leido = G.GetProductoForEdit(new EntityID<Producto>(p.ID), false);
+            Assert.Equal(p.CodigoInterno, leido.SKUs.Single().Codigo);
+            Assert.Equal(rojo.ID, leido.ValoresCategoria.Single().ID);
+            Assert.Equal("Rojo", G.GetObjectByID<SKU>(leido.SKUs.Single().ID).Valores.Single().Valor);
+            Assert.Equal("Rojo", G.GetValoresCategoria(new List<long> { rojo.ID }).Single().Valor);
 
             // A second product with the same code (any case) is refused.
             var otro = Nuevo(false);

@@ -10,6 +10,8 @@ namespace IPoint.Entities
         public Talle Talle { get => Ref<Talle>(); set => Ref(value); }
         public long? IDTalle { get => Fk(); set => Fk(value); }
         public Temporada Temporada { get => Ref<Temporada>(); set => Ref(value); }
+        /// <summary>The values of the categories that make the SKU (join table SKUValorCategoria).</summary>
+        public TrackableCollection<ValorCategoria> Valores { get; } = new TrackableCollection<ValorCategoria>();
         public override string ToString() => Codigo ?? base.ToString();
     }
 }
