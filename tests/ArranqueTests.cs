@@ -114,7 +114,8 @@ namespace BeldeVik.Tests
         {
             long imp = Id("INSERT INTO \"Impuesto\" (\"Nombre\", \"Tasa\") VALUES ('IVA zz', 21) RETURNING \"IDImpuesto\"");
             long prod = Id("INSERT INTO \"Producto\" (\"Codigo\", \"Nombre\") VALUES ('zzP', 'zz') RETURNING \"IDProducto\"");
-            long pe = Id($"INSERT INTO \"ProductoEmpresa\" (\"IDProducto\", \"IDEmpresa\", \"IDImpuestoIVA\", \"Costo\") VALUES ({prod}, 1, {imp}, 50) RETURNING \"IDProductoEmpresa\"");
+            long costo0 = Id("INSERT INTO \"Costo\" (\"IDEmpresa\", \"CostoValor\") VALUES (1, 50) RETURNING \"IDCosto\"");
+            long pe = Id($"INSERT INTO \"ProductoEmpresa\" (\"IDProducto\", \"IDEmpresa\", \"IDImpuestoIVA\", \"IDCosto\") VALUES ({prod}, 1, {imp}, {costo0}) RETURNING \"IDProductoEmpresa\"");
             long fac = Id("INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\") VALUES ('A', 7, '2031-01-15 10:00', 1) RETURNING \"IDFactura\"");
             long sim = Id("INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\", \"EsSimulacion\") VALUES ('S', 1, '2031-01-16', 1, true) RETURNING \"IDFactura\"");
             long lin = Id($"INSERT INTO \"FacturaLinea\" (\"IDFactura\", \"IDProducto\", \"Cantidad\", \"PrecioUnitario\") VALUES ({fac}, {prod}, 2, 121) RETURNING \"IDFacturaLinea\"");
@@ -144,7 +145,7 @@ namespace BeldeVik.Tests
                 string costo() => Convert.ToString(F.ExecuteSelectSQL($"SELECT \"Costo\" FROM \"FacturaLinea\" WHERE \"IDFacturaLinea\" = {lin}").Rows[0][0]);
                 Assert.True(F.ActualizarCostosFacturas(desde, true) >= 1);
                 Assert.Equal(50m, decimal.Parse(costo()));
-                Sql($"UPDATE \"ProductoEmpresa\" SET \"Costo\" = 60 WHERE \"IDProductoEmpresa\" = {pe}");
+                Sql($"UPDATE \"Costo\" SET \"CostoValor\" = 60 WHERE \"IDCosto\" = {costo0}");
                 F.ActualizarCostosFacturas(desde, true);
                 Assert.Equal(50m, decimal.Parse(costo()));
                 F.ActualizarCostosFacturas(desde, false);

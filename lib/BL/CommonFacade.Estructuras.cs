@@ -6,18 +6,34 @@ namespace IPoint.Common.BL
 {
     public partial class CommonFacade
     {
-        /// <summary>The structures a SKU of the unit carries: the unit's own and those of its parents, taken from the loaded units.</summary>
-        public static List<EstructuraUnidadGestion> GetAllEstructurasUnidadGestionForSKU(EntityID<UnidadGestion> idUnidad, List<UnidadGestion> unidades)
+        /// <summary>
+        /// The structures a product of the unit carries, read from the loaded unit trees: the unit's own,
+        /// then those of its ancestors for the categories it does not define itself.
+        /// </summary>
+        public static List<EstructuraUnidadGestion> GetAllEstructurasDeUnidadGestion(EntityID<UnidadGestion> unidad, List<UnidadGestion> unidades)
         {
-            var res = new List<EstructuraUnidadGestion>();
-            var u = unidades.FirstOrDefault(x => x.ID == idUnidad.ID);
-            while (u != null && !res.Any(e => e.UnidadGestion == u))
+            var ret = new List<EstructuraUnidadGestion>();
+            var camino = Camino(unidades, unidad.ID) ?? new List<UnidadGestion>();
+            for (int i = camino.Count - 1; i >= 0; i--)
+                foreach (var e in camino[i].EstructurasUnidadesGestion)
+                    if (!ret.Any(x => Equals(x.Categoria, e.Categoria))) ret.Add(e);
+            return ret;
+        }
+
+        /// <summary>The structures whose category makes the unit's SKUs, in display order.</summary>
+        public static List<EstructuraUnidadGestion> GetAllEstructurasUnidadGestionForSKU(EntityID<UnidadGestion> unidad, List<UnidadGestion> unidades)
+            => GetAllEstructurasDeUnidadGestion(unidad, unidades).Where(x => x.DefineSKU).OrderBy(x => x.OrdenDespliegue).ToList();
+
+        // The units from a root down to the one with this key, or null.
+        static List<UnidadGestion> Camino(IEnumerable<UnidadGestion> unidades, long id)
+        {
+            foreach (var u in unidades ?? new List<UnidadGestion>())
             {
-                res.AddRange(u.EstructurasUnidadesGestion);
-                var padre = u.UnidadGestionPadre;
-                u = padre == null ? null : unidades.FirstOrDefault(x => x.ID == padre.ID) ?? padre;
+                if (u.ID == id) return new List<UnidadGestion> { u };
+                var sub = Camino(u.SubUnidadesGestion, id);
+                if (sub != null) { sub.Insert(0, u); return sub; }
             }
-            return res;
+            return null;
         }
     }
 }

@@ -80,9 +80,9 @@ namespace IPoint.Server.BL
         /// </summary>
         public int ActualizarCostosFacturas(DateTime fechaDesde, bool soloSinCostear)
             => Run(null, q => Store.Execute(q,
-                "UPDATE \"FacturaLinea\" fl SET \"Costo\" = pe.\"Costo\" FROM \"Factura\" f, \"Sucursal\" s, \"ProductoEmpresa\" pe " +
+                "UPDATE \"FacturaLinea\" fl SET \"Costo\" = c.\"CostoValor\" FROM \"Factura\" f, \"Sucursal\" s, \"ProductoEmpresa\" pe JOIN \"Costo\" c ON c.\"IDCosto\" = pe.\"IDCosto\" " +
                 "WHERE fl.\"IDFactura\" = f.\"IDFactura\" AND s.\"IDSucursal\" = f.\"IDSucursal\" AND pe.\"IDProducto\" = fl.\"IDProducto\" " +
-                "AND pe.\"IDEmpresa\" = s.\"IDEmpresa\" AND pe.\"Costo\" IS NOT NULL AND f.\"FechaDocumento\" >= @p0 AND (NOT @p1 OR fl.\"Costo\" IS NULL)",
+                "AND pe.\"IDEmpresa\" = s.\"IDEmpresa\" AND f.\"FechaDocumento\" >= @p0 AND (NOT @p1 OR fl.\"Costo\" IS NULL)",
                 fechaDesde.Date, soloSinCostear));
     }
 }

@@ -24,10 +24,4 @@ namespace IPoint.Entities
             - (PorcentajeInteresAbsorcionBanco ?? PlanPagos?.PorcentajeInteresAbsorcionBanco ?? 0)
             - (PorcentajeInteresAbsorcionEmpresa ?? PlanPagos?.PorcentajeInteresAbsorcionEmpresa ?? 0) - (PorcentajeAbosrcionPromo ?? 0)) / 100;
     }
-
-    public static partial class IDsHelper
-    {
-        /// <summary>The entity's key, or -1 for no entity.</summary>
-        public static long IdOrMenos1IfNull(this EntityBase entity) => entity?.ID ?? -1;
-    }
 }
