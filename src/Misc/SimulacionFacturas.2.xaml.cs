@@ -17,7 +17,6 @@ using IPoint.ParserReglas;
 using IPoint.Server.BL;
 using BeldeVik.BusquedaAvanzadaBL;
 using BeldeVik.Properties;
-using NuGet;
 using Brilania.PromocionesCommons;
 using RuleFunctions;
 using RuleParser;
