@@ -15,7 +15,6 @@ namespace IPoint.Server.BL
     public partial class ServerFacade : CommonFacade
     {
         public Usuario CallerUser { get; private set; }
-        public Empresa Empresa { get; private set; }
         public Sucursal Sucursal { get; private set; }
         public GrupoComercial GrupoComercial { get; private set; }
 

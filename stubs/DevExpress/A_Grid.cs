@@ -524,6 +524,7 @@ namespace DevExpress.Xpf.Grid
         public void GroupBy(string fieldName) => GroupBy(Columns[fieldName]);
         public void GroupBy(string fieldName, bool expand) => GroupBy(Columns[fieldName]);
         public void GroupBy(GridColumn column) { if (column != null) column.GroupIndex = Columns.Max(x => x.GroupIndex) + 1; }
+        public void GroupBy(GridColumn column, ColumnSortOrder sortOrder) { if (column != null) column.SortOrder = sortOrder; GroupBy(column); }
         public void GroupBy(GridColumn column, bool ungroupOthers) { if (ungroupOthers) ClearGrouping(); GroupBy(column); }
         public void UngroupBy(string fieldName) => UngroupBy(Columns[fieldName]);
         public void UngroupBy(GridColumn column) { if (column != null) column.GroupIndex = -1; }

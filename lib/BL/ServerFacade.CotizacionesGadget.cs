@@ -1,0 +1,15 @@
+using IPoint.Commons.Interfaces;
+using IPoint.Entities;
+
+namespace IPoint.Server.BL
+{
+    public partial class ServerFacade
+    {
+        /// <summary>The quotes gadget the session company is set to show, or null when it has none.</summary>
+        public IGadget GetGadgetCotizaciones()
+        {
+            long? impl = Empresa == null ? null : GetObjectByID<Empresa>(Empresa.ID)?.ImplGadgetCotizaciones;
+            return impl == null ? null : GetGadget(impl.Value.ToString());
+        }
+    }
+}
