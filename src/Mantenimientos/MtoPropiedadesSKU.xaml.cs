@@ -7,7 +7,6 @@ using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Misc;
-using IPoint.Commons.UI.MtoBase;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
@@ -24,7 +23,6 @@ using System.Windows.Media;
 using DevExpress.Xpf.Core;
 using IPoint.Common.BL;
 using IPoint.Common.BL.ParamObjects;
-using IPoint.Entities.Misc;
 
 namespace BeldeVik.Mantenimientos
 {
