@@ -58,12 +58,14 @@ namespace IPoint.Commons.UI.BaseWindows
 
         EntitySelectionData Focused => SelectionControl?.Grid.GetFocusedRow() as EntitySelectionData;
 
-        void ISelectionActions.EditFocused(WaitCursorHelper wait)
+        void ISelectionActions.EditFocused(WaitCursorHelper wait) => ShowEditForm(Focused?.ID, wait);
+
+        /// <summary>The edit action: opens the entity's edit form on the row's ID (nothing without a row).</summary>
+        protected virtual void ShowEditForm(long? id, WaitCursorHelper wait)
         {
-            EntitySelectionData row = Focused;
-            if (row == null) return;
+            if (id == null) return;
             EntityEditForm form = App.NewEditForm<T>();
-            if (form != null && form.Select<T>(row.ID, wait) && form.ShowPopup(ContainerWindow, wait)) Search(wait);
+            if (form != null && form.Select<T>(id.Value, wait) && form.ShowPopup(ContainerWindow, wait)) Search(wait);
         }
 
         void ISelectionActions.ViewFocused(WaitCursorHelper wait)

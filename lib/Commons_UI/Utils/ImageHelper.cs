@@ -32,7 +32,7 @@ namespace IPoint.Commons.Utils
         }
 
         /// <summary>Shows the window as a dialog over the active window, with the wait cursor suspended.</summary>
-        public static bool? ShowWindowDialog(this Window window, WaitCursorHelper wait = null)
+        public static bool? ShowWindowDialog(this Window window, WaitCursorHelper cursor = null)
         {
             if (window.Owner == null)
             {
@@ -41,7 +41,7 @@ namespace IPoint.Commons.Utils
                     if (w.IsActive && w != window) owner = w;
                 if (owner != null && owner != window && owner.IsLoaded) window.Owner = owner;
             }
-            using (WaitCursorHelper.Suspend(wait))
+            using (WaitCursorHelper.Suspend(cursor))
                 return window.ShowDialog();
         }
     }
