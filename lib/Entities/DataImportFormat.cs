@@ -34,6 +34,7 @@ namespace IPoint.Entities
                 case DataImportType.PlanDiario: return new PlanDiarioDataImportFormat(categorias);
                 case DataImportType.PlanEmpleados: return new LimitesEmpleadosDataImportFormat();
                 case DataImportType.INVENTARIO: return new InventarioDataImportFormat();
+                case DataImportType.IMPORTACION_CVS_VALES: return new ValesDataImportFormat();
             }
             throw new System.NotSupportedException("No hay definición de importación para el tipo " + Type);
         }

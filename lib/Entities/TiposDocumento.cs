@@ -1,7 +1,7 @@
 namespace IPoint.Entities
 {
     public enum ModoTipoDocumento { Automatico = 0, Manual = 1 }
-    public enum ModoImpresion { Texto_AlineadoConTipoLetraFormulario = 0, Formulario_SoloDatos = 1, Charter = 2 }
+    public enum ModoImpresion { Texto_AlineadoConTipoLetraFormulario = 0, Formulario_SoloDatos = 1, Charter = 2, VENTA = 3 }
     /// <summary>Where the goods of a delivery note go.</summary>
     public enum TipoDocumentoRemitoDestino { Sucursal = 0, Cliente = 1, Proveedor = 2 }
     public enum CondicionIVA { ConsumidorFinal = 0, ResponsableInscripto = 1, Exento = 2 }

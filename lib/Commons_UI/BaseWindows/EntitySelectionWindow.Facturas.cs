@@ -20,7 +20,6 @@ namespace IPoint.Commons.UI.BaseWindows
         public bool ForceClose { get; set; }
 
         public GridControl MainGrid => SelectionControl?.Grid;
-        public ISessionManager ISessionManager => App?.SessionManager;
 
         /// <summary>Runs the search; with showMessage a search that finds nothing says so.</summary>
         public void ExecuteSearch(WaitCursorHelper wait, bool showMessage)

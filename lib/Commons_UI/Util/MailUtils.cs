@@ -55,6 +55,10 @@ namespace IPoint.Commons.Utils
             if (Directory.Exists(MailsFolder)) Directory.Delete(MailsFolder, true);
         }
 
+        /// <summary>Sends one mail in the background, with the file attached when adjuntar; the callback gets the outcome.</summary>
+        public static void SendMail(MailConfig config, string to, string subject, string body, bool adjuntar, string path, AsyncMailSendCompleted completed, object userState)
+            => SendMailWithMultipleAttachments(config, to, subject, body, false, adjuntar && path != null ? new List<string> { path } : null, completed, userState);
+
         public delegate void AsyncMailSendCompleted(AsyncCompletedEventArgs e);
 
         /// <summary>
@@ -62,7 +66,7 @@ namespace IPoint.Commons.Utils
         /// adds the sender in blind copy. The callback gets the outcome.
         /// </summary>
         public static void SendMailWithMultipleAttachments(MailConfig config, string destinatarios, string asunto, string texto, bool copiarRemitente,
-            List<string> adjuntos, AsyncMailSendCompleted completed)
+            List<string> adjuntos, AsyncMailSendCompleted completed, object userState = null)
         {
             config.ValidateConfig();
             var mail = new MailMessage { From = new MailAddress(config.Address, config.FromDisplayName), Subject = asunto, Body = texto, IsBodyHtml = texto != null && texto.Contains("<html") };
@@ -71,7 +75,7 @@ namespace IPoint.Commons.Utils
             foreach (var a in adjuntos ?? new List<string>()) mail.Attachments.Add(new Attachment(a));
             var smtp = new SmtpClient(config.SMTPServer, config.SMTPPort) { EnableSsl = config.SSL, Credentials = new NetworkCredential(config.Address, config.Password) };
             smtp.SendCompleted += (s, e) => { mail.Dispose(); smtp.Dispose(); completed?.Invoke(e); };
-            smtp.SendAsync(mail, null);
+            smtp.SendAsync(mail, userState);
         }
     }
 }

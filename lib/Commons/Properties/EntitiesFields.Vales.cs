@@ -1,0 +1,13 @@
+namespace IPoint.Commons.Properties
+{
+    public static partial class EntitiesFields
+    {
+        public static string Entity_Moneda => ResourceManager.GetString(nameof(Entity_Moneda));
+        public static string Entity_Documento => ResourceManager.GetString(nameof(Entity_Documento));
+        public static string Entity_Cliente => ResourceManager.GetString(nameof(Entity_Cliente));
+        public static string Property_Monto => ResourceManager.GetString(nameof(Property_Monto));
+        public static string Vale_CodigoGiftCard => ResourceManager.GetString(nameof(Vale_CodigoGiftCard));
+        public static string Property_FechaVencimiento => ResourceManager.GetString(nameof(Property_FechaVencimiento));
+        public static string Property_Comentarios => ResourceManager.GetString(nameof(Property_Comentarios));
+    }
+}
