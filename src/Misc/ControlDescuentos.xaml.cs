@@ -11,14 +11,10 @@ using DevExpress.Xpf.Core;
 using IPoint.Server.BL;
 using IPoint.Common.BL;
 using IPoint.Entities;
-using IPoint.Commons.Utils.Navegacion;
-using IPoint.Commons.CommonBL;
-using IPoint.Server.BL.ParamObjects;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Globalization;
 using System.Windows.Markup;
-using IPoint.Entities.Optica;
 using DevExpress.Xpf.Grid;
 
 namespace BeldeVik.Misc
