@@ -32,3 +32,14 @@ namespace IPoint.Entities
         public SKUEmpresaSelectionData SKUEmpresa { get; set; }
     }
 }
+
+namespace IPoint.Entities
+{
+    public partial class FacturaLinea
+    {
+        /// <summary>Discounts on the line: given by hand, by a promotion, by the card paid with.</summary>
+        public decimal DtoUsuario { get; set; }
+        public decimal DtoPromocion { get; set; }
+        public decimal DtoTarjeta { get; set; }
+    }
+}
