@@ -36,6 +36,7 @@ namespace IPoint.Entities
                 case DataImportType.INVENTARIO: return new InventarioDataImportFormat();
                 case DataImportType.ProductoPropiedad:
                 case DataImportType.PropiedadesProductos: return new PropiedadesDataImportFormat();
+                case DataImportType.IMPORTACION_CVS_VALES: return new ValesDataImportFormat();
             }
             throw new System.NotSupportedException("No hay definición de importación para el tipo " + Type);
         }
