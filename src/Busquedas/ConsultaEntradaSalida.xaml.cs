@@ -9,7 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using BeldeVik.Pagos;
+using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.Exceptions;
 using System.Windows;
 using IPoint.Common.BL;

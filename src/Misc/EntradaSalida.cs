@@ -16,7 +16,6 @@ using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Misc;
 using IPoint.Commons.UI.ValidationRules;
 using IPoint.Commons.Utils;
-using IPoint.Commons.Validations;
 using IPoint.Entities;
 using IPoint.Server.BL;
 using IPoint.Commons.Properties;

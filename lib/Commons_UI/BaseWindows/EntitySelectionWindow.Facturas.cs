@@ -39,13 +39,6 @@ namespace IPoint.Commons.UI.BaseWindows
             _focusHooked = true;
             v.FocusedRowHandleChanged += FocusedRowHandleChanged;
         }
-
-        /// <summary>Shows the whole text of a cell whose link was clicked.</summary>
-        protected void TextColumnViewText_Click(object sender, RoutedEventArgs e)
-        {
-            var text = ((sender as Hyperlink)?.Inlines.FirstInline as Run)?.Text;
-            if (!string.IsNullOrEmpty(text)) MessageHandler.ShowInformationMessage(ContainerWindow, text);
-        }
     }
 
     public partial class EntitySelection

@@ -9,7 +9,7 @@ namespace IPoint.Commons.UI.Controls
     public delegate object SearchEntityByCodeHandler(string code, WaitCursorHelper wait);
     public delegate object SearchButtonClickHandler(WaitCursorHelper wait);
 
-    public class EntityChangeEventArgs : EventArgs
+    public partial class EntityChangeEventArgs : EventArgs
     {
         public EntityChangeEventArgs(object oldValue, object newValue) { OldValue = oldValue; NewValue = newValue; }
         public object OldValue { get; }

@@ -17,7 +17,7 @@ using IPoint.Entities;
 namespace IPoint.Commons.UI.Misc
 {
     /// <summary>Asks for an employee who works at a branch for a while: employee, role and dates.</summary>
-    public class EmpleadoVarPopup : CasoUso
+    public partial class EmpleadoVarPopup : CasoUso
     {
         public SucursalEmpleadosVar EmpleadoVar { get; } = new SucursalEmpleadosVar { FechaDesde = DateTime.Today };
 
