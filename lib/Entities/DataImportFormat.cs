@@ -34,6 +34,8 @@ namespace IPoint.Entities
                 case DataImportType.PlanDiario: return new PlanDiarioDataImportFormat(categorias);
                 case DataImportType.PlanEmpleados: return new LimitesEmpleadosDataImportFormat();
                 case DataImportType.INVENTARIO: return new InventarioDataImportFormat();
+                case DataImportType.StockMinimoProducto: return new StockMinimoProductoImportType();
+                case DataImportType.StockMinimoSKU: return new StockMinimoSKUImportType();
             }
             throw new System.NotSupportedException("No hay definición de importación para el tipo " + Type);
         }
