@@ -1,6 +1,4 @@
 using System.Collections;
-using System.Windows;
-using System.Windows.Documents;
 using DevExpress.Xpf.Grid;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
