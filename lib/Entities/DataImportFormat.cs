@@ -37,6 +37,8 @@ namespace IPoint.Entities
                 case DataImportType.ProductoPropiedad:
                 case DataImportType.PropiedadesProductos: return new PropiedadesDataImportFormat();
                 case DataImportType.IMPORTACION_CVS_VALES: return new ValesDataImportFormat();
+                case DataImportType.StockMinimoProducto: return new StockMinimoProductoImportType();
+                case DataImportType.StockMinimoSKU: return new StockMinimoSKUImportType();
             }
             throw new System.NotSupportedException("No hay definición de importación para el tipo " + Type);
         }

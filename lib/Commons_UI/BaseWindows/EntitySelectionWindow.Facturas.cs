@@ -1,6 +1,4 @@
 using System.Collections;
-using System.Windows;
-using System.Windows.Documents;
 using DevExpress.Xpf.Grid;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.Utils;
@@ -37,13 +35,6 @@ namespace IPoint.Commons.UI.BaseWindows
             if (_focusHooked || !(SelectionControl?.Grid.View is DataViewBase v)) return;
             _focusHooked = true;
             v.FocusedRowHandleChanged += FocusedRowHandleChanged;
-        }
-
-        /// <summary>Shows the whole text of a cell whose link was clicked.</summary>
-        protected void TextColumnViewText_Click(object sender, RoutedEventArgs e)
-        {
-            var text = ((sender as Hyperlink)?.Inlines.FirstInline as Run)?.Text;
-            if (!string.IsNullOrEmpty(text)) MessageHandler.ShowInformationMessage(ContainerWindow, text);
         }
     }
 
