@@ -99,6 +99,13 @@ namespace IPoint.Common.BL
                 if (idEmpresa.HasValue) c.Add("pe.\"IDEmpresa\" = " + P(idEmpresa.Value));
                 if (!listAll) c.Add("se.\"Activo\" AND pe.\"Activo\"");
                 if (f.Calidad != null) c.Add("se.\"IDCalidad\" = " + P(f.Calidad.ID));
+                // A category value filters the SKUs that have it (on the SKU or, failing that, on the product).
+                foreach (var v in f.Filters)
+                {
+                    string pv = P(v.ID);
+                    c.Add("(EXISTS (SELECT 1 FROM \"SKUValorCategoria\" sv WHERE sv.\"IDSKU\" = s.\"IDSKU\" AND sv.\"IDValorCategoria\" = " + pv +
+                          ") OR EXISTS (SELECT 1 FROM \"ProductoValorCategoria\" pv WHERE pv.\"IDProducto\" = p.\"IDProducto\" AND pv.\"IDValorCategoria\" = " + pv + "))");
+                }
                 if (calidades != null) c.Add("se.\"IDCalidad\" = ANY(" + P(calidades.Select(x => x.ID).ToArray()) + ")");
                 if (f.CodigosBarras != null && f.CodigosBarras.Any())
                     c.Add("EXISTS (SELECT 1 FROM \"CodigoBarrasSKU\" cb WHERE cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" AND cb.\"CodigoBarras\" = ANY(" +

@@ -13,7 +13,8 @@ namespace IPoint.Commons.UI.Controls
     {
         public EntityChangeEventArgs(object oldValue, object newValue) { OldValue = oldValue; NewValue = newValue; }
         public object OldValue { get; }
-        public object NewValue { get; }
+        /// <summary>A handler may set it back to OldValue to refuse the change.</summary>
+        public object NewValue { get; set; }
     }
 
     /// <summary>
@@ -66,7 +67,9 @@ namespace IPoint.Commons.UI.Controls
             base.OnEditValueChanged(oldValue, newValue);
             if (!Equals(Entity, newValue)) SetCurrentValue(EntityProperty, newValue);
             if (!Equals(SelectedEntity, newValue)) SetCurrentValue(SelectedEntityProperty, newValue);
-            EntityChanged?.Invoke(this, new EntityChangeEventArgs(oldValue, newValue));
+            var args = new EntityChangeEventArgs(oldValue, newValue);
+            EntityChanged?.Invoke(this, args);
+            if (!Equals(args.NewValue, newValue)) EditValue = args.NewValue;
         }
 
         void Run(Action<WaitCursorHelper> action)
