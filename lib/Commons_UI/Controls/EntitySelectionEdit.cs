@@ -26,6 +26,7 @@ namespace IPoint.Commons.UI.Controls
         public event SearchEntityByCodeHandler SerachEntityByCode;
         public event SearchButtonClickHandler SearchButtonClick;
         public event EventHandler<EntityChangeEventArgs> EntityChanged;
+        bool _reverting;
 
         /// <summary>When set, a code that finds nothing gives no message.</summary>
         public bool AvoidNotFoundMessage { get; set; }
@@ -67,9 +68,13 @@ namespace IPoint.Commons.UI.Controls
             base.OnEditValueChanged(oldValue, newValue);
             if (!Equals(Entity, newValue)) SetCurrentValue(EntityProperty, newValue);
             if (!Equals(SelectedEntity, newValue)) SetCurrentValue(SelectedEntityProperty, newValue);
+            if (_reverting) return;
             var args = new EntityChangeEventArgs(oldValue, newValue);
             EntityChanged?.Invoke(this, args);
-            if (!Equals(args.NewValue, newValue)) EditValue = args.NewValue;
+            // A handler that set NewValue back refuses the change: the editor shows that value without a new event.
+            if (Equals(args.NewValue, newValue)) return;
+            _reverting = true;
+            try { EditValue = args.NewValue; } finally { _reverting = false; }
         }
 
         void Run(Action<WaitCursorHelper> action)
