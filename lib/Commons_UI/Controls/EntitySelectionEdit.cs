@@ -13,7 +13,8 @@ namespace IPoint.Commons.UI.Controls
     {
         public EntityChangeEventArgs(object oldValue, object newValue) { OldValue = oldValue; NewValue = newValue; }
         public object OldValue { get; }
-        public object NewValue { get; }
+        /// <summary>A handler may set it back to OldValue to refuse the change.</summary>
+        public object NewValue { get; set; }
     }
 
     /// <summary>
@@ -25,6 +26,7 @@ namespace IPoint.Commons.UI.Controls
         public event SearchEntityByCodeHandler SerachEntityByCode;
         public event SearchButtonClickHandler SearchButtonClick;
         public event EventHandler<EntityChangeEventArgs> EntityChanged;
+        bool _reverting;
 
         /// <summary>When set, a code that finds nothing gives no message.</summary>
         public bool AvoidNotFoundMessage { get; set; }
@@ -66,7 +68,13 @@ namespace IPoint.Commons.UI.Controls
             base.OnEditValueChanged(oldValue, newValue);
             if (!Equals(Entity, newValue)) SetCurrentValue(EntityProperty, newValue);
             if (!Equals(SelectedEntity, newValue)) SetCurrentValue(SelectedEntityProperty, newValue);
-            EntityChanged?.Invoke(this, new EntityChangeEventArgs(oldValue, newValue));
+            if (_reverting) return;
+            var args = new EntityChangeEventArgs(oldValue, newValue);
+            EntityChanged?.Invoke(this, args);
+            // A handler that set NewValue back refuses the change: the editor shows that value without a new event.
+            if (Equals(args.NewValue, newValue)) return;
+            _reverting = true;
+            try { EditValue = args.NewValue; } finally { _reverting = false; }
         }
 
         void Run(Action<WaitCursorHelper> action)
