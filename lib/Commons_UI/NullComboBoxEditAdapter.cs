@@ -27,5 +27,8 @@ namespace IPoint.Commons.UI.Controls
             get => _editor.Content as FrameworkElement;
             set => _editor.Content = value;
         }
+
+        /// <summary>The editor's value (null when emptied).</summary>
+        public object Selected => (Editor as BaseEdit)?.EditValue;
     }
 }
