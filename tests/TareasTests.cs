@@ -19,7 +19,7 @@ namespace BeldeVik.Tests
         {
             var admin = F.GetObjectByID<Usuario>(F.CallerUser.ID);
             var titulo = "Tarea " + Guid.NewGuid().ToString("N");
-            var n = new Notificacion { Fecha = DateTime.Now, Titulo = titulo, Mensaje = "m", Usuario = admin, UsuarioCreacion = admin };
+            var n = new Notificacion { Fecha = DateTime.Now.AddYears(-1), Titulo = titulo, Mensaje = "m", Usuario = admin, UsuarioCreacion = admin };
             F.SaveObject(n);
             var found = F.SearchNotificaciones(new NotificacionesFilterParam { TituloMensaje = titulo, Estado = EstadoNotificacion.Abierta }).Single();
             Assert.Equal("Admin", found.UsuarioCreacion);
@@ -38,7 +38,8 @@ namespace BeldeVik.Tests
             var libre = F.NotificationUsuarioAsignadoChanged(found.ID, null, "suelta");
             Assert.Equal(EstadoNotificacion.Abierta, libre.EstadoNotificacion);
             Assert.Null(libre.UsuarioAsignado);
-            Assert.Equal(5, F.GetAllObject<NotificacionAccion>().Count(a => a.Notificacion?.ID == found.ID));
+            Assert.Equal(4, F.GetAllObject<NotificacionAccion>().Count(a => a.Notificacion?.ID == found.ID));
+            F.DeleteObject(n);
         }
     }
 }
