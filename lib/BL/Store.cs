@@ -149,10 +149,10 @@ namespace IPoint.BL
                 return cmd.ExecuteNonQuery();
         }
 
-        internal static DataTable Table(QueryHelper qh, string sql)
+        internal static DataTable Table(QueryHelper qh, string sql, params object[] args)
         {
             var dt = new DataTable();
-            using (var cmd = Command(qh, sql, new object[0]))
+            using (var cmd = Command(qh, sql, args))
             using (var r = cmd.ExecuteReader())
                 dt.Load(r);
             return dt;
