@@ -13,15 +13,6 @@ namespace IPoint.Server.BL
     {
         #region Promotion and commission rules
 
-        /// <summary>Throws a BusinessException when a text of the rule does not compile.</summary>
-        public void CompilarPromocion(Promocion p, bool checkOperations) => ProcesadorReglas.getInstance().Compilar(p, checkOperations);
-
-        public List<string> GetPromocionesOperacionesValidas() => ProcesadorReglas.getInstance().OperacionesValidas();
-        public List<ReglaFuncion> GetPromocionesFunciones() => ProcesadorReglas.getInstance().GetFunciones(false);
-        public ReglaPropiedad GetPromocionesPorpiedadesFactura() => ProcesadorReglas.getInstance().PropiedadesFactura();
-        public ReglaPropiedad GetPromocionesPorpiedadesArticulo() => ProcesadorReglas.getInstance().PropiedadesArticulo();
-        public List<ReglaFuncion> GetPromocionesAcciones() => ProcesadorReglas.getInstance().GetFunciones(true);
-
         /// <summary>Saves the rule after checking that it compiles.</summary>
         public void SaveReglaPromocion(Promocion p)
         {

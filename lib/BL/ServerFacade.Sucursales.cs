@@ -274,19 +274,6 @@ namespace IPoint.Server.BL
         public void DeleteVariableNegocio(string nombre)
             => Run(null, q => Store.Execute(q, "DELETE FROM \"VariableNegocio\" WHERE \"Nombre\" = @p0", nombre));
 
-        /// <summary>One row per variable name (and company), whose name contains the text.</summary>
-        public List<VariableNegocioSelectionData> GetVariablesNegocioByFilters(string nombre, QueryHelper qh = null)
-        {
-            Empresa empresa = Empresa;
-            return Run(qh, q => Store.GetAll<VariableNegocio>(q, false, false, new System.Linq.Expressions.Expression<Func<VariableNegocio, object>>[] { x => x.Empresa },
-                    "\"Nombre\" ILIKE @p0", "%" + (nombre ?? "").Trim() + "%"))
-                .Where(v => empresa == null || v.GetFK("IDEmpresa") == empresa.ID)
-                .GroupBy(v => new { v.Nombre, Empresa = v.GetFK("IDEmpresa") })
-                .Select(g => g.OrderByDescending(v => v.ValidoDesde).First())
-                .OrderBy(v => v.Nombre)
-                .Select(v => new VariableNegocioSelectionData { ID = v.ID, Nombre = v.Nombre, Empresa = v.Empresa?.Nombre }).ToList();
-        }
-
         /// <summary>
         /// The values in force on the date: for each variable name, the latest value valid from that
         /// date or before, of the facade's company (of every company when the facade has none).

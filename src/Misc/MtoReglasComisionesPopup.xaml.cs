@@ -19,7 +19,6 @@ using IPoint.Commons.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Server.BL;
 using IPoint.Entities;
-using IPoint.Commons.UI.DataControls;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Promociones.Commons;
 using BeldeVik.Mantenimientos;

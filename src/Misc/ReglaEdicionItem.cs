@@ -49,7 +49,7 @@ namespace BeldeVik.Misc {
 
             InternalItemID = internalItemID;
         }
-        public ReglaEdicionItem(string codigo, string tip, bool isEnabled, ItemAdded itemAdded, TabPressed tabPressed)
+        public ReglaEdicionItem(string codigo, string tip, bool isEnabled, ItemAdded itemAdded, TabPressed tabPressed = null)
             : this(codigo, tip, isEnabled) {
             ItemAddedDelegate = itemAdded ?? ((TextEdit txt, ReglaEdicionItem item, int index) => { });
             TabPressedDelegate = tabPressed ?? ((TextEdit txt, ReglaEdicionItem item) => { return false; });

@@ -17,6 +17,13 @@ namespace IPoint.Commons.UI.Util
         public object Content { get; }
     }
 
+    public class DragDropCanStartDraggingArgs : EventArgs
+    {
+        public DragDropCanStartDraggingArgs(object draggedData) { DraggedData = draggedData; CanStart = true; }
+        public object DraggedData { get; }
+        public bool CanStart { get; set; }
+    }
+
     /// <summary>
     /// Drags the items of a list marked IsDragSource onto an element marked IsDropTarget; the
     /// screen that listens to ItemDropped takes the dropped item.
@@ -28,9 +35,12 @@ namespace IPoint.Commons.UI.Util
         static object _item;
 
         public static event EventHandler<DragDropEventArgs> ItemDropped;
+        // Listeners may refuse to start a drag for the pressed item.
+        public static event EventHandler<DragDropCanStartDraggingArgs> CanStartDragging;
+        public static bool IsDragging { get; private set; }
 
         /// <summary>Forgets the screens listening, so only the next one to subscribe gets the drops.</summary>
-        public static void ClearHelper() => ItemDropped = null;
+        public static void ClearHelper() { ItemDropped = null; CanStartDragging = null; }
 
         public static readonly DependencyProperty IsDragSourceProperty = DependencyProperty.RegisterAttached("IsDragSource", typeof(bool), typeof(DragDropHelper),
             new PropertyMetadata(false, (d, e) =>
@@ -44,7 +54,12 @@ namespace IPoint.Commons.UI.Util
                     if (Math.Abs(v.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(v.Y) < SystemParameters.MinimumVerticalDragDistance) return;
                     var item = _item;
                     _item = null;
-                    DragDrop.DoDragDrop(u, new DataObject(Formato, item), DragDropEffects.Copy);
+                    var args = new DragDropCanStartDraggingArgs(item);
+                    CanStartDragging?.Invoke(u, args);
+                    if (!args.CanStart) return;
+                    IsDragging = true;
+                    try { DragDrop.DoDragDrop(u, new DataObject(Formato, item), DragDropEffects.Copy); }
+                    finally { IsDragging = false; }
                 };
             }));
 

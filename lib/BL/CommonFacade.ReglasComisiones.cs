@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IPoint.BL;
+using IPoint.Common.BL.Utils;
+using IPoint.Commons.BL.Parser.Elements;
+using IPoint.Entities;
+using IPoint.Promociones.Commons;
+
+namespace IPoint.Common.BL
+{
+    public partial class CommonFacade
+    {
+        // What the rule editors offer and check (MtoReglasPromociones, MtoReglasComisionesPopup).
+
+        /// <summary>Throws a BusinessException when a text of the rule does not compile.</summary>
+        public void CompilarPromocion(Promocion p, bool checkOperations) => ProcesadorReglas.getInstance().Compilar(p, checkOperations);
+
+        public List<string> GetPromocionesOperacionesValidas() => ProcesadorReglas.getInstance().OperacionesValidas();
+        public List<ReglaFuncion> GetPromocionesFunciones() => ProcesadorReglas.getInstance().GetFunciones(false);
+        public ReglaPropiedad GetPromocionesPorpiedadesFactura() => ProcesadorReglas.getInstance().PropiedadesFactura();
+        public ReglaPropiedad GetPromocionesPorpiedadesArticulo() => ProcesadorReglas.getInstance().PropiedadesArticulo();
+        public List<ReglaFuncion> GetPromocionesAcciones() => ProcesadorReglas.getInstance().GetFunciones(true);
+
+        /// <summary>
+        /// One node per external system, holding as quoted literals this system's codes that the
+        /// system maps (a rule compares them with Linea/Factura values).
+        /// </summary>
+        public List<ReglaPropiedad> GetPromocionesPropiedadesSistemasExternos(QueryHelper qh = null)
+            => GetAllObject<MapeoCodigosSistema>(qh)
+                .Where(m => m.SistemaExterno != null)
+                .GroupBy(m => m.SistemaExterno.ID)
+                .Select(g => new ReglaPropiedad
+                {
+                    Codigo = g.First().SistemaExterno.Codigo,
+                    Tip = g.First().SistemaExterno.Nombre,
+                    IsEnabled = false,
+                    Hijos = g.OrderBy(m => m.Entidad).ThenBy(m => m.CodigoIPoint)
+                             .Select(m => new ReglaPropiedad { Codigo = "\"" + m.CodigoIPoint + "\"", Tip = m.Entidad + ": " + m.CodigoExterno, IsEnabled = true }).ToList()
+                })
+                .OrderBy(n => n.Codigo).ToList();
+
+        /// <summary>
+        /// One row per variable name (and company), whose name contains the text, of the session's
+        /// company when there is one; with the value in force today and the latest value given.
+        /// </summary>
+        public List<VariableNegocioSelectionData> GetVariablesNegocioByFilters(string nombre, QueryHelper qh = null)
+        {
+            long? empresa = EmpresaSesion;
+            DateTime hoy = GetFechaActual();
+            return Run(qh, q => Store.GetAll<VariableNegocio>(q, false, false, new System.Linq.Expressions.Expression<Func<VariableNegocio, object>>[] { x => x.Empresa },
+                    "\"Nombre\" ILIKE @p0", "%" + (nombre ?? "").Trim() + "%"))
+                .Where(v => empresa == null || v.GetFK("IDEmpresa") == empresa)
+                .GroupBy(v => new { v.Nombre, Empresa = v.GetFK("IDEmpresa") })
+                .Select(g =>
+                {
+                    var orden = g.OrderByDescending(v => v.ValidoDesde).ThenByDescending(v => v.ID).ToList();
+                    var v0 = orden[0];
+                    return new VariableNegocioSelectionData
+                    {
+                        ID = v0.ID, Nombre = v0.Nombre, Empresa = v0.Empresa?.Nombre,
+                        ActualValue = orden.FirstOrDefault(v => v.ValidoDesde <= hoy)?.Valor,
+                        LastValue = v0.Valor
+                    };
+                })
+                .OrderBy(v => v.Nombre).ToList();
+        }
+    }
+}
