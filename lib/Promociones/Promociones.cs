@@ -113,7 +113,8 @@ namespace IPoint.Promociones.Commons
             Parte("acción", () =>
             {
                 var acciones = Parser.Parsear(p.TextoAccion);
-                if (acciones.Count == 0) throw new BusinessException("Falta la acción.");
+                // The editor checks a condition alone (no operation check) with the action left empty.
+                if (acciones.Count == 0 && checkOperations) throw new BusinessException("Falta la acción.");
                 if (checkOperations)
                     foreach (var a in acciones)
                         if (!(a is Llamada l && Funciones.Buscar(l.Nombre).EsAccion))
