@@ -42,3 +42,15 @@ namespace IPoint.Entities
         public TrackableCollection<PromocionFinanciera> PromocionesFinancieras { get; } = new TrackableCollection<PromocionFinanciera>();
     }
 }
+
+namespace IPoint.Entities
+{
+    public partial class Sucursal
+    {
+        bool _borrado; string _descAbrev;
+        /// <summary>A branch taken out of use: kept for history, left out of new configuration.</summary>
+        public bool Borrado { get => _borrado; set => Set(ref _borrado, value); }
+        /// <summary>Short name for column headers and lists.</summary>
+        public string DescripcionAbreviada { get => _descAbrev; set => Set(ref _descAbrev, value); }
+    }
+}
