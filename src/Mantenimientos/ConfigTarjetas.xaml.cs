@@ -15,7 +15,6 @@ using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Busquedas;
 using IPoint.Commons.UI.Configuracion;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Commons.UI.SessionMgmt;
 using IPoint.Common.BL;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
