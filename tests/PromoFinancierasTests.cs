@@ -49,5 +49,20 @@ namespace BeldeVik.Tests
             F.DeletePromocionFinanciera(p.GetEntityID());
             F.DeleteObject(tarjeta);
         }
+        [Fact]
+        public void ConfigTarjetas_CardBilledToAWholesaleCustomer()
+        {
+            var cli = new Cliente { Nombre = "Mayorista " + U() };
+            F.SaveObject(cli);
+            F.ExecuteSelectSQL("INSERT INTO \"ClienteMayorista\" (\"IDClienteMayorista\", \"Nombre\") VALUES (" + cli.ID + ", 'M') RETURNING 1");
+            // The screen's search (wholesale customers only), then the customer read under the same key.
+            var hallado = F.GetClientesMayoristasByFilters(cli.Nombre.Substring(0, 12)).Single(x => x.ID == cli.ID);
+            Assert.DoesNotContain(F.GetClientesMayoristasByFilters(null), x => x.Nombre != null && x.Nombre.StartsWith("Contado"));
+            var t = new TarjetaCredito { Codigo = U(), Nombre = "Naranja " + U(), TipoTarjeta = TipoTarjeta.CREDIT, ClienteMayorista = F.GetObjectByID<ClienteMayorista>(hallado.ID) };
+            F.SaveTarjetaCreditoList(new List<TarjetaCredito> { t }, new List<TarjetaCredito>());
+            var leida = F.GetAllObject<TarjetaCredito>(null, true, x => x.Imagen).Single(x => x.ID == t.ID);
+            Assert.Equal(cli.ID, leida.ClienteMayorista.ID);
+            F.SaveTarjetaCreditoList(new List<TarjetaCredito>(), new List<TarjetaCredito> { leida });
+        }
     }
 }

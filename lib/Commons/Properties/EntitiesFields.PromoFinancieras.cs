@@ -11,5 +11,7 @@ namespace IPoint.Commons.Properties
         public static string Property_PorcentajeInteresAbsorcionEmpresa => ResourceManager.GetString(nameof(Property_PorcentajeInteresAbsorcionEmpresa));
         public static string Property_PorcentajeInteresAbsorcionBanco => ResourceManager.GetString(nameof(Property_PorcentajeInteresAbsorcionBanco));
         public static string Property_PorcentajeInteresAbsorcionCliente => ResourceManager.GetString(nameof(Property_PorcentajeInteresAbsorcionCliente));
+        public static string Property_Cuotas => ResourceManager.GetString(nameof(Property_Cuotas));
+        public static string Property_Impuesto => ResourceManager.GetString(nameof(Property_Impuesto));
     }
 }

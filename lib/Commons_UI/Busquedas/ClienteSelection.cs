@@ -11,7 +11,7 @@ namespace IPoint.Commons.UI.Busquedas
     /// <summary>Search of customers by name, limited to a kind of customer.</summary>
     public class ClienteSelection : SingletonEntitySelectionWindow<Cliente, ClienteSelection>
     {
-        public enum TipoClienteFiltro { Todos, CONTADO }
+        public enum TipoClienteFiltro { Todos, CONTADO, MAYORISTA }
 
         readonly TextEdit _codigo, _nombre;
         TipoClienteFiltro _tipo;
@@ -25,8 +25,17 @@ namespace IPoint.Commons.UI.Busquedas
 
         public void SetTipoCliente(TipoClienteFiltro tipo) => _tipo = tipo;
 
+        /// <summary>Limits the search to the kind; with nombreEditable false only the kind filters (the name box is locked and cleared).</summary>
+        public void SetTipoCliente(TipoClienteFiltro tipo, bool nombreEditable)
+        {
+            _tipo = tipo;
+            _nombre.IsEnabled = nombreEditable;
+            if (!nombreEditable) _nombre.Text = "";
+        }
+
         public override List<EntitySelectionData> GetFilteredItems(WaitCursorHelper wait) =>
-            Facade.GetClientesByFilters(_nombre.Text, _tipo == TipoClienteFiltro.CONTADO, _QueryHelper)
+            (_tipo == TipoClienteFiltro.MAYORISTA ? Facade.GetClientesMayoristasByFilters(_nombre.Text, _QueryHelper)
+                : Facade.GetClientesByFilters(_nombre.Text, _tipo == TipoClienteFiltro.CONTADO, _QueryHelper))
                 .Select(x => (EntitySelectionData)new EntitySelectionData<Cliente> { ID = x.ID, Codigo = x.ID.ToString(), Nombre = x.Nombre }).ToList();
     }
 }
