@@ -57,7 +57,9 @@ namespace BeldeVik.Tests
             F.ExecuteSelectSQL("INSERT INTO \"ClienteMayorista\" (\"IDClienteMayorista\", \"Nombre\") VALUES (" + cli.ID + ", 'M') RETURNING 1");
             // The screen's search (wholesale customers only), then the customer read under the same key.
             var hallado = F.GetClientesMayoristasByFilters(cli.Nombre.Substring(0, 12)).Single(x => x.ID == cli.ID);
-            Assert.DoesNotContain(F.GetClientesMayoristasByFilters(null), x => x.Nombre != null && x.Nombre.StartsWith("Contado"));
+            var otro = new Cliente { Nombre = cli.Nombre + " contado" };
+            F.SaveObject(otro);
+            Assert.DoesNotContain(F.GetClientesMayoristasByFilters(cli.Nombre), x => x.ID == otro.ID);
             var t = new TarjetaCredito { Codigo = U(), Nombre = "Naranja " + U(), TipoTarjeta = TipoTarjeta.CREDIT, ClienteMayorista = F.GetObjectByID<ClienteMayorista>(hallado.ID) };
             F.SaveTarjetaCreditoList(new List<TarjetaCredito> { t }, new List<TarjetaCredito>());
             var leida = F.GetAllObject<TarjetaCredito>(null, true, x => x.Imagen).Single(x => x.ID == t.ID);
