@@ -42,3 +42,13 @@ namespace IPoint.Entities
         public TrackableCollection<PromocionFinanciera> PromocionesFinancieras { get; } = new TrackableCollection<PromocionFinanciera>();
     }
 }
+
+namespace IPoint.Entities
+{
+    public partial class Sucursal
+    {
+        bool _borrado;
+        /// <summary>A branch taken out of use: kept for history, left out of new configuration.</summary>
+        public bool Borrado { get => _borrado; set => Set(ref _borrado, value); }
+    }
+}
