@@ -35,6 +35,30 @@ namespace IPoint.Commons.UI.BaseWindows
 
         public override ISTEntity EditedEntity => _actual;
 
+        /// <summary>True while SaveEntity runs.</summary>
+        protected bool IsSaving { get; private set; }
+
+        /// <summary>True while a new Actual is being set and shown.</summary>
+        protected bool IsSettingActual => _loading;
+
+        /// <summary>Reads the stored Actual again (through RetrieveSelectedEntity); the caller refreshes the bindings.</summary>
+        protected void RetriveActual()
+        {
+            if (_actual == null || _actual.IsNewEntity()) return;
+            T item = RetrieveSelectedEntity(_actual.ID);
+            if (item == null) return;
+            item.StartTracking();
+            _actual = item;
+        }
+
+        /// <summary>DevExpress's ValidationService, as the edit forms use it.</summary>
+        protected static class ValidationService
+        {
+            public static void SetIsValidationContainer(DependencyObject d, bool value) => DevExpress.Xpf.Editors.ValidationService.SetIsValidationContainer(d, value);
+            public static bool GetHasValidationError(DependencyObject d) => DevExpress.Xpf.Editors.ValidationService.GetHasValidationError(d);
+            public static System.Collections.ObjectModel.ReadOnlyCollection<object> GetValidationErrors(DependencyObject d) => DevExpress.Xpf.Editors.ValidationService.GetValidationErrors(d);
+        }
+
         #region Overrides of the screens
         protected abstract T RetrieveSelectedEntity(long id);
         protected abstract void SaveEntity(WaitCursorHelper wait);
@@ -122,7 +146,9 @@ namespace IPoint.Commons.UI.BaseWindows
                 return false;
             }
             bool isNew = _actual.IsNewEntity();
-            SaveEntity(wait);
+            IsSaving = true;
+            try { SaveEntity(wait); }
+            finally { IsSaving = false; }
             SaveDatosX();
             IsModified = false;
             OnNotify(_actual, isNew, false, wait);

@@ -2,7 +2,7 @@ namespace IPoint.Entities
 {
     public enum Signo { Negativo = -1, Positivo = 1, NEGATIVO = Negativo, POSITIVO = Positivo }
     public enum TipoMPago { Comun = 0, Vale = 1, Efectivo = 2, Cheque = 3, TarjetaCredito = 4, TarjetaFidelizacion = 5 }
-    public enum CategoriaImagen { Empresas = 1, Banco = 2, General = 3, Menu = 4, CONFIGURACION = 5, MenuLayoutItem = 6, Empleado = 7, Pictures = 8, SUCURSAL = 9 }
+    public enum CategoriaImagen { Empresas = 1, Banco = 2, General = 3, Menu = 4, CONFIGURACION = 5, MenuLayoutItem = 6, Empleado = 7, Pictures = 8, SUCURSAL = 9, Productos = 10, ProductosPrincipales = 11 }
     /// <summary>The levels a security permission applies to.</summary>
     public enum Entidad { GrupoComercial = 1, Empresa = 2, Sucursal = 3, POS = 4, Deposito = 5 }
     public enum TipoViewConsultaSQL { EDITABLE = 0, READONLY = 1 }

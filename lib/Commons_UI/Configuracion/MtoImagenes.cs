@@ -36,6 +36,9 @@ namespace IPoint.Commons.UI.Configuracion
         /// <summary>The image chosen in picker mode.</summary>
         public Imagen SelectedItem { get; private set; }
 
+        /// <summary>The images chosen in picker mode.</summary>
+        public List<ImagenSelectionData> SelectedItems { get; } = new List<ImagenSelectionData>();
+
         protected override InitParams Initialize()
         {
             _preview = new Image { MaxHeight = 300, MaxWidth = 400, HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(0, 8, 0, 8) };
@@ -102,6 +105,8 @@ namespace IPoint.Commons.UI.Configuracion
         {
             if (!_seleccion || Actual == null || Actual.ID == 0) return;
             SelectedItem = Actual;
+            SelectedItems.Clear();
+            SelectedItems.Add(new ImagenSelectionData { ID = Actual.ID, Nombre = Actual.Nombre, Img = Actual.Img, Thumbnail = Actual.Thumbnail });
             CasoResult = true;
             Close();
         }

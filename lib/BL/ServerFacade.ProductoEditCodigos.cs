@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using IPoint.BL;
+using IPoint.Common.BL.Utils;
+using IPoint.Entities;
+
+namespace IPoint.Server.BL
+{
+    public partial class ServerFacade
+    {
+        /// <summary>The next free number for a product code with this prefix: the highest numeric rest of the stored codes plus one.</summary>
+        public string GetNextNumeroProducto(string prefijo, QueryHelper qh = null)
+            => Run(qh, q =>
+            {
+                prefijo = prefijo ?? "";
+                var max = Store.Scalar(q, "SELECT max(substr(\"Codigo\", @p0)::numeric) FROM \"Producto\" WHERE left(\"Codigo\", @p1) = @p2 AND substr(\"Codigo\", @p0) ~ '^[0-9]+$'",
+                                       prefijo.Length + 1, prefijo.Length, prefijo);
+                return (max == null || max is DBNull ? 1 : Convert.ToInt64(max) + 1).ToString();
+            });
+
+        /// <summary>The address of a stored picture, or null when it has none.</summary>
+        public string GetURLImage(EntityID<Imagen> imagen)
+            => GetURLImages(new List<EntityID<Imagen>> { imagen }).TryGetValue(imagen.ID, out var url) ? url : null;
+
+        /// <summary>The header of a purchase invoice as the product screen shows its last purchase.</summary>
+        public FacturaCompraSelectionData GetDatosCabezalFacturaCompra(EntityID<FacturaCompra> factura, QueryHelper qh = null)
+        {
+            var f = GetObjectByID<FacturaCompra>(factura.ID, qh, true);
+            return f == null ? null : new FacturaCompraSelectionData
+            {
+                ID = f.ID, Fecha = f.Fecha, FechaDocumento = f.Fecha, SerieInterna = f.Serie, NumeroInterno = f.Numero,
+                ProveedorNombre = f.ProveedorNombre, Total = f.Total, Moneda = f.Moneda?.Nombre
+            };
+        }
+
+        /// <summary>The gallery of a product; each picture's Thumbnail is the picture reduced to fit alto x ancho.</summary>
+        public List<ProductoImagen> GetProductoImagenes(EntityID<Producto> producto, int alto, int ancho)
+        {
+            var imagenes = GetProductoImagenes(producto);
+            foreach (var i in imagenes)
+                if (i.Imagen?.Img != null && i.Imagen.Img.Length > 0) i.Imagen.Thumbnail = Reducir(i.Imagen.Img, alto, ancho);
+            return imagenes;
+        }
+
+        static byte[] Reducir(byte[] img, int alto, int ancho)
+        {
+            using (var input = new MemoryStream(img))
+            using (var original = Image.FromStream(input))
+            {
+                double f = Math.Min(1, Math.Min((double)alto / original.Height, (double)ancho / original.Width));
+                using (var reducida = new Bitmap(original, Math.Max(1, (int)(original.Width * f)), Math.Max(1, (int)(original.Height * f))))
+                using (var output = new MemoryStream())
+                {
+                    reducida.Save(output, ImageFormat.Png);
+                    return output.ToArray();
+                }
+            }
+        }
+    }
+}
