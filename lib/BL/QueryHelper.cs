@@ -31,8 +31,12 @@ namespace IPoint.Common.BL.Utils
             }
         }
 
+        /// <summary>Set once Dispose has begun: screens stop loading through the helper.</summary>
+        public bool isClosing { get; private set; }
+
         public void Dispose()
         {
+            isClosing = true;
             Transaction?.Dispose();
             Transaction = null;
             _connection?.Dispose();

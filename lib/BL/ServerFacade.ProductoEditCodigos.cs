@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using IPoint.BL;
 using IPoint.Common.BL.Utils;
 using IPoint.Entities;
@@ -20,6 +21,25 @@ namespace IPoint.Server.BL
                                        prefijo.Length + 1, prefijo.Length, prefijo);
                 return (max == null || max is DBNull ? 1 : Convert.ToInt64(max) + 1).ToString();
             });
+
+        /// <summary>As ActualizarCostosFacturas(fechaDesde, soloSinCostear), for the lines of one company product only.</summary>
+        public int ActualizarCostosFacturas(DateTime fechaDesde, bool soloSinCostear, long idProductoEmpresa)
+            => Run(null, q => Store.Execute(q,
+                "UPDATE \"FacturaLinea\" fl SET \"Costo\" = c.\"CostoValor\" FROM \"Factura\" f, \"Sucursal\" s, \"ProductoEmpresa\" pe JOIN \"Costo\" c ON c.\"IDCosto\" = pe.\"IDCosto\" " +
+                "WHERE fl.\"IDFactura\" = f.\"IDFactura\" AND s.\"IDSucursal\" = f.\"IDSucursal\" AND pe.\"IDProducto\" = fl.\"IDProducto\" " +
+                "AND pe.\"IDEmpresa\" = s.\"IDEmpresa\" AND f.\"FechaDocumento\" >= @p0 AND (NOT @p1 OR fl.\"Costo\" IS NULL) AND pe.\"IDProductoEmpresa\" = @p2",
+                fechaDesde.Date, soloSinCostear, idProductoEmpresa));
+
+        /// <summary>Size sets whose code contains the text (an empty text matches all), with their sizes; the exact code first.</summary>
+        public List<TalleriaSelectionData> GetTalleriasByFilters(string codigo, QueryHelper qh)
+            => GetAllObject<TalleriaProducto>(qh)
+                .Where(x => string.IsNullOrWhiteSpace(codigo) || (x.Codigo ?? "").ToUpper().Contains(codigo.Trim().ToUpper()))
+                .OrderBy(x => !string.Equals(x.Codigo?.Trim(), codigo?.Trim(), StringComparison.OrdinalIgnoreCase)).ThenBy(x => x.Nombre)
+                .Select(x => new TalleriaSelectionData { ID = x.ID, Codigo = x.Codigo, Nombre = x.Nombre, Talles = x.Talles.OrderBy(t => t.Orden).ToList() }).ToList();
+
+        /// <summary>Adds a value with no colour to the category.</summary>
+        public ValorCategoria AddValorToCategoria(EntityID<CategoriaProducto> categoria, string codigo, string valor, long? idValorPadre)
+            => AddValorToCategoria(categoria, codigo, valor, idValorPadre, null);
 
         /// <summary>The address of a stored picture, or null when it has none.</summary>
         public string GetURLImage(EntityID<Imagen> imagen)

@@ -29,7 +29,7 @@ namespace IPoint.Entities
         public long? IDTalleria { get => Fk(); set => Fk(value); }
         public Imagen ImagenPrincipal { get => Ref<Imagen>(); set => Ref(value); }
         public long? IDImagenPrincipal { get => Fk(); set => Fk(value); }
-        public long? IDUnidadGestion { get => Fk(); set => Fk(value); }
+        public long IDUnidadGestion { get => Fk() ?? 0; set => Fk(value == 0 ? (long?)null : value); }
 
         public TrackableCollection<SKU> SKUs { get; } = new TrackableCollection<SKU>();
         public TrackableCollection<ProductoEmpresa> ProductosEmpresa { get; } = new TrackableCollection<ProductoEmpresa>();

@@ -49,6 +49,15 @@ namespace IPoint.Entities
     {
         bool _borrado;
         public bool Borrado { get => _borrado; set => Set(ref _borrado, value); }
+        /// <summary>Every picture of the gallery was sent to the web channels.</summary>
+        public bool EstanTodasEnviadas => Imagenes.All(x => x.Enviada);
+    }
+
+    public partial class ProductoImagen
+    {
+        bool _enviada;
+        /// <summary>The picture was sent to the web channels.</summary>
+        public bool Enviada { get => _enviada; set => Set(ref _enviada, value); }
     }
 
     public partial class FacturaCompraSelectionData

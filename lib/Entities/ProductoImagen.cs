@@ -7,7 +7,7 @@ namespace IPoint.Entities
         public long IDProductoImagen { get => ID; set => ID = value; }
         public Producto Producto { get => Ref<Producto>(); set => Ref(value); }
         public Imagen Imagen { get => Ref<Imagen>(); set => Ref(value); }
-        public long? IDImagen { get => Fk(); set => Fk(value); }
+        public long IDImagen { get => Fk() ?? 0; set => Fk(value == 0 ? (long?)null : value); }
         public int NroImagen { get => _nroImagen; set => Set(ref _nroImagen, value); }
         public ValorCategoria CategoriaVariante { get => Ref<ValorCategoria>(); set => Ref(value); }
         public long? IDCategoriaVariante { get => Fk(); set => Fk(value); }

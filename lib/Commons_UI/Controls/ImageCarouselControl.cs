@@ -36,7 +36,7 @@ namespace IPoint.Commons.UI.Controls
             // Pictures whose image row was not read are read through the screen's facade.
             var facade = FindCasoUso()?.Facade;
             foreach (var x in imagenes ?? Enumerable.Empty<ProductoImagen>())
-                if (x.Imagen == null && x.IDImagen != null && facade != null) x.Imagen = facade.GetObjectByID<Imagen>(x.IDImagen.Value);
+                if (x.Imagen == null && x.IDImagen != 0 && facade != null) x.Imagen = facade.GetObjectByID<Imagen>(x.IDImagen);
             _images = (imagenes ?? Enumerable.Empty<ProductoImagen>()).OrderBy(x => x.NroImagen)
                 .Select(x => x.Imagen?.Img).Where(x => x != null && x.Length > 0).ToList();
             Show(0);
