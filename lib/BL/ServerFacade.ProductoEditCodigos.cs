@@ -31,15 +31,16 @@ namespace IPoint.Server.BL
                 fechaDesde.Date, soloSinCostear, idProductoEmpresa));
 
         /// <summary>Size sets whose code contains the text (an empty text matches all), with their sizes; the exact code first.</summary>
-        public List<TalleriaSelectionData> GetTalleriasByFilters(string codigo, QueryHelper qh)
+        /// <remarks>Generic so that a null second argument still means GetTalleriasByFilters(nombre, codigo).</remarks>
+        public List<TalleriaSelectionData> GetTalleriasByFilters<TQ>(string codigo, TQ qh) where TQ : QueryHelper
             => GetAllObject<TalleriaProducto>(qh)
                 .Where(x => string.IsNullOrWhiteSpace(codigo) || (x.Codigo ?? "").ToUpper().Contains(codigo.Trim().ToUpper()))
                 .OrderBy(x => !string.Equals(x.Codigo?.Trim(), codigo?.Trim(), StringComparison.OrdinalIgnoreCase)).ThenBy(x => x.Nombre)
                 .Select(x => new TalleriaSelectionData { ID = x.ID, Codigo = x.Codigo, Nombre = x.Nombre, Talles = x.Talles.OrderBy(t => t.Orden).ToList() }).ToList();
 
-        /// <summary>Adds a value with no colour to the category.</summary>
-        public ValorCategoria AddValorToCategoria(EntityID<CategoriaProducto> categoria, string codigo, string valor, long? idValorPadre)
-            => AddValorToCategoria(categoria, codigo, valor, idValorPadre, null);
+        /// <summary>Adds a value with no colour to the category, under the parent value (null for a root category).</summary>
+        public ValorCategoria AddValorToCategoria(EntityID<CategoriaProducto> categoria, string codigo, string valor, EntityID<ValorCategoria> valorPadre)
+            => AddValorToCategoria(categoria, codigo, valor, valorPadre?.ID, null);
 
         /// <summary>The address of a stored picture, or null when it has none.</summary>
         public string GetURLImage(EntityID<Imagen> imagen)
