@@ -378,6 +378,8 @@ namespace DevExpress.Xpf.Editors
             };
         }
         public DateTime DateTime { get => EditValue as DateTime? ?? DateTime.MinValue; set => EditValue = value; }
+        public DateTime? MinValue { get; set; }
+        public DateTime? MaxValue { get; set; }
         public override void ShowPopup()
         {
             Syncing = true;
@@ -390,8 +392,9 @@ namespace DevExpress.Xpf.Editors
         protected override object Parse(string t)
         {
             if (string.IsNullOrWhiteSpace(t)) return null;
-            if (!string.IsNullOrEmpty(Mask) && DateTime.TryParseExact(t, Mask, CultureInfo.CurrentCulture, DateTimeStyles.None, out var d)) return d;
-            return DateTime.TryParse(t, CultureInfo.CurrentCulture, DateTimeStyles.None, out d) ? d : EditValue;
+            if (!(!string.IsNullOrEmpty(Mask) && DateTime.TryParseExact(t, Mask, CultureInfo.CurrentCulture, DateTimeStyles.None, out var d))
+                && !DateTime.TryParse(t, CultureInfo.CurrentCulture, DateTimeStyles.None, out d)) return EditValue;
+            return MinValue is DateTime min && d < min ? min : MaxValue is DateTime max && d > max ? max : d;
         }
         protected override bool DoSpin(bool up) => false;
     }
