@@ -1,0 +1,21 @@
+namespace IPoint.Entities
+{
+    // SKU-level data edited by ConfiguracionSKUEmpresa.
+    public partial class SKUEmpresa
+    {
+        public long? IDEmpresa => ProductoEmpresa?.IDEmpresa;
+        public long? IDProductoEmpresa { get => Fk(); set => Fk(value); }
+        public Costo Costo { get => Ref<Costo>(); set => Ref(value); }
+        public long? IDCosto { get => Fk(); set => Fk(value); }
+        public TrackableCollection<PropiedadProducto> Propiedades { get; } = new TrackableCollection<PropiedadProducto>();
+        public TrackableCollection<PrecioCompetencia> PreciosCompetencia { get; } = new TrackableCollection<PrecioCompetencia>();
+        public TrackableCollection<PrecioProveedor> PreciosProveedores { get; } = new TrackableCollection<PrecioProveedor>();
+        /// <summary>The SKUs this SKU is composed of (SKUComponente rows with IDCompuesto = this).</summary>
+        public TrackableCollection<SKUComponente> Componentes { get; } = new TrackableCollection<SKUComponente>();
+    }
+
+    public partial class SKU
+    {
+        public long? IDTemporada { get => Fk(); set => Fk(value); }
+    }
+}
