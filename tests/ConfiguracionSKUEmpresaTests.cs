@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IPoint.Commons.Exceptions;
 using IPoint.Entities;
 using IPoint.Server.BL;
 using Xunit;
@@ -16,8 +17,8 @@ namespace BeldeVik.Tests
 
         static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        [Fact]
-        public void SaveSKUEmpresa_SavesConfigurationAndComponentList()
+        // A product with three company SKUs.
+        (List<SKU> skus, List<SKUEmpresa> se) Nuevo()
         {
             var ug = new UnidadGestion { Codigo = U(), Nombre = "Kits", Nivel = 1 };
             G.SaveObject(ug);
@@ -28,7 +29,13 @@ namespace BeldeVik.Tests
             skus.ForEach(p.SKUs.Add); se.ForEach(pe.SKUsEmpresa.Add);
             p.ProductosEmpresa.Add(pe);
             G.SaveObject(p);
+            return (skus, se);
+        }
 
+        [Fact]
+        public void SaveSKUEmpresa_SavesConfigurationAndComponentList()
+        {
+            var (_, se) = Nuevo();
             var kit = G.GetObjectByID<SKUEmpresa>(se[0].ID, null, true);
             kit.Costo = new Costo { CostoValor = 12.5m, IDEmpresa = 1 };
             kit.Propiedades.Add(new PropiedadProducto { Nombre = "Peso", Valor = "2" });
@@ -42,6 +49,41 @@ namespace BeldeVik.Tests
             // Dropping a component from the working list deletes its row.
             G.SaveSKUEmpresa(back, back.Componentes.Where(x => x.IDComponente == se[2].ID).ToList());
             Assert.Equal(se[2].ID, G.GetObjectByID<SKUEmpresa>(se[0].ID).Componentes.Single().IDComponente);
+        }
+
+        [Fact]
+        public void DeleteSKU_RefusedWithStock_ElseDeleted_AndStockTotal()
+        {
+            var (skus, se) = Nuevo();
+            var suc = new Sucursal { Codigo = U().Substring(0, 6), Nombre = "S", DescripcionAbreviada = "S", IDEmpresa = 1 };
+            var u = new DepositoUbicacion { CodigoBarras = "U", Deposito = new Deposito { Codigo = "D", Nombre = "Dep", Sucursal = suc } };
+            G.SaveObject(u);
+            var tipo = new TipoMovimientoStock { Codigo = U().Substring(0, 6), Descripcion = "Alta", Signo = Signo.Positivo };
+            G.SaveTipoMovimientoStock(tipo);
+            G.CreateMovimientosStock(new Dictionary<long, double> { { se[1].ID, 7 } }, tipo.GetEntityID(), u.GetEntityID(), null, DateTime.Today, null);
+
+            Assert.Equal(7d, G.GetStockTotalSKUEmpresa(se[1].GetEntityID()));
+            Assert.Throws<BusinessException>(() => G.DeleteSKU(skus[1].GetEntityID()));
+            G.DeleteSKU(skus[2].GetEntityID());
+            Assert.Null(G.GetObjectByID<SKU>(skus[2].ID));
+            Assert.Null(G.GetObjectByID<SKUEmpresa>(se[2].ID));
+        }
+
+        [Fact]
+        public void UpateCodigoBarrasInterno_MovesTheInternalMark()
+        {
+            var (_, se) = Nuevo();
+            var sku = G.GetObjectByID<SKUEmpresa>(se[0].ID, null, true);
+            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = "I" + U(), EsInterno = true });
+            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = "P" + U() });
+            G.SaveObject(sku);
+            sku = G.GetObjectByID<SKUEmpresa>(se[0].ID, null, true);
+            sku.CodigosBarras.StartCollectionTrackings();
+            var ant = sku.CodigosBarras.Single(x => x.EsInterno);
+            var nuevo = sku.CodigosBarras.Single(x => !x.EsInterno);
+            ant.EsInterno = false; nuevo.EsInterno = true;
+            G.UpateCodigoBarrasInterno(ant, nuevo);
+            Assert.Equal(nuevo.ID, G.GetObjectByID<SKUEmpresa>(se[0].ID).CodigoInterno.ID);
         }
     }
 }

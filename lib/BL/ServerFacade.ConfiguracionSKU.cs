@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using IPoint.BL;
 using IPoint.Common.BL.Utils;
+using IPoint.Commons.Exceptions;
+using IPoint.Commons.Properties;
 using IPoint.Entities;
 
 namespace IPoint.Server.BL
@@ -10,7 +12,7 @@ namespace IPoint.Server.BL
     {
         /// <summary>Saves a company SKU with its cost, properties, prices and its SKU; its components become the given list.</summary>
         public void SaveSKUEmpresa(SKUEmpresa sku, List<SKUComponente> componentes, QueryHelper qh = null)
-            => Run(qh, q =>
+            => Run(qh, q => Store.InTransaction(q, () =>
             {
                 foreach (var c in sku.Componentes.Where(x => !componentes.Contains(x)).ToList()) sku.Componentes.RemoveWithDelete(c);
                 foreach (var c in componentes.Where(x => !sku.Componentes.Contains(x)))
@@ -21,6 +23,27 @@ namespace IPoint.Server.BL
                 if (sku.SKU != null && sku.SKU.ChangeTracker.State == ObjectState.Modified) Store.Save(q, sku.SKU);
                 if (sku.Costo != null && sku.Costo.ChangeTracker.State == ObjectState.Modified) Store.Save(q, sku.Costo);
                 Store.Save(q, sku);
+            }));
+
+        /// <summary>Marks the new internal bar code of a SKU and unmarks the previous one (if any), together.</summary>
+        public void UpateCodigoBarrasInterno(CodigoBarrasSKU anterior, CodigoBarrasSKU nuevo, QueryHelper qh = null)
+            => Run(qh, q => Store.InTransaction(q, () =>
+            {
+                if (anterior != null) Store.Save(q, anterior);
+                Store.Save(q, nuevo);
+            }));
+
+        /// <summary>The stock of a company SKU over all locations.</summary>
+        public double GetStockTotalSKUEmpresa(EntityID<SKUEmpresa> sku, QueryHelper qh = null)
+            => GetStockSKUsEmpresa(new List<long> { sku.ID }, null, null, qh)[sku.ID];
+
+        /// <summary>Deletes a SKU with its company SKUs; refused while any of them has stock movements.</summary>
+        public void DeleteSKU(EntityID<SKU> sku, QueryHelper qh = null)
+            => Run(qh, q =>
+            {
+                if (Store.Scalar(q, "SELECT 1 FROM \"MovimientoStock\" m JOIN \"SKUEmpresa\" s USING (\"IDSKUEmpresa\") WHERE s.\"IDSKU\" = @p0 LIMIT 1", sku.ID) != null)
+                    throw new BusinessException(Messages.ConfiguracionSKUEmpresa_SKUConMovimientos);
+                Store.Execute(q, "DELETE FROM \"SKU\" WHERE \"IDSKU\" = @p0", sku.ID);
             });
     }
 }

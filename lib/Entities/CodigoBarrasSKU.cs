@@ -11,6 +11,7 @@ namespace IPoint.Entities
         public SKUEmpresa SKUEmpresa { get => Ref<SKUEmpresa>(); set => Ref(value); }
         public long? IDSKUEmpresa { get => Fk(); set => Fk(value); }
         public Proveedor Proveedor { get => Ref<Proveedor>(); set => Ref(value); }
+        public long? IDProveedor { get => Fk(); set => Fk(value); }
         public override string ToString() => CodigoBarras;
     }
 }
