@@ -85,5 +85,19 @@ namespace BeldeVik.Tests
             G.UpateCodigoBarrasInterno(ant, nuevo);
             Assert.Equal(nuevo.ID, G.GetObjectByID<SKUEmpresa>(se[0].ID).CodigoInterno.ID);
         }
+
+        [Fact]
+        public void GetProductoForEditSKUs_AndChangeProductoOFSKU_MovesTheSKU()
+        {
+            var (a, sa) = Nuevo();
+            var (b, sb) = Nuevo();
+            var peA = G.GetObjectByID<SKUEmpresa>(sa[0].ID).IDProductoEmpresa.Value;
+            var peB = G.GetObjectByID<SKUEmpresa>(sb[0].ID).IDProductoEmpresa.Value;
+            Assert.Equal(3, G.GetProductoForEditSKUs(peA).SKUsEmpresa.Count);
+            G.ChangeProductoOFSKU(a[0].ID, peB);
+            Assert.Equal(2, G.GetProductoForEditSKUs(peA).SKUsEmpresa.Count);
+            var pb = G.GetProductoForEditSKUs(peB);
+            Assert.Contains(pb.SKUsEmpresa, x => x.ID == sa[0].ID && x.SKU.Producto.ID == pb.IDProducto);
+        }
     }
 }

@@ -45,5 +45,21 @@ namespace IPoint.Server.BL
                     throw new BusinessException(Messages.ConfiguracionSKUEmpresa_SKUConMovimientos);
                 Store.Execute(q, "DELETE FROM \"SKU\" WHERE \"IDSKU\" = @p0", sku.ID);
             });
+
+        /// <summary>A company's product with its SKUs and their bar codes, cost, properties, prices and components, as the SKU configuration edits them.</summary>
+        public ProductoEmpresa GetProductoForEditSKUs(long idProductoEmpresa, QueryHelper qh = null)
+            => Run(qh, q => GetObjectByID<ProductoEmpresa>(idProductoEmpresa, q, true, x => x.Producto.UnidadMedida, x => x.SKUsEmpresa[0].SKU.Valores, x => x.SKUsEmpresa[0].SKU.Producto,
+                x => x.SKUsEmpresa[0].Costo.Moneda, x => x.SKUsEmpresa[0].Componentes[0].Componente.SKU.Producto.UnidadMedida,
+                x => x.SKUsEmpresa[0].PreciosCompetencia[0].Moneda, x => x.SKUsEmpresa[0].PreciosProveedores[0].Proveedor, x => x.SKUsEmpresa[0].CodigosBarras));
+
+        /// <summary>Moves a SKU to another product: the SKU and each company's SKU go to that product's record of the same company.</summary>
+        public void ChangeProductoOFSKU(long? idSKU, long idProductoEmpresa, QueryHelper qh = null)
+            => Run(qh, q => Store.InTransaction(q, () =>
+            {
+                Store.Execute(q, "UPDATE \"SKU\" SET \"IDProducto\" = (SELECT \"IDProducto\" FROM \"ProductoEmpresa\" WHERE \"IDProductoEmpresa\" = @p1) WHERE \"IDSKU\" = @p0", idSKU, idProductoEmpresa);
+                Store.Execute(q, "UPDATE \"SKUEmpresa\" s SET \"IDProductoEmpresa\" = d.\"IDProductoEmpresa\" FROM \"ProductoEmpresa\" o, \"ProductoEmpresa\" d " +
+                    "WHERE s.\"IDSKU\" = @p0 AND o.\"IDProductoEmpresa\" = s.\"IDProductoEmpresa\" AND d.\"IDEmpresa\" = o.\"IDEmpresa\" " +
+                    "AND d.\"IDProducto\" = (SELECT \"IDProducto\" FROM \"ProductoEmpresa\" WHERE \"IDProductoEmpresa\" = @p1)", idSKU, idProductoEmpresa);
+            }));
     }
 }
