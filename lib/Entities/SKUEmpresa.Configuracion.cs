@@ -4,6 +4,8 @@ namespace IPoint.Entities
     public partial class SKUEmpresa
     {
         public long? IDEmpresa => ProductoEmpresa?.IDEmpresa;
+        /// <summary>The value of the category for this SKU (its SKU's, else its product's).</summary>
+        public ValorCategoria GetValorCategoria(CategoriaProducto categoria) => SKU?.GetValorCategoria(categoria);
         public long? IDProductoEmpresa { get => Fk(); set => Fk(value); }
         public Costo Costo { get => Ref<Costo>(); set => Ref(value); }
         public long? IDCosto { get => Fk(); set => Fk(value); }
