@@ -98,24 +98,9 @@ namespace BeldeVik.Tests
             Assert.Empty(F.GetFacturasSimulacion(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2), serie, null));
         }
 
-        SKUEmpresa Sku()
-        {
-            var prod = new Producto { Codigo = U(), Nombre = "Prod " + U() };
-            var pe = new ProductoEmpresa { Producto = prod };
-            pe.SetFK("IDEmpresa", 1);
-            var s = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
-            F.SaveObject(s);
-            return s;
-        }
+        SKUEmpresa Sku() => PreciosTestData.Sku(F);
 
-        ListaPrecio Lista(ListaPrecio listaBase, params (SKUEmpresa sku, decimal precio)[] precios)
-        {
-            var l = new ListaPrecio { Codigo = U(), Nombre = "Lista " + U(), IDEmpresa = 1 };
-            if (listaBase != null) l.ListaBase = new ListaPrecioBase { ListaPrecio = listaBase };
-            F.SaveObject(l);
-            foreach (var p in precios) F.SaveObject(new PrecioSKU { IDListaPrecio = l.ID, IDSKUEmpresa = p.sku.ID, Precio = p.precio });
-            return l;
-        }
+        ListaPrecio Lista(ListaPrecio listaBase, params (SKUEmpresa sku, decimal precio)[] precios) => PreciosTestData.Lista(F, listaBase, precios);
 
         [Fact]
         public void MtoListaPrecios_ListLoadsOwnAndInheritedPricesOfAllSKUs()

@@ -15,23 +15,9 @@ namespace BeldeVik.Tests
 
         static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        SKUEmpresa Sku(Producto prod)
-        {
-            var pe = new ProductoEmpresa { Producto = prod };
-            pe.SetFK("IDEmpresa", 1);
-            var s = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
-            F.SaveObject(s);
-            return s;
-        }
+        SKUEmpresa Sku(Producto prod) => PreciosTestData.Sku(F, prod);
 
-        ListaPrecio Lista(ListaPrecio listaBase, params (SKUEmpresa sku, decimal precio)[] precios)
-        {
-            var l = new ListaPrecio { Codigo = U(), Nombre = "Lista " + U(), IDEmpresa = 1 };
-            if (listaBase != null) l.ListaBase = new ListaPrecioBase { ListaPrecio = listaBase };
-            F.SaveObject(l);
-            foreach (var p in precios) F.SaveObject(new PrecioSKU { IDListaPrecio = l.ID, IDSKUEmpresa = p.sku.ID, Precio = p.precio });
-            return l;
-        }
+        ListaPrecio Lista(ListaPrecio listaBase, params (SKUEmpresa sku, decimal precio)[] precios) => PreciosTestData.Lista(F, listaBase, precios);
 
         [Fact]
         public void MtoListaPrecios_AllSKUsLoadedWithTheirRows()
