@@ -23,7 +23,7 @@ namespace BeldeVik.Tests
             var pe = new ProductoEmpresa { Producto = prod };
             pe.SetFK("IDEmpresa", 1);
             var sku = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
-            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = "CB" + U(), EsInterno = true });
+            sku.CodigosBarras.Add(new CodigoBarra { CodigoBarras = "CB" + U(), EsInterno = true });
             F.SaveObject(sku);
             var f = new Factura
             {

@@ -32,7 +32,7 @@ namespace BeldeVik.Tests
             var pe = new ProductoEmpresa { Producto = prod };
             pe.SetFK("IDEmpresa", 1);
             var sku = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
-            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = U(), EsInterno = true });
+            sku.CodigosBarras.Add(new CodigoBarra { CodigoBarras = U(), EsInterno = true });
             var dep = new Deposito { Codigo = U(), Nombre = "Dep" };
             dep.SetFK("IDSucursal", 1);
             var m = new MovimientoStock { Fecha = DateTime.Now, Cantidad = 3, EsHold = true, SKUEmpresa = sku, Deposito = dep, TipoMovimientoStock = Tipo(Signo.Negativo, false, false) };

@@ -90,10 +90,9 @@ namespace BeldeVik.Tests
         {
             var p = Nuevo(false);
             var pe = new ProductoEmpresa { IDEmpresa = 1 };
+            p.ProductosEmpresa.Add(pe);
             G.SaveProducto(p, null, false, null, true, null);
-            var se = new SKUEmpresa { SKU = p.SKUs.Single() };
-            pe.SKUsEmpresa.Add(se);
-            G.SaveProducto(p, null, false, pe, false, null);
+            var se = G.GetProductoForEditSKUs(pe.ID).SKUsEmpresa.Single();
 
             var moneda = G.GetAllEmptyObject<Moneda>().First();
             var baseLista = new ListaPrecio { Codigo = U(), Nombre = "Base", Moneda = moneda };
@@ -113,7 +112,7 @@ namespace BeldeVik.Tests
 
             // Editing the inherited price gives the list its own row.
             heredado.Precio = 120m;
-            G.SaveProducto(p, new List<SKUPrecioEdit> { heredado }, true, null, false, null);
+            G.SaveProducto(p, new List<SKUPrecioEdit> { heredado }, false, null, false, null);
             var nuevos = G.GetPreciosSKU(new List<SKUEmpresaSelectionData> { sku }, ids);
             Assert.Equal(120m, nuevos.Single(x => x.IDListaPrecio == lista.ID).Precio);
             Assert.False(nuevos.Single(x => x.IDListaPrecio == lista.ID).EsHeredado);
@@ -129,7 +128,8 @@ namespace BeldeVik.Tests
             pe.Propiedades.Add(new PropiedadProducto { Nombre = "Material", Valor = "Lana" });
             pe.PreciosCompetencia.Add(new PrecioCompetencia { Empresa = "Otra", FechaRelevado = DateTime.Today, Moneda = moneda, Precio = 30m });
             pe.PreciosProveedores.Add(new PrecioProveedor { Proveedor = new Proveedor { Codigo = U(), Nombre = "Prov" }, Fecha = DateTime.Today, Moneda = moneda, Costo = 9m });
-            G.SaveProducto(p, null, false, pe, true, null);
+            p.ProductosEmpresa.Add(pe);
+            G.SaveProducto(p, null, false, null, true, null);
 
             var leida = G.GetProductoEmpresa(new EntityID<Producto>(p.ID), null);
             Assert.True(leida.CostoNivelProducto);

@@ -51,7 +51,7 @@ namespace BeldeVik.Tests
             p.SKUs.Add(sku);
             var pe = new ProductoEmpresa { IDEmpresa = Empresa.ID };
             var se = new SKUEmpresa { SKU = sku, Calidad = d.Calidad };
-            se.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = d.Interno, EsInterno = true });
+            se.CodigosBarras.Add(new CodigoBarra { CodigoBarras = d.Interno, EsInterno = true });
             pe.SKUsEmpresa.Add(se);
             p.ProductosEmpresa.Add(pe);
             G.SaveObject(p);

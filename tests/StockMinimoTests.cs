@@ -26,10 +26,10 @@ namespace BeldeVik.Tests
             pe.SetFK("IDEmpresa", 1);
             var cb1 = "CB" + U();
             var sku1 = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
-            sku1.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = cb1, EsInterno = true });
+            sku1.CodigosBarras.Add(new CodigoBarra { CodigoBarras = cb1, EsInterno = true });
             F.SaveObject(sku1);
             var sku2 = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
-            sku2.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = "CB" + U(), EsInterno = true });
+            sku2.CodigosBarras.Add(new CodigoBarra { CodigoBarras = "CB" + U(), EsInterno = true });
             F.SaveObject(sku2);
             var suc = new Sucursal { Codigo = "S" + U(), Nombre = "Suc " + U(), IDEmpresa = 1 };
             F.SaveObject(suc);

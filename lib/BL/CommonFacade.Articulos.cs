@@ -108,7 +108,7 @@ namespace IPoint.Common.BL
                 }
                 if (calidades != null) c.Add("se.\"IDCalidad\" = ANY(" + P(calidades.Select(x => x.ID).ToArray()) + ")");
                 if (f.CodigosBarras != null && f.CodigosBarras.Any())
-                    c.Add("EXISTS (SELECT 1 FROM \"CodigoBarrasSKU\" cb WHERE cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" AND cb.\"CodigoBarras\" = ANY(" +
+                    c.Add("EXISTS (SELECT 1 FROM \"CodigoBarra\" cb WHERE cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" AND cb.\"CodigoBarras\" = ANY(" +
                           P(f.CodigosBarras.Select(x => x.Trim()).ToArray()) + "))");
                 string where = "EXISTS (SELECT 1 FROM \"SKUEmpresa\" se JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" " +
                                "JOIN \"SKU\" s ON s.\"IDSKU\" = se.\"IDSKU\" JOIN \"Producto\" p ON p.\"IDProducto\" = s.\"IDProducto\" WHERE " + string.Join(" AND ", c) + ")";
@@ -134,7 +134,7 @@ namespace IPoint.Common.BL
                 {
                     args.Add(f.CodigosBarras.Select(x => x.Trim()).ToArray());
                     c.Add("p.\"IDProducto\" IN (SELECT s.\"IDProducto\" FROM \"SKU\" s JOIN \"SKUEmpresa\" se ON se.\"IDSKU\" = s.\"IDSKU\" " +
-                          "JOIN \"CodigoBarrasSKU\" cb ON cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" WHERE cb.\"CodigoBarras\" = ANY(@p" + (args.Count - 1) + "))");
+                          "JOIN \"CodigoBarra\" cb ON cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" WHERE cb.\"CodigoBarras\" = ANY(@p" + (args.Count - 1) + "))");
                 }
                 c.Add("p.\"IDProducto\" = \"Producto\".\"IDProducto\"");
                 string where = "EXISTS (SELECT 1 FROM \"Producto\" p WHERE " + string.Join(" AND ", c) + ")";
@@ -205,7 +205,7 @@ namespace IPoint.Common.BL
             return Run(qh, q =>
                 Store.GetAll<Producto>(q, true, false, null, "upper(\"Codigo\") = upper(@p0)", codigo.Trim()).FirstOrDefault()
                 ?? Store.GetAll<Producto>(q, true, false, null, "\"IDProducto\" IN (SELECT s.\"IDProducto\" FROM \"SKU\" s JOIN \"SKUEmpresa\" se ON se.\"IDSKU\" = s.\"IDSKU\" " +
-                    "JOIN \"CodigoBarrasSKU\" cb ON cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" WHERE cb.\"CodigoBarras\" = @p0)", codigo.Trim()).FirstOrDefault());
+                    "JOIN \"CodigoBarra\" cb ON cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" WHERE cb.\"CodigoBarras\" = @p0)", codigo.Trim()).FirstOrDefault());
         }
 
         /// <summary>The product's row of the session company (any company's when the session has none).</summary>

@@ -50,7 +50,7 @@ namespace IPoint.Common.BL
             // The lines' SKU codes (internal barcodes) and the payment methods' names are read once for all invoices.
             var skus = facturas.SelectMany(f => f.Lineas).Where(l => l.IDSKUEmpresa.HasValue).Select(l => l.IDSKUEmpresa.Value).Distinct().ToArray();
             var codigos = skus.Length == 0 ? new Dictionary<long, string>() : Store.Rows(q,
-                    "SELECT \"IDSKUEmpresa\", min(\"CodigoBarras\") AS \"Codigo\" FROM \"CodigoBarrasSKU\" WHERE \"EsInterno\" AND \"IDSKUEmpresa\" = ANY(@p0) GROUP BY \"IDSKUEmpresa\"", skus)
+                    "SELECT \"IDSKUEmpresa\", min(\"CodigoBarras\") AS \"Codigo\" FROM \"CodigoBarra\" WHERE \"EsInterno\" AND \"IDSKUEmpresa\" = ANY(@p0) GROUP BY \"IDSKUEmpresa\"", skus)
                 .ToDictionary(r => Convert.ToInt64(r["IDSKUEmpresa"]), r => r["Codigo"] as string);
             var medios = facturas.Any(f => f.MediosPago.Any()) ? GetAllEmptyObject<TipoMedioPago>(q).ToDictionary(x => x.ID, x => x.Nombre) : new Dictionary<long, string>();
             return facturas.Select(f => new FacturaSelectionData

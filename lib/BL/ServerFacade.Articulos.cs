@@ -20,8 +20,8 @@ namespace IPoint.Server.BL
 
         // Whether another code of the SKU's company has this text.
         static bool CodigoBarrasEnUso(QueryHelper q, string codigo, long idCodigo, long idSKUEmpresa)
-            => (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"CodigoBarrasSKU\" cb JOIN \"SKUEmpresa\" se ON se.\"IDSKUEmpresa\" = cb.\"IDSKUEmpresa\" " +
-                "JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" WHERE cb.\"CodigoBarras\" = @p0 AND cb.\"IDCodigoBarrasSKU\" <> @p1 " +
+            => (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"CodigoBarra\" cb JOIN \"SKUEmpresa\" se ON se.\"IDSKUEmpresa\" = cb.\"IDSKUEmpresa\" " +
+                "JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" WHERE cb.\"CodigoBarras\" = @p0 AND cb.\"IDCodigoBarra\" <> @p1 " +
                 "AND pe.\"IDEmpresa\" = (SELECT p2.\"IDEmpresa\" FROM \"SKUEmpresa\" s2 JOIN \"ProductoEmpresa\" p2 ON p2.\"IDProductoEmpresa\" = s2.\"IDProductoEmpresa\" " +
                 "WHERE s2.\"IDSKUEmpresa\" = @p2))", codigo, idCodigo, idSKUEmpresa);
 
@@ -57,7 +57,7 @@ namespace IPoint.Server.BL
                                 foreach (var cb in deSku.Where(x => x.IDCalidad == idCalidad).SelectMany(x => x.CodigosBarras)
                                                         .GroupBy(x => x.CodigoBarras).Select(g => g.First()))
                                 {
-                                    var copia = new CodigoBarrasSKU { CodigoBarras = cb.CodigoBarras, EsInterno = cb.EsInterno };
+                                    var copia = new CodigoBarra { CodigoBarras = cb.CodigoBarras, EsInterno = cb.EsInterno };
                                     copia.SetFK("IDProveedor", cb.GetFK("IDProveedor"));
                                     se.CodigosBarras.Add(copia);
                                 }
@@ -86,16 +86,16 @@ namespace IPoint.Server.BL
                         if (c.IDCodigoBarras == 0)
                         {
                             if (codigo.Length == 0) continue;
-                            c.IDCodigoBarras = (long)Store.Scalar(q, "INSERT INTO \"CodigoBarrasSKU\" (\"IDSKUEmpresa\", \"CodigoBarras\", \"EsInterno\") VALUES (@p0, @p1, false) RETURNING \"IDCodigoBarrasSKU\"", sku.IDSKUEmpresa, codigo);
+                            c.IDCodigoBarras = (long)Store.Scalar(q, "INSERT INTO \"CodigoBarra\" (\"IDSKUEmpresa\", \"CodigoBarras\", \"EsInterno\") VALUES (@p0, @p1, false) RETURNING \"IDCodigoBarra\"", sku.IDSKUEmpresa, codigo);
                         }
                         else if (codigo.Length == 0)
                         {
                             if (c.EsInterno) throw new BusinessException(Messages.CodigoBarras_InternoRequerido, ExceptionType.BusinessRulesViolatedException);
-                            Store.Execute(q, "DELETE FROM \"CodigoBarrasSKU\" WHERE \"IDCodigoBarrasSKU\" = @p0", c.IDCodigoBarras);
+                            Store.Execute(q, "DELETE FROM \"CodigoBarra\" WHERE \"IDCodigoBarra\" = @p0", c.IDCodigoBarras);
                             c.IDCodigoBarras = 0;
                         }
                         else
-                            Store.Execute(q, "UPDATE \"CodigoBarrasSKU\" SET \"CodigoBarras\" = @p0 WHERE \"IDCodigoBarrasSKU\" = @p1", codigo, c.IDCodigoBarras);
+                            Store.Execute(q, "UPDATE \"CodigoBarra\" SET \"CodigoBarras\" = @p0 WHERE \"IDCodigoBarra\" = @p1", codigo, c.IDCodigoBarras);
                         c.CodigoBarras = codigo;
                     }
             }));

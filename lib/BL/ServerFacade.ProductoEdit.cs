@@ -63,29 +63,33 @@ namespace IPoint.Server.BL
             => Filter<ListaPrecio>(qh, true, "\"Activa\" = true");
 
         /// <summary>
-        /// Saves the product with its SKUs, category values, gallery and links in one transaction, then the
-        /// edited prices. With crearSKUs a product that has none gets them: one per size of its size grid, or one.
+        /// Saves the product with its SKUs, category values, gallery, links and company rows in one transaction,
+        /// then the edited prices. With crearSKUs a product that has none gets them (one per size of its size
+        /// grid, or one), and each company row gets the SKUs it lacks, with esSaldo and a copy of costo.
         /// </summary>
-        public void SaveProducto(Producto producto, List<SKUPrecioEdit> precios, bool soloPrecios, ProductoEmpresa productoEmpresa,
+        public void SaveProducto(Producto producto, List<SKUPrecioEdit> precios, bool esSaldo, Costo costo,
                                  bool crearSKUs, List<ProductoImagen> imagenesRemoved)
             => Run(null, q => Store.InTransaction(q, () =>
             {
-                if (!soloPrecios)
-                {
-                    if (Convert.ToInt64(Store.Scalar(q, "SELECT count(*) FROM \"Producto\" WHERE upper(\"Codigo\") = upper(@p0) AND \"IDProducto\" <> @p1",
-                                                     producto.CodigoInterno ?? "", producto.ID)) > 0)
-                        throw new BusinessException(string.Format(Messages.Producto_CodigoRepetido, producto.CodigoInterno));
-                    if (producto.IsNewEntity() && producto.FechaCreacion == null) producto.FechaCreacion = DateTime.Now;
-                    if (crearSKUs && !producto.SKUs.Any()) CrearSKUs(q, producto);
-                    foreach (var img in imagenesRemoved ?? new List<ProductoImagen>())
-                        if (img.ID != 0) Store.Execute(q, "DELETE FROM \"ProductoImagen\" WHERE \"IDProductoImagen\" = @p0", img.ID);
-                    Store.Save(q, producto);
-                    if (productoEmpresa != null)
-                    {
-                        productoEmpresa.IDProducto = producto.ID;
-                        Store.Save(q, productoEmpresa);
-                    }
-                }
+                if (Convert.ToInt64(Store.Scalar(q, "SELECT count(*) FROM \"Producto\" WHERE upper(\"Codigo\") = upper(@p0) AND \"IDProducto\" <> @p1",
+                                                 producto.CodigoInterno ?? "", producto.ID)) > 0)
+                    throw new BusinessException(string.Format(Messages.Producto_CodigoRepetido, producto.CodigoInterno));
+                if (producto.IsNewEntity() && producto.FechaCreacion == null) producto.FechaCreacion = DateTime.Now;
+                if (crearSKUs && !producto.SKUs.Any()) CrearSKUs(q, producto);
+                foreach (var img in imagenesRemoved ?? new List<ProductoImagen>())
+                    if (img.ID != 0) Store.Execute(q, "DELETE FROM \"ProductoImagen\" WHERE \"IDProductoImagen\" = @p0", img.ID);
+                Store.Save(q, producto);
+                if (crearSKUs)
+                    foreach (var r in Store.Rows(q, "SELECT pe.\"IDProductoEmpresa\", pe.\"IDEmpresa\", s.\"IDSKU\" FROM \"ProductoEmpresa\" pe " +
+                        "JOIN \"SKU\" s ON s.\"IDProducto\" = pe.\"IDProducto\" WHERE pe.\"IDProducto\" = @p0 AND NOT EXISTS " +
+                        "(SELECT 1 FROM \"SKUEmpresa\" se WHERE se.\"IDSKU\" = s.\"IDSKU\" AND se.\"IDProductoEmpresa\" = pe.\"IDProductoEmpresa\")", producto.ID))
+                        Store.Save(q, new SKUEmpresa
+                        {
+                            IDProductoEmpresa = (long)r["IDProductoEmpresa"], IDSKU = (long)r["IDSKU"], EsSaldo = esSaldo,
+                            Costo = costo == null ? null : new Costo { IDEmpresa = r["IDEmpresa"] as long?, Moneda = costo.Moneda, CostoValor = costo.CostoValor,
+                                CostoFinanciero = costo.CostoFinanciero, PorcentajePrevisionObs = costo.PorcentajePrevisionObs,
+                                PorcetajeCostoSegunda = costo.PorcetajeCostoSegunda, Vigencia = costo.Vigencia }
+                        });
                 foreach (var e in precios ?? new List<SKUPrecioEdit>())
                     if (Store.Execute(q, "UPDATE \"PrecioSKU\" SET \"Precio\" = @p0 WHERE \"IDListaPrecio\" = @p1 AND \"IDSKUEmpresa\" = @p2",
                                       e.Precio, e.IDListaPrecio, e.IDSKUEmpresa) == 0)

@@ -13,7 +13,7 @@ namespace IPoint.Server.BL
     {
         const string StockMinimoSelect =
             "SELECT ss.\"IDSKUSucursal\", p.\"Codigo\" AS producto, s.\"Codigo\" AS sucursal, ss.\"StockMinimo\", " +
-            "ARRAY(SELECT cb.\"CodigoBarras\" FROM \"CodigoBarrasSKU\" cb WHERE cb.\"IDSKUEmpresa\" = ss.\"IDSKUEmpresa\" ORDER BY cb.\"CodigoBarras\") AS barras " +
+            "ARRAY(SELECT cb.\"CodigoBarras\" FROM \"CodigoBarra\" cb WHERE cb.\"IDSKUEmpresa\" = ss.\"IDSKUEmpresa\" ORDER BY cb.\"CodigoBarras\") AS barras " +
             "FROM \"SKUSucursal\" ss JOIN \"SKUEmpresa\" se ON se.\"IDSKUEmpresa\" = ss.\"IDSKUEmpresa\" JOIN \"SKU\" k ON k.\"IDSKU\" = se.\"IDSKU\" " +
             "JOIN \"Producto\" p ON p.\"IDProducto\" = k.\"IDProducto\" JOIN \"Sucursal\" s ON s.\"IDSucursal\" = ss.\"IDSucursal\" ";
 
@@ -47,7 +47,7 @@ namespace IPoint.Server.BL
         /// <summary>The branch minimums of the SKUs with these bar codes, by bar code.</summary>
         public Dictionary<string, List<StockMinimoItem>> GetStockMinimoPorSKUs(List<string> codigosBarras, QueryHelper qh = null)
         {
-            var items = GetStockMinimoItems(qh, "WHERE ss.\"IDSKUEmpresa\" IN (SELECT \"IDSKUEmpresa\" FROM \"CodigoBarrasSKU\" WHERE \"CodigoBarras\" = ANY(@p0))", (object)codigosBarras.ToArray());
+            var items = GetStockMinimoItems(qh, "WHERE ss.\"IDSKUEmpresa\" IN (SELECT \"IDSKUEmpresa\" FROM \"CodigoBarra\" WHERE \"CodigoBarras\" = ANY(@p0))", (object)codigosBarras.ToArray());
             return codigosBarras.Distinct().ToDictionary(b => b, b => items.Where(x => x.CodigoBarras.Contains(b)).ToList());
         }
 
@@ -60,7 +60,7 @@ namespace IPoint.Server.BL
         /// <summary>Sets the minimum of the SKU with each bar code at the branch. Unknown codes abort the whole import.</summary>
         public void ImportacionMasivaStockMinimoSKUs(List<ImportSKUStockMinimoEntitySelectionData> lineas)
             => ImportarStockMinimo(lineas.Select(l => (l.CodigoBarras, l.CodigoSucursal, l.StockMinimo)),
-                "SELECT DISTINCT cb.\"IDSKUEmpresa\" FROM \"CodigoBarrasSKU\" cb JOIN \"SKUEmpresa\" se ON se.\"IDSKUEmpresa\" = cb.\"IDSKUEmpresa\" " +
+                "SELECT DISTINCT cb.\"IDSKUEmpresa\" FROM \"CodigoBarra\" cb JOIN \"SKUEmpresa\" se ON se.\"IDSKUEmpresa\" = cb.\"IDSKUEmpresa\" " +
                 "JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" WHERE cb.\"CodigoBarras\" = @p0 AND pe.\"IDEmpresa\" = @p1");
 
         // skusSql gives the SKUEmpresa IDs of a code (@p0) in a company (@p1).

@@ -25,5 +25,6 @@ namespace IPoint.Entities
         public TrackableCollection<PrecioCompetencia> PreciosCompetencia { get; } = new TrackableCollection<PrecioCompetencia>();
         public TrackableCollection<PrecioProveedor> PreciosProveedores { get; } = new TrackableCollection<PrecioProveedor>();
         public TrackableCollection<PropiedadProducto> Propiedades { get; } = new TrackableCollection<PropiedadProducto>();
+        public override string ToString() => Producto?.ToString() ?? "";
     }
 }

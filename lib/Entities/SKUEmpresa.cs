@@ -21,9 +21,9 @@ namespace IPoint.Entities
         public bool ContabilizaStock { get => _contabilizaStock; set => Set(ref _contabilizaStock, value); }
         public EstadoSKU EstadoSKU { get => _estadoSKU; set => Set(ref _estadoSKU, value); }
         public TrackableCollection<PrecioSKU> Precios { get; } = new TrackableCollection<PrecioSKU>();
-        public TrackableCollection<CodigoBarrasSKU> CodigosBarras { get; } = new TrackableCollection<CodigoBarrasSKU>();
+        public TrackableCollection<CodigoBarra> CodigosBarras { get; } = new TrackableCollection<CodigoBarra>();
 
         /// <summary>The internal bar code of the SKU (the one marked EsInterno).</summary>
-        public CodigoBarrasSKU CodigoInterno => CodigosBarras.FirstOrDefault(x => x.EsInterno && x.ChangeTracker.State != ObjectState.Deleted);
+        public CodigoBarra CodigoInterno => CodigosBarras.FirstOrDefault(x => x.EsInterno && x.ChangeTracker.State != ObjectState.Deleted);
     }
 }

@@ -11,13 +11,10 @@ using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
 using IPoint.Common.BL;
-using IPoint.Common.Reports;
 using IPoint.Commons.UI.Util;
 using IPoint.Commons.Properties;
 using IPoint.Entities.Utils;
-using BeldeVik.Ediciones.ProductosComposicion;
 using BeldeVik.Properties;
-using BeldeVik.Utils;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -27,16 +24,11 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Collections.Generic;
-using IPoint.Commons.Utils.ListExtensions;
 using System.Windows.Data;
 using DevExpress.XtraEditors.DXErrorProvider;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using IPoint.Commons.Reporting;
 using IPoint.Common.BL.ParamObjects;
-using IPoint.Entities.Base;
-using BeldeVik.Reports;
-using IPoint.Commons.Utils.XtraReports;
 
 namespace BeldeVik.Ediciones.Productos
 {
@@ -1301,7 +1293,7 @@ namespace BeldeVik.Ediciones.Productos
                     StackPanel wp = new StackPanel() { Orientation = Orientation.Horizontal };
                     LookUpEditExtended cmbEditCat = new LookUpEditExtended()
                     {
-                        Tag = new ComboCategoriaTag()
+                        Tag = new ProductoEdit.ComboCategoriaTag()
                         {
                             Categoria = categoria,
                         },

@@ -1,11 +1,11 @@
 namespace IPoint.Entities
 {
     /// <summary>A bar code of a SKU of a company; the internal one is the SKU's own code, others may come from a supplier.</summary>
-    public partial class CodigoBarrasSKU : EntityBase
+    public partial class CodigoBarra : EntityBase
     {
         string _codigoBarras;
         bool _esInterno;
-        public long IDCodigoBarrasSKU { get => ID; set => ID = value; }
+        public long IDCodigoBarra { get => ID; set => ID = value; }
         public string CodigoBarras { get => _codigoBarras; set => Set(ref _codigoBarras, value); }
         public bool EsInterno { get => _esInterno; set => Set(ref _esInterno, value); }
         public SKUEmpresa SKUEmpresa { get => Ref<SKUEmpresa>(); set => Ref(value); }
