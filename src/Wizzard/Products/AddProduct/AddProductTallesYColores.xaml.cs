@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using IPoint.Wpf.Commons;
 
 using IPoint.Commons.Utils;
 
@@ -622,7 +621,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             // The list is fetched on every call, but only the first result for a given
             // UnidadGestion is kept; later calls return the cached list, which SaveValorCategoria
             // has extended with newly created values.
-            List<EstructuraUnidadGestion> x = CommonFacade.GetAllEstructurasUnidadGestionForSKU(new IPoint.Commons.Utils.EntityID<UnidadGestion>(SelectedUnidadGestion.IDUnidadGestion), MainWizard.Facade.GetAllEstructurasDeUnidadGestionConValores(MainWizard._QueryHelper));
+            List<EstructuraUnidadGestion> x = CommonFacade.GetAllEstructurasUnidadGestionForSKU(new EntityID<UnidadGestion>(SelectedUnidadGestion.IDUnidadGestion), MainWizard.Facade.GetAllEstructurasDeUnidadGestionConValores(MainWizard._QueryHelper));
             
             // The cache is keyed by the UnidadGestion instance; a different instance with the same
             // data gets a fresh entry.
