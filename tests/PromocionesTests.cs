@@ -45,12 +45,12 @@ namespace BeldeVik.Tests
             F.SaveReglaPromocion(p);
             var leida = F.GetObjectByID<Promocion>(p.ID);
             Assert.Equal(("Factura.Total > 100", "Descuento(10)", TipoPromocionComision.PROMOCIONES), (leida.TextoCondicion, leida.TextoAccion, leida.TipoPromocionComision));
-            Assert.False(F.IsReglaPromocionUtilizada(p.ID));
+            Assert.False(F.IsReglaPromocionUtilizada(p.GetEntityID()));
 
             var g = new PromocionesGrupo { Codigo = U(), Nombre = "Grupo" };
             g.PromocionesEnGrupo.Add(new PromocionEnGrupo { Promocion = p, Orden = 1 });
             F.SaveGrupoPromociones(g);
-            Assert.True(F.IsReglaPromocionUtilizada(p.ID));
+            Assert.True(F.IsReglaPromocionUtilizada(p.GetEntityID()));
             Assert.Single(F.GetObjectByID<PromocionesGrupo>(g.ID).PromocionesEnGrupo, x => x.IDPromocion == p.ID);
             // A rule in a group is not deleted.
             Assert.Throws<BusinessException>(() => F.DeletePromocion(p.GetEntityID()));

@@ -4,6 +4,7 @@ using System.Linq;
 using IPoint.BL;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.BL.Parser.Elements;
+using IPoint.Commons.Exceptions;
 using IPoint.Entities;
 using IPoint.Promociones.Commons;
 
@@ -15,6 +16,40 @@ namespace IPoint.Common.BL
 
         /// <summary>Throws a BusinessException when a text of the rule does not compile.</summary>
         public void CompilarPromocion(Promocion p, bool checkOperations) => ProcesadorReglas.getInstance().Compilar(p, checkOperations);
+
+        /// <summary>Saves the rule after checking that it compiles.</summary>
+        public void SaveReglaPromocion(Promocion p)
+        {
+            CompilarPromocion(p, true);
+            SaveObject(p);
+        }
+
+        /// <summary>Whether a group of rules holds the rule.</summary>
+        public bool IsReglaPromocionUtilizada(EntityID<Promocion> idPromocion, QueryHelper qh = null)
+            => Run(qh, q => (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"PromocionEnGrupo\" WHERE \"IDPromocion\" = @p0)", idPromocion.ID));
+
+        /// <summary>A commission rule compiles as a promotion and its actions only give commissions or seller expenses.</summary>
+        public void CompilarComision(Promocion p, bool checkOperations)
+        {
+            CompilarPromocion(p, checkOperations);
+            if (checkOperations && !ProcesadorReglas.getInstance().AccionesSon(p, "Comision", "GastosVendedor", "Mensaje", "NaDa"))
+                throw new BusinessException("Una regla de comisión sólo lleva las acciones Comision, GastosVendedor, Mensaje o NaDa.");
+        }
+
+        public void SaveReglaComsion(Promocion p)
+        {
+            p.TipoPromocionComision = TipoPromocionComision.COMISIONES;
+            CompilarComision(p, true);
+            SaveObject(p);
+        }
+
+        /// <summary>Saves the group with its members; each member's rule must compile.</summary>
+        public void SaveGrupoPromociones(PromocionesGrupo g)
+        {
+            foreach (var m in g.PromocionesEnGrupo.Where(x => x.Promocion != null))
+                CompilarPromocion(m.Promocion, true);
+            SaveObject(g);
+        }
 
         public List<string> GetPromocionesOperacionesValidas() => ProcesadorReglas.getInstance().OperacionesValidas();
         public List<ReglaFuncion> GetPromocionesFunciones() => ProcesadorReglas.getInstance().GetFunciones(false);

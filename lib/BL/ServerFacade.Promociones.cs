@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using IPoint.BL;
-using IPoint.Commons.BL.Parser.Elements;
-using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Entities;
-using IPoint.Promociones.Commons;
 
 namespace IPoint.Server.BL
 {
@@ -13,46 +10,12 @@ namespace IPoint.Server.BL
     {
         #region Promotion and commission rules
 
-        /// <summary>Saves the rule after checking that it compiles.</summary>
-        public void SaveReglaPromocion(Promocion p)
-        {
-            CompilarPromocion(p, true);
-            SaveObject(p);
-        }
-
-        /// <summary>Whether a group of rules holds the rule.</summary>
-        public bool IsReglaPromocionUtilizada(long idPromocion, QueryHelper qh = null)
-            => Run(qh, q => (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"PromocionEnGrupo\" WHERE \"IDPromocion\" = @p0)", idPromocion));
-
-        /// <summary>A commission rule compiles as a promotion and its actions only give commissions or seller expenses.</summary>
-        public void CompilarComision(Promocion p, bool checkOperations)
-        {
-            CompilarPromocion(p, checkOperations);
-            if (checkOperations && !ProcesadorReglas.getInstance().AccionesSon(p, "Comision", "GastosVendedor", "Mensaje", "NaDa"))
-                throw new BusinessException("Una regla de comisión sólo lleva las acciones Comision, GastosVendedor, Mensaje o NaDa.");
-        }
-
-        public void SaveReglaComsion(Promocion p)
-        {
-            p.TipoPromocionComision = TipoPromocionComision.COMISIONES;
-            CompilarComision(p, true);
-            SaveObject(p);
-        }
-
         /// <summary>Deletes a rule that no group holds.</summary>
         public void DeletePromocion(EntityID<Promocion> id)
         {
-            if (IsReglaPromocionUtilizada(id.ID))
+            if (IsReglaPromocionUtilizada(id))
                 throw new BusinessException("La regla está en un grupo: quítela del grupo antes de eliminarla.");
             DeleteObject(new Promocion { ID = id.ID });
-        }
-
-        /// <summary>Saves the group with its members; each member's rule must compile.</summary>
-        public void SaveGrupoPromociones(PromocionesGrupo g)
-        {
-            foreach (var m in g.PromocionesEnGrupo.Where(x => x.Promocion != null))
-                CompilarPromocion(m.Promocion, true);
-            SaveObject(g);
         }
 
         #endregion

@@ -1,20 +1,30 @@
 namespace IPoint.Entities
 {
     // The version names of one kind: promotion rules and commission rules.
-    public enum TipoPromocionComision { PROMOCIONES = 1, PROMOCION = 1, Promociones = 1, COMISIONES = 2, Comisiones = 2 }
+    public enum TipoPromocionComision { PROMOCIONES = 1, PROMOCION = 1, Promociones = 1, DtoPromociones = 1, COMISIONES = 2, Comisiones = 2, PorcComision = 2, REGLA = 2 }
+
+    /// <summary>How a commission rule's commission joins the others'.</summary>
+    public enum TipoReglaComision { SUMA = 1 }
 
     /// <summary>A promotion or commission rule: a condition, an optional CADA selection of articles and the actions.</summary>
     public partial class Promocion : CodigoNombreEntity
     {
-        string _textoCondicion, _textoCADA, _textoAccion, _mensajePantalla;
+        string _textoCondicion, _textoCADA, _textoAccion, _mensajePantalla, _descripcion, _color;
         bool _habilitada;
+        int _tipoPromocion;
         TipoPromocionComision _tipo = TipoPromocionComision.PROMOCIONES;
+        TipoReglaComision _tipoComision = TipoReglaComision.SUMA;
         public long IDPromocion { get => ID; set => ID = value; }
         public string TextoCondicion { get => _textoCondicion; set => Set(ref _textoCondicion, value); }
         public string TextoCADA { get => _textoCADA; set => Set(ref _textoCADA, value); }
         public string TextoAccion { get => _textoAccion; set => Set(ref _textoAccion, value); }
         public string MensajePantalla { get => _mensajePantalla; set => Set(ref _mensajePantalla, value); }
         public bool Habilitada { get => _habilitada; set => Set(ref _habilitada, value); }
+        public string Descripcion { get => _descripcion; set => Set(ref _descripcion, value); }
+        public int TipoPromocion { get => _tipoPromocion; set => Set(ref _tipoPromocion, value); }
+        /// <summary>"A;R;G;B" (or "R;G;B"); the screens read it as a WPF colour through RealColor.</summary>
+        public string Color { get => _color; set => Set(ref _color, value); }
+        public TipoReglaComision TipoComision { get => _tipoComision; set => Set(ref _tipoComision, value); }
         public TipoPromocionComision TipoPromocionComision { get => _tipo; set => Set(ref _tipo, value); }
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
         public long? IDEmpresa { get => GetFK("IDEmpresa"); set => SetFK("IDEmpresa", value); }
