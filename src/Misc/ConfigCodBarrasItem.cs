@@ -80,7 +80,7 @@ namespace BeldeVik.Misc
         private ConfigCodBarrasItem(CategoriaProducto cp, UnidadGestion ug, EstructuraUnidadGestion estuctura)
         {
             CanDrag = true;
-            Tipo = TipoItemCodigo.Texto;
+            Tipo = TipoItemCodigo.Categoria;
             Value = cp.Nombre;
             Categoria = cp;
             ValueList = new List<ConfigCodBarrasItem>();

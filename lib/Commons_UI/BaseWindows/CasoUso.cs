@@ -187,7 +187,7 @@ namespace IPoint.Commons.UI.BaseWindows
         }
 
         /// <summary>Whether a change the user made in an editor counts as a modification now.</summary>
-        protected virtual bool CanTrackChange(FrameworkElement source) => IsLoaded && IsModificationControlEnabled;
+        protected virtual bool CanTrackChange(FrameworkElement source) => IsLoaded && IsModificationControlEnabled && Controls.ControlAttachedProperties.NotifiesParent(source);
         #endregion
 
         #region Popup and closing

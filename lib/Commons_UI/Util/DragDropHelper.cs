@@ -28,7 +28,7 @@ namespace IPoint.Commons.UI.Util
     /// Drags the items of a list marked IsDragSource onto an element marked IsDropTarget; the
     /// screen that listens to ItemDropped takes the dropped item.
     /// </summary>
-    public static class DragDropHelper
+    public static partial class DragDropHelper
     {
         const string Formato = "IPoint.DragDropHelper";
         static Point _inicio;
@@ -58,8 +58,9 @@ namespace IPoint.Commons.UI.Util
                     CanStartDragging?.Invoke(u, args);
                     if (!args.CanStart) return;
                     IsDragging = true;
+                    var fb = ShowFeedback(u, item);
                     try { DragDrop.DoDragDrop(u, new DataObject(Formato, item), DragDropEffects.Copy); }
-                    finally { IsDragging = false; }
+                    finally { IsDragging = false; if (fb != null) fb.IsOpen = false; }
                 };
             }));
 

@@ -1,0 +1,8 @@
+namespace IPoint.Commons.Properties
+{
+    public static partial class EntitiesFields
+    {
+        public static string Property_Calidad => ResourceManager.GetString(nameof(Property_Calidad));
+        public static string Property_Talle => ResourceManager.GetString(nameof(Property_Talle));
+    }
+}
