@@ -73,13 +73,13 @@ namespace IPoint.Common.BL
             return (nivel.Item1 == Entidad.Empresa ? Entidad.GrupoComercial : nivel.Item1 == Entidad.Sucursal ? Entidad.Empresa : Entidad.Sucursal, (long)id);
         }
 
-        /// <summary>Runs a stored query with the given values for its @parameters.</summary>
+        /// <summary>Runs a stored query with the given values for its parameters, stored as {name} (or written @name).</summary>
         public DataTable ExecuteConsulta(ConsultaSQL consulta, Dictionary<string, object> valores)
             => Run(null, q =>
             {
                 if (valores == null || valores.Count == 0) return Store.Table(q, consulta.Query);
                 var dt = new DataTable();
-                using (var cmd = new NpgsqlCommand(consulta.Query, q.Connection, q.Transaction))
+                using (var cmd = new NpgsqlCommand(System.Text.RegularExpressions.Regex.Replace(consulta.Query, @"\{(\w+)\}", "@$1"), q.Connection, q.Transaction))
                 {
                     foreach (var v in valores) cmd.Parameters.AddWithValue(v.Key, v.Value ?? System.DBNull.Value);
                     using (var r = cmd.ExecuteReader()) dt.Load(r);

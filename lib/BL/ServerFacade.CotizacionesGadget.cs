@@ -8,8 +8,8 @@ namespace IPoint.Server.BL
         /// <summary>The quotes gadget the session company is set to show, or null when it has none.</summary>
         public IGadget GetGadgetCotizaciones()
         {
-            long? impl = Empresa == null ? null : GetObjectByID<Empresa>(Empresa.ID)?.ImplGadgetCotizaciones;
-            return impl == null ? null : GetGadget(impl.Value.ToString());
+            string impl = Empresa == null ? null : GetObjectByID<Empresa>(Empresa.ID)?.ImplGadgetCotizaciones;
+            return impl == null ? null : GetGadget(impl);
         }
     }
 }

@@ -2,24 +2,28 @@ using System.Windows.Controls;
 
 namespace IPoint.Commons.UI
 {
-    public static partial class TreeViewHelper
+    public static class TreeViewHelper
     {
-        /// <summary>Selects (and brings into view) the item's container, searching the expanded levels.</summary>
+        /// <summary>Selects the item's node, expanding the nodes above it; false when the tree does not hold it.</summary>
         public static bool SelectItem(ItemsControl parent, object item)
         {
-            if (parent == null || item == null) return false;
-            if (parent.ItemContainerGenerator.ContainerFromItem(item) is TreeViewItem tvi)
-            {
-                tvi.IsSelected = true;
-                tvi.BringIntoView();
-                return true;
-            }
             foreach (var child in parent.Items)
-                if (parent.ItemContainerGenerator.ContainerFromItem(child) is TreeViewItem c && SelectItem(c, item))
+            {
+                if (!(parent.ItemContainerGenerator.ContainerFromItem(child) is TreeViewItem node))
+                    node = child as TreeViewItem;
+                if (node == null) continue;
+                if (Equals(child, item) || Equals(node.Header, item))
                 {
-                    c.IsExpanded = true;
+                    node.IsSelected = true;
+                    node.BringIntoView();
                     return true;
                 }
+                bool expanded = node.IsExpanded;
+                node.IsExpanded = true;
+                node.UpdateLayout();
+                if (SelectItem(node, item)) return true;
+                node.IsExpanded = expanded;
+            }
             return false;
         }
     }

@@ -36,7 +36,7 @@ namespace IPoint.Entities
         public string RazonSocial { get; set; }
         public string NumeroDocumento { get; set; }
         public bool EsFranquicia { get; set; }
-        public long? ImplGadgetCotizaciones { get; set; }
+        public string ImplGadgetCotizaciones { get; set; }
         public GrupoComercial GrupoComercial { get => Ref<GrupoComercial>(); set => Ref(value); }
         public Direccion Direccion { get => Ref<Direccion>(); set => Ref(value); }
         public Imagen Imagen { get => Ref<Imagen>(); set => Ref(value); }

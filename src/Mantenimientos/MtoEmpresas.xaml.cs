@@ -73,7 +73,7 @@ namespace BeldeVik.Mantenimientos
                 if (this.Actual != null && this.Actual.ImplGadgetCotizaciones != null)
                 {
                     // The gadget may no longer exist; then the preview stays empty.
-                    var g = this.ServerFacade.GetGadget(this.Actual.ImplGadgetCotizaciones.Value);
+                    var g = this.ServerFacade.GetGadget(this.Actual.ImplGadgetCotizaciones);
                     if (g != null)
                         this.ImgGadgetCotiz.Source = IPoint.Commons.Utils.ImageHelper.ToBitmapSource(g.PreviewImage);
                 }
