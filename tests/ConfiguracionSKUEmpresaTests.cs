@@ -74,8 +74,8 @@ namespace BeldeVik.Tests
         {
             var (_, se) = Nuevo();
             var sku = G.GetObjectByID<SKUEmpresa>(se[0].ID, null, true);
-            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = "I" + U(), EsInterno = true });
-            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = "P" + U() });
+            sku.CodigosBarras.Add(new CodigoBarra { CodigoBarras = "I" + U(), EsInterno = true });
+            sku.CodigosBarras.Add(new CodigoBarra { CodigoBarras = "P" + U() });
             G.SaveObject(sku);
             sku = G.GetObjectByID<SKUEmpresa>(se[0].ID, null, true);
             sku.CodigosBarras.StartCollectionTrackings();
