@@ -117,8 +117,10 @@ namespace IPoint.Common.BL
                     (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Producto.Temporada), (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Talle),
                     (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Temporada), (Expression<Func<SKUEmpresa, object>>)(x => x.CodigosBarras[0].Proveedor)
                 }, where, args.ToArray());
-                return skus.Select(x => (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x))
+                var res = skus.Select(x => (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x))
                     .OrderBy(x => x.ProductoCodigo).ThenBy(x => x.Talle?.Orden ?? 0).ThenBy(x => x.Talle?.Nombre).ThenBy(x => x.Calidad).ToList();
+                if (incluirCategorias) CargarValoresTupla(q, res);
+                return res;
             });
         }
 

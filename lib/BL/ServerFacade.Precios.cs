@@ -6,6 +6,7 @@ using IPoint.Common.BL.ParamObjects;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.Properties;
+using IPoint.Commons.Utils;
 using IPoint.Entities;
 
 namespace IPoint.Server.BL
@@ -33,7 +34,9 @@ namespace IPoint.Server.BL
             {
                 ID = lista.ID, Codigo = lista.Codigo, Nombre = lista.Nombre, Descripcion = lista.Descripcion,
                 TipoListaPrecios = lista.TipoListaPrecios, TipoPreciosLista = lista.TipoPreciosLista,
-                Moneda = lista.Moneda?.Nombre, MonedaSimbolo = lista.Moneda?.Simbolo, ListaPrecioBaseNombre = lista.ListaBase?.ListaPrecio?.Nombre
+                Moneda = lista.Moneda?.Nombre, MonedaSimbolo = lista.Moneda?.Simbolo, ListaPrecioBaseNombre = lista.ListaBase?.ListaPrecio?.Nombre,
+                TipoRedondeo = lista.TipoRedondeo, MediaColorFuente = lista.MediaColorFuente, MediaColorFondo = lista.MediaColorFondo,
+                Temporada = lista.IDTemporada == 0 ? null : GetObjectByID<Temporada>(lista.IDTemporada, q)?.Nombre
             };
             foreach (var p in Filter<PrecioSKU>(q, false, "\"IDListaPrecio\" = @p0", id))
                 data.Precios[p.IDSKUEmpresa.Value] = new PrecioSKUSelectionData
@@ -54,11 +57,20 @@ namespace IPoint.Server.BL
             return data;
         }
 
-        /// <summary>The SKU's price in the list: its own, else the real price in its base list; null when none prices it.</summary>
+        /// <summary>
+        /// The SKU's price in the list: its own, else the real price in its base list; null when none prices it.
+        /// A surcharge list (CostoRecargo) with its base loaded prices its SKUs as the base's real price plus the SKU's percentage, rounded as the list says.
+        /// </summary>
         public decimal? GetPrecioRealSKUEmpresa(ListaPrecioSelectionData lista, long idSKUEmpresa)
         {
             if (lista == null) return null;
-            if (lista.Precios.TryGetValue(idSKUEmpresa, out var p) && !p.EsHeredado) return p.Precio;
+            var tiene = lista.Precios.TryGetValue(idSKUEmpresa, out var p);
+            if (tiene && lista.TipoPreciosLista == TipoPreciosLista.CostoRecargo && lista.ListaPrecioBase != null)
+            {
+                var b = GetPrecioRealSKUEmpresa(lista.ListaPrecioBase, idSKUEmpresa);
+                return b == null ? (decimal?)null : lista.Redondear(b.Value * (1 + (decimal)p.Porcentaje / 100));
+            }
+            if (tiene && !p.EsHeredado) return p.Precio;
             return GetPrecioRealSKUEmpresa(lista.ListaPrecioBase, idSKUEmpresa) ?? p?.Precio;
         }
 

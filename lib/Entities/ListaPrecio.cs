@@ -1,9 +1,15 @@
-namespace IPoint.Entities
+using IPoint.Commons.Utils;
+
+// The editor's XAML names the list enums in IPoint.Commons.Utils of Commons, which forwards them here.
+namespace IPoint.Commons.Utils
 {
     public enum TipoListaPrecios { VENTA = 0, COSTO = 1 }
     /// <summary>How a list's prices are kept: as values, as a surcharge on its base list, or as percentages.</summary>
     public enum TipoPreciosLista { PorcentajeCosto = 0, CostoRecargo = 1, Porcentajes = 2 }
+}
 
+namespace IPoint.Entities
+{
     public partial class ListaPrecio
     {
         public long IDListaPrecio { get => ID; set => ID = value; }

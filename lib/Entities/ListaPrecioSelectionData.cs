@@ -1,3 +1,4 @@
+using IPoint.Commons.Utils;
 using System.Collections.Generic;
 
 namespace IPoint.Entities

@@ -15,28 +15,20 @@ namespace BeldeVik.Precios
     using IPoint.Common.BL;
     using IPoint.Server.BL;
     using IPoint.Entities;
-    using IPoint.Commons.Util;
     using IPoint.Commons.Utils;
     using IPoint.Commons.UI.Busquedas;
     using IPoint.Commons.UI.Interfaces;
     using IPoint.Commons.UI.BaseWindows;
-    using IPoint.Commons.Util.RuleBuilder;
     using IPoint.Commons.UI.Controls;
-    using IPoint.Commons.UI.Filtros;
-    using IPoint.Commons.Utils.RetailPrice;
-    using IPoint.Commons.Print;
     using IPoint.Common.BL.ParamObjects;
 
     using Labels = BeldeVik.Properties.Labels;
-    using IPoint.Entities.SKU;
     using IPoint.Commons.UI.Precios;
     using DevExpress.Xpf.Grid;
     using IPoint.Commons.UI;
     using System.Collections.ObjectModel;
-    using IPoint.Commons.UI.Migrations;
     using DevExpress.Xpf.Editors;
     using System.Windows.Input;
-    using IPoint.Commons.Geometry;
     using IPoint.Commons.Interfaces;
     using IPoint.Commons.Properties;
 

@@ -85,7 +85,16 @@ namespace DevExpress.Xpf.Editors
     public class EnumItemsSource : MarkupExtension
     {
         public Type EnumType { get; set; }
-        public override object ProvideValue(IServiceProvider sp) => Enum.GetValues(EnumType);
+        public override object ProvideValue(IServiceProvider sp) => Enum.GetValues(EnumType).Cast<object>().Select(v => new EnumMemberInfo(v)).ToList();
+    }
+
+    // An enum value as an item: the value (Id) and its text (Name).
+    public class EnumMemberInfo
+    {
+        public EnumMemberInfo(object id) { Id = id; Name = id.ToString(); }
+        public object Id { get; }
+        public string Name { get; }
+        public override string ToString() => Name;
     }
 
     public interface IPopupContentOwner { FrameworkElement Child { get; } }

@@ -1,3 +1,4 @@
+using IPoint.Commons.Utils;
 using IPoint.Entities;
 
 namespace IPoint.Common.BL.ParamObjects
