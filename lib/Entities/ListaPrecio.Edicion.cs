@@ -12,9 +12,10 @@ namespace IPoint.Entities
     public partial class ListaPrecio
     {
         public TipoRedondeo TipoRedondeo { get; set; }
+        string _colorFuente, _colorFondo;
         // Colours as WPF colour text ("#AARRGGBB"), bound to the editor's brushes.
-        public string MediaColorFuente { get; set; }
-        public string MediaColorFondo { get; set; }
+        public string MediaColorFuente { get => _colorFuente; set => Set(ref _colorFuente, value); }
+        public string MediaColorFondo { get => _colorFondo; set => Set(ref _colorFondo, value); }
         // 0: no season.
         public long IDTemporada { get => Fk() ?? 0; set => Fk(value == 0 ? (long?)null : value); }
     }
