@@ -561,7 +561,7 @@ namespace BeldeVik.Mantenimientos
             {
                 using (WaitCursorHelper wait = WaitCursor())
                 {
-                    ConfiguracionCodBarras codBarrs = new ConfiguracionCodBarras(App, SelectedUnidad);
+                    Misc.ConfiguracionCodBarras codBarrs = new Misc.ConfiguracionCodBarras(App, SelectedUnidad);
                     codBarrs.ShowPopup(ContainerWindow, wait);
                     // The barcode popup also uses DragDropHelper, so this screen's drop handler is
                     // registered again after it closes.

@@ -4,7 +4,7 @@ using System.Linq.Expressions;
 
 namespace IPoint.Entities
 {
-    public static partial class EntityListExtensions
+    public static partial class STEntityExtensions
     {
         /// <summary>Starts the tracking of an entity that may be null.</summary>
         public static void StartNulleableTracking(this EntityBase entity) => entity?.StartTracking();
