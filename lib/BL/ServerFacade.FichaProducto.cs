@@ -37,12 +37,16 @@ namespace IPoint.Server.BL
         /// Projected stock adds the open branch orders (to receive, to send, in transit) and the unresolved holds.
         /// </summary>
         public List<ConsultaStock> GetConsultaStockProducto(long idProductoEmpresa, bool esTeorico, List<long> idsSucursales, QueryHelper qh = null)
+            => ConsultaStockProducto(idProductoEmpresa, esTeorico, idsSucursales, true, qh);
+
+        // deSesion: a session with a branch sees only that branch's stock.
+        List<ConsultaStock> ConsultaStockProducto(long idProductoEmpresa, bool esTeorico, List<long> idsSucursales, bool deSesion, QueryHelper qh)
             => Run(qh, q =>
             {
                 var pe = GetObjectByID<ProductoEmpresa>(idProductoEmpresa, q, false, x => x.Producto.ValoresCategoria, x => x.SKUsEmpresa[0].SKU.Talle,
                     x => x.SKUsEmpresa[0].SKU.Valores, x => x.SKUsEmpresa[0].Calidad, x => x.SKUsEmpresa[0].CodigosBarras);
                 if (pe == null) return new List<ConsultaStock>();
-                var sucursales = Sucursal != null ? new List<Sucursal> { Sucursal }
+                var sucursales = deSesion && Sucursal != null ? new List<Sucursal> { Sucursal }
                     : Store.GetAll<Sucursal>(q, false, false, null, "\"IDEmpresa\" = @p0 AND (@p1::bigint[] IS NULL OR \"IDSucursal\" = ANY(@p1))",
                         pe.IDEmpresa, idsSucursales?.ToArray()).OrderBy(x => x.Codigo).ToList();
                 var ids = sucursales.Select(x => x.ID).ToArray();

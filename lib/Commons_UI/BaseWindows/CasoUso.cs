@@ -26,7 +26,7 @@ namespace IPoint.Commons.UI.BaseWindows
     /// </summary>
     public abstract partial class CasoUso : UserControl, INotifyPropertyChanged
     {
-        public enum PromptSaveResult { Yes, No, Cancel, NoChanges, Canceled = Cancel, Nothing = NoChanges }
+        public enum PromptSaveResult { Yes, No, Cancel, NoChanges, Canceled = Cancel, Nothing = NoChanges, Accept = Yes }
 
         QueryHelper _queryHelper;
         Window _popupWindow;

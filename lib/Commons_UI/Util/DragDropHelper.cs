@@ -24,6 +24,13 @@ namespace IPoint.Commons.UI.Util
         public bool CanStart { get; set; }
     }
 
+    public class DragDropCanDropArgs : EventArgs
+    {
+        public DragDropCanDropArgs(object draggedData) { DraggedData = draggedData; CanDrop = true; }
+        public object DraggedData { get; }
+        public bool CanDrop { get; set; }
+    }
+
     /// <summary>
     /// Drags the items of a list marked IsDragSource onto an element marked IsDropTarget; the
     /// screen that listens to ItemDropped takes the dropped item.
@@ -37,10 +44,12 @@ namespace IPoint.Commons.UI.Util
         public static event EventHandler<DragDropEventArgs> ItemDropped;
         // Listeners may refuse to start a drag for the pressed item.
         public static event EventHandler<DragDropCanStartDraggingArgs> CanStartDragging;
+        // Listeners may refuse a drop on the target under the mouse.
+        public static event EventHandler<DragDropCanDropArgs> CanDrop;
         public static bool IsDragging { get; private set; }
 
         /// <summary>Forgets the screens listening, so only the next one to subscribe gets the drops.</summary>
-        public static void ClearHelper() { ItemDropped = null; CanStartDragging = null; }
+        public static void ClearHelper() { ItemDropped = null; CanStartDragging = null; CanDrop = null; }
 
         public static readonly DependencyProperty IsDragSourceProperty = DependencyProperty.RegisterAttached("IsDragSource", typeof(bool), typeof(DragDropHelper),
             new PropertyMetadata(false, (d, e) =>
@@ -68,13 +77,26 @@ namespace IPoint.Commons.UI.Util
             {
                 if (!(d is UIElement u) || !(bool)e.NewValue) return;
                 u.AllowDrop = true;
-                u.Drop += (s, a) =>
+                u.DragOver += (s, a) =>
                 {
                     if (!a.Data.GetDataPresent(Formato)) return;
+                    a.Effects = PuedeSoltar(u, a.Data.GetData(Formato)) ? DragDropEffects.Copy : DragDropEffects.None;
+                    a.Handled = true;
+                };
+                u.Drop += (s, a) =>
+                {
+                    if (!a.Data.GetDataPresent(Formato) || !PuedeSoltar(u, a.Data.GetData(Formato))) return;
                     a.Handled = true;
                     ItemDropped?.Invoke(s, new DragDropEventArgs(s, a.Data.GetData(Formato)));
                 };
             }));
+
+        static bool PuedeSoltar(object target, object item)
+        {
+            var args = new DragDropCanDropArgs(item);
+            CanDrop?.Invoke(target, args);
+            return args.CanDrop;
+        }
 
         public static bool GetIsDragSource(DependencyObject d) => (bool)d.GetValue(IsDragSourceProperty);
         public static void SetIsDragSource(DependencyObject d, bool value) => d.SetValue(IsDragSourceProperty, value);

@@ -6,7 +6,7 @@ using System.Windows.Input;
 namespace IPoint.Commons.Utils
 {
     /// <summary>Shows the wait cursor while alive; nested helpers share it. Dialogs suspend the helpers opened before them.</summary>
-    public class WaitCursorHelper : IDisposable
+    public partial class WaitCursorHelper : IDisposable
     {
         static int _active;
         static readonly Stack<int> _suspensions = new Stack<int>();

@@ -1,0 +1,6 @@
+using IPoint.Entities;
+
+namespace IPoint.Commons.Utils
+{
+    public class MostrarProductoRotStockLabelConverter : EnumLabelConverter<MostrarProductoRotStock> { }
+}
