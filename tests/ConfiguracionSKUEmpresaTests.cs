@@ -74,8 +74,8 @@ namespace BeldeVik.Tests
         {
             var (_, se) = Nuevo();
             var sku = G.GetObjectByID<SKUEmpresa>(se[0].ID, null, true);
-            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = "I" + U(), EsInterno = true });
-            sku.CodigosBarras.Add(new CodigoBarrasSKU { CodigoBarras = "P" + U() });
+            sku.CodigosBarras.Add(new CodigoBarra { CodigoBarras = "I" + U(), EsInterno = true });
+            sku.CodigosBarras.Add(new CodigoBarra { CodigoBarras = "P" + U() });
             G.SaveObject(sku);
             sku = G.GetObjectByID<SKUEmpresa>(se[0].ID, null, true);
             sku.CodigosBarras.StartCollectionTrackings();
@@ -98,6 +98,54 @@ namespace BeldeVik.Tests
             Assert.Equal(2, G.GetProductoForEditSKUs(peA).SKUsEmpresa.Count);
             var pb = G.GetProductoForEditSKUs(peB);
             Assert.Contains(pb.SKUsEmpresa, x => x.ID == sa[0].ID && x.SKU.Producto.ID == pb.IDProducto);
+        }
+            [Fact]
+        public void CodigoBarra_AddedWithSupplier_FoundByGetProductoByCodigo_ThenRemoved()
+        {
+            var (_, se) = Nuevo();
+            var prov = new Proveedor { Codigo = U(), Nombre = "Prov" };
+            G.SaveObject(prov);
+            var sku = G.GetProductoForEditSKUs(G.GetObjectByID<SKUEmpresa>(se[0].ID).IDProductoEmpresa.Value).SKUsEmpresa.Single(x => x.ID == se[0].ID);
+            var codigo = "CB" + U();
+            sku.CodigosBarras.Add(new CodigoBarra { CodigoBarras = codigo, IDProveedor = prov.ID });
+            G.SaveSKUEmpresa(sku, sku.Componentes.ToList());
+            Assert.Equal(se[0].SKU.Producto.ID, G.GetProductoByCodigo(codigo).ID);
+            Assert.Equal(prov.ID, G.GetObjectByID<SKUEmpresa>(se[0].ID).CodigosBarras.Single().IDProveedor);
+
+            sku = G.GetObjectByID<SKUEmpresa>(se[0].ID, null, true);
+            sku.CodigosBarras.RemoveWithDelete(sku.CodigosBarras.Single());
+            G.SaveSKUEmpresa(sku, sku.Componentes.ToList());
+            Assert.Null(G.GetProductoByCodigo(codigo));
+        }
+
+        [Fact]
+        public void AddSKUs_SaveProductoGivesNewSKUsCompanyRowsWithSaldoAndCost()
+        {
+            var (skus, se) = Nuevo();
+            var pe = G.GetProductoForEditSKUs(G.GetObjectByID<SKUEmpresa>(se[0].ID).IDProductoEmpresa.Value);
+            var p = pe.Producto;
+            p.SKUs.Add(new SKU { Codigo = p.CodigoInterno + "-N", Producto = p });
+            var moneda = G.GetAllEmptyObject<Moneda>().First();
+            G.SaveProducto(p, null, true, new Costo { CostoValor = 7m, Moneda = moneda }, true, null);
+
+            var back = G.GetProductoForEditSKUs(pe.ID);
+            Assert.Equal(4, back.SKUsEmpresa.Count);
+            var nueva = back.SKUsEmpresa.Single(x => x.SKU.Codigo == p.CodigoInterno + "-N");
+            Assert.True(nueva.EsSaldo);
+            Assert.Equal((7m, 1L), (nueva.Costo.CostoValor, nueva.Costo.IDEmpresa.Value));
+            Assert.All(back.SKUsEmpresa.Where(x => x.ID != nueva.ID), x => Assert.False(x.EsSaldo));
+        }
+
+        [Fact]
+        public void QuickFindProductos_ByCodeOrName_Limited()
+        {
+            var (a, _) = Nuevo();
+            var (b, _) = Nuevo();
+            var codigo = a[0].Producto.CodigoInterno;
+            var porCodigo = G.QuickFindProductos(codigo.Substring(1).ToLower(), null, 20, null).Result;
+            Assert.Equal(codigo, porCodigo.Single().Producto.CodigoInterno);
+            Assert.Equal(2, G.QuickFindProductos("Kit", null, 2, null).Result.Count);
+            Assert.Empty(G.QuickFindProductos(codigo, new List<UnidadGestion> { b[0].Producto.UnidadGestion }, 20, null).Result);
         }
     }
 }
