@@ -4,7 +4,7 @@ using IPoint.Commons.Utils;
 namespace IPoint.Commons.Utils
 {
     /// <summary>What a report layout prints.</summary>
-    public enum TipoReporte { Generico = 0, Factura = 1, FacturaCFE = 2, LAYOUT_VALE_NORVENIX = 3 }
+    public enum TipoReporte { Generico = 0, Factura = 1, FacturaCFE = 2, LAYOUT_VALE_NORVENIX = 3, Etiquetas = 4 }
 }
 
 namespace IPoint.Commons.Interfaces

@@ -23,6 +23,9 @@ namespace IPoint.Commons.Utils
             return new string(c) + "1";
         }
 
+        /// <summary>The label code that follows the given one (see IncrementString).</summary>
+        public static string IncrementCodeEtiqString(string code) => code.IncrementString();
+
         /// <summary>The code after the highest of the codes (longest, then last in order); null when there are none.</summary>
         public static string GetNextString(this IEnumerable<string> codes)
         {

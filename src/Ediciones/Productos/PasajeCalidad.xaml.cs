@@ -23,6 +23,8 @@ using IPoint.Common.BL;
 using DevExpress.Xpf.Bars;
 using IPoint.Commons.Properties;
 using DevExpress.XtraEditors.DXErrorProvider;
+using BeldeVik.Busquedas;
+using IPoint.Commons.UI.Util.XtraReportPreview;
 
 namespace BeldeVik.Ediciones.Productos
 {

@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -7,10 +9,10 @@ namespace IPoint.Commons.UI.Util.XtraReportPreview
     // Shows the progress while the chosen layout is filled with the data and sent to print; true once printed.
     public partial class PrintingStatus : Window
     {
-        readonly ReportHelper.ReportSelectionData _selection;
+        readonly ReportHelper.SelectReportSelectionData _selection;
         IEnumerable _data;
 
-        public PrintingStatus(ReportHelper.ReportSelectionData selection)
+        public PrintingStatus(ReportHelper.SelectReportSelectionData selection)
         {
             _selection = selection;
             Title = selection?.Layout?.Nombre;
@@ -28,6 +30,8 @@ namespace IPoint.Commons.UI.Util.XtraReportPreview
             };
         }
 
-        public void SetData(IEnumerable data) => _data = data;
+        // A dictionary maps each item to its number of copies.
+        public void SetData(IEnumerable data) => _data = data is IDictionary d
+            ? d.Keys.Cast<object>().SelectMany(k => Enumerable.Repeat(k, Convert.ToInt32(d[k]))).ToList() : data;
     }
 }
