@@ -33,3 +33,8 @@ insert into "TipoMedioPago" ("Codigo", "Nombre", "TipoMPago") values ('EFE', 'Ef
   ('TCR', 'Tarjeta de crédito', 4), ('TFI', 'Tarjeta de fidelización', 5), ('VAL', 'Vale', 1);
 -- the system movement type of quality transfers (each row carries its own sign)
 insert into "TipoMovimientoStock" ("Codigo", "Descripcion", "Signo", "InternoSistema") values ('PASAJE_CALIDAD', 'Pasaje de calidad', 1, true);
+-- the quality transfer screen reads whether it prints a label by default
+insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
+  ('IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT', 'Imprimir etiqueta en el pasaje de calidad', 'Productos', 0);
+insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
+  select "IDParametro", 1, 1, 'false' from "Parametro" where "Codigo" = 'IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT';

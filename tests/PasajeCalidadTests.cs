@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IPoint.Common.BL;
 using IPoint.Commons.Exceptions;
+using IPoint.Commons.Properties;
 using IPoint.Entities;
 using IPoint.Server.BL;
 using Xunit;
@@ -51,6 +53,8 @@ namespace BeldeVik.Tests
         public void GenerarPasajeDeCalidad_MovesStockToNewVariant_ThenToTheExistingOne()
         {
             var (a, _, _, segunda, u) = Datos();
+            // The screen opens reading the label default, seeded as off.
+            Assert.False(G.GetValorParametro(CommonFacade.GetAllEmpresas().First(), ParametrosCodes.IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT).GetBoolean());
             var falla = new FallaMercaderia { Codigo = U(), Nombre = "Mancha" };
             G.SaveObject(falla);
             Assert.Null(G.GetOtherCalidadFromSKU(a.GetEntityID(), segunda.GetEntityID()));
