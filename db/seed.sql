@@ -34,3 +34,10 @@ insert into "TipoMedioPago" ("Codigo", "Nombre", "TipoMPago") values ('EFE', 'Ef
 -- barcode layout: whether a separator may be typed between segments (issue 10)
 insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
   ('PERMITIR_SEPARADOR_DE_CODIGOS_BARRA', 'Permitir separador de códigos de barra', 'Productos', 0);
+-- the system movement type of quality transfers (each row carries its own sign)
+insert into "TipoMovimientoStock" ("Codigo", "Descripcion", "Signo", "InternoSistema") values ('PASAJE_CALIDAD', 'Pasaje de calidad', 1, true);
+-- the quality transfer screen reads whether it prints a label by default
+insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
+  ('IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT', 'Imprimir etiqueta en el pasaje de calidad', 'Productos', 0);
+insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
+  select "IDParametro", 1, 1, 'false' from "Parametro" where "Codigo" = 'IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT';
