@@ -51,6 +51,26 @@ namespace IPoint.Common.BL
             SaveObject(g);
         }
 
+        public List<T> GetAllObject<T>(bool startTracking, params System.Linq.Expressions.Expression<Func<T, object>>[] includes) where T : EntityBase
+            => GetAllObject(null, startTracking, includes);
+
+        /// <summary>The promotion groups (of the session's company when there is one), with their branches, members and what these disable.</summary>
+        public List<PromocionesGrupo> GetAllPromocionesGrupo(QueryHelper qh = null)
+            => GetAllObject<PromocionesGrupo>(qh, true, x => x.Sucursales, x => x.Empresa, x => x.PromocionesEnGrupo[0].Promocion,
+                    x => x.PromocionesEnGrupo[0].PromocionesDeshabilita, x => x.PromocionesEnGrupo[0].PlanesPagosDeshabilita,
+                    x => x.PromocionesEnGrupo[0].PromocionesFinancieraDeshabilita)
+                .Where(x => x.TipoPromocionComision == TipoPromocionComision.DtoPromociones && (EmpresaSesion == null || x.IDEmpresa == EmpresaSesion))
+                .OrderBy(x => x.Nombre).ToList();
+
+        /// <summary>Deletes the group; its members and their relations go with it.</summary>
+        public void DeletePromocionesGrupo(EntityID<PromocionesGrupo> id) => DeleteObject(new PromocionesGrupo { ID = id.ID });
+
+        /// <summary>The financial promotions not ended yet, and those that a group member disables, with their plan.</summary>
+        public List<PromocionFinanciera> GetPromocionesFinancierasVigentesFuturoODeshabilitanAlgunaPromocionGrupo(QueryHelper qh = null, bool startTracking = false)
+            => Run(qh, q => Store.GetAll<PromocionFinanciera>(q, false, startTracking, new System.Linq.Expressions.Expression<Func<PromocionFinanciera, object>>[] { x => x.PlanPagos },
+                    "\"VigenciaHasta\" IS NULL OR \"VigenciaHasta\" >= current_date OR \"IDPromocionFinanciera\" IN (SELECT \"IDPromocionFinanciera\" FROM \"PromocionEnGrupoPromocionFinanciera\")"))
+                .OrderBy(x => x.Nombre).ToList();
+
         public List<string> GetPromocionesOperacionesValidas() => ProcesadorReglas.getInstance().OperacionesValidas();
         public List<ReglaFuncion> GetPromocionesFunciones() => ProcesadorReglas.getInstance().GetFunciones(false);
         public ReglaPropiedad GetPromocionesPorpiedadesFactura() => ProcesadorReglas.getInstance().PropiedadesFactura();

@@ -3,11 +3,9 @@ using IPoint.Common.BL;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.BaseWindows;
-using IPoint.Commons.UI.CommonBusiness;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Misc;
 using IPoint.Commons.Utils;
-using IPoint.Commons.Utils.AccessControl;
 using IPoint.Entities;
 using IPoint.Server.BL;
 using BeldeVik.Busquedas;
@@ -132,7 +130,7 @@ namespace BeldeVik.Mantenimientos
             {
                 Empresa = Actual.Empresa,
                 TipoPromocionComision = Actual.TipoPromocionComision,
-                Nombre = Commons.UI.Properties.Labels.CreateCopy_ItemName + " " + Actual.Nombre,
+                Nombre = IPoint.Commons.UI.Properties.Labels.CreateCopy_ItemName + " " + Actual.Nombre,
                 Habilitada = true,
                 Descripcion = Actual.Descripcion,
                 MensajePantalla = Actual.MensajePantalla,

@@ -34,7 +34,7 @@ namespace IPoint.Commons.UI.BaseWindows
     /// for the selected item, and new / copy / edit / save / cancel / delete / refresh commands that
     /// call the screen's overrides.
     /// </summary>
-    public abstract partial class MtoBasico<T> : CasoUso, IMtoBasico where T : EntityBase, new()
+    public abstract partial class MtoBasico<T> : MtoBasico, IMtoBasico where T : EntityBase, new()
     {
         public class InitParams
         {
