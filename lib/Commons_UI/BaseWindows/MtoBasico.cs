@@ -306,18 +306,19 @@ namespace IPoint.Commons.UI.BaseWindows
         protected void LoadItems(long? selectID)
         {
             List<T> items = NewItemList() ?? new List<T>();
-            _loading = true;
+            _loading = _refreshingSource = true;
             try
             {
                 ListItems.Clear();
                 foreach (T item in items) ListItems.Add(item);
+                _loading = false;
+                T selected = selectID.HasValue ? ListItems.FirstOrDefault(x => x.ID == selectID.Value) : null;
+                ShowItem(selected ?? ListItems.FirstOrDefault(), EditState.NONE);
             }
             finally
             {
-                _loading = false;
+                _loading = _refreshingSource = false;
             }
-            T selected = selectID.HasValue ? ListItems.FirstOrDefault(x => x.ID == selectID.Value) : null;
-            ShowItem(selected ?? ListItems.FirstOrDefault(), EditState.NONE);
         }
         #endregion
     }

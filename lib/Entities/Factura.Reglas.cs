@@ -1,0 +1,11 @@
+namespace IPoint.Entities
+{
+    public partial class Factura
+    {
+        string _comisionVendedorColor;
+        /// <summary>The cashier who issued the invoice.</summary>
+        public Usuario Cajero { get => Ref<Usuario>(); set => Ref(value); }
+        /// <summary>The colour ("A;R;G;B") of the commission rule that gave the seller's commission, as the commission group screen shows it (not stored).</summary>
+        public string ComisionVendedorColor { get => _comisionVendedorColor; set => Set(ref _comisionVendedorColor, value); }
+    }
+}
