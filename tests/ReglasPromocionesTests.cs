@@ -112,6 +112,29 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void MtoGrupoReglasComisiones_SaveListDelete()
+        {
+            var tipo = new TipoEmpleado { Nombre = "Vendedor " + U() };
+            F.SaveObject(tipo);
+            var r = Comision("Comision(3)");
+            F.SaveReglaComsion(r);
+            var g = new PromocionesGrupo { Codigo = U(), Nombre = "Comisiones " + U(), TipoPromocionComision = TipoPromocionComision.PorcComision };
+            g.Sucursales.Add(F.GetAllEmptyObject<Sucursal>().First());
+            g.PromocionesEnGrupo.Add(new PromocionEnGrupo { Promocion = r, Orden = 1, TipoEmpleado = tipo, PtajeComision = 4, PtajePagaTercero = 1.5 });
+            F.SaveGrupoPromociones(g);
+
+            // As the screen lists commission groups.
+            var leido = F.GetAllObject<PromocionesGrupo>(null, true, x => x.Sucursales, x => x.PromocionesEnGrupo[0].Promocion)
+                .Where(x => x.TipoPromocionComision == TipoPromocionComision.PorcComision).Single(x => x.ID == g.ID);
+            var m = leido.PromocionesEnGrupo.Single();
+            Assert.Equal((r.ID, tipo.ID, 4d, 1.5d, 4d), (m.Promocion.ID, m.IDTipoEmpleado.Value, m.PtajeComision, m.PtajePagaTercero, m.Comision));
+            Assert.Single(leido.Sucursales);
+
+            F.DeletePromocionesGrupo(g.GetEntityID());
+            F.DeletePromocion(r.GetEntityID());
+        }
+
+        [Fact]
         public void GrupoPromociones_MemberRuleMustCompile()
         {
             var p = Promo();
