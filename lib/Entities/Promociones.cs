@@ -16,6 +16,8 @@ namespace IPoint.Entities
         int _tipoPromocion;
         TipoPromocionComision _tipo = TipoPromocionComision.PROMOCIONES;
         TipoReglaComision _tipoComision = TipoReglaComision.SUMA;
+        DateTime _vigenciaDesde = DateTime.Now;
+        DateTime? _vigenciaHasta;
         public long IDPromocion { get => ID; set => ID = value; }
         public string TextoCondicion { get => _textoCondicion; set => Set(ref _textoCondicion, value); }
         public string TextoCADA { get => _textoCADA; set => Set(ref _textoCADA, value); }
@@ -27,8 +29,6 @@ namespace IPoint.Entities
         /// <summary>"A;R;G;B" (or "R;G;B"); the screens read it as a WPF colour through RealColor.</summary>
         public string Color { get => _color; set => Set(ref _color, value); }
         public TipoReglaComision TipoComision { get => _tipoComision; set => Set(ref _tipoComision, value); }
-        DateTime _vigenciaDesde = DateTime.Now;
-        DateTime? _vigenciaHasta;
         public DateTime VigenciaDesde { get => _vigenciaDesde; set => Set(ref _vigenciaDesde, value); }
         public DateTime? VigenciaHasta { get => _vigenciaHasta; set => Set(ref _vigenciaHasta, value); }
         public TipoPromocionComision TipoPromocionComision { get => _tipo; set => Set(ref _tipo, value); }
