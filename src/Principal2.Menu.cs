@@ -172,6 +172,11 @@ namespace BeldeVik
                 case nameof(SubMenu_DataImportFormat): return new MtoDataImportFormat(app);
                 case nameof(SubMenu_ImportPlanDiario): return new ImportPlanDiario(app);
                 case nameof(SubMenu_LogsInterfaces): return new LogsInterfaces(app);
+                case nameof(SubMenu_PasajeCalidad): return new PasajeCalidad(app);
+                case nameof(SubMenu_Estructuras): return new MtoEstructuras(app);
+                case nameof(SubMenu_ReposicionLocales): return new ReposicionLocales(app);
+                case nameof(SubMenu_RotacionStock): return new RotacionStock(app);
+                case nameof(SubMenu_ReglasComisiones): return new MtoReglasComisiones(app);
 
                 // Gadget pages
                 case nameof(SubMenu_Home): return OpenGadgetWindow(HomeGadgetWindowNumero);
