@@ -30,7 +30,7 @@ namespace IPoint.Common.BL
         {
             if (string.IsNullOrWhiteSpace(format?.Fields))
                 throw new BusinessException("El formato no tiene campos definidos", ExceptionType.BusinessRulesViolatedException);
-            var tipo = format.GetImportData(null);
+            var tipo = format.GetImportData(GetAllEmptyObject<CategoriaProducto>());
             var ofrecidos = tipo.GetFields().ToDictionary(x => x.Nombre);
             var columnas = format.Fields.Split(',');
             var separador = string.IsNullOrEmpty(format.FieldSeparator) ? "," : format.FieldSeparator;

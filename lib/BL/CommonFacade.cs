@@ -52,7 +52,7 @@ namespace IPoint.Common.BL
         public void DeleteObject<T>(T entity, QueryHelper qh = null) where T : EntityBase => Run(qh, q => Store.Delete(q, entity));
 
         /// <summary>Runs the given SELECT and returns its rows.</summary>
-        public DataTable ExecuteSelectSQL(string sql, QueryHelper qh = null) => Run(qh, q => Store.Table(q, sql));
+        public DataTable ExecuteSelectSQL(string sql, QueryHelper qh = null) => Run(qh, q => Store.Table(q, SinCorchetes(sql)));
 
         /// <summary>The database's current date, read once until ResetFechaActual.</summary>
         public DateTime GetFechaActual()

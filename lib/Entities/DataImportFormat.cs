@@ -31,6 +31,9 @@ namespace IPoint.Entities
         {
             switch (Type)
             {
+                case DataImportType.Productos: return new ProductoDataImportFormatType(categorias);
+                case DataImportType.PreciosProductos: return new PreciosProductosDataImportFormatType(categorias);
+                case DataImportType.PreciosSKUs: return new PreciosSKUsDataImportFormatType(categorias);
                 case DataImportType.PlanDiario: return new PlanDiarioDataImportFormat(categorias);
                 case DataImportType.PlanEmpleados: return new LimitesEmpleadosDataImportFormat();
                 case DataImportType.INVENTARIO: return new InventarioDataImportFormat();

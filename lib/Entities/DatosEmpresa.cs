@@ -3,7 +3,7 @@ using System.Linq;
 namespace IPoint.Entities
 {
     public enum TipoRegistroImpositivo { RUT = 0, CUIT = 1, RU = 2 }
-    public enum TipoDireccion { Principal = 0, Facturacion = 1, Entrega = 2 }
+    public enum TipoDireccion { Principal = 0, Facturacion = 1, Entrega = 2, Domicilio = 3 }
 
     public partial class Empresa
     {

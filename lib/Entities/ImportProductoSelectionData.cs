@@ -31,3 +31,42 @@ namespace IPoint.Entities
         public SKUEmpresaImportData SkuEmpresa { get; } = new SKUEmpresaImportData();
     }
 }
+
+namespace IPoint.Entities
+{
+    /// <summary>Whether an imported product is sold by season.</summary>
+    public enum TemporalidadProducto { NoTemporal = 0, Temporal = 1 }
+
+    public partial class SKUEmpresaImportData
+    {
+        public string ProductoCodigo { get; set; }
+        public string CalidadCod { get; set; }
+        public string TalleCod { get; set; }
+    }
+
+    public partial class ImportProductoSelectionData
+    {
+        public string Descripcion { get; set; }
+        public string CodigoUnidadGestion { get; set; }
+        public string CodigoProveedor { get; set; }
+        public string CodigoTemporada { get; set; }
+        /// <summary>A TemporalidadProducto as its number.</summary>
+        public string Temporalidad { get; set; }
+        public bool? EsSaldo { get; set; }
+        public decimal? Costo { get; set; }
+        public decimal? PrecioLista1 { get; set; }
+        public decimal? PrecioLista2 { get; set; }
+        public decimal? PrecioLista3 { get; set; }
+        public decimal? PrecioLista4 { get; set; }
+        public decimal? PrecioLista5 { get; set; }
+        public decimal? PrecioLista6 { get; set; }
+        public decimal?[] Precios => new[] { PrecioLista1, PrecioLista2, PrecioLista3, PrecioLista4, PrecioLista5, PrecioLista6 };
+    }
+
+    public partial class Talle
+    {
+        string _valor1, _valor2;
+        public string Valor1 { get => _valor1; set => Set(ref _valor1, value); }
+        public string Valor2 { get => _valor2; set => Set(ref _valor2, value); }
+    }
+}

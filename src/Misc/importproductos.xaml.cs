@@ -14,14 +14,10 @@ using IPoint.Common.BL;
 using IPoint.Entities;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.UI.Interfaces;
-using IPoint.Entities.Filters;
 using IPoint.Entities.Utils;
 using IPoint.Entities.Utils.DataImportFormatTypes;
-using IPoint.Commons.UI.Cache;
-using IPoint.Commons.UI.Utils;
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.Misc;
-using BeldeVik.Providers;
 
 namespace BeldeVik.Misc
 {
