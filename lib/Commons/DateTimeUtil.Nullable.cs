@@ -5,7 +5,7 @@ namespace IPoint.Commons.Utils
     public static partial class DateTimeUtil
     {
         /// <summary>The start of the day; null stays null.</summary>
-        public static DateTime? GetDateFloorOrNull(DateTime? fecha) => fecha?.Date;
+        public static DateTime? GetDateFloorOrNull(this DateTime? fecha) => fecha?.Date;
         /// <summary>The last instant of the day; null stays null.</summary>
         public static DateTime? GetDateCeilingOrNull(DateTime? fecha) => fecha == null ? (DateTime?)null : GetDateCeiling(fecha.Value);
     }

@@ -1,13 +1,9 @@
 using IPoint.Common.BL;
-using IPoint.Common.DL.EF;
 using IPoint.Commons.Interfaces;
 using IPoint.Commons.Properties;
 using IPoint.Commons.UI.Controls;
-using IPoint.Commons.UI.Extensions;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Util;
-using IPoint.Commons.UI.Util.BarItemsHandlers;
-using IPoint.Commons.UI.Util.ExportHelper;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
