@@ -5,6 +5,7 @@ using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;
 using IPoint.Commons.UI.Interfaces;
 using IPoint.Commons.UI.Misc;
+using IPoint.Commons.Exceptions;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
@@ -18,7 +19,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
-using static IPoint.Commons.Diagnostics.TraceItem;
 
 namespace BeldeVik.Misc
 {

@@ -195,6 +195,23 @@ namespace IPoint.Commons.UI.BaseWindows
         public virtual bool ShowPopup(Window owner, WaitCursorHelper wait = null)
         {
             CasoResult = false;
+            var win = PopupWindow(owner);
+            try
+            {
+                using (WaitCursorHelper.Suspend(wait))
+                    win.ShowDialog();
+            }
+            finally
+            {
+                win.Content = null;
+                _popupWindow = null;
+            }
+            return CasoResult;
+        }
+
+        // The window that shows the screen as a popup over the owner.
+        Window PopupWindow(Window owner)
+        {
             var win = new Window
             {
                 Title = Titulo,
@@ -220,17 +237,7 @@ namespace IPoint.Commons.UI.BaseWindows
             };
             _popupWindow = win;
             win.Loaded += (s, e) => Opened?.Invoke(this, EventArgs.Empty);
-            try
-            {
-                using (WaitCursorHelper.Suspend(wait))
-                    win.ShowDialog();
-            }
-            finally
-            {
-                win.Content = null;
-                _popupWindow = null;
-            }
-            return CasoResult;
+            return win;
         }
 
         /// <summary>Closes the popup, or the main-window document that holds the screen; false when it stays open.</summary>
