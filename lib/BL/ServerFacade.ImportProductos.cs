@@ -12,7 +12,7 @@ namespace IPoint.Common.BL
     public partial class CommonFacade
     {
         // The program's queries quote names as T-SQL does ([Name]); unquoted, PostgreSQL reads them case-insensitively as SQL Server does.
-        protected static string SinCorchetes(string sql) => Regex.Replace(sql, @"\[(\w+)\]", "$1");
+        protected static string SinCorchetes(string sql) => Regex.Replace(sql, @"\[([A-Za-z_]\w*)\]", "$1");
     }
 }
 
