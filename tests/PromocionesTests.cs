@@ -22,8 +22,8 @@ namespace BeldeVik.Tests
         static Factura TestFactura()
         {
             var f = new Factura();
-            f.Lineas.Add(new FacturaLinea { InvoiceArticleID = 1, Producto = new Producto { Codigo = "CAM", Nombre = "Camisa" }, Cantidad = 2, PrecioUnitario = 100 });
-            f.Lineas.Add(new FacturaLinea { InvoiceArticleID = 2, Producto = new Producto { Codigo = "PAN", Nombre = "Pantalón" }, Cantidad = 1, PrecioUnitario = 300 });
+            f.Lineas.Add(new FacturaLinea { InvoiceArticleID = "1", Producto = new Producto { Codigo = "CAM", Nombre = "Camisa" }, Cantidad = 2, PrecioUnitario = 100 });
+            f.Lineas.Add(new FacturaLinea { InvoiceArticleID = "2", Producto = new Producto { Codigo = "PAN", Nombre = "Pantalón" }, Cantidad = 1, PrecioUnitario = 300 });
             return f;
         }
 
@@ -115,14 +115,14 @@ namespace BeldeVik.Tests
             // 3 units: one group of 3, the cheapest unit (a shirt, 100) is free.
             var acciones = Ejecutar(Regla("1=1", "CADA(3, Articulo.Cantidad > 0)", "DescuentoLinea(100)"), TestFactura());
             var a = acciones.Single(x => x.Discount > 0);
-            Assert.Equal((PromoActionsEnum.DescuentoLinea, 100m, 1L), (a.Action, a.Discount, a.InvoiceArticleID));
+            Assert.Equal((PromoActionsEnum.DescuentoLinea, 100m, "1"), (a.Action, a.Discount, a.InvoiceArticleID));
 
             // Only the shirts count: 2 units make no group of 3, nothing is selected.
             Assert.Empty(Ejecutar(Regla("1=1", "CADA(3, Articulo.Producto.Codigo = \"CAM\")", "DescuentoLinea(100)"), TestFactura()));
 
             // Without CADA a line action takes every line: fixed price 80 on each unit.
             var fijos = Ejecutar(Regla("1=1", "", "PrecioFijo(80)"), TestFactura());
-            Assert.Equal(new[] { (1L, 40m), (2L, 220m) }, fijos.Select(x => (x.InvoiceArticleID, x.Discount)).OrderBy(x => x.Item1));
+            Assert.Equal(new[] { ("1", 40m), ("2", 220m) }, fijos.Select(x => (x.InvoiceArticleID, x.Discount)).OrderBy(x => x.Item1));
         }
 
         [Fact]

@@ -57,13 +57,13 @@ namespace IPoint.Common.BL
             {
                 ID = f.ID, Codigo = f.SerieInterna + " " + f.NumeroInterno, Nombre = f.Cliente?.Nombre, FechaDocumento = f.FechaDocumento,
                 TipoDocumento = f.TipoDocumento, Sucursal = f.Sucursal, Moneda = f.Moneda, IDCliente = f.IDCliente, Cliente = f.Cliente?.Nombre,
-                IDCajaAcumula = f.IDCaja, POSNumero = f.POS?.Numero, SerieInterna = f.SerieInterna, NumeroInterno = f.NumeroInterno, Observaciones = f.Observaciones,
+                IDCajaAcumula = f.IDCaja, POSNumero = f.POS?.Numero, SerieInterna = f.SerieInterna, NumeroInterno = (int?)f.NumeroInterno, Observaciones = f.Observaciones,
                 Suspendida = f.Suspendida, CanalVenta = f.CanalVenta, PeriodoFacturacion = f.PeriodoFacturacion, VendedorNombreUsuario = f.Vendedor?.NombreUsuario,
                 EsContado = f.EsContado, TotalFinalIVAInc = f.TotalFinalIVAInc, ImportePendiente = f.ImportePendiente,
                 Lineas = f.Lineas.OrderBy(l => l.ID).Select(l => new FacturaLineaSelectionData
                 {
                     CodigoSKU = l.IDSKUEmpresa.HasValue && codigos.TryGetValue(l.IDSKUEmpresa.Value, out var c) ? c : null, Producto = l.Producto?.Nombre,
-                    Cantidad = l.Cantidad, PrecioUnitario = l.PrecioUnitario, Importe = l.Importe, TextoLote = l.TextoLote
+                    Cantidad = (double)l.Cantidad, PrecioUnitario = (double)l.PrecioUnitario, Importe = (double)l.Importe, TextoLote = l.TextoLote
                 }).ToList(),
                 AllMediosPago = f.MediosPago.OrderBy(m => m.ID).Select(m => new FacturaMedioPagoSelectionData
                 {

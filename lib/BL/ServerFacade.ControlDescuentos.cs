@@ -64,7 +64,7 @@ namespace IPoint.Server.BL
                 {
                     ID = (long)r["IDFacturaLinea"], IDDocumento = (long)r["IDFactura"], Fecha = (DateTime)r["FechaDocumento"],
                     Documento = r["SerieInterna"] + "-" + r["NumeroInterno"], Sucursal = r["suc"] as string,
-                    Cantidad = (double)r["Cantidad"], PrecioUnitario = (double)r["PrecioUnitario"],
+                    Cantidad = Convert.ToDouble(r["Cantidad"]), PrecioUnitario = Convert.ToDouble(r["PrecioUnitario"]),
                     DtoUsuario = Convert.ToDecimal(r["DtoUsuario"]), DtoPromocion = Convert.ToDecimal(r["DtoPromocion"]),
                     IDSKUEmpresa = r["IDSKUEmpresa"] as long?,
                     SKUEmpresa = r["IDSKUEmpresa"] is long id && skus.TryGetValue(id, out var sku) ? sku : null,

@@ -1,7 +1,7 @@
 namespace IPoint.Entities
 {
     /// <summary>A registered retail customer: a person with a first and last name; employees are one.</summary>
-    public partial class ClienteRetail : NombreEntity
+    public partial class ClienteRetail : Cliente
     {
         public string Apellido { get; set; }
         public string NumeroDocumento { get; set; }

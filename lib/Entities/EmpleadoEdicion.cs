@@ -28,7 +28,6 @@ namespace IPoint.Entities
         public Sucursal Sucursal { get => Ref<Sucursal>(); set => Ref(value); }
         /// <summary>Set when the employee sells to wholesale customers.</summary>
         public VendedorMayorista Vendedor { get => Ref<VendedorMayorista>(); set => Ref(value); }
-        public TrackableCollection<Direccion> Direcciones { get; } = new TrackableCollection<Direccion>();
         public TrackableCollection<FidelizacionCliente> Fidelizaciones { get; } = new TrackableCollection<FidelizacionCliente>();
         public TrackableCollection<Area> Areas { get; } = new TrackableCollection<Area>();
     }

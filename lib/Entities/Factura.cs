@@ -7,7 +7,7 @@ namespace IPoint.Entities
     public partial class Factura : EntityBase
     {
         public string SerieInterna { get; set; }
-        public int? NumeroInterno { get; set; }
+        public long NumeroInterno { get; set; }
         public DateTime FechaDocumento { get; set; }
         public bool EsSimulacion { get; set; }
         public decimal TotalFinalIVAInc { get; set; }
@@ -18,7 +18,6 @@ namespace IPoint.Entities
         public TrackableCollection<FacturaLinea> Lineas { get; } = new TrackableCollection<FacturaLinea>();
         /// <summary>The invoice discount given by promotion rules.</summary>
         public double DescuentoPromoReglas { get; set; }
-        public double Total => Lineas.Sum(x => x.Importe);
         public TipoDocumento TipoDocumento { get => Ref<TipoDocumento>(); set => Ref(value); }
         public bool Suspendida { get; set; }
         public long? IDCliente { get => Fk(); set => Fk(value); }

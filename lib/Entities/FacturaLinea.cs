@@ -3,11 +3,11 @@ namespace IPoint.Entities
     public partial class FacturaLinea : EntityBase
     {
         /// <summary>The line's key within its invoice, as promotion actions name it.</summary>
-        public long InvoiceArticleID { get; set; }
+        public string InvoiceArticleID { get; set; }
         public Producto Producto { get => Ref<Producto>(); set => Ref(value); }
-        public double Cantidad { get; set; }
-        public double PrecioUnitario { get; set; }
-        public double Importe => Cantidad * PrecioUnitario;
+        public decimal Cantidad { get; set; }
+        public decimal PrecioUnitario { get; set; }
+        public decimal Importe => Cantidad * PrecioUnitario;
         /// <summary>The line discount given by promotion rules.</summary>
         public double DescuentoPromoReglas { get; set; }
         public double FactorPuntosGeneradosPromociones { get; set; } = 1;

@@ -24,7 +24,7 @@ namespace IPoint.Promociones.Commons
 
         public PromoActionsEnum Action { get; set; }
         public decimal Discount { get; set; }
-        public long InvoiceArticleID { get; set; }
+        public string InvoiceArticleID { get; set; }
         public long PromoID { get; set; }
         public bool ShowMessage { get; set; }
         public string Message { get; set; }

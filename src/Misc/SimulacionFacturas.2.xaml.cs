@@ -15,11 +15,9 @@ using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.ParserReglas;
 using IPoint.Server.BL;
-using BeldeVik.BusquedaAvanzadaBL;
 using BeldeVik.Properties;
-using Brilania.PromocionesCommons;
-using RuleFunctions;
-using RuleParser;
+using IPoint.Promociones.Commons;
+using IPoint.Commons.BL.Parser.Elements;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -51,8 +49,6 @@ namespace BeldeVik.Misc
         }
 
         public Factura Invoice { get; set; }
-        public List<TipoDocumento> TiposDocumentos { get; set; }
-        public List<Moneda> Monedas { get; set; }
         public List<POS> POSs { get; set; }
 
         private Promocion Promocion;
@@ -957,12 +953,6 @@ namespace BeldeVik.Misc
                 lstRet.AddRange(this.GetPropiedades(child));
 
             return lstRet;
-        }
-
-        private void RecalculateTotals()
-        {
-            this.Facade.CalculateFacturaTotals(this.Invoice, true);
-            base.RaisePropertyChanged(this, x => x.Invoice);
         }
 
         /// <summary>

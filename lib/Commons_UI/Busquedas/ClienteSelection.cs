@@ -11,7 +11,7 @@ namespace IPoint.Commons.UI.Busquedas
     /// <summary>Search of customers by name, limited to a kind of customer.</summary>
     public class ClienteSelection : SingletonEntitySelectionWindow<Cliente, ClienteSelection>
     {
-        public enum TipoClienteFiltro { Todos, CONTADO, MAYORISTA }
+        public enum TipoClienteFiltro { Todos, CONTADO, MAYORISTA, Consumidor_Final = CONTADO }
 
         readonly TextEdit _codigo, _nombre;
         TipoClienteFiltro _tipo;
