@@ -210,6 +210,18 @@ namespace BeldeVik.Tests
             Assert.Null(F.GenerateComisionVendedor(Factura((1, 50, 0)), tipoA.GetEntityID(), g, vars));
         }
 
+        [Fact]
+        public void Comision_RuleReadsTheLineValuesKeptInItsProperties()
+        {
+            var f = Factura((2, 100, 0), (1, 300, 0));
+            f.Lineas[0].Properties["Linea.Color_Valor"] = "Rojo";
+            f.Lineas[1].Properties["Linea.Color_Valor"] = "Azul";
+            var g = new PromocionesGrupo();
+            g.PromocionesEnGrupo.Add(new PromocionEnGrupo { Orden = 1, Promocion = new Promocion { TextoCondicion = "Importe(Articulo.Color_Valor = \"rojo\") = 200", TextoAccion = "Comision(1)" } });
+            // 1% of the invoice's 500.
+            Assert.Equal(5d, F.GenerateComisionVendedor(f, null, g, null).DescuentoAplicado);
+        }
+
         #endregion
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
@@ -21,8 +22,9 @@ namespace IPoint.Common.BL
         static void LoadProperties<T>(T entity, QueryHelper qh, Expression<Func<T, object>>[] properties, bool ifNull) where T : EntityBase
         {
             if (entity == null || entity.ID == 0) return;
-            var props = properties.Select(x => (PropertyInfo)((MemberExpression)(x.Body is UnaryExpression u ? u.Operand : x.Body)).Member)
-                .Where(p => !ifNull || (p.GetValue(entity) is ITrackableCollection c ? c.Count == 0 : p.GetValue(entity) == null)).ToList();
+            // A path (x => x.A.B) is loaded when its end is missing, by reading again its first member (A).
+            var props = properties.Select(RutaPropiedades).Where(path => !ifNull || (Value(entity, path) is ITrackableCollection c ? c.Count == 0 : Value(entity, path) == null))
+                .Select(path => path[0]).Distinct().ToList();
             if (props.Count == 0) return;
             var fresh = Run(qh, q => Store.GetAll<T>(q, false, false, properties, Store.Q("ID" + typeof(T).Name) + " = @p0", entity.ID)).FirstOrDefault();
             if (fresh == null || ReferenceEquals(fresh, entity)) return;
@@ -31,6 +33,19 @@ namespace IPoint.Common.BL
                 if (p.GetValue(entity) is ITrackableCollection c) c.Load(((ITrackableCollection)p.GetValue(fresh)).Cast<object>().ToList());
                 else if (p.CanWrite) p.SetValue(entity, p.GetValue(fresh));
             }
+        }
+
+        static List<PropertyInfo> RutaPropiedades(LambdaExpression x)
+        {
+            var path = new List<PropertyInfo>();
+            for (var e = x.Body is UnaryExpression u ? u.Operand : x.Body; e is MemberExpression m; e = m.Expression) path.Insert(0, (PropertyInfo)m.Member);
+            return path;
+        }
+
+        static object Value(object o, List<PropertyInfo> path)
+        {
+            foreach (var p in path) o = o == null ? null : p.GetValue(o);
+            return o;
         }
     }
 }

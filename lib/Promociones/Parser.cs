@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using IPoint.Commons.Exceptions;
+using IPoint.Entities;
 
 namespace IPoint.ParserReglas
 {
@@ -27,11 +28,18 @@ namespace IPoint.ParserReglas
         {
             if (!ctx.Campos.TryGetValue(Partes[0], out var v))
                 throw new BusinessException("Campo desconocido: " + Partes[0]);
-            foreach (var p in Partes.Skip(1))
+            for (int i = 1; i < Partes.Length; i++)
             {
                 if (v == null) return null;
-                var prop = v.GetType().GetProperties().FirstOrDefault(x => string.Equals(x.Name, p, StringComparison.OrdinalIgnoreCase))
-                           ?? throw new BusinessException("Propiedad desconocida: " + string.Join(".", Partes));
+                var prop = v.GetType().GetProperties().FirstOrDefault(x => string.Equals(x.Name, Partes[i], StringComparison.OrdinalIgnoreCase));
+                if (prop == null && v is FacturaLinea l)
+                {
+                    // A line's other values (categories, product properties) are in its Properties under "Linea.<name>".
+                    var key = "Linea." + string.Join(".", Partes.Skip(i));
+                    var kv = l.Properties.FirstOrDefault(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));
+                    if (kv.Key != null) return kv.Value;
+                }
+                if (prop == null) throw new BusinessException("Propiedad desconocida: " + string.Join(".", Partes));
                 v = prop.GetValue(v);
             }
             return v;
