@@ -90,6 +90,11 @@ namespace BeldeVik.Tests
             var generadas = F.ReGenerateComisionVendedor(dia, dia.AddDays(1), vendedor.GetEntityID(), null, tipo.GetEntityID());
             Assert.Equal(10m, generadas.Single().Comision);
             F.ReGenerateComisionVendedor(dia, dia.AddDays(1), vendedor.GetEntityID(), null, null);
+            // Another employee type leaves the invoice as it is; a period that ends before it starts is refused.
+            var otro = new TipoEmpleado { Nombre = "Otro " + U() };
+            F.SaveObject(otro);
+            Assert.Empty(F.ReGenerateComisionVendedor(dia, dia.AddDays(1), vendedor.GetEntityID(), null, otro.GetEntityID()));
+            Assert.Throws<BusinessException>(() => F.ReGenerateComisionVendedor(dia.AddDays(1), dia, null, null, null));
 
             // The second run replaced the first one's commission.
             var c = F.GetComisionesGeneradas(null, dia, dia, vendedor.GetEntityID(), tipo.ID, true).Single();
