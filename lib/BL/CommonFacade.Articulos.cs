@@ -117,8 +117,13 @@ namespace IPoint.Common.BL
                     (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Producto.Temporada), (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Talle),
                     (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Temporada), (Expression<Func<SKUEmpresa, object>>)(x => x.CodigosBarras[0].Proveedor)
                 }, where, args.ToArray());
-                return skus.Select(x => (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x))
+                var res = skus.Select(x => (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x))
                     .OrderBy(x => x.ProductoCodigo).ThenBy(x => x.Talle?.Orden ?? 0).ThenBy(x => x.Talle?.Nombre).ThenBy(x => x.Calidad).ToList();
+                // Stored prices are without VAT; GetPreciosSKU also sets each row's VAT rate.
+                if (incluirPrecios && listaPrecio != null && res.Count > 0)
+                    foreach (var p in GetPreciosSKU(res, new List<EntityID<ListaPrecio>> { listaPrecio }, q))
+                        p.SKU.PrecioIVAInc = p.Precio * (1 + (decimal)p.SKU.ImpuestoTasa / 100);
+                return res;
             });
         }
 

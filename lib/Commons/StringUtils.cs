@@ -8,7 +8,7 @@ namespace IPoint.Commons.Utils
 {
     public static partial class StringUtils
     {
-        public static bool IsNullOrEmpty(string s) => string.IsNullOrEmpty(s);
+        public static bool IsNullOrEmpty(this string s) => string.IsNullOrEmpty(s);
         public static bool IsNullOrWhiteSpace(this string s) => string.IsNullOrWhiteSpace(s);
         public static string FormatString(this string format, params object[] args) => string.Format(format, args);
         public static string ToStringOrEmpty(this object o) => o?.ToString() ?? "";

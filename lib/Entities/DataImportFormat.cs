@@ -39,6 +39,8 @@ namespace IPoint.Entities
                 case DataImportType.IMPORTACION_CVS_VALES: return new ValesDataImportFormat();
                 case DataImportType.StockMinimoProducto: return new StockMinimoProductoImportType();
                 case DataImportType.StockMinimoSKU: return new StockMinimoSKUImportType();
+                case DataImportType.CategoriasXWeb: return new CategoriasWebProductoImportType();
+                case DataImportType.CategoriasWebSKU: return new CategoriasWebSKUImportType();
             }
             throw new System.NotSupportedException("No hay definición de importación para el tipo " + Type);
         }

@@ -18,7 +18,6 @@ using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
 using IPoint.Commons.Exceptions;
 using Microsoft.Win32;
-using IPoint.Common.BL.ParamObjects;
 
 namespace BeldeVik.Ediciones
 {
