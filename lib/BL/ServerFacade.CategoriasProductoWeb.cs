@@ -102,7 +102,7 @@ namespace IPoint.Server.BL
         static Dictionary<string, long> IDsPorCodigo(QueryHelper q, IEnumerable<string> codigos, string sql, string mensaje)
         {
             var claves = codigos.Select(Clave).Distinct().ToArray();
-            var ids = Store.Rows(q, sql, claves).GroupBy(r => (string)r["c"]).ToDictionary(g => g.Key, g => (long)g.First()["id"]);
+            var ids = Store.Rows(q, sql, (object)claves).GroupBy(r => (string)r["c"]).ToDictionary(g => g.Key, g => (long)g.First()["id"]);
             var faltan = claves.Where(c => !ids.ContainsKey(c)).ToList();
             if (faltan.Any())
                 throw new BusinessException(mensaje + string.Join(", ", faltan.Select(c => c == "" ? "(vacío)" : c)), ExceptionType.Validation);
