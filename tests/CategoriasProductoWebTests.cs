@@ -183,6 +183,32 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void Grids_CategoryValuesOfProductAndSKU()
+        {
+            var web = "W" + U();
+            CategoriaProducto color = new CategoriaProducto { Codigo = U(), Nombre = "Color" }, tela = new CategoriaProducto { Codigo = U(), Nombre = "Tela" };
+            ValorCategoria rojo = new ValorCategoria { Codigo = "R", Valor = "Rojo", Categoria = color }, azul = new ValorCategoria { Codigo = "A", Valor = "Azul", Categoria = color },
+                lino = new ValorCategoria { Codigo = "L", Valor = "Lino", Categoria = tela };
+            F.SaveObject(rojo); F.SaveObject(azul); F.SaveObject(lino);
+            var cb = "CB" + U();
+            var sku = Sku(cb);
+            var prod = F.GetObjectByID<Producto>(sku.SKU.Producto.ID, null, true, x => x.ValoresCategoria);
+            prod.ValoresCategoria.Add(azul); prod.ValoresCategoria.Add(lino);
+            F.SaveObject(prod);
+            var s = F.GetObjectByID<SKU>(sku.IDSKU.Value, null, true, x => x.Valores);
+            s.Valores.Add(rojo);
+            F.SaveObject(s);
+            F.SaveCategoriasProductosWeb(prod.ID.ToString(), web, true, null, 0, 0, 0, null, null, null, null, null, null, null, null, null, null, null);
+            F.SaveCategoriasSKUWeb(s.ID.ToString(), web, true, null, 0, 0, 0, null, null, null, null, null, null, null, null, null, null, null);
+
+            var p = F.GetCategoriasProductosWeb(null, web).Rows.Cast<DataRow>().Single();
+            Assert.Equal(("Azul", "Lino"), ((string)p["NOM_CAT_" + color.ID], (string)p["NOM_CAT_" + tela.ID]));
+            // The SKU's own value wins over its product's; the rest come from the product.
+            var r = SkuRow(cb, web);
+            Assert.Equal(("Rojo", "Lino"), ((string)r["NOM_CAT_" + color.ID], (string)r["NOM_CAT_" + tela.ID]));
+        }
+
+        [Fact]
         public void SKUGrid_PriceWithVATOfTheChosenList()
         {
             var iva = new Impuesto { Codigo = U(), Nombre = "IVA", Tasa = 21 };

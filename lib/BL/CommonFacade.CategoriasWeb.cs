@@ -25,17 +25,22 @@ namespace IPoint.Common.BL
             => Run(qh, q => Store.Rows(q, "SELECT DISTINCT \"Web\" FROM \"CategoriaWeb\" ORDER BY \"Web\""))
                 .Select(r => (string)r["Web"]).ToList();
 
-        /// <summary>The products' web rows, optionally of one product code and/or one web, in the grid's column names.</summary>
+        /// <summary>The products' web rows, optionally of one product code and/or one web, in the grid's column names, with the product's category values (NOM_CAT_n).</summary>
         public DataTable GetCategoriasProductosWeb(string codigoInterno, string web, QueryHelper qh = null)
         {
-            var sql = "SELECT p.\"Codigo\" AS \"Codigo_Interno\", c.\"Web\" AS \"WEB\", c.\"Habilitado\" AS \"HABILITADO\", c.\"NombreProducto\" AS \"NOMBRE_PRODUCTO\", " +
+            var sql = "SELECT c.\"IDProducto\" AS \"ID_PRODUCTO\", p.\"Codigo\" AS \"Codigo_Interno\", c.\"Web\" AS \"WEB\", c.\"Habilitado\" AS \"HABILITADO\", c.\"NombreProducto\" AS \"NOMBRE_PRODUCTO\", " +
                 "c.\"PrioridadHome\" AS \"Prioridad_HOME\", c.\"PrioridadCategoria\" AS \"Prioridad_CATEGORIA\", c.\"StockSeguridad\" AS \"Stock_Seguridad\", " +
                 "c.\"CodeECommerce\", " + string.Join(", ", Enumerable.Range(1, 10).Select(i => "c.\"Valor" + i + "\" AS \"VAL_CAT_" + i + "\"")) +
                 " FROM \"CategoriaWebProducto\" c JOIN \"Producto\" p ON p.\"IDProducto\" = c.\"IDProducto\" WHERE true";
             var args = new List<object>();
             if (codigoInterno != null) { sql += " AND upper(p.\"Codigo\") = upper(@p" + args.Count + ")"; args.Add(codigoInterno); }
             if (web != null) { sql += " AND c.\"Web\" = @p" + args.Count; args.Add(web); }
-            return Run(qh, q => Store.Table(q, sql + " ORDER BY p.\"Codigo\", c.\"Web\"", args.ToArray()));
+            return Run(qh, q =>
+            {
+                var dt = Store.Table(q, sql + " ORDER BY p.\"Codigo\", c.\"Web\"", args.ToArray());
+                AddNombresCategorias(q, dt, "ID_PRODUCTO", false);
+                return dt;
+            });
         }
 
         /// <summary>Adds or replaces the product's row for the web; true when a row was written.</summary>

@@ -42,7 +42,8 @@ namespace IPoint.Server.BL
 
         /// <summary>
         /// The SKUs' web rows (optionally of one SKU code and/or web) in the grid's column names, with the SKU's internal code and its stock
-        /// in the company (all companies when null): in web deposits, in transit to branches with a web deposit, held, in pending orders, total.
+        /// in the company (all companies when null): in web deposits, in transit to branches with a web deposit, held, in pending orders, total;
+        /// and the SKU's category values (NOM_CAT_n).
         /// </summary>
         public DataTable GetCategoriasSKUWeb(string codigoSKU, string web, long? idEmpresa, QueryHelper qh = null)
         {
@@ -69,7 +70,12 @@ namespace IPoint.Server.BL
                 "WHERE (@p0::bigint IS NULL OR EXISTS (SELECT 1 FROM se WHERE se.\"IDSKU\" = c.\"IDSKU\")) AND (@p2::text IS NULL OR c.\"Web\" = @p2) " +
                 "AND (@p1::text IS NULL OR upper(s.\"Codigo\") = upper(@p1) OR EXISTS (SELECT 1 FROM se JOIN \"CodigoBarra\" b ON b.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" " +
                 "WHERE se.\"IDSKU\" = c.\"IDSKU\" AND upper(b.\"CodigoBarras\") = upper(@p1))) ORDER BY 2, c.\"Web\"";
-            return Run(qh, q => Store.Table(q, sql, idEmpresa, codigoSKU, web, (int)EstadoPedido.Cancelado));
+            return Run(qh, q =>
+            {
+                var dt = Store.Table(q, sql, idEmpresa, codigoSKU, web, (int)EstadoPedido.Cancelado);
+                AddNombresCategorias(q, dt, "ID_SKU", true);
+                return dt;
+            });
         }
 
         /// <summary>
