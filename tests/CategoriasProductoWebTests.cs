@@ -83,6 +83,10 @@ namespace BeldeVik.Tests
             var row = SkuRow(cb, web);
             Assert.Equal((sku.IDSKU.Value, cb, false, "Remera roja", 6, "V1", "Rojo"), ((long)row["ID_SKU"], (string)row["CodigoSKU"], (bool)row["HABILITADO"],
                 (string)row["NOMBRE_SKU"], (int)row["Prioridad_SKU_2"], (string)row["CodeECommerce_Variante"], (string)row["VAL_CAT_1"]));
+            // The bulk edit writes the new value into the loaded row before saving it.
+            row["VAL_CAT_1"] = "Azul";
+            row["HABILITADO"] = true;
+            row["Stock_Seguridad"] = 1;
             Assert.Equal(("Atributo_1", "Color"), (F.GetCategoriasWebProdSKU(web, false).Single().Item1, F.GetCategoriasWebProdSKU(web, false).Single().Item2));
             Assert.Empty(F.GetCategoriasWebProdSKU(web, true));
         }
