@@ -177,6 +177,12 @@ namespace BeldeVik
                 case nameof(SubMenu_ReposicionLocales): return new ReposicionLocales(app);
                 case nameof(SubMenu_RotacionStock): return new RotacionStock(app);
                 case nameof(SubMenu_ReglasComisiones): return new MtoReglasComisiones(app);
+                case nameof(SubMenu_CategoriasProductoWeb): return new CategoriasProductoWeb(app);
+                case nameof(SubMenu_ComisionesGeneradas): return new ComisionesGeneradas(app);
+                case nameof(SubMenu_SimulacionFacturas): return new SimulacionFacturas(app);
+                case nameof(SubMenu_ConciliacionTC): return new ConciliacionTC(app, wait);
+                case nameof(SubMenu_ImportProductos): return new ImportProductos(app);
+                case nameof(SubMenu_SincroControl): return new AlertaSincronizacion(app);
 
                 // Gadget pages
                 case nameof(SubMenu_Home): return OpenGadgetWindow(HomeGadgetWindowNumero);
