@@ -31,7 +31,7 @@ namespace IPoint.Common.BL
             if (string.IsNullOrWhiteSpace(format?.Fields))
                 throw new BusinessException("El formato no tiene campos definidos", ExceptionType.BusinessRulesViolatedException);
             var tipo = format.GetImportData(GetAllEmptyObject<CategoriaProducto>());
-            var ofrecidos = tipo.GetFields().ToDictionary(x => x.Nombre);
+            var ofrecidos = tipo.GetFields().GroupBy(x => x.Nombre).ToDictionary(g => g.Key, g => g.First()); // two categories may share a name
             var columnas = format.Fields.Split(',');
             var separador = string.IsNullOrEmpty(format.FieldSeparator) ? "," : format.FieldSeparator;
             var filas = new List<EntitySelectionData>();
