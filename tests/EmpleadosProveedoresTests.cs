@@ -163,9 +163,9 @@ namespace BeldeVik.Tests
             F.SaveObject(c);
             F.SaveObject(new Factura { FechaDocumento = DateTime.Today.AddDays(-2), TotalFinalIVAInc = 100, Cliente = c, SerieInterna = "A", NumeroInterno = 1 });
             F.SaveObject(new Recibo { Fecha = DateTime.Today, Total = 40, Cliente = c });
-            var lineas = F.GetEstadoCuentaCliente(c.ID);
+            var lineas = F.GetEstadoCuentaCliente(c.GetEntityID(), null);
             Assert.Equal(new[] { 100m, 60m }, lineas.Select(x => x.Saldo));
-            Assert.Equal("A 1", lineas[0].Documento);
+            Assert.Equal("Factura A 1", lineas[0].Documento);
         }
 
         [Fact]

@@ -44,16 +44,3 @@ namespace IPoint.Entities
         public DatosEmpresa DatosEmpresa { get => Ref<DatosEmpresa>(); set => Ref(value); }
     }
 }
-
-namespace IPoint.Entities
-{
-    /// <summary>A line of a client's statement.</summary>
-    public partial class EstadoCuentaLinea
-    {
-        public System.DateTime Fecha { get; set; }
-        public string Documento { get; set; }
-        public decimal Debe { get; set; }
-        public decimal Haber { get; set; }
-        public decimal Saldo { get; set; }
-    }
-}

@@ -57,7 +57,7 @@ namespace IPoint.Commons.UI.Clientes
             try
             {
                 using (WaitCursor())
-                    _grid.ItemsSource = _clientes.SelectedItem is Cliente c ? Facade.GetEstadoCuentaCliente(c.ID) : null;
+                    _grid.ItemsSource = _clientes.SelectedItem is Cliente c ? Facade.GetEstadoCuentaCliente(c.GetEntityID(), null, _QueryHelper) : null;
             }
             catch (Exception ex) { ExceptionHandler.HandleException(ex, this); }
         }
