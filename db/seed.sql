@@ -31,3 +31,5 @@ insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valo
 -- the built-in payment methods (TipoMPago: 1 voucher, 2 cash, 3 cheque, 4 credit card, 5 loyalty card)
 insert into "TipoMedioPago" ("Codigo", "Nombre", "TipoMPago") values ('EFE', 'Efectivo', 2), ('CHE', 'Cheque', 3),
   ('TCR', 'Tarjeta de crédito', 4), ('TFI', 'Tarjeta de fidelización', 5), ('VAL', 'Vale', 1);
+-- the season the add-product wizard gives the SKUs of sizes and colours it generates (ID 1)
+insert into "Temporada" ("Codigo", "Nombre") values ('GEN', 'General');

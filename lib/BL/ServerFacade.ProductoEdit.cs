@@ -18,7 +18,7 @@ namespace IPoint.Server.BL
             {
                 var p = GetObjectByID<Producto>(producto.ID, q, true, x => x.UnidadGestion, x => x.ProductosRelacionadosOrigen[0].ProductoDestino);
                 if (p != null && cargarImagenes)
-                    p.Imagenes.Load(Filter<ProductoImagen>(q, true, "\"IDProducto\" = @p0 ORDER BY \"NroImagen\"", p.ID));
+                    p.Imagenes.Load(Filter<ProductoImagen>(q, true, "\"IDProducto\" = @p0", p.ID).OrderBy(x => x.NroImagen));
                 return p;
             });
 
@@ -56,7 +56,7 @@ namespace IPoint.Server.BL
 
         /// <summary>The gallery of a product, with the pictures.</summary>
         public List<ProductoImagen> GetProductoImagenes(EntityID<Producto> producto)
-            => Run(null, q => Store.GetAll<ProductoImagen>(q, true, false, null, "\"IDProducto\" = @p0 ORDER BY \"NroImagen\"", producto.ID));
+            => Run(null, q => Store.GetAll<ProductoImagen>(q, true, false, null, "\"IDProducto\" = @p0", producto.ID).OrderBy(x => x.NroImagen).ToList());
 
         /// <summary>The active price lists, with their currency.</summary>
         public List<ListaPrecio> GetListasPreciosActivas(QueryHelper qh = null)
@@ -64,7 +64,8 @@ namespace IPoint.Server.BL
 
         /// <summary>
         /// Saves the product with its SKUs, category values, gallery and links in one transaction, then the
-        /// edited prices. With crearSKUs a product that has none gets them: one per size of its size grid, or one.
+        /// edited prices. With crearSKUs a product that has none gets them: one per size of its size grid, or one;
+        /// and its SKUs get their records in the companies that sell it.
         /// </summary>
         public void SaveProducto(Producto producto, List<SKUPrecioEdit> precios, bool soloPrecios, ProductoEmpresa productoEmpresa,
                                  bool crearSKUs, List<ProductoImagen> imagenesRemoved)
@@ -77,6 +78,7 @@ namespace IPoint.Server.BL
                         throw new BusinessException(string.Format(Messages.Producto_CodigoRepetido, producto.CodigoInterno));
                     if (producto.IsNewEntity() && producto.FechaCreacion == null) producto.FechaCreacion = DateTime.Now;
                     if (crearSKUs && !producto.SKUs.Any()) CrearSKUs(q, producto);
+                    CodificarSKUs(producto);
                     foreach (var img in imagenesRemoved ?? new List<ProductoImagen>())
                         if (img.ID != 0) Store.Execute(q, "DELETE FROM \"ProductoImagen\" WHERE \"IDProductoImagen\" = @p0", img.ID);
                     Store.Save(q, producto);
@@ -85,6 +87,7 @@ namespace IPoint.Server.BL
                         productoEmpresa.IDProducto = producto.ID;
                         Store.Save(q, productoEmpresa);
                     }
+                    if (crearSKUs) CrearSKUsEmpresa(q, producto);
                 }
                 foreach (var e in precios ?? new List<SKUPrecioEdit>())
                     if (Store.Execute(q, "UPDATE \"PrecioSKU\" SET \"Precio\" = @p0 WHERE \"IDListaPrecio\" = @p1 AND \"IDSKUEmpresa\" = @p2",

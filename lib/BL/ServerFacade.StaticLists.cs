@@ -17,11 +17,6 @@ namespace IPoint.Server.BL
             return Tuple.Create(all, all.Where(x => x.Habilitado).ToList());
         }
 
-        /// <summary>Every management unit with its structures, their categories with values and their chosen values.</summary>
-        public List<UnidadGestion> GetAllEstructurasDeUnidadGestionConValores(QueryHelper qh = null)
-            => GetAllEmptyObject<UnidadGestion>(qh, false, x => x.EstructurasUnidadesGestion[0].Categoria.Valores,
-                x => x.EstructurasUnidadesGestion[0].Valores, x => x.EstructurasUnidadesGestion[0].ValorDefecto).OrderBy(x => x.Nombre).ToList();
-
         public List<Calidad> GetAllCalidadesHabilitadas(QueryHelper qh = null)
             => Filter<Calidad>(qh, false, "\"Habilitado\"").OrderBy(x => x.Nombre).ToList();
 

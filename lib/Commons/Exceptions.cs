@@ -2,7 +2,7 @@ using System;
 
 namespace IPoint.Commons.Exceptions
 {
-    public enum ExceptionType { ERROR, Warning, BusinessRulesViolatedException, Common, ErrorCargaDatos, Error = ERROR, ParameterError, INVALID_USER_HANDLED, Business, Functional, TYPE_BUSINESS = BusinessRulesViolatedException, Validation, Information, BusinessException = Business }
+    public enum ExceptionType { ERROR, Warning, BusinessRulesViolatedException, Common, ErrorCargaDatos, Error = ERROR, ParameterError, INVALID_USER_HANDLED, Business, Functional, TYPE_BUSINESS = BusinessRulesViolatedException, Validation, Information, BusinessException = Business, IMPORTANT }
 
     /// <summary>A broken business rule, shown to the user as a message.</summary>
     public class BusinessException : Exception

@@ -54,6 +54,8 @@ namespace IPoint.Commons.UI
                 return SucursalSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
             if (typeof(T) == typeof(Usuario))
                 return UsuarioSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
+            if (typeof(T) == typeof(Proveedor))
+                return ProveedorSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
             return null;
         }
 

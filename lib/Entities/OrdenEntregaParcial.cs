@@ -11,7 +11,7 @@ namespace IPoint.Entities
         public string NroDocProveedor { get; set; }
         public bool Recibida { get; set; }
         public DepositoUbicacion DepositoUbicacionIngreso { get => Ref<DepositoUbicacion>(); set => Ref(value); }
-        public TrackableCollection<OrdenEntregaParcialSKU> SKUs { get; } = new TrackableCollection<OrdenEntregaParcialSKU>();
+        public TrackableCollection<OrdenEntregaParcialSKU> SKUs { get; set; } = new TrackableCollection<OrdenEntregaParcialSKU>();
         public override string ToString() => NroDocProveedor ?? ID.ToString();
     }
 

@@ -32,9 +32,10 @@ namespace IPoint.Entities
         public long IDUnidadGestion { get => Fk() ?? 0; set => Fk(value == 0 ? (long?)null : value); }
 
         public TrackableCollection<SKU> SKUs { get; } = new TrackableCollection<SKU>();
-        public TrackableCollection<ProductoEmpresa> ProductosEmpresa { get; } = new TrackableCollection<ProductoEmpresa>();
+        public TrackableCollection<ProductoEmpresa> ProductosEmpresa { get; set; } = new TrackableCollection<ProductoEmpresa>();
         string _urlVideo;
-        bool _habilitadoCanalesWeb, _cambiarDescripcion, _cambiarPrecio, _usaLote, _stockANivelProducto, _temporalidad;
+        bool _habilitadoCanalesWeb, _cambiarDescripcion, _cambiarPrecio, _usaLote, _stockANivelProducto;
+        TemporalidadProducto _temporalidad;
         public string DatosTecnicos { get => _datosTecnicos; set => Set(ref _datosTecnicos, value); }
         public string URLVideo { get => _urlVideo; set => Set(ref _urlVideo, value); }
         public bool HabilitadoCanalesWeb { get => _habilitadoCanalesWeb; set => Set(ref _habilitadoCanalesWeb, value); }
@@ -42,7 +43,7 @@ namespace IPoint.Entities
         public bool CambiarPrecio { get => _cambiarPrecio; set => Set(ref _cambiarPrecio, value); }
         public bool UsaLote { get => _usaLote; set => Set(ref _usaLote, value); }
         public bool StockANivelProducto { get => _stockANivelProducto; set => Set(ref _stockANivelProducto, value); }
-        public bool Temporalidad { get => _temporalidad; set => Set(ref _temporalidad, value); }
+        public TemporalidadProducto Temporalidad { get => _temporalidad; set => Set(ref _temporalidad, value); }
         public long UsrCreacion { get; set; }
         public long? UsrModificacion { get; set; }
         public long? IDTipoProducto { get => Fk(); set => Fk(value); }

@@ -15,7 +15,7 @@ using BeldeVik.Wizzard.Products.AddProduct;
 using IPoint.Common.BL;
 using IPoint.Common.BL.Utils;
 using IPoint.Common.BL.ParamObjects;
-using IPoint.Entities.Validations;
+using IPoint.Commons.Interfaces;
 
 
 

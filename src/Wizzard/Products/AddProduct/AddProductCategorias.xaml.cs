@@ -1,11 +1,9 @@
 using IPoint.Commons.UI;
 using IPoint.Commons.UI.BaseWindows;
 using IPoint.Commons.UI.Controls;
-using IPoint.Commons.UI.CUtils;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
 using BeldeVik.Ediciones;
-using BeldeVik.Utils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
