@@ -12,11 +12,6 @@ namespace IPoint.Common.BL
     // Add-product wizard (issue 4): management units, product codes, pictures and supplier orders.
     public partial class CommonFacade
     {
-        /// <summary>Every management unit with its structures, their categories with values and their chosen values.</summary>
-        public List<UnidadGestion> GetAllEstructurasDeUnidadGestionConValores(QueryHelper qh = null)
-            => GetAllEmptyObject<UnidadGestion>(qh, false, x => x.EstructurasUnidadesGestion[0].Categoria.Valores,
-                x => x.EstructurasUnidadesGestion[0].Valores, x => x.EstructurasUnidadesGestion[0].ValorDefecto).OrderBy(x => x.Nombre).ToList();
-
         /// <summary>The top-level management units, by name.</summary>
         public List<UnidadGestion> GetFirstLevelUnidadesGestion(QueryHelper qh)
             => Filter<UnidadGestion>(qh, false, "\"Nivel\" = 1").OrderBy(x => x.Nombre).ToList();
