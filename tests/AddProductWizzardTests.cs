@@ -32,7 +32,8 @@ namespace BeldeVik.Tests
                 ContabilizaStockDefecto = true, IDTipoProducto = tipo.ID, IDUnidadGestion = ug.ID, UnidadGestion = ug,
                 IDUnidadMedida = unidad.ID, IDUnidadStockDefecto = unidad.ID, IDUnidadVtaDefecto = unidad.ID,
                 Temporalidad = TemporalidadProducto.NORMAL, TemporadaANivelProducto = true, DescripcionCompleta = "Remera de algodón" };
-            if (valor != null) p.ValoresCategoria = new TrackableCollection<ValorCategoria> { valor };
+            // LstProductCategories: one entry per category combo, null for an optional one left blank.
+            if (valor != null) p.ValoresCategoria = new TrackableCollection<ValorCategoria> { valor, null };
             p.ProductosEmpresa = new TrackableCollection<ProductoEmpresa>();
             p.ProductosEmpresa.Add(new ProductoEmpresa { Producto = p, IDEmpresa = 1, Impuesto = iva, IDProveedor = prov.ID });
             p.ProductosEmpresa[0].Costo = new Costo { IDMoneda = moneda.ID, IDEmpresa = 1, CostoValor = 40m };

@@ -401,6 +401,7 @@ namespace IPoint.BL
                             Execute(qh, "DELETE FROM " + Q(cm.JoinTable) + " WHERE " + Q(cm.JoinParent) + " = @p0 AND " + Q(cm.JoinChild) + " = @p1", e.ID, x.ID);
                     foreach (EntityBase x in items.AddedItems)
                     {
+                        if (x == null) continue; // an empty choice (e.g. an optional category left blank) is no link
                         if (x.ID == 0) SaveCore(qh, x, ctx);
                         Execute(qh, "INSERT INTO " + Q(cm.JoinTable) + " (" + Q(cm.JoinParent) + ", " + Q(cm.JoinChild) +
                                     ") VALUES (@p0, @p1) ON CONFLICT DO NOTHING", e.ID, x.ID);

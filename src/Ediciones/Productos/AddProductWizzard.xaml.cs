@@ -635,15 +635,14 @@ namespace BeldeVik.Ediciones.Productos
             var idtochekColor = sItem.Color == null ? -1 : sItem.Color.ID;
             if (idtochekColor != -1)
             {
-                // This reads x.SKU.Talle.ID without a null check, so every SKU in the list is
-                // expected to have a Talle.
-                var sku1 = skulist.Where(x => x.SKU.Talle.ID == idtochecktalle && x.SKU.Variante?.ID == idtochekColor).FirstOrDefault();
+                // The size is read from the SKU's key (its Talle is not loaded); none counts as -1, like the row.
+                var sku1 = skulist.Where(x => (x.SKU.IDTalle ?? -1) == idtochecktalle && x.SKU.Variante?.ID == idtochekColor).FirstOrDefault();
 
                 return sku1;
             }
             else
             {
-                var sku2 = skulist.Where(x => x.SKU.Talle.ID == idtochecktalle).FirstOrDefault();
+                var sku2 = skulist.Where(x => (x.SKU.IDTalle ?? -1) == idtochecktalle).FirstOrDefault();
 
                 return sku2;
             }
