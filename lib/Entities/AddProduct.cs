@@ -2,8 +2,6 @@ using System.Linq;
 
 namespace IPoint.Entities
 {
-    public enum TemporalidadProducto { NORMAL = 0 }
-
     // Members the add-product wizard sets or reads.
     public partial class Producto
     {
