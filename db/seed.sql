@@ -31,5 +31,17 @@ insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valo
 -- the built-in payment methods (TipoMPago: 1 voucher, 2 cash, 3 cheque, 4 credit card, 5 loyalty card)
 insert into "TipoMedioPago" ("Codigo", "Nombre", "TipoMPago") values ('EFE', 'Efectivo', 2), ('CHE', 'Cheque', 3),
   ('TCR', 'Tarjeta de crédito', 4), ('TFI', 'Tarjeta de fidelización', 5), ('VAL', 'Vale', 1);
+-- barcode layout: whether a separator may be typed between segments (issue 10)
+insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
+  ('PERMITIR_SEPARADOR_DE_CODIGOS_BARRA', 'Permitir separador de códigos de barra', 'Productos', 0);
+-- the system movement type of quality transfers (each row carries its own sign)
+insert into "TipoMovimientoStock" ("Codigo", "Descripcion", "Signo", "InternoSistema") values ('PASAJE_CALIDAD', 'Pasaje de calidad', 1, true);
+-- the quality transfer screen reads whether it prints a label by default
+insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
+  ('IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT', 'Imprimir etiqueta en el pasaje de calidad', 'Productos', 0);
+insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
+  select "IDParametro", 1, 1, 'false' from "Parametro" where "Codigo" = 'IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT';
+-- the system movement type of supplier order receipts (the add-product wizard's initial stock)
+insert into "TipoMovimientoStock" ("Codigo", "Descripcion", "Signo", "InternoSistema") values ('INGRESO_ORDEN', 'Ingreso de orden de compra', 1, true);
 -- the season the add-product wizard gives the SKUs of sizes and colours it generates (ID 1)
 insert into "Temporada" ("Codigo", "Nombre") values ('GEN', 'General');

@@ -58,7 +58,6 @@ namespace BeldeVik.Tests
             F.SaveObject(u);
             u.Deposito.UbicacionDefault = u;
             F.SaveObject(u.Deposito);
-            F.SaveTipoMovimientoStock(new TipoMovimientoStock { Codigo = U(), Descripcion = "Ingreso", Signo = Signo.Positivo, InternoSistema = true });
             return u;
         }
 

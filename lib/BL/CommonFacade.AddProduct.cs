@@ -38,7 +38,7 @@ namespace IPoint.Common.BL
 
         /// <summary>
         /// Stores a supplier order. Its partial deliveries that carry a reception date are received at once:
-        /// their quantities enter their location with the system's entry movement type.
+        /// their quantities enter their location with the system's movement type INGRESO_ORDEN.
         /// </summary>
         public void SaveOrden(Orden orden, QueryHelper qh = null)
         {
@@ -53,8 +53,8 @@ namespace IPoint.Common.BL
             {
                 TipoMovimientoStock tipo = null;
                 if (recibir.Any())
-                    tipo = Store.GetAll<TipoMovimientoStock>(q, false, false, null, "\"InternoSistema\" AND \"Signo\" = @p0", (int)Signo.Positivo)
-                               .OrderBy(x => x.ID).FirstOrDefault() ?? throw new BusinessException(Messages.Stock_TipoDocumentoSinMovimiento);
+                    tipo = Store.GetAll<TipoMovimientoStock>(q, false, false, null, "\"Codigo\" = @p0", "INGRESO_ORDEN").FirstOrDefault()
+                           ?? throw new BusinessException(Messages.Stock_TipoDocumentoSinMovimiento);
                 recibir.ForEach(x => x.Recibida = true);
                 Store.Save(q, orden);
                 foreach (var e in recibir)

@@ -108,7 +108,7 @@ namespace IPoint.Common.BL
                 }
                 if (calidades != null) c.Add("se.\"IDCalidad\" = ANY(" + P(calidades.Select(x => x.ID).ToArray()) + ")");
                 if (f.CodigosBarras != null && f.CodigosBarras.Any())
-                    c.Add("EXISTS (SELECT 1 FROM \"CodigoBarrasSKU\" cb WHERE cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" AND cb.\"CodigoBarras\" = ANY(" +
+                    c.Add("EXISTS (SELECT 1 FROM \"CodigoBarra\" cb WHERE cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" AND cb.\"CodigoBarras\" = ANY(" +
                           P(f.CodigosBarras.Select(x => x.Trim()).ToArray()) + "))");
                 string where = "EXISTS (SELECT 1 FROM \"SKUEmpresa\" se JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" " +
                                "JOIN \"SKU\" s ON s.\"IDSKU\" = se.\"IDSKU\" JOIN \"Producto\" p ON p.\"IDProducto\" = s.\"IDProducto\" WHERE " + string.Join(" AND ", c) + ")";
@@ -117,8 +117,10 @@ namespace IPoint.Common.BL
                     (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Producto.Temporada), (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Talle),
                     (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Temporada), (Expression<Func<SKUEmpresa, object>>)(x => x.CodigosBarras[0].Proveedor)
                 }, where, args.ToArray());
-                return skus.Select(x => (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x))
+                var res = skus.Select(x => (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x))
                     .OrderBy(x => x.ProductoCodigo).ThenBy(x => x.Talle?.Orden ?? 0).ThenBy(x => x.Talle?.Nombre).ThenBy(x => x.Calidad).ToList();
+                if (incluirCategorias) CargarValoresTupla(q, res);
+                return res;
             });
         }
 
@@ -134,7 +136,7 @@ namespace IPoint.Common.BL
                 {
                     args.Add(f.CodigosBarras.Select(x => x.Trim()).ToArray());
                     c.Add("p.\"IDProducto\" IN (SELECT s.\"IDProducto\" FROM \"SKU\" s JOIN \"SKUEmpresa\" se ON se.\"IDSKU\" = s.\"IDSKU\" " +
-                          "JOIN \"CodigoBarrasSKU\" cb ON cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" WHERE cb.\"CodigoBarras\" = ANY(@p" + (args.Count - 1) + "))");
+                          "JOIN \"CodigoBarra\" cb ON cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" WHERE cb.\"CodigoBarras\" = ANY(@p" + (args.Count - 1) + "))");
                 }
                 c.Add("p.\"IDProducto\" = \"Producto\".\"IDProducto\"");
                 string where = "EXISTS (SELECT 1 FROM \"Producto\" p WHERE " + string.Join(" AND ", c) + ")";
@@ -205,7 +207,7 @@ namespace IPoint.Common.BL
             return Run(qh, q =>
                 Store.GetAll<Producto>(q, true, false, null, "upper(\"Codigo\") = upper(@p0)", codigo.Trim()).FirstOrDefault()
                 ?? Store.GetAll<Producto>(q, true, false, null, "\"IDProducto\" IN (SELECT s.\"IDProducto\" FROM \"SKU\" s JOIN \"SKUEmpresa\" se ON se.\"IDSKU\" = s.\"IDSKU\" " +
-                    "JOIN \"CodigoBarrasSKU\" cb ON cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" WHERE cb.\"CodigoBarras\" = @p0)", codigo.Trim()).FirstOrDefault());
+                    "JOIN \"CodigoBarra\" cb ON cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" WHERE cb.\"CodigoBarras\" = @p0)", codigo.Trim()).FirstOrDefault());
         }
 
         /// <summary>The product's row of the session company (any company's when the session has none).</summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using IPoint.BL;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.BL.Parser.Elements;
+using IPoint.Commons.Exceptions;
 using IPoint.Entities;
 using IPoint.Promociones.Commons;
 
@@ -15,6 +16,60 @@ namespace IPoint.Common.BL
 
         /// <summary>Throws a BusinessException when a text of the rule does not compile.</summary>
         public void CompilarPromocion(Promocion p, bool checkOperations) => ProcesadorReglas.getInstance().Compilar(p, checkOperations);
+
+        /// <summary>Saves the rule after checking that it compiles.</summary>
+        public void SaveReglaPromocion(Promocion p)
+        {
+            CompilarPromocion(p, true);
+            SaveObject(p);
+        }
+
+        /// <summary>Whether a group of rules holds the rule.</summary>
+        public bool IsReglaPromocionUtilizada(EntityID<Promocion> idPromocion, QueryHelper qh = null)
+            => Run(qh, q => (bool)Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM \"PromocionEnGrupo\" WHERE \"IDPromocion\" = @p0)", idPromocion.ID));
+
+        /// <summary>A commission rule compiles as a promotion and its actions only give commissions or seller expenses.</summary>
+        public void CompilarComision(Promocion p, bool checkOperations)
+        {
+            CompilarPromocion(p, checkOperations);
+            if (checkOperations && !ProcesadorReglas.getInstance().AccionesSon(p, "Comision", "GastosVendedor", "Mensaje", "NaDa"))
+                throw new BusinessException("Una regla de comisión sólo lleva las acciones Comision, GastosVendedor, Mensaje o NaDa.");
+        }
+
+        public void SaveReglaComsion(Promocion p)
+        {
+            p.TipoPromocionComision = TipoPromocionComision.COMISIONES;
+            CompilarComision(p, true);
+            SaveObject(p);
+        }
+
+        /// <summary>Saves the group with its members; each member's rule must compile.</summary>
+        public void SaveGrupoPromociones(PromocionesGrupo g)
+        {
+            foreach (var m in g.PromocionesEnGrupo.Where(x => x.Promocion != null))
+                CompilarPromocion(m.Promocion, true);
+            SaveObject(g);
+        }
+
+        public List<T> GetAllObject<T>(bool startTracking, params System.Linq.Expressions.Expression<Func<T, object>>[] includes) where T : EntityBase
+            => GetAllObject(null, startTracking, includes);
+
+        /// <summary>The promotion groups (of the session's company when there is one), with their branches, members and what these disable.</summary>
+        public List<PromocionesGrupo> GetAllPromocionesGrupo(QueryHelper qh = null)
+            => GetAllObject<PromocionesGrupo>(qh, true, x => x.Sucursales, x => x.Empresa, x => x.PromocionesEnGrupo[0].Promocion,
+                    x => x.PromocionesEnGrupo[0].PromocionesDeshabilita, x => x.PromocionesEnGrupo[0].PlanesPagosDeshabilita,
+                    x => x.PromocionesEnGrupo[0].PromocionesFinancieraDeshabilita)
+                .Where(x => x.TipoPromocionComision == TipoPromocionComision.DtoPromociones && (EmpresaSesion == null || x.IDEmpresa == EmpresaSesion))
+                .OrderBy(x => x.Nombre).ToList();
+
+        /// <summary>Deletes the group; its members and their relations go with it.</summary>
+        public void DeletePromocionesGrupo(EntityID<PromocionesGrupo> id) => DeleteObject(new PromocionesGrupo { ID = id.ID });
+
+        /// <summary>The financial promotions not ended yet, and those that a group member disables, with their plan.</summary>
+        public List<PromocionFinanciera> GetPromocionesFinancierasVigentesFuturoODeshabilitanAlgunaPromocionGrupo(QueryHelper qh = null, bool startTracking = false)
+            => Run(qh, q => Store.GetAll<PromocionFinanciera>(q, false, startTracking, new System.Linq.Expressions.Expression<Func<PromocionFinanciera, object>>[] { x => x.PlanPagos },
+                    "\"VigenciaHasta\" IS NULL OR \"VigenciaHasta\" >= current_date OR \"IDPromocionFinanciera\" IN (SELECT \"IDPromocionFinanciera\" FROM \"PromocionEnGrupoPromocionFinanciera\")"))
+                .OrderBy(x => x.Nombre).ToList();
 
         public List<string> GetPromocionesOperacionesValidas() => ProcesadorReglas.getInstance().OperacionesValidas();
         public List<ReglaFuncion> GetPromocionesFunciones() => ProcesadorReglas.getInstance().GetFunciones(false);

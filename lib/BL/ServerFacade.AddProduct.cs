@@ -14,8 +14,8 @@ namespace IPoint.Server.BL
     public partial class ServerFacade
     {
         /// <summary>Saves the product (see the full overload), without removed pictures.</summary>
-        public void SaveProducto(Producto producto, List<SKUPrecioEdit> precios, bool soloPrecios, ProductoEmpresa productoEmpresa, bool crearSKUs)
-            => SaveProducto(producto, precios, soloPrecios, productoEmpresa, crearSKUs, null);
+        public void SaveProducto(Producto producto, List<SKUPrecioEdit> precios, bool esSaldo, Costo costo, bool crearSKUs)
+            => SaveProducto(producto, precios, esSaldo, costo, crearSKUs, null);
 
         /// <summary>Saves the product and the edited prices.</summary>
         public void SaveProducto(Producto producto, List<SKUPrecioEdit> precios)
@@ -51,22 +51,8 @@ namespace IPoint.Server.BL
                 s.Codigo = producto.CodigoInterno + (s.Talle != null ? "-" + s.Talle.Codigo : "") + (s.Variante != null ? "-" + s.Variante.Codigo : "");
         }
 
-        // After it is stored: each SKU lacking a record in a company that sells the product gets one, of the first quality.
-        static void CrearSKUsEmpresa(QueryHelper q, Producto producto)
-        {
-            var faltan = Store.Rows(q, "SELECT pe.\"IDProductoEmpresa\", s.\"IDSKU\" FROM \"ProductoEmpresa\" pe JOIN \"SKU\" s ON s.\"IDProducto\" = pe.\"IDProducto\" " +
-                "WHERE pe.\"IDProducto\" = @p0 AND NOT EXISTS (SELECT 1 FROM \"SKUEmpresa\" se WHERE se.\"IDProductoEmpresa\" = pe.\"IDProductoEmpresa\" AND se.\"IDSKU\" = s.\"IDSKU\")",
-                producto.ID);
-            if (faltan.Count == 0) return;
-            long? calidad = Store.GetAll<Calidad>(q, false, false, null).OrderBy(x => x.Codigo).FirstOrDefault()?.ID;
-            foreach (var r in faltan)
-            {
-                var idSku = (long)r["IDSKU"];
-                var se = new SKUEmpresa { IDSKU = idSku, IDCalidad = calidad,
-                    ContabilizaStock = producto.SKUs.FirstOrDefault(x => x.ID == idSku)?.ContabilizaStock ?? producto.ContabilizaStockDefecto };
-                se.SetFK("IDProductoEmpresa", (long)r["IDProductoEmpresa"]);
-                Store.Save(q, se);
-            }
-        }
+        // A new SKU's company records move stock as the SKU says, else as the product's default.
+        static bool ContabilizaStock(Producto producto, long idSku)
+            => producto.SKUs.FirstOrDefault(x => x.ID == idSku)?.ContabilizaStock ?? producto.ContabilizaStockDefecto;
     }
 }

@@ -26,7 +26,7 @@ namespace IPoint.Commons.UI.BaseWindows
     /// </summary>
     public abstract partial class CasoUso : UserControl, INotifyPropertyChanged
     {
-        public enum PromptSaveResult { Yes, No, Cancel, NoChanges, Canceled = Cancel, Nothing = NoChanges }
+        public enum PromptSaveResult { Yes, No, Cancel, NoChanges, Canceled = Cancel, Nothing = NoChanges, Accept = Yes }
 
         QueryHelper _queryHelper;
         Window _popupWindow;
@@ -187,7 +187,7 @@ namespace IPoint.Commons.UI.BaseWindows
         }
 
         /// <summary>Whether a change the user made in an editor counts as a modification now.</summary>
-        protected virtual bool CanTrackChange(FrameworkElement source) => IsLoaded && IsModificationControlEnabled;
+        protected virtual bool CanTrackChange(FrameworkElement source) => IsLoaded && IsModificationControlEnabled && Controls.ControlAttachedProperties.NotifiesParent(source);
         #endregion
 
         #region Popup and closing
