@@ -16,13 +16,15 @@ namespace IPoint.Common.BL
         public List<UnidadGestion> GetFirstLevelUnidadesGestion(QueryHelper qh)
             => Filter<UnidadGestion>(qh, false, "\"Nivel\" = 1").OrderBy(x => x.Nombre).ToList();
 
-        /// <summary>The number that follows the prefix in the next product code: one above the highest used after it.</summary>
-        public string GetNextNumeroProducto(string prefijo)
-        {
-            prefijo = prefijo ?? "";
-            return Convert.ToString(Run(null, q => Store.Scalar(q, "SELECT coalesce(max(substr(\"Codigo\", @p1)::numeric), 0) + 1 FROM \"Producto\" " +
-                "WHERE left(\"Codigo\", @p2) = @p0 AND substr(\"Codigo\", @p1) ~ '^[0-9]+$'", prefijo, prefijo.Length + 1, prefijo.Length)));
-        }
+        /// <summary>The next free number for a product code with this prefix: the highest numeric rest of the stored codes plus one.</summary>
+        public string GetNextNumeroProducto(string prefijo, QueryHelper qh = null)
+            => Run(qh, q =>
+            {
+                prefijo = prefijo ?? "";
+                var max = Store.Scalar(q, "SELECT max(substr(\"Codigo\", @p0)::numeric) FROM \"Producto\" WHERE left(\"Codigo\", @p1) = @p2 AND substr(\"Codigo\", @p0) ~ '^[0-9]+$'",
+                                       prefijo.Length + 1, prefijo.Length, prefijo);
+                return (max == null || max is DBNull ? 1 : Convert.ToInt64(max) + 1).ToString();
+            });
 
         /// <summary>Stores a picture of the library; the data gets its key.</summary>
         public void SaveImagen(ImagenSelectionData data)

@@ -12,16 +12,6 @@ namespace IPoint.Server.BL
 {
     public partial class ServerFacade
     {
-        /// <summary>The next free number for a product code with this prefix: the highest numeric rest of the stored codes plus one.</summary>
-        public string GetNextNumeroProducto(string prefijo, QueryHelper qh = null)
-            => Run(qh, q =>
-            {
-                prefijo = prefijo ?? "";
-                var max = Store.Scalar(q, "SELECT max(substr(\"Codigo\", @p0)::numeric) FROM \"Producto\" WHERE left(\"Codigo\", @p1) = @p2 AND substr(\"Codigo\", @p0) ~ '^[0-9]+$'",
-                                       prefijo.Length + 1, prefijo.Length, prefijo);
-                return (max == null || max is DBNull ? 1 : Convert.ToInt64(max) + 1).ToString();
-            });
-
         /// <summary>As ActualizarCostosFacturas(fechaDesde, soloSinCostear), for the lines of one company product only.</summary>
         public int ActualizarCostosFacturas(DateTime fechaDesde, bool soloSinCostear, long idProductoEmpresa)
             => Run(null, q => Store.Execute(q,
