@@ -49,7 +49,7 @@ namespace BeldeVik.Tests
         void Venta(Sucursal s, SKUEmpresa sku, double cantidad, DateTime fecha, decimal dto = 0, bool simulacion = false, bool suspendida = false)
         {
             var f = new Factura { SerieInterna = "A", FechaDocumento = fecha, Sucursal = s, EsSimulacion = simulacion, Suspendida = suspendida };
-            f.Lineas.Add(new FacturaLinea { IDSKUEmpresa = sku.ID, Cantidad = cantidad, PrecioUnitario = 10, DtoUsuario = dto });
+            f.Lineas.Add(new FacturaLinea { IDSKUEmpresa = sku.ID, Cantidad = (decimal)cantidad, PrecioUnitario = 10, DtoUsuario = dto });
             F.SaveObject(f);
         }
 
