@@ -41,3 +41,7 @@ insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") value
   ('IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT', 'Imprimir etiqueta en el pasaje de calidad', 'Productos', 0);
 insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
   select "IDParametro", 1, 1, 'false' from "Parametro" where "Codigo" = 'IMPRIMIR_ETIQUETA_PASAJE_CALIDAD_DEFAULT';
+-- the system movement type of supplier order receipts (the add-product wizard's initial stock)
+insert into "TipoMovimientoStock" ("Codigo", "Descripcion", "Signo", "InternoSistema") values ('INGRESO_ORDEN', 'Ingreso de orden de compra', 1, true);
+-- the season the add-product wizard gives the SKUs of sizes and colours it generates (ID 1)
+insert into "Temporada" ("Codigo", "Nombre") values ('GEN', 'General');

@@ -75,7 +75,7 @@ namespace IPoint.Server.BL
                     var ug = IdPorCodigo(q, "UnidadGestion", l["codigo_unidadgestion"]) ?? throw new FormatException("no existe la unidad de gestión " + l["codigo_unidadgestion"]);
                     prod = Id(q, "INSERT INTO \"Producto\" (\"Codigo\", \"Nombre\", \"Descripcion\", \"IDUnidadGestion\", \"IDTemporada\", \"Temporalidad\", \"FechaCreacion\") " +
                                  "VALUES (@p0, @p1, @p1, @p2, @p3, @p4, now()) RETURNING \"IDProducto\"", l["codigo_producto"], l["descripcion"] ?? l["codigo_producto"], ug, idTemporada,
-                                 (l["temporalidad"] as string) == ((int)TemporalidadProducto.Temporal).ToString());
+                                 (l["temporalidad"] as string) == ((int)TemporalidadProducto.Temporal).ToString() ? TemporalidadProducto.Temporal : TemporalidadProducto.NORMAL);
                     msg.Add("producto creado");
                 }
                 else if (!soloCrear)

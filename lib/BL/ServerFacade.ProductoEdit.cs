@@ -18,7 +18,7 @@ namespace IPoint.Server.BL
             {
                 var p = GetObjectByID<Producto>(producto.ID, q, true, x => x.UnidadGestion, x => x.ProductosRelacionadosOrigen[0].ProductoDestino);
                 if (p != null && cargarImagenes)
-                    p.Imagenes.Load(Filter<ProductoImagen>(q, true, "\"IDProducto\" = @p0 ORDER BY \"NroImagen\"", p.ID));
+                    p.Imagenes.Load(Filter<ProductoImagen>(q, true, "\"IDProducto\" = @p0", p.ID).OrderBy(x => x.NroImagen));
                 return p;
             });
 
@@ -56,7 +56,7 @@ namespace IPoint.Server.BL
 
         /// <summary>The gallery of a product, with the pictures.</summary>
         public List<ProductoImagen> GetProductoImagenes(EntityID<Producto> producto)
-            => Run(null, q => Store.GetAll<ProductoImagen>(q, true, false, null, "\"IDProducto\" = @p0 ORDER BY \"NroImagen\"", producto.ID));
+            => Run(null, q => Store.GetAll<ProductoImagen>(q, true, false, null, "\"IDProducto\" = @p0", producto.ID).OrderBy(x => x.NroImagen).ToList());
 
         /// <summary>The active price lists, with their currency.</summary>
         public List<ListaPrecio> GetListasPreciosActivas(QueryHelper qh = null)
@@ -76,6 +76,7 @@ namespace IPoint.Server.BL
                     throw new BusinessException(string.Format(Messages.Producto_CodigoRepetido, producto.CodigoInterno));
                 if (producto.IsNewEntity() && producto.FechaCreacion == null) producto.FechaCreacion = DateTime.Now;
                 if (crearSKUs && !producto.SKUs.Any()) CrearSKUs(q, producto);
+                CodificarSKUs(producto);
                 foreach (var img in imagenesRemoved ?? new List<ProductoImagen>())
                     if (img.ID != 0) Store.Execute(q, "DELETE FROM \"ProductoImagen\" WHERE \"IDProductoImagen\" = @p0", img.ID);
                 Store.Save(q, producto);
@@ -85,7 +86,7 @@ namespace IPoint.Server.BL
                         "(SELECT 1 FROM \"SKUEmpresa\" se WHERE se.\"IDSKU\" = s.\"IDSKU\" AND se.\"IDProductoEmpresa\" = pe.\"IDProductoEmpresa\")", producto.ID))
                         Store.Save(q, new SKUEmpresa
                         {
-                            IDProductoEmpresa = (long)r["IDProductoEmpresa"], IDSKU = (long)r["IDSKU"], EsSaldo = esSaldo,
+                            IDProductoEmpresa = (long)r["IDProductoEmpresa"], IDSKU = (long)r["IDSKU"], EsSaldo = esSaldo, ContabilizaStock = ContabilizaStock(producto, (long)r["IDSKU"]),
                             Costo = costo == null ? null : new Costo { IDEmpresa = r["IDEmpresa"] as long?, Moneda = costo.Moneda, CostoValor = costo.CostoValor,
                                 CostoFinanciero = costo.CostoFinanciero, PorcentajePrevisionObs = costo.PorcentajePrevisionObs,
                                 PorcetajeCostoSegunda = costo.PorcetajeCostoSegunda, Vigencia = costo.Vigencia }

@@ -56,6 +56,8 @@ namespace IPoint.Commons.UI
                 return UsuarioSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
             if (typeof(T) == typeof(ListaPrecio))
                 return ListaPrecioSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
+            if (typeof(T) == typeof(Proveedor))
+                return ProveedorSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
             return null;
         }
 

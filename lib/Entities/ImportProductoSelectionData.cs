@@ -34,9 +34,6 @@ namespace IPoint.Entities
 
 namespace IPoint.Entities
 {
-    /// <summary>Whether an imported product is sold by season.</summary>
-    public enum TemporalidadProducto { NoTemporal = 0, Temporal = 1 }
-
     public partial class SKUEmpresaImportData
     {
         public string ProductoCodigo { get; set; }

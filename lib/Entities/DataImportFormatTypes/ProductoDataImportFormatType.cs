@@ -8,7 +8,9 @@ namespace IPoint.Entities.Utils.DataImportFormatTypes
     public partial class ProductoDataImportFormatType : DataImportFormatType
     {
         protected readonly List<CategoriaProducto> Categorias;
-        public ProductoDataImportFormatType(List<CategoriaProducto> categorias) { Categorias = categorias ?? new List<CategoriaProducto>(); }
+        // Categories are read by column name: of several with the same name only the first has columns.
+        public ProductoDataImportFormatType(List<CategoriaProducto> categorias)
+            { Categorias = (categorias ?? new List<CategoriaProducto>()).GroupBy(x => x.NombreWithoutSpaces).Select(g => g.First()).ToList(); }
 
         protected virtual IEnumerable<DataImportFormatField> Datos() => new[]
         {
