@@ -183,6 +183,7 @@ namespace BeldeVik
                 case nameof(SubMenu_ConciliacionTC): return new ConciliacionTC(app, wait);
                 case nameof(SubMenu_ImportProductos): return new ImportProductos(app);
                 case nameof(SubMenu_SincroControl): return new AlertaSincronizacion(app);
+                case nameof(SubMenu_ConsultaArqueos): return new ArqueoSelection(app, SelectionType.ViewSelection);
 
                 // Gadget pages
                 case nameof(SubMenu_Home): return OpenGadgetWindow(HomeGadgetWindowNumero);

@@ -13,7 +13,7 @@ namespace IPoint.Commons.UI.Busquedas
         readonly DocumentoSelectionLayout _layout = new DocumentoSelectionLayout(false, "Fecha", "EsApertura", "Total");
         EntityID<Sucursal> _sucursal;
 
-        protected ArqueoSelection(IIPointApp app, SelectionType mode) : base(app, mode)
+        public ArqueoSelection(IIPointApp app, SelectionType mode) : base(app, mode)
         {
             Content = _layout.Control;
             Titulo = ResourceHelper.GetEntytyDisplayName(nameof(ArqueoCaja));
