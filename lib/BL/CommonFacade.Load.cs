@@ -38,13 +38,22 @@ namespace IPoint.Common.BL
         static List<PropertyInfo> RutaPropiedades(LambdaExpression x)
         {
             var path = new List<PropertyInfo>();
-            for (var e = x.Body is UnaryExpression u ? u.Operand : x.Body; e is MemberExpression m; e = m.Expression) path.Insert(0, (PropertyInfo)m.Member);
+            // x.List[0].Member goes on through the items of List.
+            for (var e = x.Body; !(e is ParameterExpression);)
+                if (e is MemberExpression m) { path.Insert(0, (PropertyInfo)m.Member); e = m.Expression; }
+                else if (e is UnaryExpression u) e = u.Operand;
+                else { var mc = (MethodCallExpression)e; e = mc.Object ?? mc.Arguments[0]; }
             return path;
         }
 
         static object Value(object o, List<PropertyInfo> path)
         {
-            foreach (var p in path) o = o == null ? null : p.GetValue(o);
+            foreach (var p in path)
+            {
+                // Through a collection, its first item (none: missing).
+                if (o is ITrackableCollection c) o = c.Count == 0 ? null : c[0];
+                o = o == null ? null : p.GetValue(o);
+            }
             return o;
         }
     }

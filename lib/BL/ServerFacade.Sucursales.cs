@@ -274,20 +274,6 @@ namespace IPoint.Server.BL
         public void DeleteVariableNegocio(string nombre)
             => Run(null, q => Store.Execute(q, "DELETE FROM \"VariableNegocio\" WHERE \"Nombre\" = @p0", nombre));
 
-        /// <summary>
-        /// The values in force on the date: for each variable name, the latest value valid from that
-        /// date or before, of the facade's company (of every company when the facade has none).
-        /// </summary>
-        public List<VariableNegocio> GetEffectiveVariablesNegocio(DateTime fecha, QueryHelper qh = null)
-        {
-            Empresa empresa = Empresa;
-            return Filter<VariableNegocio>(qh, false, "\"ValidoDesde\" <= @p0", fecha)
-                .Where(v => empresa == null || v.GetFK("IDEmpresa") == empresa.ID)
-                .GroupBy(v => new { v.Nombre, Empresa = v.GetFK("IDEmpresa") })
-                .Select(g => g.OrderByDescending(v => v.ValidoDesde).ThenByDescending(v => v.ID).First())
-                .OrderBy(v => v.Nombre).ToList();
-        }
-
         #endregion
     }
 }

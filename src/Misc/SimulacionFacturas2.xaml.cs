@@ -163,7 +163,7 @@ namespace BeldeVik.Misc
         /// Promocion is set after the chained constructor has finished, so it is null during
         /// construction. Only BtnAnalize_Click reads it.
         /// </summary>
-        public SimulacionFacturas2(IIPointApp app, WaitCursorHelper wait, Promocion promocion, Factura factura) : this(app, wait, factura)
+        public SimulacionFacturas2(IIPointApp app, WaitCursorHelper wait, Promocion promocion, Factura factura = null) : this(app, wait, factura)
         {
             this.Promocion = promocion;
         }
@@ -172,7 +172,7 @@ namespace BeldeVik.Misc
         /// The group is set after the base setup. It also switches AnalizePromo into group mode,
         /// where disabled promotions are filtered out.
         /// </summary>
-        public SimulacionFacturas2(IIPointApp app, WaitCursorHelper wait, PromocionesGrupo grupoPromociones, Factura factura) : this(app, wait, factura)
+        public SimulacionFacturas2(IIPointApp app, WaitCursorHelper wait, PromocionesGrupo grupoPromociones, Factura factura = null) : this(app, wait, factura)
         {
             this.GrupoPromociones = grupoPromociones;
         }
@@ -848,7 +848,7 @@ namespace BeldeVik.Misc
         /// Shared engine entry point. Comisiones returns at most one action, and Promociones
         /// returns the actions in Orden order.
         /// </summary>
-        public static System.Collections.Generic.List<PromoAction> EjecutarPromocionesComisiones(ServerFacade facade, Factura invoice, PromocionesGrupo grupoPromociones, bool usePromoHabilitada, List<CategoriaProducto> allCategorias, List<VariableNegocio> variablesNegocio, TipoPromocionComision tipo)
+        public static System.Collections.Generic.List<PromoAction> EjecutarPromocionesComisiones(ServerFacade facade, Factura invoice, PromocionesGrupo grupoPromociones, bool usePromoHabilitada, List<CategoriaProducto> allCategorias, List<VariableNegocio> variablesNegocio, TipoPromocionComision tipo = TipoPromocionComision.Promociones)
         {
             ContenedorObjetos fields = ProcesadorReglas.getInstance().CreateContenedorObjetos(invoice, variablesNegocio);
             foreach (FacturaLinea fLinea in invoice.Lineas)
