@@ -167,5 +167,91 @@ namespace BeldeVik.Tests
             F.DeletePromocionesGrupo(g.GetEntityID());
             F.DeletePromocion(p.GetEntityID());
         }
+
+        [Fact]
+        public void FacturaExistente_CargadaComoLaPantalla_ReglaLeeLaCuentaDelCliente()
+        {
+            var sis = new SistemaExterno { Codigo = "S" + U(), Nombre = "Fidelidad" };
+            var cli = new Cliente { Nombre = "Cliente " + U() };
+            cli.CuentasSistExterno.Add(new CuentaSistExterno { SistemaExterno = sis, Cuenta = "A-17" });
+            var f = new Factura { FechaDocumento = DateTime.Today, Cliente = cli };
+            f.Lineas.Add(new FacturaLinea { InvoiceArticleID = "1", Cantidad = 2, PrecioUnitario = 50 });
+            F.SaveObject(f);
+
+            // As the rule screens add an existing invoice to their test list.
+            var inv = F.GetEmptyObjectByID<Factura>(f.ID);
+            F.LoadPropertiesIfNull(inv, null, x => x.Sucursal.POSs, x => x.Vendedor.Empleado, x => x.Cliente.CuentasSistExterno[0].SistemaExterno);
+            F.LoadPropertiesForced(inv, null, x => x.Lineas[0].SKUEmpresa.CodigosBarras, x => x.Lineas[0].SKUEmpresa.SKU.Producto);
+            F.LoadClienteSistemasExternosProperties(inv);
+            Assert.Equal((sis.ID, 1), (inv.Cliente.CuentasSistExterno.Single().SistemaExterno.ID, inv.Lineas.Count));
+
+            // A rule reads the customer's account in the system on each line: 1% of the 100 of the lines that hold it.
+            var g = new PromocionesGrupo();
+            g.PromocionesEnGrupo.Add(new PromocionEnGrupo { Orden = 1, Promocion = new Promocion { TextoCondicion = "Importe(Articulo.Cliente_" + sis.Codigo + " = \"A-17\") = 100", TextoAccion = "Comision(1)" } });
+            Assert.Equal(1d, F.GenerateComisionVendedor(inv, null, g, null).DescuentoAplicado);
+            // A system the customer has no account in is an error of the rule.
+            g.PromocionesEnGrupo[0].Promocion.TextoCondicion = "Importe(Articulo.Cliente_X" + U() + " = \"A-17\") = 100";
+            Assert.Throws<BusinessException>(() => F.GenerateComisionVendedor(inv, null, g, null));
+        }
+
+        [Fact]
+        public void GrupoPromociones_QuitarMiembroYDeshabilitacion_ComoLaPantalla()
+        {
+            var ps = new[] { Promo(), Promo(), Promo() };
+            foreach (var p in ps) F.SaveReglaPromocion(p);
+            var g = new PromocionesGrupo { Codigo = U(), Nombre = "Grupo " + U(), TipoPromocionComision = TipoPromocionComision.DtoPromociones };
+            var ms = ps.Select((p, i) => new PromocionEnGrupo { Promocion = p, Orden = i + 1 }).ToList();
+            ms.ForEach(g.PromocionesEnGrupo.Add);
+            F.SaveGrupoPromociones(g);
+            ms[0].PromocionesDeshabilita.Add(ms[1]);
+            ms[0].PromocionesDeshabilita.Add(ms[2]);
+            F.SaveGrupoPromociones(g);
+
+            // As the screen saves: the third member leaves the grid while the first still disables it, and the second is unchecked.
+            var leido = F.GetAllPromocionesGrupo().Single(x => x.ID == g.ID);
+            var l1 = leido.PromocionesEnGrupo.Single(x => x.Orden == 1);
+            leido.PromocionesEnGrupo.RemoveWithDelete(leido.PromocionesEnGrupo.Single(x => x.Orden == 3));
+            l1.PromocionesDeshabilita.Remove(l1.PromocionesDeshabilita.Single(x => x.ID == ms[1].ID));
+            F.SaveGrupoPromociones(leido);
+
+            var otra = F.GetAllPromocionesGrupo().Single(x => x.ID == g.ID);
+            Assert.Equal(new[] { 1, 2 }, otra.PromocionesEnGrupo.Select(x => x.Orden).OrderBy(x => x));
+            Assert.Empty(otra.PromocionesEnGrupo.Single(x => x.Orden == 1).PromocionesDeshabilita);
+            Assert.False(F.IsReglaPromocionUtilizada(ps[2].GetEntityID()));
+
+            F.DeletePromocionesGrupo(g.GetEntityID());
+            Assert.False(F.IsReglaPromocionUtilizada(ps[0].GetEntityID()));
+            foreach (var p in ps) F.DeletePromocion(p.GetEntityID());
+        }
+
+        [Fact]
+        public void ComisionesRegeneradas_SoloGruposVigentesEnLaSucursal()
+        {
+            var tipo = new TipoEmpleado { Nombre = "Vend " + U(), PuedeSerVendedorFactura = true };
+            var vendedor = new Usuario { NombreUsuario = "v" + U(), Empleado = new Empleado { Nombre = "Emp " + U(), TipoEmpleado = tipo } };
+            F.SaveObject(vendedor);
+            var suc = F.GetObjectByID<Sucursal>(1);
+            var dia = new DateTime(2003, 1, 1).AddDays(new Random().Next(3000));
+            var grupos = new List<PromocionesGrupo>();
+            // Groups saved in key order: ended the day before, without the branch, then in force up to the invoice's day.
+            foreach (var (desde, hasta, conSucursal, accion) in new[] { (dia.AddDays(-9), (DateTime?)dia.AddDays(-1), true, "Comision(1)"),
+                                                                         (dia, (DateTime?)null, false, "Comision(2)"), (dia.AddDays(-1), (DateTime?)dia, true, "Comision(5)") })
+            {
+                var g = new PromocionesGrupo { Codigo = U(), Nombre = "Grupo " + U(), TipoPromocionComision = TipoPromocionComision.COMISIONES, VigenciaDesde = desde, VigenciaHasta = hasta };
+                if (conSucursal) g.Sucursales.Add(suc);
+                g.PromocionesEnGrupo.Add(new PromocionEnGrupo { Orden = 1, TipoEmpleado = tipo, Promocion = new Promocion { Codigo = U(), Nombre = "Com " + U(),
+                    TextoCondicion = "Factura.Total > 0", TextoAccion = accion, Habilitada = true, TipoPromocionComision = TipoPromocionComision.COMISIONES } });
+                F.SaveObject(g);
+                grupos.Add(g);
+            }
+            var f = new Factura { FechaDocumento = dia.AddHours(15), Vendedor = vendedor, Sucursal = suc };
+            f.Lineas.Add(new FacturaLinea { InvoiceArticleID = "1", Cantidad = 2, PrecioUnitario = 100 });
+            F.SaveObject(f);
+
+            // 5% of 200, by the last group.
+            Assert.Equal(10m, F.ReGenerateComisionVendedor(dia, dia.AddDays(1), vendedor.GetEntityID(), null, null).Single().Comision);
+            grupos.ForEach(x => F.DeletePromocionesGrupo(x.GetEntityID()));
+            Assert.Empty(F.ReGenerateComisionVendedor(dia, dia.AddDays(1), vendedor.GetEntityID(), null, null));
+        }
     }
 }

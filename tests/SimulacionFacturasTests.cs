@@ -79,8 +79,11 @@ namespace BeldeVik.Tests
                                         Habilitada = true, TipoPromocionComision = TipoPromocionComision.COMISIONES };
             var grupo = new PromocionesGrupo { Codigo = U(), Nombre = "Grupo " + U(), TipoPromocionComision = TipoPromocionComision.COMISIONES };
             grupo.PromocionesEnGrupo.Add(new PromocionEnGrupo { Orden = 1, Promocion = regla, TipoEmpleado = tipo });
-            F.SaveObject(grupo);
             var dia = new DateTime(2003, 1, 1).AddDays(new Random().Next(3000));
+            // The group runs from that day, at the invoice's branch.
+            grupo.VigenciaDesde = dia;
+            grupo.Sucursales.Add(F.GetObjectByID<Sucursal>(1));
+            F.SaveObject(grupo);
             var f = Factura((2, 100, 0));
             f.FechaDocumento = dia.AddHours(10);
             f.Vendedor = vendedor;

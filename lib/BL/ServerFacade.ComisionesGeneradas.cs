@@ -42,8 +42,8 @@ namespace IPoint.Server.BL
 
         /// <summary>
         /// Generates again the commissions of the issued invoices dated in the period (of the seller, branch and
-        /// employee type given): each one's former commissions are replaced by the first commission group that pays its
-        /// seller's employee type. Records the recalculation and returns the commissions generated.
+        /// employee type given): each one's former commissions are replaced by the first commission group (in force on its day,
+        /// at its branch) that pays its seller's employee type. Records the recalculation and returns the commissions generated.
         /// </summary>
         public List<ComisionGenerada> ReGenerateComisionVendedor(DateTime desde, DateTime hasta, EntityID<Usuario> vendedor, EntityID<Sucursal> sucursal,
             EntityID<TipoEmpleado> tipoEmpleado)
@@ -53,7 +53,7 @@ namespace IPoint.Server.BL
             Run(null, q => Store.InTransaction(q, () =>
             {
                 var grupos = Filter<PromocionesGrupo>(q, false, "\"TipoPromocionComision\" = @p0", (int)TipoPromocionComision.COMISIONES).OrderBy(x => x.ID)
-                    .Select(g => GetObjectByID<PromocionesGrupo>(g.ID, q, false, x => x.PromocionesEnGrupo[0].Promocion, x => x.PromocionesEnGrupo[0].PromocionesDeshabilita))
+                    .Select(g => GetObjectByID<PromocionesGrupo>(g.ID, q, false, x => x.Sucursales, x => x.PromocionesEnGrupo[0].Promocion, x => x.PromocionesEnGrupo[0].PromocionesDeshabilita))
                     .ToList();
                 var facturas = Filter<Factura>(q, true, "NOT \"EsSimulacion\" AND NOT \"Suspendida\" AND \"IDVendedor\" IS NOT NULL AND \"FechaDocumento\" BETWEEN @p0 AND @p1 " +
                                                          "AND (@p2::bigint IS NULL OR \"IDVendedor\" = @p2) AND (@p3::bigint IS NULL OR \"IDSucursal\" = @p3)",
@@ -67,7 +67,7 @@ namespace IPoint.Server.BL
                     if (tipo == null || tipoEmpleado != null && tipo.ID != tipoEmpleado.ID) continue;
                     Store.Execute(q, "DELETE FROM \"ComisionGenerada\" WHERE \"IDFactura\" = @p0", f.ID);
                     var variables = GetEffectiveVariablesNegocio(f.FechaDocumento, q);
-                    var aplicada = grupos.Select(g => GenerateComisionVendedor(f, tipo.GetEntityID(), g, variables, true)).FirstOrDefault(x => x != null);
+                    var aplicada = grupos.Where(g => AplicaEn(g, f)).Select(g => GenerateComisionVendedor(f, tipo.GetEntityID(), g, variables, true)).FirstOrDefault(x => x != null);
                     if (aplicada == null) continue;
                     var c = new ComisionGenerada
                     {
@@ -81,6 +81,11 @@ namespace IPoint.Server.BL
             }));
             return generadas;
         }
+
+        // Whether the group is in force on the invoice's day (both ends included) and holds its branch.
+        static bool AplicaEn(PromocionesGrupo g, Factura f)
+            => g.VigenciaDesde.Date <= f.FechaDocumento.Date && (g.VigenciaHasta == null || f.FechaDocumento.Date <= g.VigenciaHasta.Value.Date)
+               && f.Sucursal != null && g.Sucursales.Any(s => s.ID == f.Sucursal.ID);
 
         // The seller's employee type at the invoice's branch: its exception, else its fixed post there, else its own.
         TipoEmpleado TipoEmpleadoVendedor(QueryHelper q, Factura f)

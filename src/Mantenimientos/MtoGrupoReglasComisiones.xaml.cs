@@ -743,7 +743,7 @@ namespace BeldeVik.Mantenimientos
                             {
                                 foreach (var accion in actions)
                                 {
-                                    if (accion.Action == PromoActionsEnum.GastosVendedor)
+                                    if (accion.Action == PromoActionsEnum.Comision)
                                     {
                                         fac.Factura.ComisionVendedor = (double)accion.Discount;
                                         fac.Factura.ComisionVendedorColor = (accion.Tag as PromocionEnGrupo).Promocion.Color;
