@@ -184,6 +184,9 @@ namespace BeldeVik
                 case nameof(SubMenu_ImportProductos): return new ImportProductos(app);
                 case nameof(SubMenu_SincroControl): return new AlertaSincronizacion(app);
                 case nameof(SubMenu_ConsultaArqueos): return new ArqueoSelection(app, SelectionType.ViewSelection);
+                case nameof(SubMenu_ReglasPromociones): return new MtoReglasPromociones(app);
+                case nameof(SubMenu_GruposPromociones): return new MtoGrupoReglasPromociones(app);
+                case nameof(SubMenu_GruposComisiones): return new MtoGrupoReglasComisiones(app);
 
                 // Gadget pages
                 case nameof(SubMenu_Home): return OpenGadgetWindow(HomeGadgetWindowNumero);
