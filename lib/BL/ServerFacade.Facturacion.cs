@@ -96,7 +96,7 @@ namespace IPoint.Server.BL
                 if (moneda == null || monedaLista == null || monedaLista.ID == moneda.ID) return precio.Value;
                 return Math.Round(precio.Value * Cotizacion(q, monedaLista.ID, sucursal) / Cotizacion(q, moneda.ID, sucursal), 2);
             }
-            throw new BusinessException("El artículo no tiene precio en ninguna lista de precios.");
+            throw new PrecioNotFoundException("El artículo no tiene precio en ninguna lista de precios.");
         });
 
         // The latest selling rate of the currency (of the branch, else general); 1 for the local currency, which has none.

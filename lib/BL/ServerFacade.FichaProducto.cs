@@ -28,10 +28,6 @@ namespace IPoint.Server.BL
                 return res;
             });
 
-        /// <summary>The key of the product's row of the session company, or null.</summary>
-        public EntityID<ProductoEmpresa> GetProductoEmpresaID(EntityID<Producto> producto, QueryHelper qh = null)
-            => GetProductoEmpresa(producto, qh).GetEntityID();
-
         /// <summary>
         /// Stock of each SKU of the company product at each branch (the session's, or the given ones, or all of the company's).
         /// Projected stock adds the open branch orders (to receive, to send, in transit) and the unresolved holds.

@@ -42,10 +42,6 @@ namespace IPoint.Server.BL
         public ValorCategoria AddValorToCategoria(EntityID<CategoriaProducto> categoria, string codigo, string valor, EntityID<ValorCategoria> valorPadre)
             => AddValorToCategoria(categoria, codigo, valor, valorPadre?.ID, null);
 
-        /// <summary>The address of a stored picture, or null when it has none.</summary>
-        public string GetURLImage(EntityID<Imagen> imagen)
-            => GetURLImages(new List<EntityID<Imagen>> { imagen }).TryGetValue(imagen.ID, out var url) ? url : null;
-
         /// <summary>The header of a purchase invoice as the product screen shows its last purchase.</summary>
         public FacturaCompraSelectionData GetDatosCabezalFacturaCompra(EntityID<FacturaCompra> factura, QueryHelper qh = null)
         {

@@ -16,7 +16,7 @@ namespace IPoint.Commons.UI
     public class SKUEmpresaHelper
     {
         protected const string Prefijo = "SKUHelper_";
-        readonly Func<int, SKUEmpresaSelectionData> _selector;
+        protected readonly Func<int, SKUEmpresaSelectionData> _selector;
         protected readonly GridControl Grid;
         protected readonly Dictionary<long, Temporada> _Temporadas;
         readonly Dictionary<long, UnidadGestion> _unidades;

@@ -6,7 +6,7 @@ using IPoint.Entities;
 namespace IPoint.Commons.UI
 {
     /// <summary>The SKU columns of a grid, with a menu (showCategories) that shows or hides each of them.</summary>
-    public class SKUEmpresaSelectionDataHelper : SKUEmpresaHelper
+    public partial class SKUEmpresaSelectionDataHelper : SKUEmpresaHelper
     {
         public SKUEmpresaSelectionDataHelper(GridControl grid, Func<int, SKUEmpresaSelectionData> selector) : base(grid, selector) { }
 

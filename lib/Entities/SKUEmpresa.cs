@@ -2,7 +2,7 @@ using System.Linq;
 
 namespace IPoint.Entities
 {
-    public enum EstadoSKU { Activo = 0, Bloqueado = 1 }
+    public enum EstadoSKU { Activo = 0, Bloqueado = 1, BloqueadoVenta = 2 }
 
     /// <summary>A SKU (product, size) in one quality as sold by a company, with its bar codes.</summary>
     public partial class SKUEmpresa : EntityBase

@@ -7,10 +7,12 @@ namespace IPoint.Commons.UI.BaseWindows
     public partial class CasoUso
     {
         /// <summary>Opens the screen as a document of the main window, or as a popup of the owner when there is no main window.</summary>
-        public void Open(Window owner, WaitCursorHelper wait)
+        /// <returns>true when opened as a document or accepted as a popup.</returns>
+        public bool Open(Window owner, WaitCursorHelper wait)
         {
-            if (Application.Current?.MainWindow is PrincipalBase main) main.OpenNewDocument((BarButtonItem)null, this, wait);
-            else ShowPopup(owner, wait);
+            if (!(Application.Current?.MainWindow is PrincipalBase main)) return ShowPopup(owner, wait);
+            main.OpenNewDocument((BarButtonItem)null, this, wait);
+            return true;
         }
     }
 }

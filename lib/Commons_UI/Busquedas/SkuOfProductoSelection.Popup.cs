@@ -21,7 +21,7 @@ namespace IPoint.Commons.UI.Busquedas
             public SKUClass(bool isSelected) { IsSelected = isSelected; }
             public bool IsSelected { get; set; }
             public SKUEmpresaSelectionData SKU { get; set; }
-            public decimal Stock { get; set; }
+            public double Stock { get; set; }
             public decimal Precio { get; set; }
         }
 
@@ -46,7 +46,7 @@ namespace IPoint.Commons.UI.Busquedas
                 return new SKUClass(false)
                 {
                     SKU = (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x),
-                    Stock = stock.TryGetValue(x.ID, out var s) ? (decimal)s : 0
+                    Stock = stock.TryGetValue(x.ID, out var s) ? s : 0
                 };
             }).Where(x => !conStock || x.Stock > 0).ToList();
             _grid.Columns.Add(new DataGridTextColumn { Header = "Código", Binding = new Binding("SKU.CodigoInterno") });

@@ -1,0 +1,24 @@
+using System.Linq;
+
+namespace IPoint.Entities
+{
+    // Members the article enquiry (ConsultaArticulo) reads.
+    public partial class Producto
+    {
+        string _descripcionCompleta;
+        public string DescripcionCompleta { get => _descripcionCompleta; set => Set(ref _descripcionCompleta, value); }
+        public string TemporadaString => Temporada?.Nombre;
+    }
+
+    public partial class SKU
+    {
+        /// <summary>The SKU's own category value (its colour), or null.</summary>
+        public ValorCategoria Variante => Valores.FirstOrDefault();
+    }
+
+    public partial class CategoriaProducto
+    {
+        /// <summary>The management units' structures that use the category.</summary>
+        public TrackableCollection<EstructuraUnidadGestion> EstructurasUnidadGestion { get; } = new TrackableCollection<EstructuraUnidadGestion>();
+    }
+}
