@@ -54,7 +54,7 @@ namespace BeldeVik.Tests
             var b = Sku(new Producto { Codigo = U(), Nombre = "Otro" });
             var padre = Lista(null, (a, 100m));
             var hija = Lista(padre);
-            var skus = F.GetSKUsEmpresaByFilter(new ProductoFilterParam(new[] { prod.ID, b.SKU.Producto.ID }.ToList()), listAll: true);
+            var skus = F.GetSKUsEmpresaByFilter(new ProductoFilterParam { IDsProducto = new[] { prod.ID, b.SKU.Producto.ID }.ToList() }, listAll: true);
             var precios = F.GetPreciosSKU(skus, new[] { padre.GetEntityID(), hija.GetEntityID() }.ToList());
             // b has no price in either list; a has its own in padre and inherits it in hija
             Assert.Equal(2, precios.Count);

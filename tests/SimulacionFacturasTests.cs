@@ -121,7 +121,7 @@ namespace BeldeVik.Tests
             suc.ListasPrecios.Add(new ListaPrecioSucursal { ListaPrecio = heredada, Ordenbusqueda = 2 });
             F.SaveObject(suc);
             Assert.Equal(80m, F.GetPrecioSKUEmpresaRetail(sku.ID, null, null, null, suc));
-            Assert.Throws<BusinessException>(() => F.GetPrecioSKUEmpresaRetail(sku.ID, null, null, sinPrecio, null));
+            Assert.Throws<PrecioNotFoundException>(() => F.GetPrecioSKUEmpresaRetail(sku.ID, null, null, sinPrecio, null));
         }
 
         [Fact]

@@ -99,6 +99,7 @@ namespace IPoint.Common.BL
                 if (idEmpresa.HasValue) c.Add("pe.\"IDEmpresa\" = " + P(idEmpresa.Value));
                 if (!listAll) c.Add("se.\"Activo\" AND pe.\"Activo\"");
                 if (f.Calidad != null) c.Add("se.\"IDCalidad\" = " + P(f.Calidad.ID));
+                if (f.IDsSKUEmpresa != null && f.IDsSKUEmpresa.Any()) c.Add("se.\"IDSKUEmpresa\" = ANY(" + P(f.IDsSKUEmpresa.ToArray()) + ")");
                 // A category value filters the SKUs that have it (on the SKU or, failing that, on the product).
                 foreach (var v in f.Filters)
                 {

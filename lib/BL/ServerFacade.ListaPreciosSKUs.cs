@@ -14,7 +14,7 @@ namespace IPoint.Server.BL
             if (data == null || data.Precios.Count == 0) return data;
             var productos = Run(qh, q => Store.Rows(q, "SELECT DISTINCT s.\"IDProducto\" FROM \"SKUEmpresa\" se JOIN \"SKU\" s ON s.\"IDSKU\" = se.\"IDSKU\" " +
                 "WHERE se.\"IDSKUEmpresa\" = ANY(@p0)", data.Precios.Keys.ToArray())).Select(r => (long)r["IDProducto"]).ToList();
-            foreach (var s in GetSKUsEmpresaByFilter(new ProductoFilterParam(productos), null, null, true, false, null, false, null, qh, incluirCategorias))
+            foreach (var s in GetSKUsEmpresaByFilter(new ProductoFilterParam { IDsProducto = productos }, null, null, true, false, null, false, null, qh, incluirCategorias))
                 if (data.Precios.TryGetValue(s.ID, out var p)) p.SKUEmpresa = s;
             return data;
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 
 namespace IPoint.Entities
@@ -20,5 +21,11 @@ namespace IPoint.Entities
     {
         /// <summary>The management units' structures that use the category.</summary>
         public TrackableCollection<EstructuraUnidadGestion> EstructurasUnidadGestion { get; } = new TrackableCollection<EstructuraUnidadGestion>();
+    }
+
+    public partial class ProductoFilterParam
+    {
+        /// <summary>Company SKUs (SKUEmpresa keys) to list.</summary>
+        public List<long> IDsSKUEmpresa { get; set; }
     }
 }

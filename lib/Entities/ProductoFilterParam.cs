@@ -7,7 +7,7 @@ namespace IPoint.Entities
     public partial class ProductoFilterParam
     {
         public ProductoFilterParam() { }
-        public ProductoFilterParam(List<long> idsProducto) { IDsProducto = idsProducto; }
+        public ProductoFilterParam(List<long> idsSKUEmpresa) { IDsSKUEmpresa = idsSKUEmpresa; }
         public ProductoFilterParam(List<string> codigosBarras) { CodigosBarras = codigosBarras; }
 
         public long? IDProducto { get; set; }
@@ -26,7 +26,7 @@ namespace IPoint.Entities
         public bool IncluirImagen { get; set; }
 
         public bool IsEmpty() =>
-            IDProducto == null && (IDsProducto == null || !IDsProducto.Any()) && (CodigosBarras == null || !CodigosBarras.Any())
+            IDProducto == null && (IDsProducto == null || !IDsProducto.Any()) && (IDsSKUEmpresa == null || !IDsSKUEmpresa.Any()) && (CodigosBarras == null || !CodigosBarras.Any())
             && (CodigosInternoProducto == null || !CodigosInternoProducto.Any()) && string.IsNullOrWhiteSpace(CodigoInterno)
             && string.IsNullOrWhiteSpace(Nombre) && UnidadGestion == null && TipoProducto == null && Temporada == null && Calidad == null;
 
