@@ -140,6 +140,21 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void Categorias_WithTheStructuresThatDefineSKUs()
+        {
+            var talle = new CategoriaProducto { Codigo = U(), Nombre = "Largo" + U() };
+            var linea = new CategoriaProducto { Codigo = U(), Nombre = "Linea" + U() };
+            var ug = new UnidadGestion { Codigo = U(), Nombre = "UG " + U(), Nivel = 1 };
+            G.SaveObject(ug);
+            G.SaveObject(new EstructuraUnidadGestion { UnidadGestion = ug, Categoria = talle, DefineSKU = true });
+            G.SaveObject(new EstructuraUnidadGestion { UnidadGestion = ug, Categoria = linea });
+            // As the enquiry's constructor reads them to show a grid column per category that tells SKUs apart.
+            var todas = G.GetAllObject<CategoriaProducto>(null, true, x => x.EstructurasUnidadGestion);
+            Assert.True(todas.Single(x => x.ID == talle.ID).EstructurasUnidadGestion.Single().DefineSKU);
+            Assert.False(todas.Single(x => x.ID == linea.ID).EstructurasUnidadGestion.Any(x => x.DefineSKU));
+        }
+
+        [Fact]
         public void Imagen_OfTheVariant_ElseMain_ElseNone()
         {
             var d = Nuevo();
