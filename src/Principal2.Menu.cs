@@ -187,6 +187,7 @@ namespace BeldeVik
                 case nameof(SubMenu_ReglasPromociones): return new MtoReglasPromociones(app);
                 case nameof(SubMenu_GruposPromociones): return new MtoGrupoReglasPromociones(app);
                 case nameof(SubMenu_GruposComisiones): return new MtoGrupoReglasComisiones(app);
+                case nameof(SubMenu_ConsultaSKU): return new ConsultaArticulo(app);
 
                 // Gadget pages
                 case nameof(SubMenu_Home): return OpenGadgetWindow(HomeGadgetWindowNumero);
