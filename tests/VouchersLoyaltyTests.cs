@@ -151,6 +151,21 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void CampaniaWpp_PreparedForCustomersWithMobile_AndSent()
+        {
+            var nombre = "HSM" + N();
+            Sql("INSERT INTO \"HsmTemplate\" (\"Nombre\", \"Texto\") VALUES (@p0, 'Hola')", nombre);
+            var template = F.GetHsmTemplates().Single(x => x.Nombre == nombre);
+            var con = new ClienteRetail { Nombre = "Con", Celular = "099" + N() };
+            var sin = new ClienteRetail { Nombre = "Sin" };
+            F.SaveObject(con);
+            F.SaveObject(sin);
+            var prep = F.PrepararCampaniaWpp(new System.Collections.Generic.List<long> { con.ID, sin.ID, con.ID });
+            Assert.Equal((con.ID, 1), (prep.Item1.Single().ID, prep.Item2));
+            Assert.Equal(1, F.EnviarCampaniaWpp("Primavera", template, prep.Item1));
+        }
+
+        [Fact]
         public void RecalculoComisiones_ListedAllOrOne()
         {
             Sql("INSERT INTO \"RecalculoComision\" (\"FechaDesde\", \"FechaHasta\", \"IDUsuario\", \"IDSucursal\", \"CantidadComisiones\") " +
