@@ -58,6 +58,14 @@ namespace IPoint.Commons.UI
                 return ListaPrecioSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
             if (typeof(T) == typeof(Proveedor))
                 return ProveedorSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
+            if (typeof(T) == typeof(Cliente))
+                return ClienteSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
+            if (typeof(T) == typeof(SKUEmpresa))
+                return SKUEmpresaSelection.GetSingle(this, wait) as EntitySelectionWindow<T>;
+            if (typeof(T) == typeof(Area))
+                return NombreEntitySelection<Area>.GetSingle(this, wait) as EntitySelectionWindow<T>;
+            if (typeof(T) == typeof(Temporada))
+                return NombreEntitySelection<Temporada>.GetSingle(this, wait) as EntitySelectionWindow<T>;
             return null;
         }
 
