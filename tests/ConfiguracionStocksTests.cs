@@ -77,6 +77,18 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void NivelStock_ReadByReplenishment()
+        {
+            // The levels set here are the rows ReposicionLocales reads for its stock-configuration suggestion.
+            var d = Nuevo();
+            var filter = new ProductoFilterParam { IDProducto = d.p.ID, Calidad = d.cal };
+            filter.Filters.Add(d.rojo);
+            F.SaveConfiguracionNivelStock(filter, Niveles(d.sucs, 2, 5, 10), null, null);
+            var n = Assert.Single(F.GetSKUsSucursal(new List<long> { d.sRojo.ID }, new List<long> { d.sucs[0].ID }));
+            Assert.Equal((2d, 5d, 10d), (n.StockMinimo.Value, n.PuntoPedido.Value, n.StockMaximo.Value));
+        }
+
+        [Fact]
         public void NivelStock_IncompleteFilterIsRefused()
         {
             var d = Nuevo();

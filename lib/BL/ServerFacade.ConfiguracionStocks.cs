@@ -35,7 +35,7 @@ namespace IPoint.Server.BL
             {
                 foreach (var sku in GetSKUsEmpresaByFilter(filter, calidades, unidadesGestion, true, false, null, false, null, q))
                     foreach (var s in data[0].Data.Keys)
-                        Store.Execute(q, "INSERT INTO \"SKUEmpresaSucursal\" (\"IDSKUEmpresa\", \"IDSucursal\", \"StockMinimo\", \"PuntoPedido\", \"StockMaximo\") " +
+                        Store.Execute(q, "INSERT INTO \"SKUSucursal\" (\"IDSKUEmpresa\", \"IDSucursal\", \"StockMinimo\", \"PuntoPedido\", \"StockMaximo\") " +
                             "VALUES (@p0, @p1, @p2, @p3, @p4) ON CONFLICT (\"IDSKUEmpresa\", \"IDSucursal\") DO UPDATE SET \"StockMinimo\" = EXCLUDED.\"StockMinimo\", " +
                             "\"PuntoPedido\" = EXCLUDED.\"PuntoPedido\", \"StockMaximo\" = EXCLUDED.\"StockMaximo\"",
                             sku.ID, s.ID, Nivel(SKUNivelStockType.StockMinimo, s), Nivel(SKUNivelStockType.PuntoPedido, s), Nivel(SKUNivelStockType.StockMaximo, s));

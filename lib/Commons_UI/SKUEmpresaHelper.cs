@@ -39,6 +39,15 @@ namespace IPoint.Commons.UI
                 Column(EntitiesFields.Entity_Proveedor, EntitiesFields.Entity_Proveedor, UnboundColumnType.String),
                 Column("CodigoInterno", EntitiesFields.Property_CodigoInterno, UnboundColumnType.String)
             };
+            // One hidden column per category (SKUHelper_<name without spaces>, Tag = its ID) for the screens that show them.
+            foreach (var c in BaseWindows.PrincipalBase.AllCategoriasProducto)
+                if (!Columns.Any(x => x.FieldName == Prefijo + c.NombreWithoutSpaces))
+                {
+                    var col = Column(c.NombreWithoutSpaces, c.Nombre, UnboundColumnType.String);
+                    col.Tag = c.ID;
+                    col.Visible = false;
+                    Columns.Add(col);
+                }
             Columns.ForEach(grid.Columns.Add);
             grid.CustomUnboundColumnData += (s, e) => CustomUnboundColumnData(e);
         }

@@ -378,7 +378,7 @@ namespace BeldeVik.Busquedas
                     {
                         // Unchecking removes every row whose NombreSucursal is empty. This is how
                         // the placeholders added above are taken out again.
-                        ListRegistrosVM.RemoveAll(x => x.NombreSucursal.Equals(""));
+                        ListRegistrosVM.RemoveAll(x => string.IsNullOrEmpty(x.NombreSucursal));
                         RaisePropertyChanged(x => x.ListRegistrosVM);
 
                         GridData.RefreshData();

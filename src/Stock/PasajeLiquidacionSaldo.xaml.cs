@@ -138,11 +138,10 @@ namespace BeldeVik.Stock
                             for (int i = 0; i < list.Count; i += 10)
                             {
                                 var current = list.Skip(i).Take(10).ToList();
-                                productosNoEncontrados.AddRange(Facade.PasajeMasivoSaldo(current, App.SessionManager.Empresa.ID, _QueryHelper));
+                                notFound.AddRange(Facade.PasajeMasivoSaldo(current, App.SessionManager.Empresa.ID, _QueryHelper));
                             }
 
-                            // Every code in list is added on top of what the facade returned,
-                            // because notFound is never filled here.
+                            // The codes reported are those from the file that the facade did not return.
                             foreach (var item in list)
                                 if (!notFound.Contains(item))
                                     productosNoEncontrados.Add(item);
@@ -150,8 +149,6 @@ namespace BeldeVik.Stock
                             MessageHandler.ShowInformationMessage(ContainerWindow, StringUtils.FormatString(Labels.PasajeLiquidacionSaldo_InfoActualizados, list.Count, notFound.Count, productosNoEncontrados.Count), ws);
                             if (productosNoEncontrados.Any())
                             {
-                                // Distinct removes codes that appear both in the facade result and
-                                // in list before they are counted for the title.
                                 productosNoEncontrados = productosNoEncontrados.Distinct().ToList();
 
                                 // The second number is all minus the reported count, and all

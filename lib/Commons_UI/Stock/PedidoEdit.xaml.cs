@@ -24,6 +24,13 @@ namespace IPoint.Commons.UI.Stock
         {
             Sucursales = Facade.GetAllEmptyObject<Sucursal>(_QueryHelper).OrderBy(x => x.Nombre).ToList();
             InitializeComponent();
+            // Opened from the menu, nothing was selected: it starts a new order.
+            Loaded += (s, e) =>
+            {
+                if (Actual != null) return;
+                try { using (WaitCursorHelper wait = WaitCursor()) Select<Pedido>(null, wait); }
+                catch (Exception ex) { ExceptionHandler.HandleException(ex, this); }
+            };
         }
 
         public override FrameworkElement ContentTitleElement => ContentTitle;
