@@ -45,3 +45,11 @@ insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valo
 insert into "TipoMovimientoStock" ("Codigo", "Descripcion", "Signo", "InternoSistema") values ('INGRESO_ORDEN', 'Ingreso de orden de compra', 1, true);
 -- the season the add-product wizard gives the SKUs of sizes and colours it generates (ID 1)
 insert into "Temporada" ("Codigo", "Nombre") values ('GEN', 'General');
+-- parameters the stock screens read without a null check (manual movements: quantity decimals; entries/exits)
+insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
+  ('CANTIDAD_DECIMALES_AL_FACTURAR', 'Cantidad de decimales al facturar', 'Facturación', 2),
+  ('CARGAR_HORA_ACTUAL_ENTRADA_SALIDA', 'Cargar la hora actual en entradas y salidas', 'Empleados', 0),
+  ('PEDIR_AUTORIZACION_CONTROL_HORARIO', 'Pedir autorización en el control horario', 'Empleados', 0);
+insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
+  select "IDParametro", 1, 1, case when "TipoParametro" = 0 then 'false' else '' end from "Parametro"
+  where "Codigo" in ('CANTIDAD_DECIMALES_AL_FACTURAR', 'CARGAR_HORA_ACTUAL_ENTRADA_SALIDA', 'PEDIR_AUTORIZACION_CONTROL_HORARIO');

@@ -165,13 +165,16 @@ namespace BeldeVik.Tests
             NewPedido(s, otra, DateTime.Today, a, 9, EstadoPedido.Cancelado);
             var c = Assert.Single(F.GetConsultaStockSKUsEmpresaEnUbicacion(new ProductoFilterParam { IDProducto = idProd }, dep.UbicacionDefault.ID, null, null));
             Assert.Equal((a, 8d, 5d), (c.IDSkuEmpresa, c.Stock, c.StockDisponible));
-            // Types that need a document or resolve held movements are not offered by hand.
+            // Types that need a document, are the system's own or resolve held movements are not offered by hand.
             var manual = NewTipo(Signo.Positivo);
             var conDoc = new TipoMovimientoStock { Codigo = Cod(), Descripcion = "Doc", Signo = Signo.Positivo, RequiereDocumento = true };
             F.SaveTipoMovimientoStock(conDoc);
             var tipos = F.GetAllTipoMovimientoStockParaMovimientoManual().Select(x => x.ID).ToList();
             Assert.Contains(manual.ID, tipos);
             Assert.DoesNotContain(conDoc.ID, tipos);
+            var internos = F.GetAllObject<TipoMovimientoStock>().Where(x => x.InternoSistema).ToList();
+            Assert.NotEmpty(internos);
+            Assert.DoesNotContain(internos, x => tipos.Contains(x.ID));
         }
 
         [Fact]

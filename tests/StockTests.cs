@@ -120,6 +120,16 @@ namespace BeldeVik.Tests
         readonly ServerFacade F;
         public StockFacadeTests(DbFixture db) { F = db.Facade; }
 
+        [Fact]
+        public void Parametros_LeidosAlAbrir_TienenValor()
+        {
+            // StockMovimientoManual and EntradaSalida read these on opening without a null check.
+            Assert.Equal(0, F.GetValorParametro(F.GetObjectByID<Empresa>(1), IPoint.Commons.Properties.ParametrosCodes.CANTIDAD_DECIMALES_AL_FACTURAR).GetInt());
+            var suc = F.GetObjectByID<Sucursal>(1);
+            Assert.False(F.GetValorParametro(suc, IPoint.Commons.Properties.ParametrosCodes.CARGAR_HORA_ACTUAL_ENTRADA_SALIDA, true).GetBoolean());
+            Assert.False(F.GetValorParametro(suc, IPoint.Commons.Properties.ParametrosCodes.PEDIR_AUTORIZACION_CONTROL_HORARIO, true).GetBoolean());
+        }
+
         long NewSku()
         {
             var prod = new Producto { Codigo = Guid.NewGuid().ToString("N"), Nombre = "Prod" };

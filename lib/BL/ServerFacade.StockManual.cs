@@ -10,9 +10,9 @@ namespace IPoint.Server.BL
     // Stock (issue 9): manual movements.
     public partial class ServerFacade
     {
-        /// <summary>The movement types a user may apply by hand: those that need no document and do not resolve held movements.</summary>
+        /// <summary>The movement types a user may apply by hand: those that need no document, are not the system's own and do not resolve held movements.</summary>
         public List<TipoMovimientoStock> GetAllTipoMovimientoStockParaMovimientoManual(QueryHelper qh = null)
-            => Filter<TipoMovimientoStock>(qh, false, "NOT \"RequiereDocumento\" AND NOT \"ResolucionHold\"");
+            => Filter<TipoMovimientoStock>(qh, false, "NOT \"RequiereDocumento\" AND NOT \"InternoSistema\" AND NOT \"ResolucionHold\"");
 
         /// <summary>The filtered SKUs with their stock at the location and that stock less what the branch's pending orders take out.</summary>
         public List<ConsultaStock> GetConsultaStockSKUsEmpresaEnUbicacion(ProductoFilterParam filter, long idDepositoUbicacion, List<Calidad> calidades,
