@@ -53,3 +53,5 @@ insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") value
 insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
   select "IDParametro", 1, 1, case when "TipoParametro" = 0 then 'false' else '' end from "Parametro"
   where "Codigo" in ('CANTIDAD_DECIMALES_AL_FACTURAR', 'CARGAR_HORA_ACTUAL_ENTRADA_SALIDA', 'PEDIR_AUTORIZACION_CONTROL_HORARIO');
+-- the system movement type that gives back the stock of a rejected hold (no screen sets ResolucionHold)
+insert into "TipoMovimientoStock" ("Codigo", "Descripcion", "Signo", "InternoSistema", "ResolucionHold") values ('RESOLUCION_HOLD', 'Resolución de hold', 1, true, true);

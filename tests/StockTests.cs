@@ -121,6 +121,14 @@ namespace BeldeVik.Tests
         public StockFacadeTests(DbFixture db) { F = db.Facade; }
 
         [Fact]
+        public void AuditoriaHold_RechazoTieneTipoDeResolucion()
+        {
+            // Rejecting a hold needs a resolution type, which no screen can mark: the seed gives one.
+            Assert.Contains(F.GetAllObject<TipoMovimientoStock>(), x => x.Codigo == "RESOLUCION_HOLD" && x.ResolucionHold && x.Signo == Signo.Positivo);
+            Assert.True(F.GetTipoMovimientoResolucionDeHold().ResolucionHold);
+        }
+
+        [Fact]
         public void Parametros_LeidosAlAbrir_TienenValor()
         {
             // StockMovimientoManual and EntradaSalida read these on opening without a null check.
