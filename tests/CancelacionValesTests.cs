@@ -42,6 +42,19 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void GetVales_BringsTheIssuingInvoice()
+        {
+            var (c, _) = Datos();
+            var f = new Factura { SerieInterna = "VV", NumeroInterno = 1, FechaDocumento = DateTime.Today, TotalFinalIVAInc = 50 };
+            F.SaveObject(f);
+            var v = new Vale { Serie = "VV", Numero = 1, Monto = 50, IDCliente = c.ID, IDSucursal = 1, FechaCreacion = DateTime.Now, IsValeVendido = true, DocumentoEmision = f };
+            F.SaveObject(v);
+            var leido = F.GetVales(v.ID, null, null, null, null, null, null, null, null, null, null).Single();
+            Assert.Equal(f.ID, leido.FacturasVendido.Single().ID);
+            Assert.Empty(leido.FacturasAutoGenerado);
+        }
+
+        [Fact]
         public void ImportarValesCSV_AllOrNone()
         {
             var (c, t) = Datos();

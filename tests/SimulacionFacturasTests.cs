@@ -67,6 +67,8 @@ namespace BeldeVik.Tests
             var leida = F.GetFacturasSimulacion(DateTime.Today, DateTime.Today, f.SerieInterna, 3).Single().Factura;
             Assert.Equal((true, 264.15m, 2), (leida.EsSimulacion, leida.TotalFinalIVAInc, leida.Lineas.Count));
             Assert.Equal(new[] { 45m, 200m }, leida.Lineas.Select(x => x.ImporteLinea).OrderBy(x => x));
+            // Reopened in the simulation screen, each line shows its SKU.
+            Assert.Equal(new[] { a.SKU.Codigo, b.SKU.Codigo }.OrderBy(x => x), leida.Lineas.Select(x => x.SKUEmpresa.SKU.Codigo).OrderBy(x => x));
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace IPoint.Server.BL
     public partial class ServerFacade
     {
         /// <summary>
-        /// The vouchers that match every filter given (null filters are ignored): used or not, cancelled
+        /// The vouchers, with the invoice that issued them, that match every filter given (null filters are ignored): used or not, cancelled
         /// or not, issued and expiring within the dates, with this series and number.
         /// </summary>
         public List<Vale> GetVales(long? id, EntityID<Sucursal> sucursal, bool? utilizado, bool? cancelado, EntityID<Cliente> cliente,
@@ -37,7 +37,7 @@ namespace IPoint.Server.BL
             if (vencimientoHasta.HasValue) Add("\"Vencimiento\" < @p", vencimientoHasta.Value.Date.AddDays(1));
             if (!string.IsNullOrWhiteSpace(serie)) Add("\"Serie\" = @p", serie.Trim());
             if (numero.HasValue) Add("\"Numero\" = @p", numero.Value);
-            return Filter<Vale>(qh, false, conds.Count == 0 ? null : string.Join(" AND ", conds), args.ToArray())
+            return Filter<Vale>(qh, true, conds.Count == 0 ? null : string.Join(" AND ", conds), args.ToArray())
                 .OrderByDescending(x => x.FechaCreacion).ToList();
         }
 

@@ -71,6 +71,8 @@ namespace BeldeVik.Busquedas
         public override List<EntitySelectionData> GetFilteredItems(WaitCursorHelper wait)
         {
             //Cargar datos
+            // No loyalty card defined yet: nothing to list.
+            if (TarjetaFidelizacion == null) return new List<EntitySelectionData>();
             var dataTuple = (Facade as ServerFacade).GetFidelizacionesClientes(TarjetaFidelizacion.GetEntityID(), ClienteSel.ClienteRetail.GetEntityID(), PuntosDesde, PuntosHasta);
 
             // Mostrar informacion agregada de puntos

@@ -49,7 +49,7 @@ namespace BeldeVik.Misc
             TipoMovCajaLookup = Facade.GetAllObject<TipoMovimientoCaja>(_QueryHelper, true);
             TipoMedioPagoLookup = this.Facade.GetAllObject<TipoMedioPago>(_QueryHelper, true);
             MonedaLookup = this.Facade.GetAllObject<Moneda>(_QueryHelper, true);
-            SucursalLookup = this.Facade.GetAllEmptyObject<Sucursal>(_QueryHelper, true);
+            SucursalLookup = this.Facade.GetAllEmptyObject<Sucursal>(_QueryHelper, true, x => x.Cajas);
             _Cajas = Facade.GetAllEmptyObject<Caja>(_QueryHelper, true, x => x.Sucursal);
 
             // Both bounds start at the same server date. The search widens them to that day's

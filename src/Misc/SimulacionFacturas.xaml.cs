@@ -428,7 +428,7 @@ namespace BeldeVik.Misc
 				// An empty total discount is accepted; only values outside 0..100 are rejected.
 				if (args.Value == null) return;
 
-				double value = (double)args.Value;
+				double value = Convert.ToDouble(args.Value);
 				if (value < 0 || value > 100)
 				{
 					args.IsValid = false;
@@ -466,7 +466,9 @@ namespace BeldeVik.Misc
 				using (WaitCursorHelper wait = WaitCursor())
 				{
 					// SIMULACION
-					var result = App.SelectEntity<Factura>(ContainerWindow, wait);
+					// The app's Factura selection lists issued invoices; simulations have their own window.
+					var sel = BeldeVik.Busquedas.SimulacionFacturaSelection.GetSingle(App, wait);
+					var result = sel.ShowPopup(ContainerWindow, wait) ? sel.SelectedItem : null;
 					if (result != null)
 						new SimulacionFacturas(App, (result as FacturaSimulacionSelectionData).Factura).Open(ContainerWindow, wait);
 				}
@@ -654,7 +656,7 @@ namespace BeldeVik.Misc
 			{
 				// The error flag reflects only the last cell validated in this column. A valid
 				// edit on another row clears it.
-				if (e.Value == null || (double)e.Value <= 0)
+				if (e.Value == null || Convert.ToDouble(e.Value) <= 0)
 				{
 					e.IsValid = false;
 					e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;

@@ -54,7 +54,7 @@ namespace BeldeVik.Precios
             SKUFilterControl.Init((IPoint.Common.BL.CommonFacade)Facade, base._QueryHelper, base.App);
 
             // Only active price lists of the session's company can be chosen.
-            ListasPrecios = ((IPoint.Common.BL.CommonFacade)Facade).GetAllEmptyObject<ListaPrecio>(base._QueryHelper, true)
+            ListasPrecios = ((IPoint.Common.BL.CommonFacade)Facade).GetAllEmptyObject<ListaPrecio>(base._QueryHelper, true, x => x.Moneda)
                 .Where(x => x.IDEmpresa == base.App.SessionManager.Empresa.ID && x.Activa).ToList();
 
             // Maps a data row index to its variant data through the row's ID_SKUEMPRESA.

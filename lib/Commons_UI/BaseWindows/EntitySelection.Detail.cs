@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Grid;
@@ -9,8 +10,13 @@ namespace IPoint.Commons.UI.BaseWindows
     // Filters, columns, row actions and a detail of the focused row, as a selection window's XAML names them.
     public partial class EntitySelection
     {
-        /// <summary>What the detail template binds: the focused row as DataContext.</summary>
-        public class DetailRow { public object DataContext { get; set; } }
+        /// <summary>What the detail template binds: the focused row as DataContext (one instance, so the template's controls stay).</summary>
+        public class DetailRow : INotifyPropertyChanged
+        {
+            object _row;
+            public object DataContext { get => _row; set { _row = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DataContext))); } }
+            public event PropertyChangedEventHandler PropertyChanged;
+        }
 
         ObservableCollection<CustomBarItem> _rowMenu;
         ContentControl _detail;
@@ -46,7 +52,7 @@ namespace IPoint.Commons.UI.BaseWindows
                     var root = (DockPanel)Content;
                     DockPanel.SetDock(_detail, Dock.Bottom);
                     root.Children.Insert(root.Children.Count - 1, _detail);
-                    ((DataViewBase)Grid.View).FocusedRowHandleChanged += (s, e) => _detail.Content = new DetailRow { DataContext = e.RowData?.Row };
+                    ((DataViewBase)Grid.View).FocusedRowHandleChanged += (s, e) => ((DetailRow)_detail.Content).DataContext = e.RowData?.Row;
                 }
                 _detail.ContentTemplate = value;
             }
