@@ -56,9 +56,10 @@ namespace BeldeVik.Tests
             var hija = Lista(padre);
             var skus = F.GetSKUsEmpresaByFilter(new ProductoFilterParam { IDsProducto = new[] { prod.ID, b.SKU.Producto.ID }.ToList() }, listAll: true);
             var precios = F.GetPreciosSKU(skus, new[] { padre.GetEntityID(), hija.GetEntityID() }.ToList());
-            // b has no price in either list; a has its own in padre and inherits it in hija
-            Assert.Equal(2, precios.Count);
-            Assert.All(precios, x => Assert.Equal(a.ID, x.IDSKUEmpresa));
+            // b has no price in either list: 0, nothing stored; a has its own in padre and inherits it in hija
+            Assert.Equal(4, precios.Count);
+            Assert.All(precios.Where(x => x.IDSKUEmpresa == b.ID), x => Assert.Equal((0m, 0L, false), (x.Precio, x.IDPrecioSKU, x.EsHeredado)));
+            precios = precios.Where(x => x.IDSKUEmpresa == a.ID).ToList();
             Assert.False(precios.Single(x => x.IDListaPrecio == padre.ID).EsHeredado);
             var heredado = precios.Single(x => x.IDListaPrecio == hija.ID);
             Assert.True(heredado.EsHeredado);

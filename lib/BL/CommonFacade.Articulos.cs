@@ -121,9 +121,9 @@ namespace IPoint.Common.BL
                 var res = skus.Select(x => (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(x))
                     .OrderBy(x => x.ProductoCodigo).ThenBy(x => x.Talle?.Orden ?? 0).ThenBy(x => x.Talle?.Nombre).ThenBy(x => x.Calidad).ToList();
                 if (incluirCategorias) CargarValoresTupla(q, res);
-                // Stored prices are without VAT; GetPreciosSKU also sets each row's VAT rate.
+                // Stored prices are without VAT (a SKU the list does not price keeps none); GetPreciosSKU also sets each row's VAT rate.
                 if (incluirPrecios && listaPrecio != null && res.Count > 0)
-                    foreach (var p in GetPreciosSKU(res, new List<EntityID<ListaPrecio>> { listaPrecio }, q))
+                    foreach (var p in GetPreciosSKU(res, new List<EntityID<ListaPrecio>> { listaPrecio }, q).Where(x => x.IDPrecioSKU != 0))
                         p.SKU.PrecioIVAInc = p.Precio * (1 + (decimal)p.SKU.ImpuestoTasa / 100);
                 return res;
             });

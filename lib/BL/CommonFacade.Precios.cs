@@ -10,7 +10,10 @@ namespace IPoint.Common.BL
 {
     public partial class CommonFacade
     {
-        /// <summary>The price of each SKU in each list: the list's own, else the first one up its base chain (marked EsHeredado).</summary>
+        /// <summary>
+        /// The price of each SKU in each list: the list's own, else the first one up its base chain (marked EsHeredado),
+        /// else 0 with no stored price (the bulk price editor shows one cell per SKU and list).
+        /// </summary>
         public List<SKUPrecioEdit> GetPreciosSKU(List<SKUEmpresaSelectionData> skus, List<EntityID<ListaPrecio>> listas, QueryHelper qh = null)
             => Run(qh, q =>
             {
@@ -48,6 +51,8 @@ namespace IPoint.Common.BL
                                 SKU = skus.First(x => x.ID == p.IDSKUEmpresa.Value)
                             });
                         }
+                    foreach (var id in pendientes)
+                        res.Add(new SKUPrecioEdit { IDListaPrecio = idLista, IDSKUEmpresa = id, TipoListaPrecio = lista.TipoListaPrecios, SimboloMoneda = lista.Moneda?.Simbolo, SKU = skus.First(x => x.ID == id) });
                 }
                 return res;
             });
