@@ -70,6 +70,25 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void SucursalEdit_NewDepositOfThePopupWithItsDefaultLocation()
+        {
+            // As DepositoPopup builds it: a default location whose aisle, rack and shelf are new too.
+            var s = NuevaSucursal();
+            var d = new Deposito { Codigo = U(), Nombre = "Dep " + U() };
+            var pasillo = new DepositoPasillo { Nombre = "DEFAULT", Orden = 1, Activo = true, Deposito = d };
+            var estanteria = new DepositoEstanteria { Nombre = "DEFAULT", Orden = 1, Lado = Lado.Izquierdo, Pasillo = pasillo };
+            var estante = new DepositoEstante { Nombre = "DEFAULT", Orden = 1, Estanteria = estanteria };
+            d.UbicacionDefault = new DepositoUbicacion { CodigoBarras = "DEFAULT", Deposito = d, Estante = estante, Estanteria = estanteria, Pasillo = pasillo };
+            s.Depositos.Add(d);
+            F.SaveSucursal(s);
+
+            var l = F.GetObjectByID<Deposito>(d.ID, null, true, x => x.Pasillos[0].Estanterias[0].Estantes, x => x.Ubicaciones);
+            Assert.Equal(s.ID, l.IDSucursal);
+            Assert.Equal("DEFAULT", Assert.Single(Assert.Single(Assert.Single(l.Pasillos).Estanterias).Estantes).Nombre);
+            Assert.Equal(Assert.Single(l.Ubicaciones).ID, l.UbicacionDefault.ID);
+        }
+
+        [Fact]
         public void SucursalEdit_Rules()
         {
             // Only one POS invoices web sales automatically; a branch needs a name and a company.

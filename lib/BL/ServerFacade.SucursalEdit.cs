@@ -18,7 +18,15 @@ namespace IPoint.Server.BL
                 throw new BusinessException("Solo se permite seleccionar un único POS para la facturación web automática.", ExceptionType.BusinessRulesViolatedException);
             // A new cash register may be stored first as the one a POS accumulates into: it needs its branch then.
             foreach (var c in s.Cajas) c.Sucursal = s;
-            SaveObject(s);
+            // A new deposit's new default location (DepositoPopup) points back at it: store the deposit first, as SaveDeposito does.
+            var defs = s.Depositos.Where(d => d.ID == 0 && d.UbicacionDefault != null && d.UbicacionDefault.ID == 0).ToDictionary(d => d, d => d.UbicacionDefault);
+            Run(null, q => Store.InTransaction(q, () =>
+            {
+                foreach (var d in defs.Keys) d.UbicacionDefault = null;
+                if (defs.Count > 0) Store.Save(q, s);
+                foreach (var d in defs) d.Key.UbicacionDefault = d.Value;
+                Store.Save(q, s);
+            }));
         }
 
         /// <summary>Deletes the branch with its POSs and cash registers; refused while other rows use it.</summary>
