@@ -19,6 +19,8 @@ namespace IPoint.Commons.UI.BaseWindows
         bool ShowViewFichaControl { get; }
         bool ShowClearButton { get; }
         bool ShowRemoveButton { get; }
+        bool ShowNewEntityControl { get; }
+        void NewEntity(WaitCursorHelper wait);
         void EditFocused(WaitCursorHelper wait);
         void ViewFocused(WaitCursorHelper wait);
         void ClearFilter();
@@ -86,7 +88,7 @@ namespace IPoint.Commons.UI.BaseWindows
 
     public partial class EntitySelection
     {
-        Button _edit, _ficha, _clear, _remove;
+        Button _new, _edit, _ficha, _clear, _remove;
 
         /// <summary>The grid of the rows found.</summary>
         public GridControl GridData => Grid;
@@ -106,6 +108,7 @@ namespace IPoint.Commons.UI.BaseWindows
                 bottom.Children.Add(b);
                 return b;
             }
+            _new = New(Labels.Selection_New, (w, wait) => w.NewEntity(wait));
             _edit = New(Labels.Selection_Edit, (w, wait) => w.EditFocused(wait));
             _ficha = New(Labels.Selection_Ficha, (w, wait) => w.ViewFocused(wait));
             _clear = New(Labels.Selection_Clear, (w, wait) => w.ClearFilter());
@@ -128,6 +131,7 @@ namespace IPoint.Commons.UI.BaseWindows
         {
             if (!(Window is ISelectionActions w)) return;
             Visibility V(bool b) => b ? Visibility.Visible : Visibility.Collapsed;
+            _new.Visibility = V(w.ShowNewEntityControl);
             _edit.Visibility = V(w.AllowEdit);
             _ficha.Visibility = V(w.ShowViewFichaControl);
             _clear.Visibility = V(w.ShowClearButton);
