@@ -18,8 +18,12 @@ namespace DevExpress
             BindingOperations.SetBinding(target, tp, new Binding(path) { Source = source, Mode = mode, Converter = conv, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
 
         // Reads a dotted property path ("Precio.SKUEmpresa.Codigo") from an object.
+        // A column Binding's path "RowData.Row.X" names the row's X (cells here bind to the row itself).
+        public static string RowPath(string path) => path != null && path.StartsWith("RowData.Row.") ? path.Substring(12) : path;
+
         public static object GetPath(object o, string path)
         {
+            path = RowPath(path);
             if (string.IsNullOrEmpty(path)) return o;
             foreach (var p in path.Split('.'))
             {
@@ -33,6 +37,7 @@ namespace DevExpress
 
         public static void SetPath(object o, string path, object value)
         {
+            path = RowPath(path);
             if (string.IsNullOrEmpty(path)) return;
             int i = path.LastIndexOf('.');
             if (i > 0) { o = GetPath(o, path.Substring(0, i)); path = path.Substring(i + 1); }

@@ -113,6 +113,9 @@ namespace DevExpress.Xpf.Grid
         public BaseEditSettings EditSettings { get => (BaseEditSettings)GetValue(EditSettingsProperty); set => SetValue(EditSettingsProperty, value); }
         public UnboundColumnType UnboundType { get => (UnboundColumnType)GetValue(UnboundTypeProperty); set => SetValue(UnboundTypeProperty, value); }
         public DefaultBoolean AllowSorting { get => (DefaultBoolean)GetValue(AllowSortingProperty); set => SetValue(AllowSortingProperty, value); }
+        // As in DevExpress, a column given a Binding takes its path as FieldName ("RowData.Row.X": the row's X).
+        public BindingBase Binding { get => binding; set { binding = value; if (string.IsNullOrEmpty(FieldName) && value is System.Windows.Data.Binding b) FieldName = b.Path?.Path; Changed(true); } }
+        BindingBase binding;
         public ControlTemplate DisplayTemplate { get; set; }
         public Style CellStyle { get; set; }
         public object HeaderToolTip { get; set; }
@@ -487,7 +490,9 @@ namespace DevExpress.Xpf.Grid
         internal object Value(object row, int listIndex, ColumnBase col, string fieldName)
         {
             if (row == null) return null;
-            return col != null && col.IsUnbound ? RaiseUnbound((GridColumn)col, listIndex, true, null) : R.GetPath(row, fieldName);
+            if (col != null && col.IsUnbound) return RaiseUnbound((GridColumn)col, listIndex, true, null);
+            var v = R.GetPath(row, fieldName);
+            return col?.Binding is Binding b && b.Converter != null && fieldName == col.FieldName ? b.Converter.Convert(v, typeof(object), b.ConverterParameter, CultureInfo.CurrentCulture) : v;
         }
 
         internal object RaiseUnbound(GridColumn col, int listIndex, bool get, object value)
@@ -860,7 +865,7 @@ namespace DevExpress.Xpf.Grid
         DataGridColumn CreateColumn(GridControl g, GridColumn c)
         {
             BindingBase bind = c.IsUnbound ? new Binding { Converter = new UnboundConverter(g, c), Mode = BindingMode.OneWay }
-                : (BindingBase)new Binding(c.FieldName ?? "") { Mode = Writable(g, c.FieldName) ? BindingMode.TwoWay : BindingMode.OneWay };
+                : (BindingBase)new Binding(R.RowPath(c.FieldName) ?? "") { Mode = Writable(g, c.FieldName) ? BindingMode.TwoWay : BindingMode.OneWay, Converter = (c.Binding as Binding)?.Converter };
             if (c.CellTemplate != null || c.CellTemplateSelector != null) return new DataGridTemplateColumn { CellTemplate = CellTemplate(c) };
             var s = c.EditSettings;
             if (s is ComboBoxEditSettings cs)
@@ -884,6 +889,7 @@ namespace DevExpress.Xpf.Grid
 
         static Type PropType(GridControl g, string path)
         {
+            path = R.RowPath(path);
             if (g.List is System.Data.DataView dv && path != null) return dv.Table.Columns[path]?.DataType;
             var t = g.ItemType;
             if (t == null || string.IsNullOrEmpty(path)) return null;
@@ -893,6 +899,7 @@ namespace DevExpress.Xpf.Grid
         static bool Writable(GridControl g, string path)
         {
             var t = g.ItemType;
+            path = R.RowPath(path);
             if (string.IsNullOrEmpty(path)) return false;
             if (t == null || t == typeof(System.Data.DataRowView)) return true;
             var parts = path.Split('.');
