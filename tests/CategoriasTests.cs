@@ -38,6 +38,8 @@ namespace BeldeVik.Tests
             Assert.Same(leida, todas.Single(x => x.ID == tono.ID).CategoriaPadre);
             Assert.Equal(("R", "Rojo", (int?)0xFF0000), leida.Valores.Select(x => (x.Codigo, x.Valor, x.ColorRGB)).Single());
             Assert.Equal(rojo.ID, F.GetValoCategoriaByID(claro.ID).ValorPadre.ID);
+            // The values screen of Tono lists its values under Color's values, read with the list.
+            Assert.Equal(new[] { claro.ID }, todas.Single(x => x.ID == tono.ID).CategoriaPadre.Valores.Single().ValoresHijos.Select(x => x.ID));
 
             // A category with children is not deleted; a value with children is not either.
             Assert.Throws<BusinessException>(() => F.DeleteCategoria(color.GetEntityID()));

@@ -13,8 +13,9 @@ namespace IPoint.Server.BL
         #region Product categories and their values
 
         /// <summary>Every category with its parent, children and values, all linked in one graph.</summary>
+        // With the child values of each value: the values screen of a sub-category lists them under the parent's values.
         public List<CategoriaProducto> GetAllCategoriaProducto(bool startTracking, QueryHelper qh = null)
-            => GetAllObject<CategoriaProducto>(qh, startTracking).OrderBy(x => x.Nombre).ToList();
+            => GetAllObject<CategoriaProducto>(qh, startTracking, x => x.Valores[0].ValoresHijos).OrderBy(x => x.Nombre).ToList();
 
         static T Existing<T>(T e) where T : EntityBase => e ?? throw new EntityNotFoundException(ResourceHelper.GetExceptionMsg("categoriaNoEncontrada"));
 
