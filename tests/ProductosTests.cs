@@ -172,6 +172,18 @@ namespace BeldeVik.Tests
             Assert.Empty(G.GetSKUsEmpresaByFilter(new ProductoFilterParam { IDProducto = d.Producto.ID }, empresa: otra.GetEntityID()));
         }
 
+        /// <summary>AsignacionProdcutosEmpresa in a company session: a product the company lacks is found (without rows) and assigned.</summary>
+        [Fact]
+        public void Assignment_InACompanySession_FindsTheProductTheCompanyLacks()
+        {
+            var d = NuevoProducto();
+            G.DeleteProductoEmpesa(F.GetProductoEmpresa(d.Producto.GetEntityID(), null).GetEntityID());
+            var sel = Assert.Single(F.GetProductosByFilter(new ProductoFilterParam { IDProducto = d.Producto.ID }, null));
+            Assert.Empty(sel.ProductosEmpresa);
+            F.AsignarProductosAEmpresa(new List<ProductoSelectionData> { sel }, new List<ProductoSelectionData>(), Empresa.GetEntityID(), null, true);
+            Assert.Equal(Empresa.ID, Assert.Single(F.GetProductosByFilter(new ProductoFilterParam { IDProducto = d.Producto.ID }, null).Single().ProductosEmpresa).IDEmpresa);
+        }
+
         /// <summary>ProductoSelection's delete: with a company only its row goes, without one the product.</summary>
         [Fact]
         public void Delete_CompanyRowThenProduct()

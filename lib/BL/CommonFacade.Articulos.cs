@@ -152,7 +152,6 @@ namespace IPoint.Common.BL
                 foreach (var p in productos.OrderBy(x => x.CodigoInterno))
                 {
                     var empresas = p.ProductosEmpresa.Where(x => idEmpresa == null || x.IDEmpresa == idEmpresa).ToList();
-                    if (idEmpresa != null && empresas.Count == 0) continue;
                     if (f.SoloActivos && !empresas.Any(x => x.Activo)) continue;
                     res.Add(new ProductoSelectionData
                     {
