@@ -52,6 +52,9 @@ namespace BeldeVik.Tests
             Assert.Equal(2, leido.SKUs.Count);
             Assert.All(leido.SKUs, s => Assert.StartsWith(p.CodigoInterno + "-", s.Codigo));
             Assert.Equal(rel.ID, leido.ProductosRelacionadosOrigen.Single().ProductoDestino.ID);
+            // The SKU grid reads each SKU's size and its product.
+            Assert.Equal(new[] { "L", "S" }, leido.SKUs.Select(s => s.Talle.Nombre).OrderBy(x => x));
+            Assert.All(leido.SKUs, s => Assert.Same(leido, s.Producto));
         }
 
         [Fact]
@@ -133,6 +136,10 @@ namespace BeldeVik.Tests
 
             var leida = G.GetProductoEmpresa(new EntityID<Producto>(p.ID), null);
             Assert.True(leida.CostoNivelProducto);
+            // The cost and price grids show currencies and suppliers.
+            Assert.Equal(moneda.ID, leida.Costo.Moneda.ID);
+            Assert.Equal((moneda.ID, "Prov"), (leida.PreciosProveedores.Single().Moneda.ID, leida.PreciosProveedores.Single().Proveedor.Nombre));
+            Assert.Equal(moneda.ID, leida.PreciosCompetencia.Single().Moneda.ID);
             Assert.Equal(12.5m, G.GetObjectByID<Costo>(leida.Costo.ID).CostoValor);
             var completa = G.GetObjectByID<ProductoEmpresa>(leida.ID);
             Assert.Equal("Lana", completa.Propiedades.Single().Valor);

@@ -218,9 +218,12 @@ namespace IPoint.Common.BL
         public ProductoEmpresa GetProductoEmpresa(EntityID<Producto> producto, QueryHelper qh)
         {
             long? empresa = EmpresaSesion;
-            return empresa.HasValue
-                ? Filter<ProductoEmpresa>(qh, true, "\"IDProducto\" = @p0 AND \"IDEmpresa\" = @p1", producto.ID, empresa.Value).FirstOrDefault()
-                : Filter<ProductoEmpresa>(qh, true, "\"IDProducto\" = @p0", producto.ID).FirstOrDefault();
+            // With the currencies and suppliers that ProductoEdit's cost and price grids show.
+            var includes = new LambdaExpression[] { (Expression<Func<ProductoEmpresa, object>>)(x => x.Costo), (Expression<Func<ProductoEmpresa, object>>)(x => x.PreciosCompetencia[0].Moneda),
+                (Expression<Func<ProductoEmpresa, object>>)(x => x.PreciosProveedores[0].Proveedor), (Expression<Func<ProductoEmpresa, object>>)(x => x.PreciosProveedores[0].Moneda) };
+            return Run(qh, q => (empresa.HasValue
+                ? Store.GetAll<ProductoEmpresa>(q, true, false, includes, "\"IDProducto\" = @p0 AND \"IDEmpresa\" = @p1", producto.ID, empresa.Value)
+                : Store.GetAll<ProductoEmpresa>(q, true, false, includes, "\"IDProducto\" = @p0", producto.ID)).FirstOrDefault());
         }
 
         /// <summary>Makes the image the product's main image.</summary>

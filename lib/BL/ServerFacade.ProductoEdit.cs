@@ -16,7 +16,10 @@ namespace IPoint.Server.BL
         public Producto GetProductoForEdit(EntityID<Producto> producto, bool cargarImagenes, QueryHelper qh = null)
             => Run(qh, q =>
             {
-                var p = GetObjectByID<Producto>(producto.ID, q, true, x => x.UnidadGestion, x => x.ProductosRelacionadosOrigen[0].ProductoDestino);
+                // The SKU grid reads each SKU's size, values, product (curve, company codes) and the size curve.
+                var p = GetObjectByID<Producto>(producto.ID, q, true, x => x.UnidadGestion, x => x.ProductosRelacionadosOrigen[0].ProductoDestino,
+                    x => x.SKUs[0].Talle, x => x.SKUs[0].Valores, x => x.SKUs[0].Producto, x => x.CurvaTalles.Items[0].Talle,
+                    x => x.ProductosEmpresa[0].SKUsEmpresa[0].CodigosBarras);
                 if (p != null && cargarImagenes)
                     p.Imagenes.Load(Filter<ProductoImagen>(q, true, "\"IDProducto\" = @p0", p.ID).OrderBy(x => x.NroImagen));
                 return p;
