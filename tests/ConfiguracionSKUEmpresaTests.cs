@@ -45,6 +45,12 @@ namespace BeldeVik.Tests
             Assert.Equal(12.5m, back.Costo.CostoValor);
             Assert.Equal("2", back.Propiedades.Single().Valor);
             Assert.Equal(new[] { se[1].ID, se[2].ID }, back.Componentes.Select(x => x.IDComponente.Value).OrderBy(x => x));
+            // As the screen reads it: the supplier price comes with its supplier and currency.
+            var moneda = G.GetAllEmptyObject<Moneda>().First();
+            back.PreciosProveedores.Add(new PrecioProveedor { Proveedor = new Proveedor { Codigo = Guid.NewGuid().ToString("N").Substring(0, 8), Nombre = "Prov" }, Fecha = DateTime.Today, Moneda = moneda, Costo = 9m });
+            G.SaveSKUEmpresa(back, back.Componentes.ToList());
+            var pp = G.GetProductoForEditSKUs(back.IDProductoEmpresa.Value).SKUsEmpresa.Single(x => x.ID == se[0].ID).PreciosProveedores.Single();
+            Assert.Equal((moneda.ID, "Prov"), (pp.Moneda.ID, pp.Proveedor.Nombre));
 
             // Dropping a component from the working list deletes its row.
             G.SaveSKUEmpresa(back, back.Componentes.Where(x => x.IDComponente == se[2].ID).ToList());

@@ -50,7 +50,8 @@ namespace IPoint.Server.BL
         public ProductoEmpresa GetProductoForEditSKUs(long idProductoEmpresa, QueryHelper qh = null)
             => Run(qh, q => GetObjectByID<ProductoEmpresa>(idProductoEmpresa, q, true, x => x.Producto.UnidadMedida, x => x.Producto.SKUs[0].Valores, x => x.Producto.Talleria, x => x.SKUsEmpresa[0].SKU.Valores, x => x.SKUsEmpresa[0].SKU.Producto,
                 x => x.SKUsEmpresa[0].Costo.Moneda, x => x.SKUsEmpresa[0].Componentes[0].Componente.SKU.Producto.UnidadMedida,
-                x => x.SKUsEmpresa[0].PreciosCompetencia[0].Moneda, x => x.SKUsEmpresa[0].PreciosProveedores[0].Proveedor, x => x.SKUsEmpresa[0].CodigosBarras));
+                x => x.SKUsEmpresa[0].PreciosCompetencia[0].Moneda, x => x.SKUsEmpresa[0].PreciosProveedores[0].Proveedor,
+                x => x.SKUsEmpresa[0].PreciosProveedores[0].Moneda, x => x.SKUsEmpresa[0].CodigosBarras));
 
         /// <summary>Moves a SKU to another product: the SKU and each company's SKU go to that product's record of the same company.</summary>
         public void ChangeProductoOFSKU(long? idSKU, long idProductoEmpresa, QueryHelper qh = null)
