@@ -128,7 +128,7 @@ namespace BeldeVik.Ediciones.Productos
                                 IDProducto = s.IDProducto,
                                 Producto = s.Producto,
                                 ProductoCodigo = s.ProductoCodigo,
-                                Talle = s.Talle.Nombre,
+                                Talle = s.Talle?.Nombre,
                                 TemporadaNombre = s.TemporadaNombre,
                                 Proveedor = s.Proveedor,
                                 CodigosBarra = s.CodigosBarra.Select(c =>
