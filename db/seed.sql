@@ -55,3 +55,9 @@ insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valo
   where "Codigo" in ('CANTIDAD_DECIMALES_AL_FACTURAR', 'CARGAR_HORA_ACTUAL_ENTRADA_SALIDA', 'PEDIR_AUTORIZACION_CONTROL_HORARIO');
 -- the system movement type that gives back the stock of a rejected hold (no screen sets ResolucionHold)
 insert into "TipoMovimientoStock" ("Codigo", "Descripcion", "Signo", "InternoSistema", "ResolucionHold") values ('RESOLUCION_HOLD', 'Resolución de hold', 1, true, true);
+-- the company's VAT and one quality, product type and unit: what the product screens take by default on a new database
+insert into "Impuesto" ("Codigo", "Nombre", "Tasa") values ('IVA', 'IVA', 22);
+update "Empresa" set "IDImpuesto" = (select "IDImpuesto" from "Impuesto" where "Codigo" = 'IVA') where "IDEmpresa" = 1;
+insert into "Calidad" ("Codigo", "Nombre") values ('1', 'Primera');
+insert into "TipoProducto" ("Codigo", "Nombre") values ('GEN', 'General');
+insert into "Unidad" ("Codigo", "Nombre") values ('UN', 'Unidad');
