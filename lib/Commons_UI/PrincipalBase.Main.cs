@@ -133,6 +133,8 @@ namespace IPoint.Commons.UI.BaseWindows
         {
             if (casoUso == null) throw new ArgumentNullException(nameof(casoUso));
             DocumentPanel panel = CreateNewDocumentPanel(item, casoUso, wait);
+            // A screen reused after its document closed (a singleton) is still the closed panel's content.
+            if (casoUso.Parent is System.Windows.Controls.ContentControl closedPanel) closedPanel.Content = null;
             panel.Tag = item;
             panel.Caption = casoUso.Titulo;
             if (item != null) panel.CaptionImage = item.Glyph;

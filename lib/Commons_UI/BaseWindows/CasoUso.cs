@@ -212,6 +212,8 @@ namespace IPoint.Commons.UI.BaseWindows
         // The window that shows the screen as a popup over the owner.
         Window PopupWindow(Window owner)
         {
+            // A screen reused as a popup (a singleton) may still be the content of its closed document.
+            if (base.Parent is DevExpress.Xpf.Docking.BaseLayoutItem closed && closed.Parent == null) closed.Content = null;
             var win = new Window
             {
                 Title = Titulo,
