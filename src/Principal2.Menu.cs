@@ -214,6 +214,8 @@ namespace BeldeVik
                 case nameof(SubMenu_VerChangeLog): AbrirChangelog(wait); return null;
                 case nameof(SubMenu_CanalYoutube): AbrirCanalYouTube(wait); return null;
             }
+            if (item.Name.StartsWith(ReporteCustom_BarButtonName))
+                return new ConsultasSQL(app, ((ConsultaSQL)item.Tag).GetEntityID(), null);
             if (item.Name.StartsWith(DynamicGadgetWnd_BarButtonName))
                 return OpenGadgetWindow(int.Parse(item.Name.Substring(DynamicGadgetWnd_BarButtonName.Length)));
             throw new ErrorDeProgramacionException("No hay pantalla para el item de menú " + item.Name);
@@ -229,6 +231,21 @@ namespace BeldeVik
                 panel.Content = null;
             LoadGadgetWindowContent(wnd.GadgetWindowUsr, wnd);
             return wnd;
+        }
+
+        /// <summary>A notification opens its task and is marked read.</summary>
+        private void NotificacionesList_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            try
+            {
+                if (!(NotificacionesList.SelectedItem is NotificationWrapper n)) return;
+                using (WaitCursorHelper wait = new WaitCursorHelper(this))
+                    OpenNotificacionTask(n.Notification, true, wait);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, this);
+            }
         }
 
         /// <summary>Opens the login for another user; it closes this window when that user signs in.</summary>
