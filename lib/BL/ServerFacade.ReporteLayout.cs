@@ -13,10 +13,8 @@ namespace IPoint.Server.BL
         /// The report layouts whose name contains the text, of the type given, by name. The program
         /// ships no built-in layouts, so with or without soloDB these are the stored ones.
         /// </summary>
-        public List<IReporteLayout> GetAllReprteLayout(string nombre, TipoReporte? tipo, bool soloDB, QueryHelper qh = null)
-            => Filter<ReporteLayout>(qh, false, "(@p0::text IS NULL OR \"Nombre\" ILIKE '%' || @p0 || '%') AND (@p1::integer IS NULL OR \"TipoReporte\" = @p1)",
-                    string.IsNullOrWhiteSpace(nombre) ? null : nombre.Trim(), tipo.HasValue ? (object)(int)tipo.Value : null)
-                .OrderBy(x => x.Nombre).Cast<IReporteLayout>().ToList();
+        public new List<IReporteLayout> GetAllReprteLayout(string nombre, TipoReporte? tipo, bool soloDB, QueryHelper qh = null)
+            => base.GetAllReprteLayout(nombre, tipo, false, qh);
 
         public void SaveReporteLayout(ReporteLayout e) => SaveObject(e);
         public void DeleteReporteLayout(ReporteLayout e) => DeleteObject(e);

@@ -4,8 +4,6 @@ namespace IPoint.Entities
     {
         decimal _limiteMonto, _montoRestante;
         int _limiteUnidades, _unidadesRestantes;
-        /// <summary>The employee is also a client: its client key is its own key.</summary>
-        public long IDCliente { get => ID; set => ID = value; }
         public decimal LimiteMesMonto { get => _limiteMonto; set => Set(ref _limiteMonto, value); }
         public decimal MontoRestanteMes { get => _montoRestante; set => Set(ref _montoRestante, value); }
         public int LimiteMesUnidades { get => _limiteUnidades; set => Set(ref _limiteUnidades, value); }
