@@ -61,3 +61,25 @@ update "Empresa" set "IDImpuesto" = (select "IDImpuesto" from "Impuesto" where "
 insert into "Calidad" ("Codigo", "Nombre") values ('1', 'Primera');
 insert into "TipoProducto" ("Codigo", "Nombre") values ('GEN', 'General');
 insert into "Unidad" ("Codigo", "Nombre") values ('UN', 'Unidad');
+-- values of the mail parameters the main window reads at start, and the invoice search's branch and card-authorization parameters
+insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
+  ('FACTURACION_SUCURSAL_FACTURA_SUSPENDIDA', 'Elegir sucursal de la factura suspendida', 'Facturación', 0),
+  ('FACTURACION_POS_FACTURA_SUSPENDIDA', 'Elegir POS de la factura suspendida', 'Facturación', 0),
+  ('NOMBRE_SISTEMA_AUTORIZACION_TC_EXTERNA', 'Nombre del sistema de autorización externa de tarjetas', 'Facturación', 5);
+insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
+  select "IDParametro", 1, 1, case when "TipoParametro" = 0 then 'false' else '' end from "Parametro"
+  where "Codigo" like 'MAIL_CONFIG_%' or "Codigo" in ('FACTURACION_SUCURSAL_FACTURA_SUSPENDIDA', 'FACTURACION_POS_FACTURA_SUSPENDIDA', 'NOMBRE_SISTEMA_AUTORIZACION_TC_EXTERNA');
+-- Admin's employee (the role screens read Usuario.Empleado), one area and role, and the functions the code checks permissions by
+insert into "Empleado" ("Nombre", "IDEmpresa", "IDUser") values ('Administrador', 1, 1);
+update "Usuario" set "IDEmpleado" = 1 where "IDUsuario" = 1;
+insert into "Area" ("Nombre") values ('Administración');
+insert into "Rol" ("Nombre") values ('Administrador');
+insert into "FuncionAgrupador" ("Descripcion") values ('General');
+insert into "Funcion" ("Nombre", "Descripcion", "IDFuncionAgrupador") values
+  ('CAMBIAR_LISTA_PRECIO_BASE', 'Cambiar la lista de precios base', 1), ('GENERACION_MASIVA_CUPONES_PROMO', 'Generación masiva de cupones', 1),
+  ('GENERACION_MASIVA_VALES', 'Generación masiva de vales', 1), ('PAGAR_VALE_POR_CI', 'Pagar vales por documento', 1),
+  ('MODIFICAR_PUNTOS_FIDELIZACION_CLIENTE', 'Modificar los puntos de fidelización', 1),
+  ('MODIFICAR_VENDEDOR_FACT_FINALIZADAS', 'Modificar el vendedor de facturas finalizadas', 1), ('VER_COSTOS', 'Ver costos', 1);
+-- the daily plan's pivot rows: one product category
+insert into "CategoriaProducto" ("Codigo", "Nombre") values ('PLAN', 'Plan diario');
+insert into "PlanVentaDiariaConfig" ("Orden", "IDCategoria_Producto") values (1, (select "IDCategoriaProducto" from "CategoriaProducto" where "Codigo" = 'PLAN'));

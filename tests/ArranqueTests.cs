@@ -169,6 +169,41 @@ namespace BeldeVik.Tests
             Assert.True(CommonFacade.TryConnectionString(Environment.GetEnvironmentVariable("BELDEVIK_CONNECTION"), out string ok));
             Assert.False(CommonFacade.TryConnectionString("Host=127.0.0.1;Port=1;Database=x;Username=y;Timeout=2", out string error));
             Assert.NotEmpty(error);
+
+            // What the connection screen saves (its ConnectionString format) opens the database, and reads back as it was typed.
+            var pg = new Npgsql.NpgsqlConnectionStringBuilder(Environment.GetEnvironmentVariable("BELDEVIK_CONNECTION"));
+            foreach (string security in new[] { $"Integrated Security=False;User id={pg.Username};Password={pg.Password}", "Integrated Security=True" })
+            {
+                string screen = "metadata=res://*/EFModel.csdl|res://*/EFModel.ssdl|res://*/EFModel.msl;provider=System.Data.SqlClient;provider connection string=\"" +
+                    $"Data Source={pg.Host},{pg.Port};Initial Catalog={pg.Database};{security};Connection Timeout=10;MultipleActiveResultSets=True\"";
+                Assert.Equal($"{pg.Host},{pg.Port}", StringUtils.GetItemFromConnectionString(screen, "Data Source"));
+                if (security.Contains("False")) Assert.True(CommonFacade.TryConnectionString(screen, out string message), message);
+                else Assert.Null(new Npgsql.NpgsqlConnectionStringBuilder(CommonFacade.NpgsqlConnectionString(screen)).Username);
+            }
+            // The status bar reads a plain Npgsql string too.
+            Assert.Equal(pg.Database, StringUtils.GetItemFromConnectionString(pg.ConnectionString, "Initial Catalog"));
+            Assert.Equal($"{pg.Host},{pg.Port}", StringUtils.GetItemFromConnectionString(pg.ConnectionString, "Data Source"));
+        }
+
+        [Fact]
+        public void Seed_WhatTheFirstScreensRead()
+        {
+            GrupoComercial grupo = F.GetAllEmptyObject<GrupoComercial>().First();
+            Sucursal sucursal = F.GetAllEmptyObject<Sucursal>().First();
+            // The main window's mail settings and the invoice search's branch parameters: read with no null check.
+            foreach (string c in new[] { ParametrosCodes.MAIL_CONFIG_ADDRESS, ParametrosCodes.MAIL_CONFIG_FROM_DISPLAY_NAME, ParametrosCodes.MAIL_CONFIG_SMTP_SERVER,
+                ParametrosCodes.MAIL_CONFIG_SMTP_PORT, ParametrosCodes.MAIL_CONFIG_SSL, ParametrosCodes.MAIL_CONFIG_PASSWORD })
+                Assert.NotNull(F.GetValorParametro(grupo, c, true));
+            foreach (string c in new[] { ParametrosCodes.FACTURACION_SUCURSAL_FACTURA_SUSPENDIDA, ParametrosCodes.FACTURACION_POS_FACTURA_SUSPENDIDA, ParametrosCodes.NOMBRE_SISTEMA_AUTORIZACION_TC_EXTERNA })
+                Assert.NotNull(F.GetValorParametro(sucursal, c, true));
+            Usuario admin = F.GetObjectByID<Usuario>(F.GetUsuario("Admin", StringUtils.EncryptMD5("TEST")).ID, null, true, x => x.Empleado);
+            Assert.True(admin.Empleado.EmpleadoHabilitado);
+            var funciones = F.GetAllFuncionAgrupadorRoot(null).SelectMany(g => g.Hijos.OfType<Funcion>()).Select(f => f.Nombre).ToList();
+            Assert.Contains(FuncionesSeguridadCodes.VER_COSTOS, funciones);
+            Assert.Contains(FuncionesSeguridadCodes.CAMBIAR_LISTA_PRECIO_BASE, funciones);
+            Assert.NotEmpty(F.GetAllEmptyObject<Rol>());
+            Assert.NotEmpty(F.GetAllEmptyObject<Area>());
+            Assert.NotNull(F.GetPlanVentaDiarioConfig(null).First().Categoria_Producto.Nombre);
         }
     }
 }

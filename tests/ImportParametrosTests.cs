@@ -214,10 +214,10 @@ namespace BeldeVik.Tests
         {
             var cat = new CategoriaProducto { Codigo = U(), Nombre = "Rubro" };
             F.SaveObject(cat);
-            var cfg = new PlanVentaDiariaConfig { Orden = 1, Categoria_Producto = cat };
+            var cfg = new PlanVentaDiariaConfig { Orden = 2, Categoria_Producto = cat };
             F.SaveObject(cfg);
             var lista = F.GetPlanVentaDiarioConfig(null);
-            Assert.Equal("Rubro", lista.Single(x => x.Orden == 1).Categoria_Producto.Nombre);
+            Assert.Equal("Rubro", lista.Single(x => x.Orden == 2).Categoria_Producto.Nombre);
             F.DeleteObject(cfg);
         }
         [Fact]

@@ -23,7 +23,7 @@ namespace IPoint.Common.BL
         {
             try
             {
-                using (var c = new NpgsqlConnection(connectionString)) c.Open();
+                using (var c = new NpgsqlConnection(NpgsqlConnectionString(connectionString))) c.Open();
                 resultMessage = "";
                 return true;
             }
@@ -53,6 +53,24 @@ namespace IPoint.Common.BL
         }
 
         /// <summary>A new (closed) connection to the program's database.</summary>
-        public NpgsqlConnection GetSqlConnection() => new NpgsqlConnection(PropertiesManager.GetConnectionString());
+        public NpgsqlConnection GetSqlConnection() => new NpgsqlConnection(NpgsqlConnectionString(PropertiesManager.GetConnectionString()));
+
+        /// <summary>
+        /// The PostgreSQL form of a connection string: a plain Npgsql string as it is; the connection screen's
+        /// string (SQL Server keys inside an Entity Framework string, server "host[,port]") read into its Npgsql keys.
+        /// </summary>
+        public static string NpgsqlConnectionString(string connectionString)
+        {
+            try { return new NpgsqlConnectionStringBuilder(connectionString).ConnectionString; }
+            catch (ArgumentException) { }
+            string Get(string key) => StringUtils.GetItemFromConnectionString(connectionString, key);
+            var server = (Get("Data Source") ?? "").Split(',');
+            var b = new NpgsqlConnectionStringBuilder { Host = server[0].Trim(), Database = Get("Initial Catalog") };
+            if (server.Length > 1) b.Port = int.Parse(server[1].Trim());
+            // With integrated security no user is named: Npgsql signs in as the user of this machine.
+            if (!(bool.TryParse(Get("Integrated Security"), out bool integrated) && integrated)) { b.Username = Get("User id"); b.Password = Get("Password"); }
+            if (int.TryParse(Get("Connection Timeout"), out int timeout)) b.Timeout = timeout;
+            return b.ConnectionString;
+        }
     }
 }

@@ -23,7 +23,7 @@ namespace IPoint.Common.BL.Utils
             {
                 if (_connection == null)
                 {
-                    var c = new NpgsqlConnection(PropertiesManager.GetConnectionString());
+                    var c = new NpgsqlConnection(CommonFacade.NpgsqlConnectionString(PropertiesManager.GetConnectionString()));
                     c.Open();
                     _connection = c;
                 }

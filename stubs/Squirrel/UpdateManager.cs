@@ -40,7 +40,8 @@ namespace Squirrel
     public class UpdateManager : IDisposable
     {
         readonly string _feed;
-        readonly HttpClient _http = new HttpClient();
+        // One client for every manager: a manager disposed after a download still checks again.
+        static readonly HttpClient _http = new HttpClient();
 
         public UpdateManager(string feedUrl) { _feed = feedUrl.TrimEnd('/'); }
 
@@ -55,7 +56,9 @@ namespace Squirrel
         {
             string releases = await _http.GetStringAsync(_feed + "/RELEASES").ConfigureAwait(false);
             var entries = releases.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(ReleaseEntry.ParseReleaseEntry);
-            return new UpdateInfo { FutureReleaseEntry = entries.OrderByDescending(x => x.Version.Version).FirstOrDefault() };
+            // Of a version listed as a delta and a full package, the full one.
+            return new UpdateInfo { FutureReleaseEntry = entries.OrderByDescending(x => x.Version.Version)
+                .ThenBy(x => x.Filename.EndsWith("-delta.nupkg", StringComparison.OrdinalIgnoreCase)).FirstOrDefault() };
         }
 
         public async Task<ReleaseEntry> DownloadRelease(ReleaseEntry entry, Action<int> progress)
@@ -78,7 +81,7 @@ namespace Squirrel
             return entry;
         }
 
-        public void Dispose() => _http.Dispose();
+        public void Dispose() { }
     }
 
     public static class EasyModeMixin
