@@ -92,6 +92,10 @@ namespace BeldeVik
             return true;
         }
 
+        /// <summary>The types NewEditForm below has a form for.</summary>
+        public override bool HasEditForm(Type t) => base.HasEditForm(t) || new[] { typeof(Sucursal), typeof(Deposito), typeof(Producto), typeof(ProductoEmpresa),
+            typeof(ListaPrecio), typeof(FallaMercaderia), typeof(Proveedor), typeof(Empleado), typeof(TipoDocumento), typeof(VariableNegocio), typeof(OrdenEntregaParcial) }.Contains(t);
+
         /// <summary>
         /// The base class gets the first chance; only types it does not handle fall through to the
         /// Manager's own forms.

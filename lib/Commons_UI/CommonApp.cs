@@ -43,6 +43,8 @@ namespace IPoint.Commons.UI
 
         /// <summary>The framework's own edit forms (orders); null lets the program supply one.</summary>
         public virtual EntityEditForm NewEditForm<T>() where T : ISTEntity, new() => typeof(T) == typeof(Pedido) ? new Stock.PedidoEdit(this) : null;
+        /// <summary>Whether NewEditForm gives a form for the type.</summary>
+        public virtual bool HasEditForm(Type type) => type == typeof(Pedido);
 
         /// <summary>The framework has no view form of its own; null lets the program supply one.</summary>
         public virtual CasoUso NewViewForm<T>(long id) where T : ISTEntity, new() => null;

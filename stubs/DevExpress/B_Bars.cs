@@ -320,16 +320,7 @@ namespace DevExpress.Xpf.Bars
                     c = t;
                     break;
                 case BarSubItem sub:
-                    var root = new MenuItem();
-                    root.SetBinding(HeaderedItemsControl.HeaderProperty, new Binding("Content") { Source = sub });
-                    foreach (var sl in sub.ItemLinks.OfType<BarItemLink>().Where(x => x.Item != null))
-                    {
-                        var mi = new MenuItem { Header = sl.Item.Content };
-                        var si = sl.Item; var sll = sl;
-                        mi.Click += (s, e) => si.PerformClick(sll);
-                        root.Items.Add(mi);
-                    }
-                    c = new Menu { Items = { root } };
+                    c = new Menu { Items = { CreateMenuItem(sub, link) } };
                     break;
                 case BarEditItem edit:
                     c = new StackPanel { Orientation = Orientation.Horizontal, Children = { new Label { Content = edit.Content },
@@ -352,6 +343,29 @@ namespace DevExpress.Xpf.Bars
             c.SetBinding(UIElement.IsEnabledProperty, new Binding("IsEnabled") { Source = item });
             c.SetBinding(UIElement.VisibilityProperty, new Binding("IsVisible") { Source = item, Converter = new BooleanToVisibilityConverter() });
             return c;
+        }
+
+        /// <summary>A menu entry bound to its item; a sub item's entries follow its links, to any depth.</summary>
+        static MenuItem CreateMenuItem(BarItem item, BarItemLink link)
+        {
+            var mi = new MenuItem();
+            mi.SetBinding(HeaderedItemsControl.HeaderProperty, new Binding("Content") { Source = item });
+            mi.SetBinding(UIElement.IsEnabledProperty, new Binding("IsEnabled") { Source = item });
+            mi.SetBinding(UIElement.VisibilityProperty, new Binding("IsVisible") { Source = item, Converter = new BooleanToVisibilityConverter() });
+            if (item is BarSubItem sub)
+            {
+                NotifyCollectionChangedEventHandler fill = (s, e) =>
+                {
+                    mi.Items.Clear();
+                    foreach (var l in sub.ItemLinks)
+                        if (l is BarItemLinkSeparator) mi.Items.Add(new Separator());
+                        else if (l is BarItemLink sl && sl.Item != null) mi.Items.Add(CreateMenuItem(sl.Item, sl));
+                };
+                sub.ItemLinks.CollectionChanged += fill;
+                fill(null, null);
+            }
+            else mi.Click += (s, e) => item.PerformClick(link);
+            return mi;
         }
     }
 }

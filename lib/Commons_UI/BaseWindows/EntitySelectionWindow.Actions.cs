@@ -8,8 +8,8 @@ namespace IPoint.Commons.UI.BaseWindows
     {
         bool _showNew = true;
 
-        /// <summary>Whether the window offers to create a new entity in its edit form.</summary>
-        public bool ShowNewEntityControl { get => _showNew; set { _showNew = value; SelectionControl?.RefreshActions(); } }
+        /// <summary>Whether the window offers to create a new entity in its edit form (only where the app has one).</summary>
+        public bool ShowNewEntityControl { get => _showNew && App?.HasEditForm(typeof(T)) == true; set { _showNew = value; SelectionControl?.RefreshActions(); } }
 
         /// <summary>The new action: opens the edit form on a new entity, then searches again.</summary>
         public void NewEntity(WaitCursorHelper wait)

@@ -40,6 +40,8 @@ namespace IPoint.Commons.UI.Interfaces
         /// <summary>Shows the use case in the main window (as a document).</summary>
         bool Attach(CasoUso casoUso, Window caller, WaitCursorHelper wait);
         EntityEditForm NewEditForm<T>() where T : ISTEntity, new();
+        /// <summary>Whether NewEditForm has a form for the type.</summary>
+        bool HasEditForm(System.Type type);
         CasoUso NewViewForm<T>(long id) where T : ISTEntity, new();
         EntitySelectionWindow<T> GetEntitySelectionWindow<T>(WaitCursorHelper wait) where T : ISTEntity, new();
         /// <summary>Opens the selection window of T over the caller; null when the user cancels.</summary>
