@@ -21,7 +21,8 @@ namespace BeldeVik.Mantenimientos
         /// These fields are set by Controls_Loaded from each control's Tag, so each stays null
         /// until its control has loaded.
         /// </summary>
-        IPoint.Commons.UI.Controls.LookUpEditExtended CmbRol, CmbSigno;
+        IPoint.Commons.UI.Controls.LookUpEditExtended CmbRol;
+        IPoint.Commons.UI.Controls.ComboBoxEditEnum CmbSigno;
         DevExpress.Xpf.Editors.TextEdit TxtCodigo;
         DevExpress.Xpf.Editors.CheckEdit ChkInterno;
         public ServerFacade ServerFacade => Facade as ServerFacade;
@@ -80,7 +81,7 @@ namespace BeldeVik.Mantenimientos
                         CmbRol = sender as IPoint.Commons.UI.Controls.LookUpEditExtended;
                         break;
                     case "CmbSigno":
-                        CmbSigno = sender as IPoint.Commons.UI.Controls.LookUpEditExtended;
+                        CmbSigno = sender as IPoint.Commons.UI.Controls.ComboBoxEditEnum;
                         break;
                     case "TxtCodigo":
                         TxtCodigo = sender as DevExpress.Xpf.Editors.TextEdit;
