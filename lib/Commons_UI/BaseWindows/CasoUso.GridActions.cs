@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -13,16 +14,27 @@ using Microsoft.Win32;
 
 namespace IPoint.Commons.UI.BaseWindows
 {
-    // The list actions of a screen's bar (print preview, export, extra column) act on the grid
-    // that shares the bar's BarManager.
+    // The list actions of a screen's bar (print preview, export, extra column) act on the bar
+    // item's own grid.
     public abstract partial class CasoUso
     {
+        // The item's own grid: under the nearest part that holds the item (or the inline toolbar
+        // listing it) and a shown grid, the topmost shown one.
         protected GridControl GridOfBarItem(object sender)
         {
             DependencyObject d = sender as DependencyObject;
-            while (d != null && !(d is BarManager)) d = LogicalTreeHelper.GetParent(d);
-            return Find(d ?? this);
+            if (d != null && LogicalTreeHelper.GetParent(d) == null)
+                d = Logical(this).OfType<ToolBarControl>().FirstOrDefault(t => t.Items.Contains(sender as BarItem)) ?? d;
+            for (; d != null; d = d == this ? null : LogicalTreeHelper.GetParent(d))
+            {
+                var shown = Logical(d).OfType<GridControl>().Where(g => g.IsVisible).ToList();
+                if (shown.Count > 0) return shown.OrderBy(g => g.TranslatePoint(new Point(), this).Y).First();
+            }
+            return Find(this);
         }
+
+        static IEnumerable<DependencyObject> Logical(DependencyObject root) =>
+            new[] { root }.Concat(LogicalTreeHelper.GetChildren(root).OfType<DependencyObject>().SelectMany(Logical));
 
         static GridControl Find(DependencyObject root)
         {
