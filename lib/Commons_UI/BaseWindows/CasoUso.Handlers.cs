@@ -12,7 +12,7 @@ namespace IPoint.Commons.UI.BaseWindows
             try
             {
                 using (WaitCursorHelper wait = WaitCursor())
-                    DoSave(false, wait);
+                    Save(false, wait);
             }
             catch (Exception ex)
             {

@@ -288,7 +288,7 @@ namespace IPoint.Commons.UI.BaseWindows
 
         protected virtual PromptSaveResult PromptSave(WaitCursorHelper wait)
         {
-            if (!IsModified || !ConfirmOnCancel) return PromptSaveResult.NoChanges;
+            if (_saving || !IsModified || !ConfirmOnCancel) return PromptSaveResult.NoChanges;
             switch (MessageHandler.ShowConfirmationMessageCancel(ContainerWindow, Messages.Confimation_SaveBeforeExit, wait))
             {
                 case MessageConfirmationResult.Yes: return PromptSaveResult.Yes;
