@@ -1,7 +1,8 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace IPoint.Commons.UI.Util
 {
@@ -39,7 +40,8 @@ namespace IPoint.Commons.UI.Util
     {
         const string Formato = "IPoint.DragDropHelper";
         static Point _inicio;
-        static object _item;
+        static object _item, _arrastrado;
+        static Popup _feedback;
 
         public static event EventHandler<DragDropEventArgs> ItemDropped;
         // Listeners may refuse to start a drag for the pressed item.
@@ -58,7 +60,7 @@ namespace IPoint.Commons.UI.Util
                 u.PreviewMouseLeftButtonDown += (s, a) => { _inicio = a.GetPosition(null); _item = (a.OriginalSource as FrameworkElement)?.DataContext; };
                 u.PreviewMouseMove += (s, a) =>
                 {
-                    if (a.LeftButton != MouseButtonState.Pressed || _item == null) return;
+                    if (IsDragging || a.LeftButton != MouseButtonState.Pressed || _item == null) return;
                     var v = _inicio - a.GetPosition(null);
                     if (Math.Abs(v.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(v.Y) < SystemParameters.MinimumVerticalDragDistance) return;
                     var item = _item;
@@ -66,31 +68,43 @@ namespace IPoint.Commons.UI.Util
                     var args = new DragDropCanStartDraggingArgs(item);
                     CanStartDragging?.Invoke(u, args);
                     if (!args.CanStart) return;
-                    IsDragging = true;
-                    var fb = ShowFeedback(u, item);
-                    try { DragDrop.DoDragDrop(u, new DataObject(Formato, item), DragDropEffects.Copy); }
-                    finally { IsDragging = false; if (fb != null) fb.IsOpen = false; }
+                    // The source captures the mouse (no DragDrop.DoDragDrop), so the mouse moves still reach the screen while dragging.
+                    _arrastrado = item;
+                    _feedback = ShowFeedback(u, item);
+                    IsDragging = Mouse.Capture(u, CaptureMode.SubTree);
                 };
+                u.PreviewMouseLeftButtonUp += (s, a) =>
+                {
+                    if (!IsDragging) return;
+                    var item = _arrastrado;
+                    Terminar(u);
+                    var target = DropTargetAt(u, a);
+                    if (target == null || !PuedeSoltar(target, item)) return;
+                    a.Handled = true;
+                    ItemDropped?.Invoke(target, new DragDropEventArgs(target, item));
+                };
+                u.LostMouseCapture += (s, a) => { if (IsDragging) Terminar(u); };
             }));
 
-        public static readonly DependencyProperty IsDropTargetProperty = DependencyProperty.RegisterAttached("IsDropTarget", typeof(bool), typeof(DragDropHelper),
-            new PropertyMetadata(false, (d, e) =>
-            {
-                if (!(d is UIElement u) || !(bool)e.NewValue) return;
-                u.AllowDrop = true;
-                u.DragOver += (s, a) =>
-                {
-                    if (!a.Data.GetDataPresent(Formato)) return;
-                    a.Effects = PuedeSoltar(u, a.Data.GetData(Formato)) ? DragDropEffects.Copy : DragDropEffects.None;
-                    a.Handled = true;
-                };
-                u.Drop += (s, a) =>
-                {
-                    if (!a.Data.GetDataPresent(Formato) || !PuedeSoltar(u, a.Data.GetData(Formato))) return;
-                    a.Handled = true;
-                    ItemDropped?.Invoke(s, new DragDropEventArgs(s, a.Data.GetData(Formato)));
-                };
-            }));
+        public static readonly DependencyProperty IsDropTargetProperty = DependencyProperty.RegisterAttached("IsDropTarget", typeof(bool), typeof(DragDropHelper), new PropertyMetadata(false));
+
+        static void Terminar(UIElement source)
+        {
+            IsDragging = false;
+            _arrastrado = null;
+            if (_feedback != null) _feedback.IsOpen = false;
+            _feedback = null;
+            source.ReleaseMouseCapture();
+        }
+
+        // The element marked IsDropTarget under the mouse.
+        static DependencyObject DropTargetAt(UIElement source, MouseEventArgs a)
+        {
+            var root = PresentationSource.FromVisual(source)?.RootVisual as UIElement;
+            var d = root?.InputHitTest(a.GetPosition(root)) as DependencyObject;
+            while (d != null && !GetIsDropTarget(d)) d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
+            return d;
+        }
 
         static bool PuedeSoltar(object target, object item)
         {
