@@ -1031,6 +1031,19 @@ namespace DevExpress.Xpf.Grid
         }
 
         public override void CloseEditor() => Data.CommitEdit(DataGridEditingUnit.Cell, true);
+        /// <summary>Ends the cell and row being edited; false when the row stays in edit.</summary>
+        public bool CommitEditing() => Commit();
+        /// <summary>Adds a new row, as the new-item row does (its handle is NewItemRowHandle until it is committed), and focuses it.</summary>
+        public void AddNewRow()
+        {
+            IEditableCollectionView ev = Data.Items;
+            if (!Commit() || !ev.CanAddNew) return;
+            var item = ev.AddNew();
+            InitNewRow?.Invoke(this, new InitNewRowEventArgs(this, DataControlBase.NewItemRowHandle));
+            FocusedRowHandle = DataControlBase.NewItemRowHandle;
+            var col = Data.Columns.FirstOrDefault(c => c.Visibility == Visibility.Visible && !c.IsReadOnly);
+            if (col != null) Data.CurrentCell = new DataGridCellInfo(item, col);
+        }
         public void CancelRowEdit() => Data.CancelEdit(DataGridEditingUnit.Row);
         public override void ShowEditor() => Data.BeginEdit();
         public override void BestFitColumns() { foreach (var c in Data.Columns) c.Width = DataGridLength.Auto; }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -41,15 +40,10 @@ namespace IPoint.Commons.UI
         /// <summary>Adds a new row to the grid's list, focuses it and lets the user type in it.</summary>
         public static void HandleNewItem(GridControl grid)
         {
-            if (!(grid.ItemsSource is IList list)) return;
-            Type type = list.GetType().GetInterfaces().Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IList<>))
-                            .Select(i => i.GetGenericArguments()[0]).FirstOrDefault() ?? typeof(object);
-            object item = Activator.CreateInstance(type);
-            list.Add(item);
-            grid.RefreshData();
-            (grid.View as GridViewBase)?.RaiseInitNewRow(grid.GetRowHandleByListIndex(list.IndexOf(item)));
-            grid.SelectedItem = item;
-            grid.View?.ShowEditor();
+            if (!(grid.View is GridViewBase view)) return;
+            // A new row (not yet committed) that the views' ShowingEditor handlers let the user edit.
+            view.AddNewRow();
+            view.ShowEditor();
         }
 
         /// <summary>Marks a required text empty as an error of the validation; true when valid.</summary>
