@@ -54,6 +54,7 @@ namespace IPoint.Commons.UI.BaseWindows
             if (_params?.ControlBasico == null)
                 throw new ErrorDeProgramacionException("Initialize debe devolver InitParams con ControlBasico.");
             ControlBasico.Attach(this, ListItems, _params.CanCreate, _params.CanRemove, _params.CanCreateCopy);
+            ((DevExpress.Xpf.Grid.TableView)ControlBasico.Grid.View).CellValueChanged += (s, e) => SetModified(ControlBasico.Grid);
         }
 
         public MtoBasicoControl ControlBasico => _params.ControlBasico;
@@ -124,6 +125,7 @@ namespace IPoint.Commons.UI.BaseWindows
 
         protected override bool DoSave(bool closing, WaitCursorHelper wait)
         {
+            ControlBasico.CommitEdits();
             if (_actual == null || (State == EditState.NONE && !IsModified)) return true;
             if (!UIHelper.DoValidateInVisual(ControlBasico.ValidationContainer))
             {
@@ -263,7 +265,7 @@ namespace IPoint.Commons.UI.BaseWindows
             bool editing = State != EditState.NONE && _actual != null;
             foreach (Control c in ControlBasico.FormControls)
                 EnableControl(c, editing);
-            ControlBasico.SetListEnabled(State == EditState.NONE);
+            ControlBasico.SetListEditing(editing);
             UpdateControls();
             ControlBasico.RefreshButtons();
         }
@@ -271,7 +273,9 @@ namespace IPoint.Commons.UI.BaseWindows
         void ShowNew(T item)
         {
             if (item == null) return;
+            ListItems.Add(item);
             ShowItem(item, EditState.NEW);
+            ControlBasico.SelectInGrid(item);
         }
 
         /// <summary>Shows the item in the form with the given state; null clears the form.</summary>
