@@ -70,8 +70,8 @@ namespace IPoint.Commons.UI.Util
                     if (!args.CanStart) return;
                     // The source captures the mouse (no DragDrop.DoDragDrop), so the mouse moves still reach the screen while dragging.
                     _arrastrado = item;
-                    _feedback = ShowFeedback(u, item);
                     IsDragging = Mouse.Capture(u, CaptureMode.SubTree);
+                    if (IsDragging) _feedback = ShowFeedback(u, item);
                 };
                 u.PreviewMouseLeftButtonUp += (s, a) =>
                 {
