@@ -288,7 +288,7 @@ namespace BeldeVik.Tests
             var u = F.GetObjectByID<UnidadGestion>(unidad.ID);
             Assert.Equal((1, 0, 0, 0), (u.Productos.Count, u.Inventarios.Count, u.PermisosSeguridad.Count, u.SubUnidadesGestion.Count));
             Assert.Throws<BusinessException>(() => F.DeleteUnidadGestion(u));
-            F.DeleteObject(producto);
+            F.RealDeleteEntity(producto);
             F.DeleteUnidadGestion(u);
 
             // MtoRoles' report names a column after each role, without spaces, dots, dashes or accents.

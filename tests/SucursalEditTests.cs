@@ -114,21 +114,21 @@ namespace BeldeVik.Tests
             F.SaveObject(new StockSucursalLimite { SucursalOrigen = ubicada, SucursalDestino = otra, LimiteCantidad = 5 });
             F.SaveObject(new StockSucursalLimite { SucursalOrigen = otra, SucursalDestino = ubicada, LimitePorcentaje = 50 });
             var limites = F.GetAllLimitesStockSucursal(ubicada.GetEntityID());
-            Assert.Equal(5, limites.Single(x => x.IDSucursalOrigen == ubicada.ID).LimiteCantidad);
-            Assert.Equal(otra.Nombre, limites.Single(x => x.IDSucursalDestino == ubicada.ID).SucursalOrigen.Nombre);
+            Assert.Equal(5, limites.Single(x => x.IDSucursalOrigen == ubicada.ID && x.IDSucursalDestino == otra.ID).LimiteCantidad);
+            Assert.Equal(otra.Nombre, limites.Single(x => x.IDSucursalDestino == ubicada.ID && x.IDSucursalOrigen == otra.ID).SucursalOrigen.Nombre);
             Assert.Empty(F.GetDepositosSucursal(new EntityID<Sucursal>(0)));
             var dep = new Deposito { Codigo = U(), Nombre = "Dep " + U(), IDSucursal = otra.ID };
             F.SaveDeposito(dep);
             Assert.Equal(dep.ID, Assert.Single(F.GetDepositosSucursal(otra.GetEntityID())).ID);
 
-            // Deleting the branch takes its cash registers and POSs with it.
+            // Deleting the branch puts it, with its cash registers and POSs, in the recycle bin.
             var borrar = NuevaSucursal();
             var cb = new Caja { Nombre = "B" };
             borrar.Cajas.Add(cb);
             borrar.POSs.Add(new POS { Numero = 1, CajaAcumula = cb });
             F.SaveSucursal(borrar);
             F.DeleteSucursal(borrar.GetEntityID());
-            Assert.Null(F.GetEmptyObjectByID<Sucursal>(borrar.ID, null));
+            Assert.True(F.GetEmptyObjectByID<Sucursal>(borrar.ID, null).Borrado);
         }
 
         [Fact]

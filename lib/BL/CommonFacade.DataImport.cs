@@ -37,6 +37,8 @@ namespace IPoint.Common.BL
             var filas = new List<EntitySelectionData>();
             var errores = new List<string>();
             var lineas = File.ReadAllLines(path);
+            // The template the format screen exports starts with the format's own fields as a header.
+            if (lineas.Length > 0 && lineas[0].Trim() == string.Join(separador, columnas)) ignoreFirstLine = true;
             for (int n = ignoreFirstLine ? 1 : 0; n < lineas.Length; n++)
             {
                 if (string.IsNullOrWhiteSpace(lineas[n])) continue;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using IPoint.BL;
 using IPoint.Common.BL.Utils;
+using IPoint.Commons.Exceptions;
 using IPoint.Commons.Interfaces;
 using IPoint.Commons.Utils;
 using IPoint.Entities;
@@ -73,9 +74,13 @@ namespace IPoint.Common.BL
             return (nivel.Item1 == Entidad.Empresa ? Entidad.GrupoComercial : nivel.Item1 == Entidad.Sucursal ? Entidad.Empresa : Entidad.Sucursal, (long)id);
         }
 
-        /// <summary>Runs a stored query with the given values for its parameters, stored as {name} (or written @name).</summary>
+        /// <summary>Runs a stored query with the given values for its parameters, stored as {name} (or written @name); a parameter that may not be null must have one.</summary>
         public DataTable ExecuteConsulta(ConsultaSQL consulta, Dictionary<string, object> valores)
-            => Run(null, q =>
+        {
+            var falta = consulta.Parametros.FirstOrDefault(p => !p.IsNulleable && (valores == null || !valores.TryGetValue(p.Nombre, out var v) || v == null));
+            if (falta != null)
+                throw new BusinessException("Falta un valor válido para el parámetro " + falta.Nombre + ".", ExceptionType.BusinessRulesViolatedException);
+            return Run(null, q =>
             {
                 if (valores == null || valores.Count == 0) return Store.Table(q, consulta.Query);
                 var dt = new DataTable();
@@ -86,5 +91,6 @@ namespace IPoint.Common.BL
                 }
                 return dt;
             });
+        }
     }
 }

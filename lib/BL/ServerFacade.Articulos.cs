@@ -12,7 +12,7 @@ namespace IPoint.Server.BL
     {
         protected override long? EmpresaSesion => Empresa?.ID;
 
-        /// <summary>Deletes the product with its company rows, SKUs and bar codes.</summary>
+        /// <summary>Puts the product, with its company rows, SKUs and bar codes, in the recycle bin.</summary>
         public void DeleteProducto(EntityID<Producto> producto) => DeleteObject(new Producto { ID = producto.ID });
 
         /// <summary>Deletes the product's row of one company with its SKUs of that company.</summary>

@@ -40,7 +40,7 @@ namespace IPoint.Server.BL
             SaveCategoria(c);
         }
 
-        /// <summary>Deletes a category with no child categories, and its values.</summary>
+        /// <summary>Puts a category with no child categories, and its values, in the recycle bin.</summary>
         public void DeleteCategoria(EntityID<CategoriaProducto> id)
         {
             var c = Existing(GetObjectByID<CategoriaProducto>(id.ID));

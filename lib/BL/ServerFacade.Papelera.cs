@@ -9,7 +9,7 @@ namespace IPoint.Server.BL
     // The recycle bin: rows marked "Borrado" in the tables that delete logically.
     public partial class ServerFacade
     {
-        static bool BorraLogico(string tabla)
+        public static bool BorraLogico(string tabla)
             => (bool)Run(null, q => Store.Scalar(q, "SELECT EXISTS (SELECT 1 FROM information_schema.columns WHERE table_schema = current_schema() " +
                 "AND table_name = @p0 AND column_name = 'Borrado')", tabla));
 
@@ -27,6 +27,6 @@ namespace IPoint.Server.BL
         }
 
         /// <summary>Deletes the row for good.</summary>
-        public void RealDeleteEntity(ISTEntity e) => DeleteObject((EntityBase)e);
+        public void RealDeleteEntity(ISTEntity e) => Run(null, q => Store.Delete(q, (EntityBase)e, true));
     }
 }

@@ -19,18 +19,20 @@ namespace IPoint.Server.BL
 
         /// <summary>
         /// Stores the plan lines; a line replaces the one of the same day, branch and category values.
-        /// A branch code that does not exist stops the whole batch.
+        /// A branch code that does not name one branch of the session's company (of any, without one) stops the whole batch.
         /// </summary>
         public void SavePlanVentaDiaria(List<ImportPlanDiarioSelectionData> lineas)
         {
             Run(null, q => Store.InTransaction(q, () =>
             {
-                var sucursales = Store.Rows(q, "SELECT \"IDSucursal\", \"Codigo\" FROM \"Sucursal\"")
-                    .Where(r => r["Codigo"] != null).ToDictionary(r => (string)r["Codigo"], r => (long)r["IDSucursal"]);
+                var sucursales = Store.Rows(q, "SELECT \"IDSucursal\", \"Codigo\" FROM \"Sucursal\" WHERE NOT \"Borrado\" AND (@p0::bigint IS NULL OR \"IDEmpresa\" = @p0)", EmpresaSesion)
+                    .Where(r => r["Codigo"] != null).ToLookup(r => (string)r["Codigo"], r => (long)r["IDSucursal"]);
                 foreach (var l in lineas)
                 {
-                    if (l.CodigoSucursal == null || !sucursales.TryGetValue(l.CodigoSucursal, out var idSuc))
+                    var ids = sucursales[l.CodigoSucursal ?? ""].ToList();
+                    if (ids.Count != 1)
                         throw new BusinessException("No existe la sucursal " + l.CodigoSucursal, ExceptionType.BusinessRulesViolatedException);
+                    var idSuc = ids[0];
                     var args = new object[] { l.Fecha.Date, idSuc, l.Importe, l.Cantidad, l.VAL_CAT_PLAN_1, l.VAL_CAT_PLAN_2, l.VAL_CAT_PLAN_3, l.VAL_CAT_PLAN_4, l.VAL_CAT_PLAN_5 };
                     Store.Execute(q, "DELETE FROM \"PlanVentaDiaria\" WHERE \"Fecha\" = @p0 AND \"IDSucursal\" = @p1" +
                         string.Concat(Enumerable.Range(1, 5).Select(i => " AND \"VAL_CAT_PLAN_" + i + "\" IS NOT DISTINCT FROM @p" + (3 + i) + "::text")), args);

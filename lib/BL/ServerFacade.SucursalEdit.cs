@@ -9,8 +9,8 @@ namespace IPoint.Server.BL
 {
     public partial class ServerFacade
     {
-        /// <summary>Saves the branch with its address, figures, employees, price lists, cash registers and POSs.</summary>
-        public void SaveSucursal(Sucursal s)
+        /// <summary>Saves the branch with its address, figures, employees, price lists, cash registers and POSs, and the stock limits given.</summary>
+        public void SaveSucursal(Sucursal s, List<StockSucursalLimite> limites = null)
         {
             if (string.IsNullOrWhiteSpace(s.Nombre) || s.GetFK("IDEmpresa") == null)
                 throw new BusinessException("La sucursal debe tener nombre y empresa.", ExceptionType.BusinessRulesViolatedException);
@@ -26,22 +26,32 @@ namespace IPoint.Server.BL
                 if (defs.Count > 0) Store.Save(q, s);
                 foreach (var d in defs) d.Key.UbicacionDefault = d.Value;
                 Store.Save(q, s);
+                // A pair of branches without a row gets one when a limit is given.
+                foreach (var l in (limites ?? new List<StockSucursalLimite>()).Where(l => l.ID != 0 || l.LimiteCantidad != null || l.LimitePorcentaje != null))
+                    Store.Save(q, l);
             }));
         }
 
-        /// <summary>Deletes the branch with its POSs and cash registers; refused while other rows use it.</summary>
+        /// <summary>Puts the branch, with its POSs and cash registers, in the recycle bin.</summary>
         public void DeleteSucursal(EntityID<Sucursal> id)
             => Run(null, q => Store.InTransaction(q, () =>
             {
-                Store.Execute(q, "DELETE FROM \"POS\" WHERE \"IDSucursal\" = @p0", id.ID);
-                Store.Execute(q, "DELETE FROM \"Caja\" WHERE \"IDSucursal\" = @p0", id.ID);
                 var s = GetEmptyObjectByID<Sucursal>(id.ID, q);
                 if (s != null) DeleteObject(s, q);
             }));
 
-        /// <summary>The stock limits stored from and to the branch, with both branches.</summary>
+        /// <summary>The stock limits from and to the branch, with both branches: those stored and a new one for each other branch of its company that has none.</summary>
         public List<StockSucursalLimite> GetAllLimitesStockSucursal(EntityID<Sucursal> id, QueryHelper qh = null)
-            => Filter<StockSucursalLimite>(qh, true, "\"IDSucursalOrigen\" = @p0 OR \"IDSucursalDestino\" = @p0", id.ID);
+        {
+            var limites = Filter<StockSucursalLimite>(qh, true, "\"IDSucursalOrigen\" = @p0 OR \"IDSucursalDestino\" = @p0", id.ID);
+            var s = GetEmptyObjectByID<Sucursal>(id.ID, qh);
+            foreach (var o in Filter<Sucursal>(qh, false, "\"IDEmpresa\" = @p0 AND \"IDSucursal\" <> @p1", s.GetFK("IDEmpresa"), id.ID))
+            {
+                if (!limites.Any(x => x.IDSucursalOrigen == id.ID && x.IDSucursalDestino == o.ID)) limites.Add(new StockSucursalLimite { SucursalOrigen = s, SucursalDestino = o });
+                if (!limites.Any(x => x.IDSucursalOrigen == o.ID && x.IDSucursalDestino == id.ID)) limites.Add(new StockSucursalLimite { SucursalOrigen = o, SucursalDestino = s });
+            }
+            return limites;
+        }
     }
 }
 

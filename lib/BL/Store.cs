@@ -305,6 +305,10 @@ namespace IPoint.BL
         /// </summary>
         internal static List<T> GetAll<T>(QueryHelper qh, bool full, bool startTracking, LambdaExpression[] includes, string where = null, params object[] args)
         {
+            // Rows marked "Borrado" are in the recycle bin: reads leave them out, but for a read by key or one that names Borrado.
+            var m = Map(qh, typeof(T));
+            if (Tables(qh)[m.Table].Contains("Borrado") && where != Q(m.Key) + " = @p0" && (where == null || !where.Contains("\"Borrado\"")))
+                where = "NOT \"Borrado\"" + (where == null ? "" : " AND (" + where + ")");
             var roots = Query(qh, typeof(T), where, args);
             var tree = new Include();
             foreach (var inc in includes ?? new LambdaExpression[0])
@@ -412,18 +416,23 @@ namespace IPoint.BL
             ctx.AfterCommit.Add(() => e.ChangeTracker.State = ObjectState.Unchanged);
         }
 
-        internal static void Delete(QueryHelper qh, EntityBase e)
+        internal static void Delete(QueryHelper qh, EntityBase e, bool fisico = false)
         {
             if (e.ID == 0) return;
-            InTransaction(qh, () => DeleteCore(qh, e));
+            InTransaction(qh, () => DeleteCore(qh, e, fisico));
             qh.Entities.Remove((e.GetType(), e.ID));
         }
 
         // Owned details and join rows go with their parent (ON DELETE CASCADE in the schema); a
-        // row that other rows still reference is refused.
-        static void DeleteCore(QueryHelper qh, EntityBase e)
+        // row that other rows still reference is refused. A table with "Borrado" keeps the row, marked, in the recycle bin.
+        static void DeleteCore(QueryHelper qh, EntityBase e, bool fisico = false)
         {
             var m = Map(qh, e.GetType());
+            if (!fisico && Tables(qh)[m.Table].Contains("Borrado"))
+            {
+                Execute(qh, "UPDATE " + Q(m.Table) + " SET \"Borrado\" = true WHERE " + Q(m.Key) + " = @p0", e.ID);
+                return;
+            }
             try
             {
                 Execute(qh, "DELETE FROM " + Q(m.Table) + " WHERE " + Q(m.Key) + " = @p0", e.ID);

@@ -17,7 +17,7 @@ namespace IPoint.Entities
         public long? IDCatProdpadre { get => GetFK("IDCategoriaPadre"); set => SetFK("IDCategoriaPadre", value); }
         public TrackableCollection<CategoriaProducto> CategoriasHijas { get; } = new TrackableCollection<CategoriaProducto>();
         public TrackableCollection<ValorCategoria> Valores { get; } = new TrackableCollection<ValorCategoria>();
-        public bool TieneHijasActivas => CategoriasHijas.Any();
+        public bool TieneHijasActivas => CategoriasHijas.Any(x => !x.Borrado);
         /// <summary>The name as a grid column name.</summary>
         public string NombreWithoutSpaces => Nombre?.Replace(" ", "");
     }

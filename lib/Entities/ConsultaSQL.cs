@@ -45,7 +45,7 @@ namespace IPoint.Entities
             {
                 var v = ValorDefecto;
                 if (string.IsNullOrWhiteSpace(v)) return null;
-                var c = CultureInfo.InvariantCulture;
+                var c = CultureInfo.CurrentCulture; // typed by the user
                 switch (Tipo)
                 {
                     case TipoParametroConsultaSQL.Int: return int.TryParse(v, NumberStyles.Any, c, out var i) ? (object)i : null;
@@ -57,7 +57,7 @@ namespace IPoint.Entities
                     default: return v;
                 }
             }
-            set => ValorDefecto = value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+            set => ValorDefecto = value == null ? null : Convert.ToString(value, CultureInfo.CurrentCulture);
         }
     }
 

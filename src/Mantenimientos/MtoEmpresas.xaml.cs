@@ -221,6 +221,8 @@ namespace BeldeVik.Mantenimientos
             {
                 using (var wait = this.WaitCursor())
                 {
+                    // A company without an address gets a new, empty one for the popup to fill.
+                    if (this.Actual.Direccion == null) this.Actual.Direccion = new Direccion();
                     DireccionPopup popup = new DireccionPopup(this.ContainerWindow, this.Actual.Direccion);
                     // A dialog closed without a result counts as cancel.
                     if (popup.ShowWindowDialog(wait) ?? false)

@@ -30,12 +30,13 @@ namespace BeldeVik.Misc
             // DoSave calls ServerFacade.SavePOSList, so any other facade is rejected here instead
             // of failing at save time.
             if (!(Facade is ServerFacade)) throw new ErrorDeProgramacionException("Facade debe ser ServerFacade");
-            // Sucursal and ImagenFondo are loaded with each POS because the grid groups by
-            // Sucursal and every handler replaces ImagenFondo.
+            // Sucursal (with its POSs) and ImagenFondo are loaded with each POS because the grid
+            // groups by Sucursal, the branch handlers go over its POSs and every handler replaces ImagenFondo.
             POSs = Facade.GetAllEmptyObject<POS>
                     (null, true,
                     x => x.Sucursal,
-                    x => x.ImagenFondo
+                    x => x.ImagenFondo,
+                    x => x.Sucursal.POSs
                     );
 
             // Runs after the load and before any handler edits the list.

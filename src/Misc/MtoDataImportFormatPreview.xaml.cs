@@ -55,6 +55,11 @@ namespace BeldeVik.Misc {
                 ImportProductoSelectionData rowData = (ImportProductoSelectionData)e.Source.GetRowByListIndex(e.ListSourceRowIndex);
                 TuplaCategoriaValor valorCategoria = rowData.SkuEmpresa.GetValorCategoria(categoriaId, false);
                 if (valorCategoria != null) e.Value = valorCategoria.Codigo;
+            } else if (columnName.StartsWith("UNBOUND_CAT_WEB_")) {
+                // Web category rows keep categories 1-10 in their Categorias array.
+                var row = e.Source.GetRowByListIndex(e.ListSourceRowIndex);
+                var categorias = (row as CategoriaWebProductoDTO)?.Categorias ?? (row as CategoriaWebSKUDTO)?.Categorias;
+                if (categorias != null) e.Value = categorias[int.Parse(columnName.Replace("UNBOUND_CAT_WEB_", "")) - 1];
             }
         }
     }

@@ -185,10 +185,10 @@ namespace BeldeVik.Misc
 
 		void LoadEntityList()
 		{
-			// Each type in _colProps becomes one row, in the sorted order; a type with no matching
+			// Each type in _colProps whose table deletes logically becomes one row, in the sorted order; a type with no matching
 			// Recover method still appears and is reported on the console.
 			Entities = new List<EntityItem>(50);
-			foreach (var colProp in _colProps)
+			foreach (var colProp in _colProps.Where(x => ServerFacade.BorraLogico(x.Type.Name)))
 			{
 				Entities.Add(new EntityItem { Type = colProp.Type, DisplayName = ResourceHelper.GetEntytyDisplayName(colProp.Type.Name) });
 				if (Facade.GetType().GetMethod("Recover" + colProp.Type.Name)==null) 

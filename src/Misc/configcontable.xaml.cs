@@ -1045,7 +1045,7 @@ namespace BeldeVik.Misc
             // The company is loaded through the same query helper as the configuration rows.
             // InitNewRow assigns it to new rows, and the duplicate check in DoSave groups rows by
             // Empresa.
-            _Empresa = Facade.GetObjectByID<Empresa>(App.SessionManager.Empresa.ID, _QueryHelper);
+            _Empresa = Facade.GetObjectByID<Empresa>(App.SessionManager.Empresa.ID, _QueryHelper, false, x => x.ConfiguracionContable);
 
             // A company with no accounting configuration gets an empty one, so the header fields
             // always have an object to bind to and save.

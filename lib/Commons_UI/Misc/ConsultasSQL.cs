@@ -32,7 +32,7 @@ namespace IPoint.Commons.UI
             foreach (var p in consulta.Parametros.OrderBy(x => x.Orden))
             {
                 object v = null;
-                var texto = valores != null && valores.TryGetValue(p.Nombre, out v) ? Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture) : p.ValorDefecto;
+                var texto = valores != null && valores.TryGetValue(p.Nombre, out v) ? Convert.ToString(v, System.Globalization.CultureInfo.CurrentCulture) : p.ValorDefecto;
                 var box = new TextBox { Text = texto, MinWidth = 120, Margin = new Thickness(0, 0, 10, 5) };
                 parametros.Children.Add(new TextBlock { Text = p.Nombre, Margin = new Thickness(0, 3, 5, 5) });
                 parametros.Children.Add(box);

@@ -51,10 +51,10 @@ namespace IPoint.Entities.Utils.DataImportFormatTypes
     static class CategoriasWebFields
     {
         // code, Web (required), Habilitado, name, two priorities, StockSeguridad, e-commerce code, Categoria1..10
+        // (kept in the row's Categorias: the preview reads them as unbound columns "UNBOUND_CAT_WEB_n")
         public static List<DataImportFormatField> Campos(string codigo, string nombre, string prio1, string prio2, string codeECommerce)
-            => new[] { codigo, "Web", "Habilitado", nombre, prio1, prio2, "StockSeguridad", codeECommerce }
-                .Concat(Enumerable.Range(1, 10).Select(i => "Categoria" + i))
-                .Select(x => new DataImportFormatField(x, x, x == codigo || x == "Web")).ToList();
+            => new[] { codigo, "Web", "Habilitado", nombre, prio1, prio2, "StockSeguridad", codeECommerce }.Select(x => new DataImportFormatField(x, x, x == codigo || x == "Web"))
+                .Concat(Enumerable.Range(1, 10).Select(i => new DataImportFormatField("Categoria" + i, "UNBOUND_CAT_WEB_" + i, false))).ToList();
 
         /// <summary>SI/NO (also S/N, true/false, 1/0) in any case; empty gives null.</summary>
         public static bool? SiNo(string s)

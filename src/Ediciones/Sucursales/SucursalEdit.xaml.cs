@@ -166,7 +166,7 @@ namespace BeldeVik.Ediciones.Sucursales
                 throw new BusinessException(string.Format(Labels.SucursaEdit_ListasDePreciosSinEnvioSucursal, listasSinReplication.Flatten(",")),ExceptionType.Error);
             }
 
-            (Facade as ServerFacade).SaveSucursal(Actual);
+            (Facade as ServerFacade).SaveSucursal(Actual, MiDisponible?.Concat(SucursalesDisponible).ToList());
         }
 
         protected override Button DeleteButton
