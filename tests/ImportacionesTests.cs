@@ -79,10 +79,28 @@ namespace BeldeVik.Tests
 
             F.ImporProductosExcecute(proceso, 1, true, false, true, "", false, true, false, false, lista.ID, null, null, null, null, null);
             Assert.Equal(2L, Valor("SELECT count(*) FROM \"SKU\" s JOIN \"Producto\" p USING (\"IDProducto\") WHERE p.\"Codigo\" = '{0}'", cod));
-            Assert.Equal(222m, Valor("SELECT sum(\"Precio\") FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0}", lista.ID));
+            Assert.Equal(181.97m, Valor("SELECT sum(\"Precio\") FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0}", lista.ID));
             Assert.Equal(40m, Valor("SELECT max(c.\"CostoValor\") FROM \"Costo\" c JOIN \"SKUEmpresa\" se USING (\"IDCosto\") JOIN \"SKU\" s USING (\"IDSKU\") JOIN \"Producto\" p USING (\"IDProducto\") WHERE p.\"Codigo\" = '{0}'", cod));
             Assert.Null(Valor("SELECT \"IDProducto\" FROM \"Producto\" WHERE \"Codigo\" = '{0}'", otro));
             Assert.StartsWith("OK: 1 SKU(s), 1 precio(s)", (string)F.GetImportProductosLog(proceso).Rows[1]["Resultado"]);
+        }
+
+        [Fact]
+        public void ImportProductos_NewProductWithSize_GetsItsSizeSetTheCompanyVatAndInternalCodes()
+        {
+            var (ug, talle, _) = Datos();
+            var talleria = new TalleriaProducto { Codigo = U(), Nombre = "T" };
+            talleria.Talles.Add(talle);
+            F.SaveTalleriaProducto(talleria);
+            string cod = "P" + U(), p = "FROM \"Producto\" p JOIN \"ProductoEmpresa\" pe USING (\"IDProducto\") WHERE p.\"Codigo\" = '{0}'";
+            int proceso = Proceso();
+            F.ImportProductos_CopyToEntryTable(Parse(DataImportType.Productos, "CodigoProducto,CodigoUnidadGestion,CodigoTalle", $"{cod};{ug.Codigo};{talle.Codigo}"), proceso);
+            F.ImporProductosExcecute(proceso, 1, true, false, true, "", false, true, false, false, new long?[6]);
+            Assert.Equal(true, Valor("SELECT p.\"RequiereTalle\" " + p, cod));
+            Assert.Equal(talleria.ID, Valor("SELECT p.\"IDTalleria\" " + p, cod));
+            Assert.Equal(Valor("SELECT \"IDImpuesto\" FROM \"Empresa\" WHERE \"IDEmpresa\" = 1"), Valor("SELECT pe.\"IDImpuestoIVA\" " + p, cod));
+            Assert.Equal(cod + "-" + talle.Codigo, Valor("SELECT cb.\"CodigoBarras\" " + p.Replace("WHERE", "JOIN \"SKUEmpresa\" se USING (\"IDProductoEmpresa\") " +
+                "JOIN \"CodigoBarra\" cb USING (\"IDSKUEmpresa\") WHERE cb.\"EsInterno\" AND"), cod));
         }
 
         [Fact]
@@ -108,7 +126,7 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
-        public void UpdatePrecios_ByProductAndBySKU_VatAddedAndExistingPricesKeptOnRequest()
+        public void UpdatePrecios_ByProductAndBySKU_VatTakenOffAndExistingPricesKeptOnRequest()
         {
             var (_, talle, lista) = Datos();
             var prod = new Producto { Codigo = "P" + U(), Nombre = "Prod" };
@@ -123,16 +141,16 @@ namespace BeldeVik.Tests
             int proceso = Proceso();
             F.UpdatePrecios_CopyToEntryTable(Parse(DataImportType.PreciosProductos, "CodigoProducto,PrecioLista1", $"{prod.Codigo};100", "NOEXISTE;5"), proceso);
             F.UpdatePreciosExcecute(proceso, 1, false, true, false, true, false, lista.ID, null, null, null, null, null);
-            Assert.Equal(244m, Valor("SELECT sum(\"Precio\") FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0}", lista.ID));
+            Assert.Equal(200m, Valor("SELECT sum(\"Precio\") FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0}", lista.ID));
             Assert.Equal("Error: no existe el producto", F.GetImportProductosLog(proceso).Rows[1]["Resultado"]);
 
             proceso = Proceso();
             F.UpdatePreciosPorSKU_CopyToEntryTable(Parse(DataImportType.PreciosSKUs, "CodigoProducto,CodigoTalle,PrecioLista1", $"{prod.Codigo};{talle.Codigo};50", $"{prod.Codigo};;0"), proceso);
             F.UpdatePreciosExcecute(proceso, 1, true, true, true, false, true, lista.ID, null, null, null, null, null);
-            Assert.Equal(244m, Valor("SELECT sum(\"Precio\") FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0}", lista.ID));
+            Assert.Equal(200m, Valor("SELECT sum(\"Precio\") FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0}", lista.ID));
             F.UpdatePreciosExcecute(proceso, 1, true, true, false, false, false, lista.ID, null, null, null, null, null);
-            Assert.Equal(50m, Valor("SELECT \"Precio\" FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0} AND \"IDSKUEmpresa\" = {1}", lista.ID, conTalle.ID));
-            Assert.Equal(122m, Valor("SELECT \"Precio\" FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0} AND \"IDSKUEmpresa\" = {1}", lista.ID, sinTalle.ID));
+            Assert.Equal(40.98m, Valor("SELECT \"Precio\" FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0} AND \"IDSKUEmpresa\" = {1}", lista.ID, conTalle.ID));
+            Assert.Equal(100m, Valor("SELECT \"Precio\" FROM \"PrecioSKU\" WHERE \"IDListaPrecio\" = {0} AND \"IDSKUEmpresa\" = {1}", lista.ID, sinTalle.ID));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace IPoint.Common.BL
         public ProductoEmpresa GetProductoEmpresaByCodigo(string codigo, bool startTracking, QueryHelper qh)
         {
             var idEmpresa = (this as IPoint.Server.BL.ServerFacade)?.Empresa?.ID;
-            var pe = Filter<ProductoEmpresa>(qh, true, "\"IDProducto\" IN (SELECT \"IDProducto\" FROM \"Producto\" WHERE \"Codigo\" = @p0)" +
+            var pe = Filter<ProductoEmpresa>(qh, true, "\"IDProducto\" IN (SELECT \"IDProducto\" FROM \"Producto\" WHERE upper(\"Codigo\") = upper(@p0))" +
                                                         " AND (@p1::bigint IS NULL OR \"IDEmpresa\" = @p1)", codigo, idEmpresa).FirstOrDefault();
             if (startTracking) pe?.StartTracking();
             return pe;

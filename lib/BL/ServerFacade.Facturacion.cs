@@ -25,7 +25,7 @@ namespace IPoint.Server.BL
                 idSku = Filter<CodigoBarra>(q, false, "\"CodigoBarras\" = @p0", codigo.Trim()).Select(x => x.IDSKUEmpresa).FirstOrDefault();
             if (idSku == null) return null;
             var sku = GetObjectByID<SKUEmpresa>(idSku.Value, q, false, x => x.SKU.Producto.ValoresCategoria, x => x.SKU.Valores, x => x.SKU.Talle,
-                x => x.Calidad, x => x.ProductoEmpresa.ImpuestoIVA, x => x.ProductoEmpresa.Propiedades, x => x.Propiedades, x => x.CodigosBarras);
+                x => x.Calidad, x => x.ProductoEmpresa.ImpuestoIVA, x => x.ProductoEmpresa.Propiedades, x => x.ProductoEmpresa.Producto, x => x.Propiedades, x => x.CodigosBarras);
             if (sku == null) return null;
             if (calidades != null && calidades.Any() && !calidades.Any(c => c.ID == sku.IDCalidad)) return null;
             if (unidadesGestion != null && unidadesGestion.Any() && !unidadesGestion.Any(u => u.ID == sku.SKU?.Producto?.IDUnidadGestion)) return null;

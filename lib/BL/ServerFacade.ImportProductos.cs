@@ -73,16 +73,18 @@ namespace IPoint.Server.BL
                 if (prod == null)
                 {
                     var ug = IdPorCodigo(q, "UnidadGestion", l["codigo_unidadgestion"]) ?? throw new FormatException("no existe la unidad de gestión " + l["codigo_unidadgestion"]);
-                    prod = Id(q, "INSERT INTO \"Producto\" (\"Codigo\", \"Nombre\", \"Descripcion\", \"IDUnidadGestion\", \"IDTemporada\", \"Temporalidad\", \"FechaCreacion\") " +
-                                 "VALUES (@p0, @p1, @p1, @p2, @p3, @p4, now()) RETURNING \"IDProducto\"", l["codigo_producto"], l["descripcion"] ?? l["codigo_producto"], ug, idTemporada,
-                                 (l["temporalidad"] as string) == ((int)TemporalidadProducto.Temporal).ToString() ? TemporalidadProducto.Temporal : TemporalidadProducto.NORMAL);
+                    prod = Id(q, "INSERT INTO \"Producto\" (\"Codigo\", \"Nombre\", \"Descripcion\", \"IDUnidadGestion\", \"IDTemporada\", \"Temporalidad\", \"FechaCreacion\", \"RequiereTalle\", \"IDTalleria\") " +
+                                 "VALUES (@p0, @p1, @p1, @p2, @p3, @p4, now(), @p5::text IS NOT NULL, (SELECT min(tt.\"IDTalleriaProducto\") FROM \"TalleriaProductoTalle\" tt JOIN \"Talle\" t USING (\"IDTalle\") " +
+                                 "WHERE upper(trim(t.\"Codigo\")) = upper(trim(@p5)))) RETURNING \"IDProducto\"", l["codigo_producto"], l["descripcion"] ?? l["codigo_producto"], ug, idTemporada,
+                                 (l["temporalidad"] as string) == ((int)TemporalidadProducto.Temporal).ToString() ? TemporalidadProducto.Temporal : TemporalidadProducto.NORMAL, l["codigo_talle"]);
                     msg.Add("producto creado");
                 }
                 else if (!soloCrear)
                     Store.Execute(q, "UPDATE \"Producto\" SET \"Descripcion\" = coalesce(@p1, \"Descripcion\"), \"IDTemporada\" = coalesce(@p2, \"IDTemporada\"), " +
                                      "\"FechaModificacion\" = now() WHERE \"IDProducto\" = @p0", prod, l["descripcion"], idTemporada);
                 var pe = Id(q, "SELECT \"IDProductoEmpresa\" FROM \"ProductoEmpresa\" WHERE \"IDProducto\" = @p0 AND \"IDEmpresa\" = @p1", prod, idEmpresa)
-                      ?? Id(q, "INSERT INTO \"ProductoEmpresa\" (\"IDProducto\", \"IDEmpresa\") VALUES (@p0, @p1) RETURNING \"IDProductoEmpresa\"", prod, idEmpresa);
+                      ?? Id(q, "INSERT INTO \"ProductoEmpresa\" (\"IDProducto\", \"IDEmpresa\", \"IDImpuestoIVA\") SELECT @p0, @p1, \"IDImpuesto\" FROM \"Empresa\" WHERE \"IDEmpresa\" = @p1 " +
+                             "RETURNING \"IDProductoEmpresa\"", prod, idEmpresa);
                 var idTalle = IdPorCodigo(q, "Talle", l["codigo_talle"]);
                 if (l["codigo_talle"] != null && idTalle == null) throw new FormatException("no existe el talle " + l["codigo_talle"]);
                 var sku = Id(q, "SELECT \"IDSKU\" FROM \"SKU\" WHERE \"IDProducto\" = @p0 AND \"IDTalle\" IS NOT DISTINCT FROM @p1::bigint", prod, idTalle);
@@ -92,7 +94,10 @@ namespace IPoint.Server.BL
                 var idCalidad = IdPorCodigo(q, "Calidad", l["codigo_calidad"]);
                 if (l["codigo_calidad"] != null && idCalidad == null) throw new FormatException("no existe la calidad " + l["codigo_calidad"]);
                 if (Id(q, "SELECT \"IDSKUEmpresa\" FROM \"SKUEmpresa\" WHERE \"IDProductoEmpresa\" = @p0 AND \"IDSKU\" = @p1 AND \"IDCalidad\" IS NOT DISTINCT FROM @p2::bigint", pe, sku, idCalidad) == null)
-                    Store.Execute(q, "INSERT INTO \"SKUEmpresa\" (\"IDProductoEmpresa\", \"IDSKU\", \"IDCalidad\", \"EsSaldo\") VALUES (@p0, @p1, @p2, coalesce(@p3, false))", pe, sku, idCalidad, l["es_saldo"]);
+                    // with its internal code: the SKU's code followed by the quality's
+                    Store.Execute(q, "WITH se AS (INSERT INTO \"SKUEmpresa\" (\"IDProductoEmpresa\", \"IDSKU\", \"IDCalidad\", \"EsSaldo\") VALUES (@p0, @p1, @p2, coalesce(@p3, false)) RETURNING \"IDSKUEmpresa\") " +
+                        "INSERT INTO \"CodigoBarra\" (\"IDSKUEmpresa\", \"CodigoBarras\", \"EsInterno\") SELECT se.\"IDSKUEmpresa\", s.\"Codigo\" || coalesce(c.\"Codigo\", ''), true " +
+                        "FROM se, \"SKU\" s LEFT JOIN \"Calidad\" c ON c.\"IDCalidad\" = @p2 WHERE s.\"IDSKU\" = @p1", pe, sku, idCalidad, l["es_saldo"]);
                 var idCatSKU = IdPorCodigo(q, "CategoriaProducto", string.IsNullOrWhiteSpace(codCategoria) ? null : codCategoria);
                 foreach (var v in ((l["valores_categoria"] as string) ?? "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Split('\t')))
                 {
@@ -112,9 +117,10 @@ namespace IPoint.Server.BL
         /// <summary>
         /// Sets the cost and the prices of the six lists (those given) of the SKUs the lines name:
         /// all of the product's company SKUs (of the line's quality, if any) by product, or the
-        /// size's by SKU. Prices without VAT get the product's (else the company's) VAT rate
-        /// added; zeros are skipped unless procesarCeros; ignorarActualizacionPrecio keeps the
-        /// prices already set. A cost with a supplier is also kept as that supplier's price.
+        /// size's by SKU. Prices with VAT (precioIva) have the product's (else the company's) VAT
+        /// rate taken off, since prices are stored without VAT; zeros are skipped unless
+        /// procesarCeros; ignorarActualizacionPrecio keeps the prices already set.
+        /// A cost with a supplier is also kept as that supplier's price.
         /// </summary>
         public void UpdatePreciosExcecute(int processID, long idEmpresa, bool precioIva, bool esActualizacion, bool ignorarActualizacionPrecio, bool porProducto,
             bool procesarCeros, params long?[] listas)
@@ -189,7 +195,7 @@ namespace IPoint.Server.BL
                     if (idProveedor != null)
                         Store.Execute(q, "INSERT INTO \"PrecioProveedor\" (\"IDSKUEmpresa\", \"IDProveedor\", \"Fecha\", \"Costo\") VALUES (@p0, @p1, now(), @p2)", se, idProveedor, costo);
                 }
-                var iva = precioIva ? 0m : Convert.ToDecimal(Store.Scalar(q, "SELECT coalesce(i.\"Tasa\", ie.\"Tasa\", 0) FROM \"SKUEmpresa\" se " +
+                var iva = !precioIva ? 0m : Convert.ToDecimal(Store.Scalar(q, "SELECT coalesce(i.\"Tasa\", ie.\"Tasa\", 0) FROM \"SKUEmpresa\" se " +
                     "JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" LEFT JOIN \"Impuesto\" i ON i.\"IDImpuesto\" = pe.\"IDImpuestoIVA\" " +
                     "JOIN \"Empresa\" e ON e.\"IDEmpresa\" = pe.\"IDEmpresa\" LEFT JOIN \"Impuesto\" ie ON ie.\"IDImpuesto\" = e.\"IDImpuesto\" WHERE se.\"IDSKUEmpresa\" = @p0", se));
                 for (int i = 0; i < 6 && i < listas.Length; i++)
@@ -197,7 +203,7 @@ namespace IPoint.Server.BL
                     var precio = l["precio_lista" + (i + 1)] as decimal?;
                     if (listas[i] == null || precio == null || precio == 0 && !procesarCeros) continue;
                     precios += Store.Execute(q, "INSERT INTO \"PrecioSKU\" (\"IDListaPrecio\", \"IDSKUEmpresa\", \"Precio\") VALUES (@p0, @p1, @p2) ON CONFLICT (\"IDListaPrecio\", \"IDSKUEmpresa\") " +
-                        (ignorarActualizacion ? "DO NOTHING" : "DO UPDATE SET \"Precio\" = excluded.\"Precio\""), listas[i], se, Math.Round(precio.Value * (1 + iva / 100), 2));
+                        (ignorarActualizacion ? "DO NOTHING" : "DO UPDATE SET \"Precio\" = excluded.\"Precio\""), listas[i], se, Math.Round(precio.Value / (1 + iva / 100), 2));
                 }
             }
             return skus.Count + " SKU(s), " + precios + " precio(s)";

@@ -83,13 +83,16 @@ namespace IPoint.Server.BL
                 foreach (var img in imagenesRemoved ?? new List<ProductoImagen>())
                     if (img.ID != 0) Store.Execute(q, "DELETE FROM \"ProductoImagen\" WHERE \"IDProductoImagen\" = @p0", img.ID);
                 Store.Save(q, producto);
+                // New company SKUs take the default quality and their internal code (SKU code + quality code).
+                var calidad = crearSKUs ? GetAllEmptyObject<Calidad>(q).OrderBy(x => x.Codigo).FirstOrDefault() : null;
                 if (crearSKUs)
-                    foreach (var r in Store.Rows(q, "SELECT pe.\"IDProductoEmpresa\", pe.\"IDEmpresa\", s.\"IDSKU\" FROM \"ProductoEmpresa\" pe " +
+                    foreach (var r in Store.Rows(q, "SELECT pe.\"IDProductoEmpresa\", pe.\"IDEmpresa\", s.\"IDSKU\", s.\"Codigo\" FROM \"ProductoEmpresa\" pe " +
                         "JOIN \"SKU\" s ON s.\"IDProducto\" = pe.\"IDProducto\" WHERE pe.\"IDProducto\" = @p0 AND NOT EXISTS " +
                         "(SELECT 1 FROM \"SKUEmpresa\" se WHERE se.\"IDSKU\" = s.\"IDSKU\" AND se.\"IDProductoEmpresa\" = pe.\"IDProductoEmpresa\")", producto.ID))
                         Store.Save(q, new SKUEmpresa
                         {
                             IDProductoEmpresa = (long)r["IDProductoEmpresa"], IDSKU = (long)r["IDSKU"], EsSaldo = esSaldo, ContabilizaStock = ContabilizaStock(producto, (long)r["IDSKU"]),
+                            IDCalidad = calidad?.ID, CodigosBarras = { new CodigoBarra { CodigoBarras = r["Codigo"] + calidad?.Codigo, EsInterno = true } },
                             Costo = costo == null ? null : new Costo { IDEmpresa = r["IDEmpresa"] as long?, Moneda = costo.Moneda, CostoValor = costo.CostoValor,
                                 CostoFinanciero = costo.CostoFinanciero, PorcentajePrevisionObs = costo.PorcentajePrevisionObs,
                                 PorcetajeCostoSegunda = costo.PorcetajeCostoSegunda, Vigencia = costo.Vigencia }

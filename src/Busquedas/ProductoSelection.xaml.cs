@@ -60,7 +60,9 @@ namespace BeldeVik.Busquedas
         {
             // Depends on ProductoFilter_Loaded having already run; before that, ProductoFilter is
             // null and this throws.
-            return ProductoFilter.ExcecuteSearch(wait);
+            // In a company session the search lists only the products the company has (the
+            // shared search also gives the others, for AsignacionProdcutosEmpresa).
+            return ProductoFilter.ExcecuteSearch(wait)?.Where(x => SessionManager.GetInstance().Empresa == null || ((ProductoSelectionData)x).ProductosEmpresa.Any()).ToList();
         }
 
         public override void AfterFilterdItemsSet()

@@ -448,7 +448,7 @@ namespace BeldeVik.Ediciones.Productos
         {
             return new Producto
                        {
-                               UnidadGestion =  Facade.GetEmptyObjectByID<UnidadGestion>(idUnidadGestion, _QueryHelper)
+                               UnidadGestion =  Facade.GetEmptyObjectByID<UnidadGestion>(idUnidadGestion, _QueryHelper, false, x => x.TipoProductoDefault, x => x.UnidadMedidaDefault)
                        };
         }
         #endregion
