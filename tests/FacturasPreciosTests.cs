@@ -65,7 +65,7 @@ namespace BeldeVik.Tests
             Assert.DoesNotContain(F.GetAllMovimientosHoldSinAuditar(null, null, m.Deposito.GetEntityID(), null), x => x.ID == m.ID);
             var hijos = F.GetAllObject<MovimientoStock>().Where(x => x.GetFK("IDMovimientoHold") == m.ID).ToList();
             Assert.Equal(2, hijos.Count);
-            Assert.Contains(hijos, x => x.GetFK("IDTipoMovimientoStock") == faltante.ID && x.Cantidad == 3);
+            Assert.Contains(hijos, x => x.GetFK("IDTipoMovimientoStock") == faltante.ID && x.Cantidad == -3);
             Assert.Contains(hijos, x => x.TipoMovimientoStock.ResolucionHold);
             Assert.Throws<BusinessException>(() => F.RechazarFaltanteHold(m.GetEntityID(), "otra vez"));
         }

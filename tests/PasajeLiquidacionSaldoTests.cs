@@ -19,6 +19,7 @@ namespace BeldeVik.Tests
         SKUEmpresa NuevoSKU(Producto prod, ProductoEmpresa pe)
         {
             var sku = new SKUEmpresa { ProductoEmpresa = pe, SKU = new SKU { Producto = prod, Codigo = U() } };
+            sku.CodigosBarras.Add(new CodigoBarra { CodigoBarras = U(), EsInterno = true });
             F.SaveObject(sku);
             return sku;
         }
@@ -41,9 +42,12 @@ namespace BeldeVik.Tests
             Assert.All(new[] { s1, s2 }, s => Assert.True(F.GetObjectByID<SKUEmpresa>(s.ID).EsSaldo));
 
             // Grid edits: the product row clears both flags, then one SKU is marked again.
-            F.PasajeLiquidacionSaldo(new List<ProductoEmpresaSelectionData> { new ProductoEmpresaSelectionData { ID = pe.ID, ALiquidar = false, EsSaldo = false } });
+            F.PasajeLiquidacionSaldo(new List<ProductoEmpresaSelectionData> { new ProductoEmpresaSelectionData { ID = pe.ID, ALiquidar = false, EsSaldo = false, EsSaldoOriginal = true } });
             F.PasajeLiquidacionSaldo(new List<SKUEmpresaSelectionData> { new SKUEmpresaSelectionData { ID = s2.ID, EsSaldo = true } });
             Assert.False(F.GetObjectByID<ProductoEmpresa>(pe.ID).ALiquidar);
+            Assert.Equal(new[] { false, true }, new[] { s1, s2 }.Select(s => F.GetObjectByID<SKUEmpresa>(s.ID).EsSaldo));
+            // Ticking only "a liquidar" leaves each SKU's saldo as it is.
+            F.PasajeLiquidacionSaldo(new List<ProductoEmpresaSelectionData> { new ProductoEmpresaSelectionData { ID = pe.ID, ALiquidar = true } });
             Assert.Equal(new[] { false, true }, new[] { s1, s2 }.Select(s => F.GetObjectByID<SKUEmpresa>(s.ID).EsSaldo));
 
             var upd = F.UpdateProductoEmpresaSaldoNivelProducto(pe.GetEntityID(), true);
@@ -51,7 +55,7 @@ namespace BeldeVik.Tests
             Assert.Equal(prod.Codigo, upd.Producto.Codigo);
             Assert.Equal(new[] { s1.ID, s2.ID }.OrderBy(x => x), upd.SKUsEmpresa.Select(x => x.ID).OrderBy(x => x));
             var row = (SKUEmpresaSelectionData)new SKUEmpresaSelectionData().CreateSelectionDataFromEntity(upd.SKUsEmpresa.Single(x => x.ID == s2.ID));
-            Assert.Equal((prod.Codigo, true), (row.ProductoCodigo, row.EsSaldo));
+            Assert.Equal((prod.Codigo, true, s2.CodigoInterno.CodigoBarras), (row.ProductoCodigo, row.EsSaldo, row.CodigoInterno));
         }
     }
 }

@@ -70,6 +70,7 @@ namespace BeldeVik.Tests
         [Theory]
         [InlineData("Factura.Total > 100 AND NOT (Cantidad(Articulo.Producto.Codigo = \"CAM\") < 2)", "", "Descuento(10); Mensaje()", true)]
         [InlineData("1=1", "CADA(3, Articulo.PrecioUnitario > 0)", "NaDa()", true)]
+        [InlineData("1=1", "ForEachSame(2, 1=1)", " Mensaje ", true)]
         [InlineData("Max(Factura.Total, 5) >= Redondear(2.5 * 2, 0) OR Contiene(\"abc\", \"B\")", "", "PrecioFijo(50)", true)]
         [InlineData("Factura.Total >", "", "Descuento(10)", false)]
         [InlineData("(Factura.Total > 1", "", "Descuento(10)", false)]
@@ -123,6 +124,24 @@ namespace BeldeVik.Tests
             // Without CADA a line action takes every line: fixed price 80 on each unit.
             var fijos = Ejecutar(Regla("1=1", "", "PrecioFijo(80)"), TestFactura());
             Assert.Equal(new[] { ("1", 40m), ("2", 220m) }, fijos.Select(x => (x.InvoiceArticleID, x.Discount)).OrderBy(x => x.Item1));
+        }
+
+        [Fact]
+        public void Promocion_CadaMismosYSumaImporte_BareActionAndSynonyms()
+        {
+            // Three shirts at 100 and the trousers at 300: CADA(2) frees two shirts; the same article in pairs frees one.
+            var f = TestFactura();
+            f.Lineas[0].Cantidad = 3;
+            Assert.Equal(200m, Ejecutar(Regla("1=1", "CADA(2, 1=1)", "DescuentoLinea(100)"), f).Sum(x => x.Discount));
+            Assert.Equal(100m, Ejecutar(Regla("1=1", "CadaMismos(2, 1=1)", "DescuentoLinea(100)"), f).Sum(x => x.Discount));
+            // Every 250 of a 500 invoice: the two cheapest units.
+            var a = Ejecutar(Regla("1=1", "ForEachAmountSum(250, 1=1)", "RebajaArticulo(1000); Mensaje"), TestFactura());
+            Assert.Equal(("1", 200m), (a.Single(x => x.Discount > 0).InvoiceArticleID, a.Sum(x => x.Discount)));
+            Assert.Contains(a, x => x.ShowMessage);
+            // Synonyms: what the rule screen gives is what the group test reads.
+            Assert.Equal(PromoActionsEnum.PrecioFijo, a.First().Action);
+            var t = Ejecutar(Regla("1=1", "", "DescuentoTransaccion(50)"), TestFactura()).Single();
+            Assert.Equal((PromoActionsEnum.Descuento, 250m), (t.Action, t.Discount));
         }
 
         [Fact]

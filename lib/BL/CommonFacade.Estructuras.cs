@@ -14,6 +14,9 @@ namespace IPoint.Common.BL
         {
             var ret = new List<EstructuraUnidadGestion>();
             var camino = Camino(unidades, unidad.ID) ?? new List<UnidadGestion>();
+            // A flat list holds no sub-units: climb by the parent's key.
+            for (List<UnidadGestion> padre; camino.Count > 0 && camino[0].GetFK("IDUnidadGestionPadre") is long p && (padre = Camino(unidades, p)) != null;)
+                camino.InsertRange(0, padre);
             for (int i = camino.Count - 1; i >= 0; i--)
                 foreach (var e in camino[i].EstructurasUnidadesGestion)
                     if (!ret.Any(x => Equals(x.Categoria, e.Categoria))) ret.Add(e);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using IPoint.BL;
 using IPoint.Common.BL.Utils;
 using IPoint.CommisionsEngine;
@@ -55,14 +56,18 @@ namespace IPoint.Server.BL
                 var grupos = Filter<PromocionesGrupo>(q, false, "\"TipoPromocionComision\" = @p0", (int)TipoPromocionComision.COMISIONES).OrderBy(x => x.ID)
                     .Select(g => GetObjectByID<PromocionesGrupo>(g.ID, q, false, x => x.Sucursales, x => x.PromocionesEnGrupo[0].Promocion, x => x.PromocionesEnGrupo[0].PromocionesDeshabilita))
                     .ToList();
-                var facturas = Filter<Factura>(q, true, "NOT \"EsSimulacion\" AND NOT \"Suspendida\" AND \"IDVendedor\" IS NOT NULL AND \"FechaDocumento\" BETWEEN @p0 AND @p1 " +
+                // With the lines' category values, which the rules read as Linea.<Categoria>_Valor.
+                var facturas = Store.GetAll<Factura>(q, true, false, new Expression<Func<Factura, object>>[] { x => x.Lineas[0].SKUEmpresa.SKU.Valores,
+                    x => x.Lineas[0].SKUEmpresa.SKU.Producto.ValoresCategoria }, "NOT \"EsSimulacion\" AND NOT \"Suspendida\" AND \"IDVendedor\" IS NOT NULL AND \"FechaDocumento\" BETWEEN @p0 AND @p1 " +
                                                          "AND (@p2::bigint IS NULL OR \"IDVendedor\" = @p2) AND (@p3::bigint IS NULL OR \"IDSucursal\" = @p3)",
                                                desde, hasta, vendedor?.ID, sucursal?.ID);
                 var recalculo = Convert.ToInt64(Store.Scalar(q, "INSERT INTO \"RecalculoComision\" (\"Fecha\", \"FechaDesde\", \"FechaHasta\", \"IDUsuario\", \"IDSucursal\", " +
                     "\"IDVendedor\", \"IDTipoEmpleado\") VALUES (now(), @p0, @p1, @p2, @p3, @p4, @p5) RETURNING \"IDRecalculoComision\"",
                     desde, hasta, IDUsuarioActual, sucursal?.ID, vendedor?.ID, tipoEmpleado?.ID));
+                var categorias = GetAllEmptyObject<CategoriaProducto>(q);
                 foreach (var f in facturas.OrderBy(x => x.FechaDocumento).ThenBy(x => x.ID))
                 {
+                    foreach (var l in f.Lineas) categorias.ForEach(l.SetValorCategoriaPropertiesForRules);
                     var tipo = TipoEmpleadoVendedor(q, f);
                     if (tipo == null || tipoEmpleado != null && tipo.ID != tipoEmpleado.ID) continue;
                     Store.Execute(q, "DELETE FROM \"ComisionGenerada\" WHERE \"IDFactura\" = @p0", f.ID);

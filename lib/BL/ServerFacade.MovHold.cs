@@ -15,7 +15,7 @@ namespace IPoint.Server.BL
         /// <summary>Held movements not yet audited, by date range, deposit and product.</summary>
         public List<MovimientoStockSelectionData> GetAllMovimientosHoldSinAuditar(DateTime? desde, DateTime? hasta, EntityID<Deposito> deposito, EntityID<ProductoEmpresa> producto)
         {
-            var where = "\"EsHold\" AND NOT \"Auditado\" AND (@p0::timestamp IS NULL OR \"Fecha\" >= @p0) AND (@p1::timestamp IS NULL OR \"Fecha\" <= @p1)" +
+            var where = "\"EsHold\" AND NOT \"Auditado\" AND (@p0::timestamp IS NULL OR \"Fecha\" >= @p0) AND (@p1::timestamp IS NULL OR \"Fecha\" < @p1::date + 1)" +
                         " AND (@p2::bigint IS NULL OR \"IDDeposito\" = @p2) AND (@p3::bigint IS NULL OR \"IDSKUEmpresa\" IN" +
                         " (SELECT \"IDSKUEmpresa\" FROM \"SKUEmpresa\" WHERE \"IDProductoEmpresa\" = @p3))";
             return Run(null, q => Store.GetAll<MovimientoStock>(q, true, false, new Expression<Func<MovimientoStock, object>>[]
@@ -71,10 +71,10 @@ namespace IPoint.Server.BL
             return hold;
         }
 
-        // Quantities are positive; the type's Signo tells whether stock goes out or comes back.
+        // Stored signed like every movement: the hold's size, signed by the type's Signo, at the hold's location.
         static void NewMovimientoHold(QueryHelper q, MovimientoStock hold, TipoMovimientoStock tipo, decimal cantidad, string observaciones)
         {
-            var m = new MovimientoStock { Fecha = DateTime.Now, Cantidad = cantidad, Observaciones = observaciones, Auditado = true, TipoMovimientoStock = tipo, MovimientoHold = hold };
+            var m = new MovimientoStock { Fecha = DateTime.Now, Cantidad = Math.Abs(cantidad) * (int)tipo.Signo, IDDepositoUbicacion = hold.IDDepositoUbicacion, Observaciones = observaciones, Auditado = true, TipoMovimientoStock = tipo, MovimientoHold = hold };
             m.SetFK("IDDeposito", hold.GetFK("IDDeposito"));
             m.SetFK("IDSKUEmpresa", hold.GetFK("IDSKUEmpresa"));
             Store.Save(q, m);

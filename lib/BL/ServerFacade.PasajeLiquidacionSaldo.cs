@@ -11,14 +11,15 @@ namespace IPoint.Server.BL
     // Clearance (a liquidar) and remainder (saldo) flags of company products and SKUs (issue 9, PasajeLiquidacionSaldo).
     public partial class ServerFacade
     {
-        /// <summary>Stores each product's ALiquidar and its EsSaldo on all its SKUs.</summary>
+        /// <summary>Stores each product's ALiquidar and, when it was changed, its EsSaldo on all its SKUs.</summary>
         public void PasajeLiquidacionSaldo(List<ProductoEmpresaSelectionData> productos)
             => Run(null, q => Store.InTransaction(q, () =>
             {
                 foreach (var p in productos)
                 {
                     Store.Execute(q, "UPDATE \"ProductoEmpresa\" SET \"ALiquidar\" = @p1 WHERE \"IDProductoEmpresa\" = @p0", p.ID, p.ALiquidar);
-                    Store.Execute(q, "UPDATE \"SKUEmpresa\" SET \"EsSaldo\" = @p1 WHERE \"IDProductoEmpresa\" = @p0", p.ID, p.EsSaldo);
+                    if (p.EsSaldo != p.EsSaldoOriginal)
+                        Store.Execute(q, "UPDATE \"SKUEmpresa\" SET \"EsSaldo\" = @p1 WHERE \"IDProductoEmpresa\" = @p0", p.ID, p.EsSaldo);
                 }
             }));
 
@@ -48,7 +49,7 @@ namespace IPoint.Server.BL
                 Store.Execute(q, "UPDATE \"ProductoEmpresa\" SET \"SaldoNivelProducto\" = @p1 WHERE \"IDProductoEmpresa\" = @p0", producto.ID, nivelProducto);
                 var pe = Store.GetAll<ProductoEmpresa>(q, false, false, new Expression<Func<ProductoEmpresa, object>>[] { x => x.Producto },
                     "\"IDProductoEmpresa\" = @p0", producto.ID).Single();
-                var skus = Store.GetAll<SKUEmpresa>(q, false, false, new Expression<Func<SKUEmpresa, object>>[] { x => x.SKU, x => x.Calidad },
+                var skus = Store.GetAll<SKUEmpresa>(q, false, false, new Expression<Func<SKUEmpresa, object>>[] { x => x.SKU, x => x.Calidad, x => x.CodigosBarras },
                     "\"IDProductoEmpresa\" = @p0", producto.ID);
                 foreach (var s in skus) { s.ProductoEmpresa = pe; pe.SKUsEmpresa.Add(s); }
                 return pe;

@@ -28,6 +28,14 @@ namespace IPoint.ParserReglas
         static void F(string codigo, string desc, string[] pars, Func<Contexto, List<Nodo>, object> cuerpo, bool accion = false)
             => _todas[codigo] = new Funcion { Codigo = codigo, Descripcion = desc, Parametros = pars, Cuerpo = cuerpo, EsAccion = accion };
 
+        /// <summary>The functions a rule's CADA part may be: code, description, by same article, by amount.</summary>
+        public static readonly (string, string, bool, bool)[] Cadas =
+        {
+            ("CADA", "Cada x artículos", false, false), ("ForEach", "For Each x", false, false),
+            ("CadaMismos", "Cada x artículos iguales", true, false), ("ForEachSame", "For Each x same articles", true, false),
+            ("CadaSumaImporte", "Cada suma de importe de los artículos", false, true), ("ForEachAmountSum", "For Each articles amount sum", false, true)
+        };
+
         static decimal N(Contexto c, Nodo n) => Operaciones.Num(n.Evaluar(c));
 
         // The invoice lines that meet the condition, each evaluated with Articulo set to the line.
@@ -71,19 +79,24 @@ namespace IPoint.ParserReglas
             F("Importe", "Importe de los artículos que cumplen la condición", new[] { "condición" },
                 (c, a) => Lineas(C(c), a[0]).Sum(l => (decimal)l.Importe));
             // CADA(n, cond): every n units of the matching articles, the cheapest unit of the group is selected.
-            F("CADA", "Cada x artículos", new[] { "cantidad", "condición" }, (c, a) =>
+            // CadaMismos counts the units of each article (SKU) apart; CadaSumaImporte counts n of their amount instead of n units.
+            foreach (var (codigo, desc, mismos, importe) in Cadas)
+            F(codigo, desc, new[] { "cantidad", "condición" }, (c, a) =>
             {
                 var ctx = C(c);
                 var n = N(c, a[0]);
                 if (n <= 0) throw new BusinessException("La cantidad de CADA debe ser mayor que cero.");
                 var lineas = Lineas(ctx, a[1]).OrderBy(l => l.PrecioUnitario).ToList();
-                var grupos = Math.Floor(lineas.Sum(l => (decimal)l.Cantidad) / n);
                 ctx.Seleccion = new List<(FacturaLinea, decimal)>();
-                foreach (var l in lineas)
+                foreach (var articulo in lineas.GroupBy(l => mismos ? l.IDSKUEmpresa?.ToString() ?? l.InvoiceArticleID : ""))
                 {
-                    var u = Math.Min(grupos, (decimal)l.Cantidad);
-                    grupos -= u;
-                    ctx.Seleccion.Add((l, u));
+                    var grupos = Math.Floor(articulo.Sum(l => importe ? (decimal)l.Importe : (decimal)l.Cantidad) / n);
+                    foreach (var l in articulo)
+                    {
+                        var u = Math.Min(grupos, (decimal)l.Cantidad);
+                        grupos -= u;
+                        ctx.Seleccion.Add((l, u));
+                    }
                 }
                 return ctx.Seleccion.Any(s => s.Item2 > 0);
             });

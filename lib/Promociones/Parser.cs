@@ -253,7 +253,8 @@ namespace IPoint.ParserReglas
             if (!(char.IsLetter(t[0]) || t[0] == '_')) throw new BusinessException("No se esperaba '" + t + "'.");
             if (string.Equals(t, "true", StringComparison.OrdinalIgnoreCase) || string.Equals(t, "verdadero", StringComparison.OrdinalIgnoreCase)) return new Constante { Valor = true };
             if (string.Equals(t, "false", StringComparison.OrdinalIgnoreCase) || string.Equals(t, "falso", StringComparison.OrdinalIgnoreCase)) return new Constante { Valor = false };
-            if (Ver() != "(") return new Ruta { Partes = t.Split('.') };
+            // A bare name of an action without parameters is its call.
+            if (Ver() != "(") return Funciones.Buscar(t) is Funcion f0 && f0.EsAccion && f0.Parametros.Length == 0 ? new Llamada { Nombre = t } : (Nodo)new Ruta { Partes = t.Split('.') };
             _pos++;
             var call = new Llamada { Nombre = t };
             if (Funciones.Buscar(t) == null) throw new BusinessException("Función desconocida: " + t);

@@ -10,7 +10,9 @@ namespace IPoint.Promociones.Commons
 {
     public enum PromoActionsEnum
     {
-        Descuento, DescuentoTransaccion, RebajaTotalFactura, DescuentoLinea, RebajaArticulo, PrecioFijo, Comision, GastosVendedor, Mensaje
+        // Synonyms share a value: an invoice discount, a line discount.
+        Descuento, DescuentoTransaccion = Descuento, RebajaTotalFactura = Descuento, DescuentoLinea, RebajaArticulo = DescuentoLinea, PrecioFijo = DescuentoLinea,
+        Comision, GastosVendedor, Mensaje
     }
 
     /// <summary>What a rule gives: a discount or commission amount, on the invoice or on one line.</summary>
@@ -107,7 +109,7 @@ namespace IPoint.Promociones.Commons
             Parte("CADA", () =>
             {
                 var cada = Parser.Parsear(p.TextoCADA);
-                if (cada.Count > 1 || cada.Count == 1 && !(cada[0] is Llamada l && string.Equals(l.Nombre, "CADA", StringComparison.OrdinalIgnoreCase)))
+                if (cada.Count > 1 || cada.Count == 1 && !(cada[0] is Llamada l && Funciones.Cadas.Any(x => string.Equals(l.Nombre, x.Item1, StringComparison.OrdinalIgnoreCase))))
                     throw new BusinessException("Se esperaba CADA(cantidad, condición).");
             });
             Parte("acción", () =>
