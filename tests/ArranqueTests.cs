@@ -116,7 +116,8 @@ namespace BeldeVik.Tests
             long prod = Id("INSERT INTO \"Producto\" (\"Codigo\", \"Nombre\") VALUES ('zzP', 'zz') RETURNING \"IDProducto\"");
             long costo0 = Id("INSERT INTO \"Costo\" (\"IDEmpresa\", \"CostoValor\") VALUES (1, 50) RETURNING \"IDCosto\"");
             long pe = Id($"INSERT INTO \"ProductoEmpresa\" (\"IDProducto\", \"IDEmpresa\", \"IDImpuestoIVA\", \"IDCosto\") VALUES ({prod}, 1, {imp}, {costo0}) RETURNING \"IDProductoEmpresa\"");
-            long fac = Id("INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\") VALUES ('A', 7, '2031-01-15 10:00', 1) RETURNING \"IDFactura\"");
+            long fac = Id("INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\", \"TotalFinalIVAInc\") VALUES ('A', 7, '2031-01-15 10:00', 1, 242) RETURNING \"IDFactura\"");
+            Sql($"INSERT INTO \"FacturaImpuesto\" (\"IDFactura\", \"Tasa\", \"Base\", \"Importe\") VALUES ({fac}, 21, 200, 42)");
             long sim = Id("INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\", \"EsSimulacion\") VALUES ('S', 1, '2031-01-16', 1, true) RETURNING \"IDFactura\"");
             long lin = Id($"INSERT INTO \"FacturaLinea\" (\"IDFactura\", \"IDProducto\", \"Cantidad\", \"PrecioUnitario\") VALUES ({fac}, {prod}, 2, 121) RETURNING \"IDFacturaLinea\"");
             Sql($"INSERT INTO \"FacturaLinea\" (\"IDFactura\", \"IDProducto\", \"Cantidad\", \"PrecioUnitario\") VALUES ({sim}, {prod}, 1, 100)");

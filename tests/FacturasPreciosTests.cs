@@ -203,6 +203,10 @@ namespace BeldeVik.Tests
             Assert.Equal(a.ID, row.ID);
             Assert.True(row.EsApertura);
             Assert.DoesNotContain(F.GetArqueosCajaByFilter(dia, dia, new EntityID<Sucursal>(1)), x => x.ID == a.ID);
+            // From an invoice, only its register's counts.
+            F.SaveObject(new ArqueoCaja { Fecha = dia.AddHours(10), Caja = new Caja { NombreCaja = "Caja 2", Sucursal = sucursal } });
+            Assert.Equal(2, F.GetArqueosCajaByFilter(dia, dia, sucursal.GetEntityID()).Count);
+            Assert.Equal(a.ID, Assert.Single(F.GetArqueosCajaByFilter(dia, dia, sucursal.GetEntityID(), caja.GetEntityID())).ID);
         }
     }
 }

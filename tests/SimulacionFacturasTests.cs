@@ -69,6 +69,9 @@ namespace BeldeVik.Tests
             Assert.Equal(new[] { 45m, 200m }, leida.Lineas.Select(x => x.ImporteLinea).OrderBy(x => x));
             // Reopened in the simulation screen, each line shows its SKU.
             Assert.Equal(new[] { a.SKU.Codigo, b.SKU.Codigo }.OrderBy(x => x), leida.Lineas.Select(x => x.SKUEmpresa.SKU.Codigo).OrderBy(x => x));
+            // The grids' "SKU" and "Artículo" columns.
+            Assert.Equal(new[] { (a.SKU.Codigo, a.SKU.Producto.Nombre), (b.SKU.Codigo, b.SKU.Producto.Nombre) }.OrderBy(x => x.Item1),
+                         leida.Lineas.Select(x => (x.SKUEmpresa.Codigo, x.SKUEmpresa.Descripcion)).OrderBy(x => x.Item1));
         }
 
         [Fact]
@@ -155,9 +158,13 @@ namespace BeldeVik.Tests
         {
             var sku = SkuConIva(22);
             var cat = new CategoriaClienteRetail { Codigo = U(), Nombre = "Cat " + U(), Descuento = 15, ListaPrecio = Lista(F, null, (sku, 90m)) };
-            var cliente = new ClienteRetail { Nombre = "Cli " + U(), CategoriaClienteReal = cat };
-            F.SaveObject(cliente);
-            var l = F.CreateLineaFacturaRetail(F.GetSKUEmpersaForFacturacion(sku.GetEntityID(), null, Todas, TodasUG, false), 1, cliente, null, null, null, null, null, true, null);
+            F.SaveObject(cat);
+            // An end customer, as the simulation screen's customer search gives it.
+            long id = Convert.ToInt64(F.ExecuteSelectSQL("INSERT INTO \"Cliente\" (\"Nombre\") VALUES ('Cli') RETURNING \"IDCliente\"").Rows[0][0]);
+            F.ExecuteSelectSQL($"INSERT INTO \"ClienteFinalRetail\" (\"IDClienteFinalRetail\", \"Nombre\", \"IDCategoriaClienteReal\") VALUES ({id}, 'Cli', {cat.ID}) RETURNING 1");
+            var f = new Factura { Cliente = F.GetObjectByID<ClienteFinalRetail>(id) };
+            Assert.Equal(90m, F.GetPrecioSKUEmpresaRetail(sku.ID, f.ClienteRetail?.ID, null, null, null));
+            var l = F.CreateLineaFacturaRetail(F.GetSKUEmpersaForFacturacion(sku.GetEntityID(), null, Todas, TodasUG, false), 1, f.Cliente as ClienteRetail, null, null, null, null, null, true, null);
             Assert.Equal((90m, 15m, 22m), (l.PrecioUnitario, l.Descuento, l.Impuesto));
             Assert.Equal(15d, F.GetDescuentoCategoriaCliente(cat));
             Assert.Throws<BusinessException>(() => F.CreateLineaFacturaRetail(sku, 0, null, null, null, null, 5m, null, false, null));
@@ -179,6 +186,21 @@ namespace BeldeVik.Tests
         #endregion
 
         #region Totals and the commissions engine
+
+        [Fact]
+        public void Totales_HalvesRoundAwayFromZero()
+        {
+            // 213.75 at 22% = 47.025 of VAT: 47.03, total 213.75 + 231.80 + 47.03.
+            var f = Factura((1, 213.75m, 22), (1, 231.80m, 0));
+            F.CalculateFacturaTotals(f);
+            Assert.Equal((47.03m, 492.58m, 47.03m), (f.Impuestos.Single().Importe, f.Total, f.TotalImpuestos));
+            // A line of 0.25 less 10% is 0.23; 0.30 less an invoice discount of 5% is 0.29.
+            var g = Factura((1, 0.25m, 0));
+            g.Lineas[0].Descuento = 10;
+            var h = Factura((1, 0.30m, 0));
+            h.Descuento = 5;
+            Assert.Equal((0.23m, 0.29m), (g.Lineas[0].ImporteLinea, h.Total));
+        }
 
         [Fact]
         public void Totales_PromotionDiscounts_KeptOnlyWhenAsked()

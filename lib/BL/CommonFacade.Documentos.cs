@@ -27,10 +27,10 @@ namespace IPoint.Common.BL
                .Select(x => new FacturaCompraSelectionData { ID = x.ID, Codigo = x.Serie + " " + x.Numero, Nombre = x.ProveedorNombre, Fecha = x.Fecha, Moneda = x.Moneda?.Nombre, Total = x.Total })
                .ToList();
 
-        /// <summary>Cash counts by day range and branch of their register.</summary>
-        public List<ArqueoCajaSelectionData> GetArqueosCajaByFilter(DateTime? fechaDesde = null, DateTime? fechaHasta = null, EntityID<Sucursal> sucursal = null, QueryHelper qh = null)
-            => Filter<ArqueoCaja>(qh, true, DiasWhere + " AND (@p2::bigint IS NULL OR \"IDCaja\" IN (SELECT \"IDCaja\" FROM \"Caja\" WHERE \"IDSucursal\" = @p2))",
-                                  fechaDesde, fechaHasta, sucursal?.ID)
+        /// <summary>Cash counts by day range, branch of their register and register.</summary>
+        public List<ArqueoCajaSelectionData> GetArqueosCajaByFilter(DateTime? fechaDesde = null, DateTime? fechaHasta = null, EntityID<Sucursal> sucursal = null, EntityID<Caja> caja = null, QueryHelper qh = null)
+            => Filter<ArqueoCaja>(qh, true, DiasWhere + " AND (@p2::bigint IS NULL OR \"IDCaja\" IN (SELECT \"IDCaja\" FROM \"Caja\" WHERE \"IDSucursal\" = @p2)) AND (@p3::bigint IS NULL OR \"IDCaja\" = @p3)",
+                                  fechaDesde, fechaHasta, sucursal?.ID, caja?.ID)
                .OrderBy(x => x.Fecha)
                .Select(x => new ArqueoCajaSelectionData { ID = x.ID, Codigo = x.ID.ToString(), Nombre = x.Caja?.NombreCaja, Fecha = x.Fecha, EsApertura = x.EsApertura, Total = x.Total })
                .ToList();

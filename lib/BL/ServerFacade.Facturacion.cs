@@ -73,7 +73,7 @@ namespace IPoint.Server.BL
             if (lista != null) listas.Add(lista.ID);
             if (idClienteRetail != null)
             {
-                var cat = GetObjectByID<ClienteRetail>(idClienteRetail.Value, q)?.CategoriaClienteReal;
+                var cat = GetObjectByID<ClienteFinalRetail>(idClienteRetail.Value, q)?.CategoriaClienteReal;
                 if (cat != null)
                 {
                     cat = GetObjectByID<CategoriaClienteRetail>(cat.ID, q, false, x => x.Sucursales);
@@ -128,8 +128,8 @@ namespace IPoint.Server.BL
             foreach (var g in factura.Lineas.Where(l => l.Impuesto != 0).GroupBy(l => (Nombre: l.ImpuestoIVA?.Nombre, Tasa: l.Impuesto)).OrderBy(g => g.Key.Tasa))
                 factura.Impuestos.Add(new FacturaImpuesto
                 {
-                    Nombre = g.Key.Nombre, Tasa = g.Key.Tasa, Base = Math.Round(g.Sum(l => l.ImporteLinea) * factor, 2),
-                    Importe = g.Sum(l => Math.Round(l.ImporteLinea * factor * l.Impuesto / 100, 2))
+                    Nombre = g.Key.Nombre, Tasa = g.Key.Tasa, Base = Math.Round(g.Sum(l => l.ImporteLinea) * factor, 2, MidpointRounding.AwayFromZero),
+                    Importe = g.Sum(l => Math.Round(l.ImporteLinea * factor * l.Impuesto / 100, 2, MidpointRounding.AwayFromZero))
                 });
             factura.TotalFinalIVAInc = factura.Total;
         }

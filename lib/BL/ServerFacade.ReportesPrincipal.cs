@@ -13,25 +13,23 @@ namespace IPoint.Server.BL
     // The reports and the cost update of the main window's menu.
     public partial class ServerFacade
     {
-        // Per invoice line: amount with VAT and the VAT rate of the product in the branch's company.
+        // Per invoice and tax: the invoice's stored total and each of its stored taxes (rate, taxed base, amount); one row with none when it has no tax.
         const string LineasVentaSql =
             "SELECT f.\"IDFactura\", f.\"FechaDocumento\", f.\"SerieInterna\", f.\"NumeroInterno\", c.\"Nombre\" AS \"Cliente\", s.\"Nombre\" AS \"Sucursal\", " +
-            "COALESCE(SUM(fl.\"Cantidad\" * fl.\"PrecioUnitario\"), 0)::numeric AS \"Importe\", COALESCE(i.\"Tasa\", 0) AS \"Tasa\" " +
+            "f.\"TotalFinalIVAInc\" AS \"Total\", COALESCE(i.\"Tasa\", 0) AS \"Tasa\", COALESCE(i.\"Base\", f.\"TotalFinalIVAInc\") AS \"Base\", COALESCE(i.\"Importe\", 0) AS \"Importe\" " +
             "FROM \"Factura\" f JOIN \"Sucursal\" s ON s.\"IDSucursal\" = f.\"IDSucursal\" LEFT JOIN \"Cliente\" c ON c.\"IDCliente\" = f.\"IDCliente\" " +
-            "JOIN \"FacturaLinea\" fl ON fl.\"IDFactura\" = f.\"IDFactura\" " +
-            "LEFT JOIN \"ProductoEmpresa\" pe ON pe.\"IDProducto\" = fl.\"IDProducto\" AND pe.\"IDEmpresa\" = s.\"IDEmpresa\" " +
-            "LEFT JOIN \"Impuesto\" i ON i.\"IDImpuesto\" = pe.\"IDImpuestoIVA\" " +
+            "LEFT JOIN \"FacturaImpuesto\" i ON i.\"IDFactura\" = f.\"IDFactura\" " +
             "WHERE NOT f.\"EsSimulacion\" AND f.\"FechaDocumento\" >= @p0 AND f.\"FechaDocumento\" <= @p1 AND (@p2::bigint IS NULL OR f.\"IDSucursal\" = @p2) " +
-            "GROUP BY f.\"IDFactura\", c.\"Nombre\", s.\"Nombre\", i.\"Tasa\" ORDER BY f.\"FechaDocumento\", f.\"IDFactura\"";
+            "ORDER BY f.\"FechaDocumento\", f.\"IDFactura\", i.\"Tasa\"";
 
-        /// <summary>Sales invoices of the period (and branch, none for all) with net and VAT split by the products' VAT rate (prices include VAT).</summary>
+        /// <summary>Sales invoices of the period (and branch, none for all) with their stored total, VAT (the sum of their stored taxes) and net (the rest).</summary>
         public List<SubdiarioIVALinea> GetSubdiarioIVALineas(DateTime desde, DateTime hasta, long? idSucursal)
             => Run(null, q => Store.Rows(q, LineasVentaSql, desde, hasta, (object)idSucursal ?? DBNull.Value))
                 .GroupBy(r => (long)r["IDFactura"]).Select(g =>
                 {
                     var r = g.First();
-                    decimal total = g.Sum(x => (decimal)x["Importe"]);
-                    decimal iva = g.Sum(x => Math.Round((decimal)x["Importe"] * (decimal)x["Tasa"] / (100 + (decimal)x["Tasa"]), 2));
+                    decimal total = (decimal)r["Total"];
+                    decimal iva = g.Sum(x => (decimal)x["Importe"]);
                     return new SubdiarioIVALinea
                     {
                         Fecha = (DateTime)r["FechaDocumento"], Comprobante = $"{r["SerieInterna"]}-{r["NumeroInterno"]}", Cliente = r["Cliente"] as string,
@@ -62,12 +60,12 @@ namespace IPoint.Server.BL
             {
                 var r = g.First();
                 return ((DateTime)r["FechaDocumento"]).ToString("yyyyMMdd") + Txt(r["SerieInterna"], 5) + Convert.ToString(r["NumeroInterno"]).PadLeft(20, '0')
-                    + Txt(r["Cliente"] ?? "CONSUMIDOR FINAL", 30) + Imp(g.Sum(x => (decimal)x["Importe"])) + g.Count().ToString();
+                    + Txt(r["Cliente"] ?? "CONSUMIDOR FINAL", 30) + Imp((decimal)r["Total"]) + g.Count().ToString();
             });
             var alicuotas = rows.Select(r =>
             {
-                decimal importe = (decimal)r["Importe"], tasa = (decimal)r["Tasa"], iva = Math.Round(importe * tasa / (100 + tasa), 2);
-                return Txt(r["SerieInterna"], 5) + Convert.ToString(r["NumeroInterno"]).PadLeft(20, '0') + Imp(importe - iva)
+                decimal tasa = (decimal)r["Tasa"], iva = (decimal)r["Importe"];
+                return Txt(r["SerieInterna"], 5) + Convert.ToString(r["NumeroInterno"]).PadLeft(20, '0') + Imp((decimal)r["Base"])
                     + ((long)Math.Round(tasa * 100)).ToString().PadLeft(4, '0') + Imp(iva);
             });
             File.WriteAllLines(Path.Combine(rootPath, "REGINFO_CV_VENTAS_CBTE.txt"), cbte);

@@ -1,9 +1,8 @@
 namespace IPoint.Entities
 {
     /// <summary>A retail end customer.</summary>
-    public partial class ClienteFinalRetail : Cliente
+    public partial class ClienteFinalRetail : ClienteRetail
     {
-        public string Apellido { get; set; }
         public string DocumentoIdentidad { get; set; }
         public string NumeroRegistroImpositivo { get; set; }
     }

@@ -20,8 +20,8 @@ namespace IPoint.Entities
         public decimal Neto => SubTotal * (1 - Descuento / 100) - (decimal)DescuentoPromoReglas;
         /// <summary>The part of each line's net amount left after the invoice discounts.</summary>
         public decimal FactorNeto => SubTotal == 0 ? 0 : Neto / SubTotal;
-        public decimal TotalImpuestos => Lineas.Sum(x => Math.Round(x.ImporteLinea * FactorNeto * x.Impuesto / 100, 2));
-        public decimal Total => Math.Round(Neto, 2) + TotalImpuestos;
+        public decimal TotalImpuestos => Lineas.Sum(x => Math.Round(x.ImporteLinea * FactorNeto * x.Impuesto / 100, 2, MidpointRounding.AwayFromZero));
+        public decimal Total => Math.Round(Neto, 2, MidpointRounding.AwayFromZero) + TotalImpuestos;
     }
 
     public partial class FacturaLinea
@@ -37,7 +37,7 @@ namespace IPoint.Entities
         /// <summary>Values the rules read by name ("Linea.Talle_Valor"...), not stored.</summary>
         public Dictionary<string, object> Properties { get; set; } = new Dictionary<string, object>();
         /// <summary>The net amount: quantity by price, less the line discount and the promotion discount.</summary>
-        public decimal ImporteLinea => Math.Round(Importe * (1 - Descuento / 100) - (decimal)DescuentoPromoReglas, 2);
+        public decimal ImporteLinea => Math.Round(Importe * (1 - Descuento / 100) - (decimal)DescuentoPromoReglas, 2, MidpointRounding.AwayFromZero);
 
         /// <summary>Puts the SKU's value in the category under "Linea.&lt;Categoria&gt;_Codigo" and "_Valor".</summary>
         public void SetValorCategoriaPropertiesForRules(CategoriaProducto categoria)

@@ -13,5 +13,7 @@ namespace IPoint.Entities
         public string Medio_Pago { get; set; }
         /// <summary>The payment method's kind (TipoMPago) as a number.</summary>
         public int Tipo_Medio_Pago_Medio_Pago { get; set; }
+        /// <summary>The movement type's sign: 1 for income, -1 for expenses.</summary>
+        public int Signo { get; set; }
     }
 }

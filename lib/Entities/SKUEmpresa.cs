@@ -25,5 +25,9 @@ namespace IPoint.Entities
 
         /// <summary>The internal bar code of the SKU (the one marked EsInterno).</summary>
         public CodigoBarra CodigoInterno => CodigosBarras.FirstOrDefault(x => x.EsInterno && x.ChangeTracker.State != ObjectState.Deleted);
+        /// <summary>The SKU's code, as the invoice grids show it.</summary>
+        public string Codigo => SKU?.Codigo;
+        /// <summary>The product's name and the SKU's size, as the invoice grids show the article.</summary>
+        public string Descripcion => (SKU?.Producto?.Nombre + " " + SKU?.Talle?.Nombre).Trim();
     }
 }

@@ -57,6 +57,7 @@ namespace IPoint.Entities
             Activo = e.Activo;
             EstadoSKU = e.EstadoSKU;
             TagOn = e.ProductoEmpresa?.TagOn ?? false;
+            ImpuestoTasa = (double)(e.ProductoEmpresa?.ImpuestoIVA?.Tasa ?? 0);
             CodigoInterno = e.CodigoInterno?.CodigoBarras;
             CodigosBarra = e.CodigosBarras.Select(c => Tuple.Create(c.CodigoBarras, c.EsInterno, c.ID)).ToList();
             Proveedor = e.CodigosBarras.Select(c => c.Proveedor?.Nombre).FirstOrDefault(n => n != null);

@@ -197,7 +197,7 @@ namespace BeldeVik.Precios
                     this.ListasSelected = this.LstListas.SelectedItems.Cast<ListaPrecio>().OrderBy(x => x.ID).ToList();
                     // Percentage lists are dropped from both the working list and the on-screen
                     // selection, because this screen only edits plain prices.
-                    List<ListaPrecio> pcListeP = ListasSelected.Where(x => x.TipoPreciosLista == TipoPreciosLista.Porcentajes).ToList();
+                    List<ListaPrecio> pcListeP = ListasSelected.Where(x => x.TipoPreciosLista == TipoPreciosLista.CostoRecargo).ToList();
                     if (pcListeP.Any())
                     {
                         MessageHandler.ShowInformationMessage(base.ContainerWindow, Labels.EdicionPrecios_ListaPorcentajeSelected, wait);

@@ -28,7 +28,7 @@ namespace IPoint.Reports.ReportesLegales
 
         public override IEnumerable<object[]> Filas()
             => Datos.SelectMany(d => d.Movimientos.OrderBy(m => m.Fecha)).Select(m => new object[]
-                { m.Fecha.ToShortDateString(), m.Sucursal, m.TipoMovimiento, m.Medio_Pago, m.Moneda, m.Monto >= 0 ? m.Monto : 0m, m.Monto < 0 ? -m.Monto : 0m });
+                { m.Fecha.ToShortDateString(), m.Sucursal, m.TipoMovimiento, m.Medio_Pago, m.Moneda, m.Monto * m.Signo >= 0 ? m.Monto * m.Signo : 0m, m.Monto * m.Signo < 0 ? -m.Monto * m.Signo : 0m });
     }
 
     /// <summary>A sales invoice of the VAT subdiary.</summary>

@@ -12,6 +12,7 @@ namespace IPoint.Commons.UI.Busquedas
     {
         readonly DocumentoSelectionLayout _layout = new DocumentoSelectionLayout(false, "Fecha", "EsApertura", "Total");
         EntityID<Sucursal> _sucursal;
+        EntityID<Caja> _caja;
 
         public ArqueoSelection(IIPointApp app, SelectionType mode) : base(app, mode)
         {
@@ -33,6 +34,6 @@ namespace IPoint.Commons.UI.Busquedas
         }
 
         public override List<EntitySelectionData> GetFilteredItems(WaitCursorHelper wait)
-            => Facade.GetArqueosCajaByFilter(_layout.FechaDesde, _layout.FechaHasta, _sucursal, _QueryHelper).Cast<EntitySelectionData>().ToList();
+            => Facade.GetArqueosCajaByFilter(_layout.FechaDesde, _layout.FechaHasta, _sucursal, _caja, _QueryHelper).Cast<EntitySelectionData>().ToList();
     }
 }
