@@ -194,12 +194,13 @@ namespace BeldeVik.Tests
             var f = Factura((1, 213.75m, 22), (1, 231.80m, 0));
             F.CalculateFacturaTotals(f);
             Assert.Equal((47.03m, 492.58m, 47.03m), (f.Impuestos.Single().Importe, f.Total, f.TotalImpuestos));
-            // A line of 0.25 less 10% is 0.23; 0.30 less an invoice discount of 5% is 0.29.
+            // A line of 0.25 less 10% is 0.23; 0.30 at 22% less an invoice discount of 5% is a base of 0.29, VAT 0.06.
             var g = Factura((1, 0.25m, 0));
             g.Lineas[0].Descuento = 10;
-            var h = Factura((1, 0.30m, 0));
+            var h = Factura((1, 0.30m, 22));
             h.Descuento = 5;
-            Assert.Equal((0.23m, 0.29m), (g.Lineas[0].ImporteLinea, h.Total));
+            F.CalculateFacturaTotals(h);
+            Assert.Equal((0.23m, 0.29m, 0.35m), (g.Lineas[0].ImporteLinea, h.Impuestos.Single().Base, h.Total));
         }
 
         [Fact]

@@ -14,12 +14,12 @@ namespace IPoint.Server.BL
         public ListaPrecio GetListaPrecioByNombre(string nombre, QueryHelper qh = null)
             => Filter<ListaPrecio>(qh, true, "upper(\"Nombre\") = upper(@p0)", (nombre ?? "").Trim()).FirstOrDefault();
 
-        // The SKUs to add to a price list, with SKU, product, size, quality and company product (and its VAT) for their grid rows.
+        // The SKUs to add to a price list, with SKU, product, size, quality and company product for their grid rows.
         public List<SKUEmpresa> GetSKUsEmpresaForListaPrecio(List<long> ids, QueryHelper qh = null)
             => Run(qh, q => Store.GetAll<SKUEmpresa>(q, true, false, new LambdaExpression[]
                 {
                     (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Producto), (Expression<Func<SKUEmpresa, object>>)(x => x.SKU.Talle),
-                    (Expression<Func<SKUEmpresa, object>>)(x => x.Calidad), (Expression<Func<SKUEmpresa, object>>)(x => x.ProductoEmpresa.ImpuestoIVA)
+                    (Expression<Func<SKUEmpresa, object>>)(x => x.Calidad), (Expression<Func<SKUEmpresa, object>>)(x => x.ProductoEmpresa)
                 }, "\"IDSKUEmpresa\" = ANY(@p0)", ids.ToArray()));
     }
 }
