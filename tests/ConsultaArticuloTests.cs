@@ -83,7 +83,7 @@ namespace BeldeVik.Tests
             Assert.Equal((7d, 10d), (st.CantDeposito, st.CantDisponibleTeorica));
 
             var filas = d.F.GetConsultaStockProducto(d.PE.ID);
-            Assert.Equal(new[] { (d.S1.ID, 7d, d.Suc.ID), (d.S2.ID, 0d, d.Suc.ID) }, filas.Select(x => (x.SKUEmpresaData.ID, x.CantDeposito, x.Sucursal.ID)).OrderBy(x => x.Item1));
+            Assert.Equal(new[] { (d.S1.ID, 7d, d.Suc.ID), (d.S2.ID, 0d, d.Suc.ID) }.OrderBy(x => x.Item1), filas.Select(x => (x.SKUEmpresaData.ID, x.CantDeposito, x.Sucursal.ID)).OrderBy(x => x.Item1));
             var precios = d.F.GetPreciosSKUsEmpresaForSales(filas.Select(x => x.SKUEmpresaData.ID).ToList());
             Assert.Equal(new[] { new KeyValuePair<long, decimal>(d.S1.ID, 100m) }, precios);
         }

@@ -37,13 +37,14 @@ namespace IPoint.BL
     /// <summary>
     /// The generic store over PostgreSQL: reads the catalogue once and maps each entity class to
     /// its table by reflection. Loads one level of references and child collections, more by
-    /// include paths; saves an entity with its new references and its child collections.
+    /// include paths; saves an entity with its new or changed references and its child collections, join rows last.
     /// </summary>
     static class Store
     {
         static readonly object _lock = new object();
         static Dictionary<string, List<string>> _tables;
         static readonly Dictionary<Type, EntityMap> _maps = new Dictionary<Type, EntityMap>();
+        [ThreadStatic] static List<EntityBase> _read; // the entities one GetAll reads
 
         internal static string Q(string identifier) => "\"" + identifier + "\"";
 
@@ -201,6 +202,7 @@ namespace IPoint.BL
             long id = Convert.ToInt64(row[m.Key]);
             if (!qh.Entities.TryGetValue((m.Type, id), out var e))
                 qh.Entities[(m.Type, id)] = e = (EntityBase)Activator.CreateInstance(m.Type);
+            _read?.Add(e);
             bool tracking = e.ChangeTracker.ChangeTrackingEnabled;
             e.ChangeTracker.ChangeTrackingEnabled = false;
             e.ID = id;
@@ -290,11 +292,29 @@ namespace IPoint.BL
                 if (!include.TryGetValue(p.Name, out var sub)) continue;
                 if (sub.Count > 0)
                     LoadGraph(qh, IsEntity(p.PropertyType) ? p.PropertyType : p.PropertyType.GetGenericArguments()[0], loaded, false, sub);
-                else if (IsEntity(p.PropertyType))
+                else
                 {
-                    // An included reference comes with its own references, as a root does.
-                    var rm = Map(qh, p.PropertyType);
+                    // An included reference, or each item of an included collection, comes with its own references, as a root does.
+                    var rm = Map(qh, IsEntity(p.PropertyType) ? p.PropertyType : p.PropertyType.GetGenericArguments()[0]);
                     foreach (var r in rm.Refs) LoadMember(qh, rm, loaded, r);
+                }
+            }
+        }
+
+        // Fills each reference whose key names an entity the helper has read (setting it links the other side too).
+        static void Link(QueryHelper qh, List<EntityBase> read)
+        {
+            foreach (var e in read)
+            {
+                var m = Map(qh, e.GetType());
+                foreach (var p in m.Refs)
+                {
+                    var fk = m.Fks.Contains("ID" + p.Name) ? e.GetFK("ID" + p.Name) : null;
+                    if (fk == null || p.GetValue(e) != null || !qh.Entities.TryGetValue((p.PropertyType, fk.Value), out var target)) continue;
+                    bool tracking = e.ChangeTracker.ChangeTrackingEnabled;
+                    e.ChangeTracker.ChangeTrackingEnabled = false;
+                    p.SetValue(e, target);
+                    e.ChangeTracker.ChangeTrackingEnabled = tracking;
                 }
             }
         }
@@ -305,7 +325,17 @@ namespace IPoint.BL
         /// </summary>
         internal static List<T> GetAll<T>(QueryHelper qh, bool full, bool startTracking, LambdaExpression[] includes, string where = null, params object[] args)
         {
-            var roots = Query(qh, typeof(T), where, args);
+            var outer = _read;
+            _read = new List<EntityBase>();
+            try
+            {
+                return GetAll<T>(qh, full, startTracking, includes, Query(qh, typeof(T), where, args));
+            }
+            finally { _read = outer; }
+        }
+
+        static List<T> GetAll<T>(QueryHelper qh, bool full, bool startTracking, LambdaExpression[] includes, List<EntityBase> roots)
+        {
             var tree = new Include();
             foreach (var inc in includes ?? new LambdaExpression[0])
             {
@@ -317,6 +347,7 @@ namespace IPoint.BL
                 }
             }
             LoadGraph(qh, typeof(T), roots, full, tree);
+            Link(qh, _read);
             if (startTracking) roots.ForEach(x => x.StartTracking());
             return roots.Cast<T>().ToList();
         }
@@ -328,7 +359,7 @@ namespace IPoint.BL
         class SaveContext
         {
             public readonly List<EntityBase> Visited = new List<EntityBase>(), Inserted = new List<EntityBase>();
-            public readonly List<Action> AfterCommit = new List<Action>();
+            public readonly List<Action> AfterCommit = new List<Action>(), Joins = new List<Action>();
         }
 
         internal static void Save(QueryHelper qh, EntityBase e)
@@ -336,7 +367,12 @@ namespace IPoint.BL
             var ctx = new SaveContext();
             try
             {
-                InTransaction(qh, () => SaveCore(qh, e, ctx));
+                InTransaction(qh, () =>
+                {
+                    SaveCore(qh, e, ctx);
+                    // Join rows last, when every entity they join has its keys.
+                    for (int i = 0; i < ctx.Joins.Count; i++) ctx.Joins[i]();
+                });
             }
             catch
             {
@@ -358,7 +394,7 @@ namespace IPoint.BL
             }
             var m = Map(qh, e.GetType());
             foreach (var p in m.Refs)
-                if (p.GetValue(e) is EntityBase r && r.ID == 0) SaveCore(qh, r, ctx);
+                if (p.GetValue(e) is EntityBase r && Changed(qh, r, ctx)) SaveCore(qh, r, ctx);
 
             var columns = m.Scalars.Keys.Concat(m.Fks).ToList();
             var values = m.Scalars.Values.Select(p => p.GetValue(e)).Concat(m.Fks.Select(c => (object)e.GetFK(c))).ToList();
@@ -402,15 +438,25 @@ namespace IPoint.BL
                     foreach (EntityBase x in items.AddedItems)
                     {
                         if (x == null) continue; // an empty choice (e.g. an optional category left blank) is no link
-                        if (x.ID == 0) SaveCore(qh, x, ctx);
-                        Execute(qh, "INSERT INTO " + Q(cm.JoinTable) + " (" + Q(cm.JoinParent) + ", " + Q(cm.JoinChild) +
-                                    ") VALUES (@p0, @p1) ON CONFLICT DO NOTHING", e.ID, x.ID);
+                        ctx.Joins.Add(() =>
+                        {
+                            if (x.ID == 0) SaveCore(qh, x, ctx);
+                            Execute(qh, "INSERT INTO " + Q(cm.JoinTable) + " (" + Q(cm.JoinParent) + ", " + Q(cm.JoinChild) +
+                                        ") VALUES (@p0, @p1) ON CONFLICT DO NOTHING", e.ID, x.ID);
+                        });
                     }
                 }
                 ctx.AfterCommit.Add(items.AcceptChanges);
             }
             ctx.AfterCommit.Add(() => e.ChangeTracker.State = ObjectState.Unchanged);
         }
+
+        // New or modified, or with items taken from its collections, joined to it, or (other than those being saved) new or changed in them.
+        static bool Changed(QueryHelper qh, EntityBase e, SaveContext ctx)
+            => e.ID == 0 || e.ChangeTracker.State == ObjectState.Modified
+               || Map(qh, e.GetType()).Collections.Any(cm => cm.Property.GetValue(e) is ITrackableCollection c
+                      && (c.RemovedItems.Any() || cm.JoinTable != null && c.AddedItems.Any()
+                          || c.OfType<EntityBase>().Any(x => !ctx.Visited.Contains(x) && (x.ID == 0 || x.ChangeTracker.State != ObjectState.Unchanged))));
 
         internal static void Delete(QueryHelper qh, EntityBase e)
         {

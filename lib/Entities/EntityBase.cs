@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using IPoint.Commons.Interfaces;
 
@@ -67,10 +68,42 @@ namespace IPoint.Entities
 
         protected void Ref<T>(T value, [CallerMemberName] string name = null) where T : EntityBase
         {
-            if (ReferenceEquals(Ref<T>(name), value)) return;
+            var old = Ref<T>(name);
+            if (ReferenceEquals(old, value)) return;
             _refs[name] = value;
             _fks["ID" + name] = value == null || value.ID == 0 ? (long?)null : value.ID;
             Changed(name);
+            // Fix-up: the other side's collection follows the reference (a move is no deletion).
+            var inverse = Inverse(GetType(), typeof(T), name);
+            if (inverse == null) return;
+            if (old != null) ((IFixup)inverse.GetValue(old))?.Unlink(this);
+            if (value != null) ((IList)inverse.GetValue(value))?.Add(this);
+        }
+
+        static readonly Dictionary<(Type, string), PropertyInfo> _inverses = new Dictionary<(Type, string), PropertyInfo>();
+
+        // The one collection of the referenced class whose items are this class and whose first
+        // reference back (as the store maps it) is this reference; none if there is no such or several.
+        static PropertyInfo Inverse(Type owner, Type target, string name)
+        {
+            lock (_inverses)
+            {
+                if (_inverses.TryGetValue((owner, name), out var p)) return p;
+                var found = target.GetProperties().Where(c =>
+                {
+                    var item = ItemType(c.PropertyType);
+                    return item != null && item.IsAssignableFrom(owner)
+                        && item.GetProperties().FirstOrDefault(x => x.PropertyType == target && x.CanWrite)?.Name == name;
+                }).ToList();
+                return _inverses[(owner, name)] = found.Count == 1 ? found[0] : null;
+            }
+        }
+
+        static Type ItemType(Type t)
+        {
+            for (; t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(TrackableCollection<>)) return t.GetGenericArguments()[0];
+            return null;
         }
 
         /// <summary>Key of the reference column (e.g. "IDEmpresa"); a loaded reference wins.</summary>
@@ -138,8 +171,13 @@ namespace IPoint.Entities
         void AcceptChanges();
     }
 
+    interface IFixup
+    {
+        void Unlink(object item);
+    }
+
     /// <summary>A child collection that remembers what was added and removed since it was loaded.</summary>
-    public partial class TrackableCollection<T> : ObservableCollection<T>, ITrackableCollection where T : class
+    public partial class TrackableCollection<T> : ObservableCollection<T>, ITrackableCollection, IFixup where T : class
     {
         readonly List<T> _added = new List<T>(), _removed = new List<T>();
         bool _loading;
@@ -147,8 +185,22 @@ namespace IPoint.Entities
         public IEnumerable<object> AddedItems => _added;
         public IEnumerable<object> RemovedItems => _removed;
 
+        // Taken out because its reference moved away: not a removal to save.
+        void IFixup.Unlink(object item)
+        {
+            int i = 0;
+            while (i < Count && !ReferenceEquals(this[i], item)) i++;
+            if (i == Count) return;
+            _loading = true;
+            try { RemoveAt(i); }
+            finally { _loading = false; }
+            _added.Remove((T)item);
+        }
+
         protected override void InsertItem(int index, T item)
         {
+            // An entity is held once (a fix-up may already have put it here).
+            if (item is EntityBase && this.Any(x => ReferenceEquals(x, item))) return;
             base.InsertItem(index, item);
             if (!_loading && !_removed.Remove(item)) _added.Add(item);
         }
