@@ -73,6 +73,14 @@ namespace BeldeVik.Tests
                 G.SaveProducto(p, null, false, null, false, null);
             }
             Assert.Equal(new[] { 3d, 2d }, G.GetProductoForEdit(id, false).CurvaTalles.Items.Select(x => x.Cantidad));
+
+            // A stored address changed on an untracked read, as DepositoEdit's address popup does.
+            var d = new Deposito { Codigo = U(), Nombre = "D", IDSucursal = 1, Direccion = new Direccion { Calle = "A" } };
+            G.SaveDeposito(d);
+            var leido = G.GetObjectByID<Deposito>(d.ID);
+            leido.Direccion.Calle = "B";
+            G.SaveDeposito(leido);
+            Assert.Equal("B", G.GetObjectByID<Deposito>(d.ID).Direccion.Calle);
         }
 
         [Fact]

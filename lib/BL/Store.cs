@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.Properties;
@@ -45,6 +46,7 @@ namespace IPoint.BL
         static Dictionary<string, List<string>> _tables;
         static readonly Dictionary<Type, EntityMap> _maps = new Dictionary<Type, EntityMap>();
         [ThreadStatic] static List<EntityBase> _read; // the entities one GetAll reads
+        static readonly ConditionalWeakTable<EntityBase, object[]> _stored = new ConditionalWeakTable<EntityBase, object[]>(); // the columns as read or saved
 
         internal static string Q(string identifier) => "\"" + identifier + "\"";
 
@@ -212,6 +214,7 @@ namespace IPoint.BL
                 if (row.TryGetValue(c, out var v)) e.SetFK(c, v == null ? (long?)null : Convert.ToInt64(v));
             e.ChangeTracker.State = ObjectState.Unchanged;
             e.ChangeTracker.ChangeTrackingEnabled = tracking;
+            Stored(m, e);
             return e;
         }
 
@@ -445,18 +448,37 @@ namespace IPoint.BL
                                         ") VALUES (@p0, @p1) ON CONFLICT DO NOTHING", e.ID, x.ID);
                         });
                     }
+                    foreach (EntityBase x in items)
+                        if (x != null && x.ID != 0 && Changed(qh, x, ctx)) SaveCore(qh, x, ctx);
                 }
                 ctx.AfterCommit.Add(items.AcceptChanges);
             }
-            ctx.AfterCommit.Add(() => e.ChangeTracker.State = ObjectState.Unchanged);
+            ctx.AfterCommit.Add(() =>
+            {
+                e.ChangeTracker.State = ObjectState.Unchanged;
+                Stored(m, e);
+            });
         }
 
-        // New or modified, or with items taken from its collections, joined to it, or (other than those being saved) new or changed in them.
+        static object[] Values(EntityMap m, EntityBase e)
+            => m.Scalars.Values.Select(p => p.GetValue(e)).Concat(m.Fks.Select(c => (object)e.GetFK(c))).ToArray();
+
+        static void Stored(EntityMap m, EntityBase e)
+        {
+            _stored.Remove(e);
+            _stored.Add(e, Values(m, e));
+        }
+
+        // New, modified (tracked, or columns unlike those read), or with items taken from its collections, joined to it, or (other than those being saved) new or changed in them.
         static bool Changed(QueryHelper qh, EntityBase e, SaveContext ctx)
-            => e.ID == 0 || e.ChangeTracker.State == ObjectState.Modified
-               || Map(qh, e.GetType()).Collections.Any(cm => cm.Property.GetValue(e) is ITrackableCollection c
+            => Differs(qh, e)
+               || Tables(qh).ContainsKey(e.GetType().Name) && Map(qh, e.GetType()).Collections.Any(cm => cm.Property.GetValue(e) is ITrackableCollection c
                       && (c.RemovedItems.Any() || cm.JoinTable != null && c.AddedItems.Any()
-                          || c.OfType<EntityBase>().Any(x => !ctx.Visited.Contains(x) && (x.ID == 0 || x.ChangeTracker.State != ObjectState.Unchanged))));
+                          || c.OfType<EntityBase>().Any(x => !ctx.Visited.Contains(x) && (x.ChangeTracker.State == ObjectState.Deleted || Differs(qh, x)))));
+
+        static bool Differs(QueryHelper qh, EntityBase e)
+            => e.ID == 0 || e.ChangeTracker.State == ObjectState.Modified
+               || _stored.TryGetValue(e, out var read) && !read.SequenceEqual(Values(Map(qh, e.GetType()), e));
 
         internal static void Delete(QueryHelper qh, EntityBase e)
         {

@@ -223,9 +223,10 @@ namespace BeldeVik.Mantenimientos
                             Actual.ValorPadre = valorPadre;
 
                         var cat = Actual.Categoria;
-                        // The local copy is removed before the server call so the category does
-                        // not keep both it and the value the server returns.
+                        // The local copy is removed before the server call so the category (and
+                        // the parent value) does not keep both it and the value the server returns.
                         cat.Valores.Remove(Actual);
+                        Actual.ValorPadre?.ValoresHijos.Remove(Actual);
                         // The server returns a new entity, which replaces the local one; its
                         // Categoria and ValorPadre are set again below from the local objects.
                         Actual = (base.Facade as ServerFacade).AddValorToCategoria(cat.GetEntityID(), Actual.Codigo, Actual.Valor, Actual.GetReferenceEntityID(x => x.ValorPadre), Actual.ColorRGB);

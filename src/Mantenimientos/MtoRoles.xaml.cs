@@ -216,7 +216,7 @@ namespace BeldeVik.Mantenimientos
 
         /// <summary>
         /// Builds a matrix with one row per function and one column per role, marking "X" where the
-        /// function's Roles contains that role. With 3 roles the table has 5 columns: Grupo,
+        /// role's Funciones contains that function. With 3 roles the table has 5 columns: Grupo,
         /// Funcion and the 3 role columns.
         /// </summary>
         private void btnGenerateReport_Click(object sender, RoutedEventArgs e)
@@ -239,7 +239,7 @@ namespace BeldeVik.Mantenimientos
                 for (int j = 0; j < roles.Count; j++)
                 {
                     // Role columns start at index 2, after Grupo and Funcion.
-                    dr[j + 2] = (f.Roles.Contains(roles[j]) ? "X" : "");
+                    dr[j + 2] = (roles[j].Funciones.Contains(f) ? "X" : "");
                 }
                 report.Rows.Add(dr);
             }
