@@ -386,7 +386,7 @@ namespace IPoint.BL
             ctx.AfterCommit.ForEach(a => a());
         }
 
-        static void SaveCore(QueryHelper qh, EntityBase e, SaveContext ctx)
+        static void SaveCore(QueryHelper qh, EntityBase e, SaveContext ctx, bool rowOnly = false)
         {
             if (ctx.Visited.Any(x => ReferenceEquals(x, e))) return;
             ctx.Visited.Add(e);
@@ -397,7 +397,16 @@ namespace IPoint.BL
             }
             var m = Map(qh, e.GetType());
             foreach (var p in m.Refs)
-                if (p.GetValue(e) is EntityBase r && Changed(qh, r, ctx)) SaveCore(qh, r, ctx);
+            {
+                if (!(p.GetValue(e) is EntityBase r)) continue;
+                // A stored parent (its collection holds this class through this reference) is saved without its other children.
+                if (r.ID != 0 && Tables(qh).ContainsKey(r.GetType().Name)
+                    && Map(qh, r.GetType()).Collections.Any(c => c.FkColumn == "ID" + p.Name && c.ItemType.IsInstanceOfType(e)))
+                {
+                    if (Differs(qh, r)) SaveCore(qh, r, ctx, true);
+                }
+                else if (Changed(qh, r, ctx)) SaveCore(qh, r, ctx);
+            }
 
             var columns = m.Scalars.Keys.Concat(m.Fks).ToList();
             var values = m.Scalars.Values.Select(p => p.GetValue(e)).Concat(m.Fks.Select(c => (object)e.GetFK(c))).ToList();
@@ -420,7 +429,7 @@ namespace IPoint.BL
                     throw new ErrorDeProgramacionException(m.Table + " " + e.ID + " no existe.");
             }
 
-            foreach (var cm in m.Collections)
+            foreach (var cm in rowOnly ? new List<CollectionMap>() : m.Collections)
             {
                 var items = (ITrackableCollection)cm.Property.GetValue(e);
                 if (cm.FkColumn != null)
