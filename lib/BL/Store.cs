@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.Properties;
@@ -37,13 +38,15 @@ namespace IPoint.BL
     /// <summary>
     /// The generic store over PostgreSQL: reads the catalogue once and maps each entity class to
     /// its table by reflection. Loads one level of references and child collections, more by
-    /// include paths; saves an entity with its new references and its child collections.
+    /// include paths; saves an entity with its new or changed references and its child collections, join rows last.
     /// </summary>
     static class Store
     {
         static readonly object _lock = new object();
         static Dictionary<string, List<string>> _tables;
         static readonly Dictionary<Type, EntityMap> _maps = new Dictionary<Type, EntityMap>();
+        [ThreadStatic] static List<EntityBase> _read; // the entities one GetAll reads
+        static readonly ConditionalWeakTable<EntityBase, object[]> _stored = new ConditionalWeakTable<EntityBase, object[]>(); // the columns as read or saved
 
         internal static string Q(string identifier) => "\"" + identifier + "\"";
 
@@ -201,6 +204,7 @@ namespace IPoint.BL
             long id = Convert.ToInt64(row[m.Key]);
             if (!qh.Entities.TryGetValue((m.Type, id), out var e))
                 qh.Entities[(m.Type, id)] = e = (EntityBase)Activator.CreateInstance(m.Type);
+            _read?.Add(e);
             bool tracking = e.ChangeTracker.ChangeTrackingEnabled;
             e.ChangeTracker.ChangeTrackingEnabled = false;
             e.ID = id;
@@ -210,6 +214,7 @@ namespace IPoint.BL
                 if (row.TryGetValue(c, out var v)) e.SetFK(c, v == null ? (long?)null : Convert.ToInt64(v));
             e.ChangeTracker.State = ObjectState.Unchanged;
             e.ChangeTracker.ChangeTrackingEnabled = tracking;
+            Stored(m, e);
             return e;
         }
 
@@ -290,11 +295,29 @@ namespace IPoint.BL
                 if (!include.TryGetValue(p.Name, out var sub)) continue;
                 if (sub.Count > 0)
                     LoadGraph(qh, IsEntity(p.PropertyType) ? p.PropertyType : p.PropertyType.GetGenericArguments()[0], loaded, false, sub);
-                else if (IsEntity(p.PropertyType))
+                else
                 {
-                    // An included reference comes with its own references, as a root does.
-                    var rm = Map(qh, p.PropertyType);
+                    // An included reference, or each item of an included collection, comes with its own references, as a root does.
+                    var rm = Map(qh, IsEntity(p.PropertyType) ? p.PropertyType : p.PropertyType.GetGenericArguments()[0]);
                     foreach (var r in rm.Refs) LoadMember(qh, rm, loaded, r);
+                }
+            }
+        }
+
+        // Fills each reference whose key names an entity the helper has read (setting it links the other side too).
+        static void Link(QueryHelper qh, List<EntityBase> read)
+        {
+            foreach (var e in read)
+            {
+                var m = Map(qh, e.GetType());
+                foreach (var p in m.Refs)
+                {
+                    var fk = m.Fks.Contains("ID" + p.Name) ? e.GetFK("ID" + p.Name) : null;
+                    if (fk == null || p.GetValue(e) != null || !qh.Entities.TryGetValue((p.PropertyType, fk.Value), out var target)) continue;
+                    bool tracking = e.ChangeTracker.ChangeTrackingEnabled;
+                    e.ChangeTracker.ChangeTrackingEnabled = false;
+                    p.SetValue(e, target);
+                    e.ChangeTracker.ChangeTrackingEnabled = tracking;
                 }
             }
         }
@@ -309,7 +332,17 @@ namespace IPoint.BL
             var m = Map(qh, typeof(T));
             if (Tables(qh)[m.Table].Contains("Borrado") && where != Q(m.Key) + " = @p0" && (where == null || !where.Contains("\"Borrado\"")))
                 where = "NOT \"Borrado\"" + (where == null ? "" : " AND (" + where + ")");
-            var roots = Query(qh, typeof(T), where, args);
+            var outer = _read;
+            _read = new List<EntityBase>();
+            try
+            {
+                return GetAll<T>(qh, full, startTracking, includes, Query(qh, typeof(T), where, args));
+            }
+            finally { _read = outer; }
+        }
+
+        static List<T> GetAll<T>(QueryHelper qh, bool full, bool startTracking, LambdaExpression[] includes, List<EntityBase> roots)
+        {
             var tree = new Include();
             foreach (var inc in includes ?? new LambdaExpression[0])
             {
@@ -321,6 +354,7 @@ namespace IPoint.BL
                 }
             }
             LoadGraph(qh, typeof(T), roots, full, tree);
+            Link(qh, _read);
             if (startTracking) roots.ForEach(x => x.StartTracking());
             return roots.Cast<T>().ToList();
         }
@@ -332,7 +366,7 @@ namespace IPoint.BL
         class SaveContext
         {
             public readonly List<EntityBase> Visited = new List<EntityBase>(), Inserted = new List<EntityBase>();
-            public readonly List<Action> AfterCommit = new List<Action>();
+            public readonly List<Action> AfterCommit = new List<Action>(), Joins = new List<Action>();
         }
 
         internal static void Save(QueryHelper qh, EntityBase e)
@@ -340,7 +374,12 @@ namespace IPoint.BL
             var ctx = new SaveContext();
             try
             {
-                InTransaction(qh, () => SaveCore(qh, e, ctx));
+                InTransaction(qh, () =>
+                {
+                    SaveCore(qh, e, ctx);
+                    // Join rows last, when every entity they join has its keys.
+                    for (int i = 0; i < ctx.Joins.Count; i++) ctx.Joins[i]();
+                });
             }
             catch
             {
@@ -351,7 +390,7 @@ namespace IPoint.BL
             ctx.AfterCommit.ForEach(a => a());
         }
 
-        static void SaveCore(QueryHelper qh, EntityBase e, SaveContext ctx)
+        static void SaveCore(QueryHelper qh, EntityBase e, SaveContext ctx, bool rowOnly = false)
         {
             if (ctx.Visited.Any(x => ReferenceEquals(x, e))) return;
             ctx.Visited.Add(e);
@@ -362,7 +401,16 @@ namespace IPoint.BL
             }
             var m = Map(qh, e.GetType());
             foreach (var p in m.Refs)
-                if (p.GetValue(e) is EntityBase r && r.ID == 0) SaveCore(qh, r, ctx);
+            {
+                if (!(p.GetValue(e) is EntityBase r)) continue;
+                // A stored parent (its collection holds this class through this reference) is saved without its other children.
+                if (r.ID != 0 && Tables(qh).ContainsKey(r.GetType().Name)
+                    && Map(qh, r.GetType()).Collections.Any(c => c.FkColumn == "ID" + p.Name && c.ItemType.IsInstanceOfType(e)))
+                {
+                    if (Differs(qh, r)) SaveCore(qh, r, ctx, true);
+                }
+                else if (Changed(qh, r, ctx)) SaveCore(qh, r, ctx);
+            }
 
             var columns = m.Scalars.Keys.Concat(m.Fks).ToList();
             var values = m.Scalars.Values.Select(p => p.GetValue(e)).Concat(m.Fks.Select(c => (object)e.GetFK(c))).ToList();
@@ -385,7 +433,7 @@ namespace IPoint.BL
                     throw new ErrorDeProgramacionException(m.Table + " " + e.ID + " no existe.");
             }
 
-            foreach (var cm in m.Collections)
+            foreach (var cm in rowOnly ? new List<CollectionMap>() : m.Collections)
             {
                 var items = (ITrackableCollection)cm.Property.GetValue(e);
                 if (cm.FkColumn != null)
@@ -406,15 +454,44 @@ namespace IPoint.BL
                     foreach (EntityBase x in items.AddedItems)
                     {
                         if (x == null) continue; // an empty choice (e.g. an optional category left blank) is no link
-                        if (x.ID == 0) SaveCore(qh, x, ctx);
-                        Execute(qh, "INSERT INTO " + Q(cm.JoinTable) + " (" + Q(cm.JoinParent) + ", " + Q(cm.JoinChild) +
-                                    ") VALUES (@p0, @p1) ON CONFLICT DO NOTHING", e.ID, x.ID);
+                        ctx.Joins.Add(() =>
+                        {
+                            if (x.ID == 0) SaveCore(qh, x, ctx);
+                            Execute(qh, "INSERT INTO " + Q(cm.JoinTable) + " (" + Q(cm.JoinParent) + ", " + Q(cm.JoinChild) +
+                                        ") VALUES (@p0, @p1) ON CONFLICT DO NOTHING", e.ID, x.ID);
+                        });
                     }
+                    foreach (EntityBase x in items)
+                        if (x != null && x.ID != 0 && Changed(qh, x, ctx)) SaveCore(qh, x, ctx);
                 }
                 ctx.AfterCommit.Add(items.AcceptChanges);
             }
-            ctx.AfterCommit.Add(() => e.ChangeTracker.State = ObjectState.Unchanged);
+            ctx.AfterCommit.Add(() =>
+            {
+                e.ChangeTracker.State = ObjectState.Unchanged;
+                Stored(m, e);
+            });
         }
+
+        static object[] Values(EntityMap m, EntityBase e)
+            => m.Scalars.Values.Select(p => p.GetValue(e)).Concat(m.Fks.Select(c => (object)e.GetFK(c))).ToArray();
+
+        static void Stored(EntityMap m, EntityBase e)
+        {
+            _stored.Remove(e);
+            _stored.Add(e, Values(m, e));
+        }
+
+        // New, modified (tracked, or columns unlike those read), or with items taken from its collections, joined to it, or (other than those being saved) new or changed in them.
+        static bool Changed(QueryHelper qh, EntityBase e, SaveContext ctx)
+            => Differs(qh, e)
+               || Tables(qh).ContainsKey(e.GetType().Name) && Map(qh, e.GetType()).Collections.Any(cm => cm.Property.GetValue(e) is ITrackableCollection c
+                      && (c.RemovedItems.Any() || cm.JoinTable != null && c.AddedItems.Any()
+                          || c.OfType<EntityBase>().Any(x => !ctx.Visited.Contains(x) && (x.ChangeTracker.State == ObjectState.Deleted || Differs(qh, x)))));
+
+        static bool Differs(QueryHelper qh, EntityBase e)
+            => e.ID == 0 || e.ChangeTracker.State == ObjectState.Modified
+               || _stored.TryGetValue(e, out var read) && !read.SequenceEqual(Values(Map(qh, e.GetType()), e));
 
         internal static void Delete(QueryHelper qh, EntityBase e, bool fisico = false)
         {
