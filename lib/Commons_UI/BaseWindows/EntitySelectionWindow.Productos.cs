@@ -31,8 +31,8 @@ namespace IPoint.Commons.UI.BaseWindows
     {
         bool _allowEdit = true, _showFicha, _showClear, _showRemove;
 
-        /// <summary>Whether the focused row can be opened in its edit form (only where the app has one).</summary>
-        public bool AllowEdit { get => _allowEdit && App?.HasEditForm(typeof(T)) == true; set { _allowEdit = value; SelectionControl?.RefreshActions(); } }
+        /// <summary>Whether the focused row can be opened in its edit form (only where the app has one, or the window gives its own edit action).</summary>
+        public bool AllowEdit { get => _allowEdit && (App?.HasEditForm(typeof(T)) == true || new Action<long?, WaitCursorHelper>(ShowEditForm).Method.DeclaringType != typeof(EntitySelectionWindow<T>)); set { _allowEdit = value; SelectionControl?.RefreshActions(); } }
         public bool ShowViewFichaControl { get => _showFicha; set { _showFicha = value; SelectionControl?.RefreshActions(); } }
         public bool ShowClearButton { get => _showClear; set { _showClear = value; SelectionControl?.RefreshActions(); } }
         public bool ShowRemoveButton { get => _showRemove; set { _showRemove = value; SelectionControl?.RefreshActions(); } }
