@@ -142,6 +142,8 @@ namespace BeldeVik.Tests
             Assert.Equal(PromoActionsEnum.PrecioFijo, a.First().Action);
             var t = Ejecutar(Regla("1=1", "", "DescuentoTransaccion(50)"), TestFactura()).Single();
             Assert.Equal((PromoActionsEnum.Descuento, 250m), (t.Action, t.Discount));
+            // A half cent of discount rounds away from zero, as the invoice totals do.
+            Assert.Equal(0.01m, Ejecutar(Regla("1=1", "", "Descuento(0.001)"), TestFactura()).Single().Discount);
         }
 
         [Fact]

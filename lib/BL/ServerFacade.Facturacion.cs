@@ -94,7 +94,7 @@ namespace IPoint.Server.BL
                 if (precio == null) continue;
                 var monedaLista = GetObjectByID<ListaPrecio>(idLista, q)?.Moneda;
                 if (moneda == null || monedaLista == null || monedaLista.ID == moneda.ID) return precio.Value;
-                return Math.Round(precio.Value * Cotizacion(q, monedaLista.ID, sucursal) / Cotizacion(q, moneda.ID, sucursal), 2);
+                return Math.Round(precio.Value * Cotizacion(q, monedaLista.ID, sucursal) / Cotizacion(q, moneda.ID, sucursal), 2, MidpointRounding.AwayFromZero);
             }
             throw new PrecioNotFoundException("El artículo no tiene precio en ninguna lista de precios.");
         });

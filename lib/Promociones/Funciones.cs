@@ -50,7 +50,7 @@ namespace IPoint.ParserReglas
             {
                 var ctx = C(c);
                 var v = N(c, args[0]);
-                ctx.Acciones.Add(new PromoAction(a, porcentaje ? Math.Round((decimal)ctx.Factura.Total * v / 100, 2) : v));
+                ctx.Acciones.Add(new PromoAction(a, porcentaje ? Math.Round((decimal)ctx.Factura.Total * v / 100, 2, MidpointRounding.AwayFromZero) : v));
                 return null;
             }, true);
 
@@ -62,7 +62,7 @@ namespace IPoint.ParserReglas
                 var v = N(c, args[0]);
                 foreach (var s in ctx.Seleccion ?? ctx.Factura.Lineas.Select(l => (l, (decimal)l.Cantidad)).ToList())
                     if (s.Item2 > 0)
-                        ctx.Acciones.Add(new PromoAction(a, Math.Round(importe(s.Item1, s.Item2, v), 2)) { InvoiceArticleID = s.Item1.InvoiceArticleID });
+                        ctx.Acciones.Add(new PromoAction(a, Math.Round(importe(s.Item1, s.Item2, v), 2, MidpointRounding.AwayFromZero)) { InvoiceArticleID = s.Item1.InvoiceArticleID });
                 return null;
             }, true);
 
