@@ -61,13 +61,14 @@ update "Empresa" set "IDImpuesto" = (select "IDImpuesto" from "Impuesto" where "
 insert into "Calidad" ("Codigo", "Nombre") values ('1', 'Primera');
 insert into "TipoProducto" ("Codigo", "Nombre") values ('GEN', 'General');
 insert into "Unidad" ("Codigo", "Nombre") values ('UN', 'Unidad');
--- values of the mail parameters the main window reads at start, and the invoice search's branch and card-authorization parameters
+-- values of the mail parameters the main window reads at start (an SMTP server on this machine), and the invoice search's branch and card-authorization parameters
 insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
   ('FACTURACION_SUCURSAL_FACTURA_SUSPENDIDA', 'Elegir sucursal de la factura suspendida', 'Facturación', 0),
   ('FACTURACION_POS_FACTURA_SUSPENDIDA', 'Elegir POS de la factura suspendida', 'Facturación', 0),
   ('NOMBRE_SISTEMA_AUTORIZACION_TC_EXTERNA', 'Nombre del sistema de autorización externa de tarjetas', 'Facturación', 5);
 insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valor")
-  select "IDParametro", 1, 1, case when "TipoParametro" = 0 then 'false' else '' end from "Parametro"
+  select "IDParametro", 1, 1, case "Codigo" when 'MAIL_CONFIG_ADDRESS' then 'admin@localhost' when 'MAIL_CONFIG_SMTP_SERVER' then 'localhost'
+    when 'MAIL_CONFIG_SMTP_PORT' then '25' else case when "TipoParametro" = 0 then 'false' else '' end end from "Parametro"
   where "Codigo" like 'MAIL_CONFIG_%' or "Codigo" in ('FACTURACION_SUCURSAL_FACTURA_SUSPENDIDA', 'FACTURACION_POS_FACTURA_SUSPENDIDA', 'NOMBRE_SISTEMA_AUTORIZACION_TC_EXTERNA');
 -- Admin's employee (the role screens read Usuario.Empleado), one area and role, and the functions the code checks permissions by
 insert into "Empleado" ("Nombre", "IDEmpresa", "IDUser") values ('Administrador', 1, 1);

@@ -195,6 +195,9 @@ namespace BeldeVik.Tests
             foreach (string c in new[] { ParametrosCodes.MAIL_CONFIG_ADDRESS, ParametrosCodes.MAIL_CONFIG_FROM_DISPLAY_NAME, ParametrosCodes.MAIL_CONFIG_SMTP_SERVER,
                 ParametrosCodes.MAIL_CONFIG_SMTP_PORT, ParametrosCodes.MAIL_CONFIG_SSL, ParametrosCodes.MAIL_CONFIG_PASSWORD })
                 Assert.NotNull(F.GetValorParametro(grupo, c, true));
+            new IPoint.Common.Utils.MailConfig { Address = F.GetValorParametro(grupo, ParametrosCodes.MAIL_CONFIG_ADDRESS, true).GetString(),
+                SMTPServer = F.GetValorParametro(grupo, ParametrosCodes.MAIL_CONFIG_SMTP_SERVER, true).GetString(),
+                SMTPPort = F.GetValorParametro(grupo, ParametrosCodes.MAIL_CONFIG_SMTP_PORT, true).GetInt() }.ValidateConfig();
             foreach (string c in new[] { ParametrosCodes.FACTURACION_SUCURSAL_FACTURA_SUSPENDIDA, ParametrosCodes.FACTURACION_POS_FACTURA_SUSPENDIDA, ParametrosCodes.NOMBRE_SISTEMA_AUTORIZACION_TC_EXTERNA })
                 Assert.NotNull(F.GetValorParametro(sucursal, c, true));
             Usuario admin = F.GetObjectByID<Usuario>(F.GetUsuario("Admin", StringUtils.EncryptMD5("TEST")).ID, null, true, x => x.Empleado);
