@@ -184,6 +184,7 @@ namespace BeldeVik.Tests
             // The status bar reads a plain Npgsql string too.
             Assert.Equal(pg.Database, StringUtils.GetItemFromConnectionString(pg.ConnectionString, "Initial Catalog"));
             Assert.Equal($"{pg.Host},{pg.Port}", StringUtils.GetItemFromConnectionString(pg.ConnectionString, "Data Source"));
+            Assert.Equal("False", StringUtils.GetItemFromConnectionString(pg.ConnectionString, "Integrated Security"));
         }
 
         [Fact]

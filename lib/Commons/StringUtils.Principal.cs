@@ -8,7 +8,8 @@ namespace IPoint.Commons.Utils
         /// <summary>
         /// The value of a key of a connection string (case-insensitive), or null. An Entity Framework string is read
         /// in its "provider connection string"; the SQL Server keys the connection screen writes are also read from
-        /// a PostgreSQL string ("Data Source" is "Host[,Port]", "Initial Catalog" "Database", "User id" "Username").
+        /// a PostgreSQL string ("Data Source" is "Host[,Port]", "Initial Catalog" "Database", "User id" "Username",
+        /// and a string that names a user has no integrated security).
         /// </summary>
         public static string GetItemFromConnectionString(string connectionString, string key)
         {
@@ -23,6 +24,7 @@ namespace IPoint.Commons.Utils
                 case "data source": return Get("Host") == null ? Get("Server") : Get("Port") == null ? Get("Host") : Get("Host") + "," + Get("Port");
                 case "initial catalog": return Get("Database");
                 case "user id": return Get("Username") ?? Get("User Name");
+                case "integrated security": return (Get("Username") ?? Get("User Name")) == null ? null : "False";
                 default: return null;
             }
         }
