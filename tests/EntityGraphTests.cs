@@ -48,6 +48,10 @@ namespace BeldeVik.Tests
             Assert.Empty(a.PlanesPagos);
             Assert.Empty(a.PlanesPagos.RemovedItems);
             Assert.Same(plan, b.PlanesPagos.Single());
+            // A stored entity read again elsewhere (a value a server call returns, then reloaded) is held once.
+            plan.ID = 7;
+            new PlanPagos { ID = 7, TarjetaCredito = b };
+            Assert.Same(plan, b.PlanesPagos.Single());
         }
 
         [Fact]

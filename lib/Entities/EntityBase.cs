@@ -77,7 +77,7 @@ namespace IPoint.Entities
             var inverse = Inverse(GetType(), typeof(T), name);
             if (inverse == null) return;
             if (old != null) ((IFixup)inverse.GetValue(old))?.Unlink(this);
-            if (value != null) ((IList)inverse.GetValue(value))?.Add(this);
+            if (value != null && inverse.GetValue(value) is IList list && !list.Contains(this)) list.Add(this);
         }
 
         static readonly Dictionary<(Type, string), PropertyInfo> _inverses = new Dictionary<(Type, string), PropertyInfo>();

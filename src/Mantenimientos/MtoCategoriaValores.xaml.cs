@@ -455,6 +455,8 @@ namespace BeldeVik.Mantenimientos
             {
                 if (Actual != null && Actual.Categoria != null)
                     Actual.Categoria.Valores.Remove(Actual);
+                // A new sub-value's draft also leaves its parent value.
+                Actual?.ValorPadre?.ValoresHijos.Remove(Actual);
             }
             WndState = State.BROWSING;
             UpdateControls();
