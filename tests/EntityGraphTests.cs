@@ -127,5 +127,31 @@ namespace BeldeVik.Tests
             // As SucursalEdit's "copy from branch" reads the other branch.
             Assert.Equal(lista.ID, G.GetEmptyObjectByID<Sucursal>(suc.ID, null, x => x.ListasPrecios).ListasPrecios.Single().ListaPrecio?.ID);
         }
+
+        [Fact]
+        public void ReadingLater_FillsEarlierReferences_AndChildListsSkipDeletedRows()
+        {
+            // As ConfigTarjetas reads in the commercial group: plans first, companies after.
+            var t = new TarjetaCredito { Codigo = U(), Nombre = "T" + U(), TipoTarjeta = TipoTarjeta.CREDIT };
+            var plan = new PlanPagos { Cuotas = 2, IDEmpresa = 1 };
+            t.PlanesPagos.Add(plan);
+            G.SaveObject(t);
+            using (var q = new IPoint.Common.BL.Utils.QueryHelper())
+            {
+                var leido = G.GetAllEmptyObject<PlanPagos>(q).Single(x => x.ID == plan.ID);
+                Assert.Same(G.GetAllEmptyObject<Empresa>(q).Single(x => x.ID == 1), leido.Empresa);
+            }
+
+            // A deleted sub-category leaves its parent's list (as a deleted branch its company's); a deleted value stays in its category's.
+            var cat = new CategoriaProducto { Codigo = U(), Nombre = "C" };
+            var hija = new CategoriaProducto { Codigo = U(), Nombre = "H", CategoriaPadre = cat };
+            G.SaveObject(cat);
+            var valor = G.AddValorToCategoria(cat.GetEntityID(), "1", "V", null, null);
+            G.DeleteCategoria(hija.GetEntityID());
+            G.DeleteValorCategoria(valor.GetEntityID());
+            var leida = G.GetEmptyObjectByID<CategoriaProducto>(cat.ID, null, x => x.CategoriasHijas, x => x.Valores);
+            Assert.Empty(leida.CategoriasHijas);
+            Assert.True(Assert.Single(leida.Valores).Borrado);
+        }
     }
 }

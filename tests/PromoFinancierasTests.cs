@@ -24,9 +24,7 @@ namespace BeldeVik.Tests
             F.SaveObject(baja);
             // As the screen loads it: the company with its branches and their deposits.
             var leida = F.GetEmptyObjectByID<Empresa>(empresa.ID, null, true, x => x.Sucursales[0].Depositos);
-            var s = leida.Sucursales.Single(x => x.ID == baja.ID);
-            Assert.Equal((true, "BJ"), (s.Borrado, s.DescripcionAbreviada));
-            Assert.DoesNotContain(leida.Sucursales.Where(x => !x.Borrado), x => x.ID == baja.ID);
+            Assert.DoesNotContain(leida.Sucursales, x => x.ID == baja.ID);
             F.DeleteObject(baja);
         }
 

@@ -245,14 +245,16 @@ namespace IPoint.BL
             var cm = m.Collections.First(c => c.Property == p);
             var parents = owners.Select(o => o.ID).Distinct().ToArray();
             var children = new List<(long, EntityBase)>();
+            // Child rows in the recycle bin are left out as top-level reads leave them; the values' screens read theirs themselves.
+            var alive = cm.ItemType != typeof(ValorCategoria) && Tables(qh)[Map(qh, cm.ItemType).Table].Contains("Borrado") ? " AND NOT \"Borrado\"" : "";
             if (cm.FkColumn != null)
-                children = Query(qh, cm.ItemType, Q(cm.FkColumn) + " = ANY(@p0)", new object[] { parents })
+                children = Query(qh, cm.ItemType, Q(cm.FkColumn) + " = ANY(@p0)" + alive, new object[] { parents })
                     .Select(x => (x.GetFK(cm.FkColumn) ?? 0, x)).ToList();
             else
             {
                 var im = Map(qh, cm.ItemType);
                 var sql = "SELECT j." + Q(cm.JoinParent) + " AS \"__parent\", c.* FROM " + Q(cm.JoinTable) + " j JOIN " + Q(im.Table) +
-                          " c ON c." + Q(im.Key) + " = j." + Q(cm.JoinChild) + " WHERE j." + Q(cm.JoinParent) + " = ANY(@p0) ORDER BY c." + Q(im.Key);
+                          " c ON c." + Q(im.Key) + " = j." + Q(cm.JoinChild) + " WHERE j." + Q(cm.JoinParent) + " = ANY(@p0)" + alive + " ORDER BY c." + Q(im.Key);
                 children = Rows(qh, sql, parents).Select(r => (Convert.ToInt64(r["__parent"]), Materialize(qh, im, r))).ToList();
             }
             var byParent = children.ToLookup(x => x.Item1, x => x.Item2);
@@ -304,14 +306,18 @@ namespace IPoint.BL
             }
         }
 
-        // Fills each reference whose key names an entity the helper has read (setting it links the other side too).
+        // Fills each reference whose key names an entity the helper has read (setting it links the other side too):
+        // those of the entities just read, and those of entities read before that name one of a class just read.
         static void Link(QueryHelper qh, List<EntityBase> read)
         {
-            foreach (var e in read)
+            var fresh = new HashSet<EntityBase>(read);
+            var types = new HashSet<Type>(read.Select(x => x.GetType()));
+            foreach (var e in qh.Entities.Values.ToList())
             {
                 var m = Map(qh, e.GetType());
                 foreach (var p in m.Refs)
                 {
+                    if (!fresh.Contains(e) && !types.Contains(p.PropertyType)) continue;
                     var fk = m.Fks.Contains("ID" + p.Name) ? e.GetFK("ID" + p.Name) : null;
                     if (fk == null || p.GetValue(e) != null || !qh.Entities.TryGetValue((p.PropertyType, fk.Value), out var target)) continue;
                     bool tracking = e.ChangeTracker.ChangeTrackingEnabled;

@@ -10,6 +10,7 @@ using IPoint.Entities;
 using IPoint.Server.BL;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -37,7 +38,7 @@ namespace BeldeVik.Misc
                     x => x.Sucursal,
                     x => x.ImagenFondo,
                     x => x.Sucursal.POSs
-                    );
+                    ).Where(x => x.Sucursal?.Borrado != true).ToList(); // a deleted branch's POS are not offered
 
             // Runs after the load and before any handler edits the list.
             POSs.StartCollectionTrackings();

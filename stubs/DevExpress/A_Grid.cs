@@ -979,13 +979,13 @@ namespace DevExpress.Xpf.Grid
                 if (e.EditingElement is Control ec) { ec.ToolTip = a.ErrorContent; ec.BorderBrush = Brushes.Red; }
                 return;
             }
+            // The value is posted and CellValueChanged raised at once, as the real grid does, so a save that commits the cell
+            // has the value and its handlers before it goes on; a converted value, or one the property can't take, is left to the binding.
             if (c.IsUnbound) Grid.RaiseUnbound(c, h, false, v);
-            Dispatcher.BeginInvoke(new Action(() =>
-            {
-                var nv = Grid?.Value(row, h, c, c.FieldName);
-                CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(null, this, h, c, nv, old));
-                Grid?.UpdateTotalSummary();
-            }));
+            else if (Writable(Grid, c.FieldName) && (c.Binding as Binding)?.Converter == null)
+                try { R.SetPath(row, c.FieldName, v); } catch (Exception x) when (x is ArgumentException || x is System.Reflection.TargetInvocationException) { return; }
+            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(null, this, h, c, Grid.Value(row, h, c, c.FieldName), old));
+            Grid.UpdateTotalSummary();
         }
 
         void OnRowEditEnding(object s, DataGridRowEditEndingEventArgs e)

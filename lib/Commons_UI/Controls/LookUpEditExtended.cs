@@ -44,7 +44,7 @@ namespace IPoint.Commons.UI.Controls
         void FillFrom(object value)
         {
             if (ItemsSource == null && value is Enum)
-                ItemsSource = Enum.GetValues(value.GetType()).Cast<object>().ToList();
+                ItemsSource = Enum.GetValues(value.GetType()).Cast<object>().Distinct().ToList(); // an alias names a value once more
         }
     }
 }
