@@ -47,6 +47,7 @@ namespace BeldeVik.Mantenimientos
                 this.Titulo = Properties.Labels.MtoEmpresas_FranquiciasTitle;
             else
                 this.Titulo = Properties.Labels.MtoEmpresas_Title;
+            MtoControl.Grid.Columns["EsFranquicia"].ReadOnly = true; // the screen's filter fixes it
         }
 
         #endregion

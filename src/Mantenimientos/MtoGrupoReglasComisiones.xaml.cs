@@ -51,6 +51,7 @@ namespace BeldeVik.Mantenimientos
         {
             FacturasTest = new List<MtoReglasPromociones.TestFacturaPromo>();
             AllCategorias = Facade.GetAllEmptyObject<CategoriaProducto>(_QueryHelper, true);
+            MtoControl.Grid.Columns["TipoPromocionComision"].ReadOnly = true; // the screen's filter fixes it
         }
 
         protected override List<PromocionesGrupo> NewItemList()

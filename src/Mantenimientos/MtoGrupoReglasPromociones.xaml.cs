@@ -50,6 +50,7 @@ namespace BeldeVik.Mantenimientos
             : base(app)
         {
             FacturasTest = new List<MtoReglasPromociones.TestFacturaPromo>();                        
+            MtoControl.Grid.Columns["TipoPromocionComision"].ReadOnly = true; // the screen's filter fixes it
         }
         #endregion
 

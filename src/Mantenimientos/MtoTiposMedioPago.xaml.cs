@@ -58,6 +58,7 @@ namespace BeldeVik.Mantenimientos
         public MtoTiposMedioPago(IIPointApp app)
             : base(app)
         {
+            MtoControl.Grid.Columns["TipoMPago"].ReadOnly = true; // the form shows it read-only
         }
 
         protected override List<TipoMedioPago> NewItemList()
