@@ -85,6 +85,17 @@ namespace BeldeVik.Tests
             Assert.StartsWith("OK: 1 SKU(s), 1 precio(s)", (string)F.GetImportProductosLog(proceso).Rows[1]["Resultado"]);
         }
 
+        /// <summary>Issue 27: a size code given in another case than stored reaches the SKU's cost and price.</summary>
+        [Fact]
+        public void ImportProductos_SizeCodeInAnotherCase_GetsCostAndPrice()
+        {
+            var (ug, talle, lista) = Datos();
+            int proceso = Proceso();
+            F.ImportProductos_CopyToEntryTable(Parse(DataImportType.Productos, "CodigoProducto,CodigoUnidadGestion,CodigoTalle,Costo,PrecioLista1", $"P{U()};{ug.Codigo};{talle.Codigo.ToLower()};40;100"), proceso);
+            F.ImporProductosExcecute(proceso, 1, true, false, true, "", false, true, false, false, lista.ID, null, null, null, null, null);
+            Assert.EndsWith("1 SKU(s), 1 precio(s)", (string)F.GetImportProductosLog(proceso).Rows[0]["Resultado"]);
+        }
+
         [Fact]
         public void ImportProductos_NewProductWithSize_GetsItsSizeSetTheCompanyVatAndInternalCodes()
         {

@@ -37,5 +37,24 @@ namespace BeldeVik.Tests
             }
             Assert.Empty(errores);
         }
+
+        /// <summary>Issue 27: ConfiguracionSKUEmpresa (the screen is the DataContext) binds its SKU, its cost and its grids' rows by the entities' names.</summary>
+        [Fact]
+        public void ConfiguracionSKUEmpresa_BindsTheEntitiesNames()
+        {
+            var pantalla = new Dictionary<string, System.Type> { ["Actual"] = typeof(SKUEmpresa), ["Costo"] = typeof(Costo), ["Producto"] = typeof(ProductoEmpresa), ["Componentes"] = typeof(List<SKUComponente>) };
+            System.Type Tipo(System.Type t, IEnumerable<string> ruta) => ruta.Aggregate(t, (x, p) => x?.GetProperty(p)?.PropertyType);
+            System.Type DePantalla(string ruta) => pantalla.TryGetValue(ruta.Split('.')[0], out var t) ? Tipo(t, ruta.Split('.').Skip(1)) : null;
+            XElement root = XElement.Load(Path.Combine(Src(), "Ediciones", "Productos", "ConfiguracionSKUEmpresa.xaml"));
+            var errores = root.Descendants().SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding ((?:Actual|Costo)\.[\w.]+)\}$"))
+                .Where(m => m.Success && DePantalla(m.Groups[1].Value) == null).Select(m => m.Value).ToList();
+            // Grid columns bind the rows of the grid's items.
+            foreach (XElement grid in root.Descendants().Where(e => e.Name.LocalName == "GridControl"))
+            {
+                var fila = DePantalla(Regex.Match((string)grid.Attribute("ItemsSource"), @"\{Binding ([\w.]+)\}").Groups[1].Value).GetGenericArguments()[0];
+                errores.AddRange(grid.Descendants().Select(c => (string)c.Attribute("FieldName")).Where(f => f != null && Tipo(fila, f.Split('.')) == null));
+            }
+            Assert.Empty(errores);
+        }
     }
 }

@@ -172,6 +172,25 @@ namespace BeldeVik.Tests
             Assert.Empty(G.GetSKUsEmpresaByFilter(new ProductoFilterParam { IDProducto = d.Producto.ID }, empresa: otra.GetEntityID()));
         }
 
+        /// <summary>Issue 27: a company SKU assigned without codes gets its internal code as SaveProducto gives it; un-assigning it with stock is refused as in use.</summary>
+        [Fact]
+        public void Assignment_GivesInternalCodes_AndWithStockIsRefused()
+        {
+            var d = NuevoProducto();
+            var otra = new Empresa { Nombre = "Otra " + U(), GrupoComercial = Empresa.GrupoComercial };
+            G.SaveEmpresa(otra);
+            var sel = G.GetProductosByFilter(new ProductoFilterParam { IDProducto = d.Producto.ID }, null).Single();
+            G.AsignarProductosAEmpresa(new List<ProductoSelectionData> { sel }, new List<ProductoSelectionData>(), otra.GetEntityID(), null, false);
+            var r = Assert.Single(G.GetSKUsEmpresaByFilter(new ProductoFilterParam { IDProducto = d.Producto.ID }, empresa: otra.GetEntityID()));
+            Assert.Equal(d.Producto.SKUs[0].Codigo + d.Calidad.Codigo, r.CodigoInterno);
+            var u = new DepositoUbicacion { CodigoBarras = "U", Deposito = new Deposito { Codigo = "D", Nombre = "Dep", Sucursal = new Sucursal { Codigo = U().Substring(0, 6), Nombre = "S", DescripcionAbreviada = "S", IDEmpresa = otra.ID } } };
+            G.SaveObject(u);
+            var tipo = new TipoMovimientoStock { Codigo = U().Substring(0, 6), Descripcion = "Alta", Signo = Signo.Positivo };
+            G.SaveTipoMovimientoStock(tipo);
+            G.CreateMovimientosStock(new Dictionary<long, double> { { r.ID, 1 } }, tipo.GetEntityID(), u.GetEntityID(), null, DateTime.Today, null);
+            Assert.Throws<BusinessException>(() => G.AsignarProductosAEmpresa(new List<ProductoSelectionData>(), new List<ProductoSelectionData> { sel }, otra.GetEntityID(), null, false));
+        }
+
         /// <summary>AsignacionProdcutosEmpresa in a company session: a product the company lacks is found (without rows) and assigned.</summary>
         [Fact]
         public void Assignment_InACompanySession_FindsTheProductTheCompanyLacks()

@@ -180,6 +180,18 @@ namespace BeldeVik.Tests
             Assert.Equal((3d, 2.5d), (stock[a], stock[b]));
         }
 
+        /// <summary>Issue 27: StockMovimientoManual's inventory import loads the SKUs of its bar codes ignoring case and spaces.</summary>
+        [Fact]
+        public void MovimientoManual_InventarioLoadsCodesInAnotherCase()
+        {
+            var u = NewUbicacion(NewSucursal());
+            long a = NewSku();
+            var codigo = "CB-" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            F.SaveObject(new CodigoBarra { CodigoBarras = codigo, IDSKUEmpresa = a });
+            var filas = F.GetConsultaStockSKUsEmpresaEnUbicacion(new ProductoFilterParam { CodigosBarras = new List<string> { " " + codigo.ToLower() } }, u.ID, null, null);
+            Assert.Equal(a, Assert.Single(filas).IDSkuEmpresa);
+        }
+
         [Fact]
         public void Transferencia_MovesBetweenLocations()
         {

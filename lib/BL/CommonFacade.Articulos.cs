@@ -109,8 +109,8 @@ namespace IPoint.Common.BL
                 }
                 if (calidades != null) c.Add("se.\"IDCalidad\" = ANY(" + P(calidades.Select(x => x.ID).ToArray()) + ")");
                 if (f.CodigosBarras != null && f.CodigosBarras.Any())
-                    c.Add("EXISTS (SELECT 1 FROM \"CodigoBarra\" cb WHERE cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" AND cb.\"CodigoBarras\" = ANY(" +
-                          P(f.CodigosBarras.Select(x => x.Trim()).ToArray()) + "))");
+                    c.Add("EXISTS (SELECT 1 FROM \"CodigoBarra\" cb WHERE cb.\"IDSKUEmpresa\" = se.\"IDSKUEmpresa\" AND upper(trim(cb.\"CodigoBarras\")) = ANY(" +
+                          P(f.CodigosBarras.Select(x => x.Trim().ToUpper()).ToArray()) + "))");
                 string where = "EXISTS (SELECT 1 FROM \"SKUEmpresa\" se JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" " +
                                "JOIN \"SKU\" s ON s.\"IDSKU\" = se.\"IDSKU\" JOIN \"Producto\" p ON p.\"IDProducto\" = s.\"IDProducto\" WHERE " + string.Join(" AND ", c) + ")";
                 var skus = Store.GetAll<SKUEmpresa>(q, true, false, new LambdaExpression[]

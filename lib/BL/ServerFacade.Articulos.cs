@@ -5,6 +5,7 @@ using IPoint.Common.BL.Utils;
 using IPoint.Commons.Exceptions;
 using IPoint.Commons.Properties;
 using IPoint.Entities;
+using Npgsql;
 
 namespace IPoint.Server.BL
 {
@@ -36,8 +37,11 @@ namespace IPoint.Server.BL
             Run(null, q => Store.InTransaction(q, () =>
             {
                 foreach (var p in desasignados)
-                    Store.Execute(q, "DELETE FROM \"ProductoEmpresa\" WHERE \"IDProducto\" = @p0 AND \"IDEmpresa\" = @p1", p.ID, empresa.ID);
-                Calidad calidadDefecto = GetAllEmptyObject<Calidad>(q).OrderBy(x => x.Codigo).FirstOrDefault();
+                    try { Store.Execute(q, "DELETE FROM \"ProductoEmpresa\" WHERE \"IDProducto\" = @p0 AND \"IDEmpresa\" = @p1", p.ID, empresa.ID); }
+                    catch (PostgresException ex) when (ex.SqlState == PostgresErrorCodes.ForeignKeyViolation)
+                    { throw new BusinessException(string.Format(Messages.Delete_EnUso, p), ExceptionType.BusinessRulesViolatedException, ex); }
+                var todasCalidades = GetAllEmptyObject<Calidad>(q).OrderBy(x => x.Codigo).ToList();
+                Calidad calidadDefecto = todasCalidades.FirstOrDefault();
                 foreach (var p in asignados)
                 {
                     var producto = GetObjectByID<Producto>(p.ID, q, false, x => x.ProductosEmpresa[0].SKUsEmpresa[0].CodigosBarras);
@@ -61,6 +65,9 @@ namespace IPoint.Server.BL
                                     copia.SetFK("IDProveedor", cb.GetFK("IDProveedor"));
                                     se.CodigosBarras.Add(copia);
                                 }
+                            // With no internal code copied it gets one as SaveProducto gives it (SKU code + quality code).
+                            if (!se.CodigosBarras.Any(x => x.EsInterno))
+                                se.CodigosBarras.Add(new CodigoBarra { CodigoBarras = sku.Codigo + todasCalidades.FirstOrDefault(x => x.ID == idCalidad)?.Codigo, EsInterno = true });
                             nuevo.SKUsEmpresa.Add(se);
                         }
                     }

@@ -174,7 +174,7 @@ namespace IPoint.Server.BL
         static List<long> SkuEmpresas(QueryHelper q, long prod, long idEmpresa, Dictionary<string, object> l, bool porTalle)
             => Store.Rows(q, "SELECT se.\"IDSKUEmpresa\" AS id FROM \"SKUEmpresa\" se JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" " +
                              "JOIN \"SKU\" s ON s.\"IDSKU\" = se.\"IDSKU\" LEFT JOIN \"Calidad\" c ON c.\"IDCalidad\" = se.\"IDCalidad\" LEFT JOIN \"Talle\" t ON t.\"IDTalle\" = s.\"IDTalle\" " +
-                             "WHERE pe.\"IDProducto\" = @p0 AND pe.\"IDEmpresa\" = @p1 AND (@p2::text IS NULL OR c.\"Codigo\" = @p2) AND (NOT @p3 OR t.\"Codigo\" IS NOT DISTINCT FROM @p4::text) ORDER BY 1",
+                             "WHERE pe.\"IDProducto\" = @p0 AND pe.\"IDEmpresa\" = @p1 AND (@p2::text IS NULL OR upper(trim(c.\"Codigo\")) = upper(trim(@p2))) AND (NOT @p3 OR upper(trim(t.\"Codigo\")) IS NOT DISTINCT FROM upper(trim(@p4::text))) ORDER BY 1",
                              prod, idEmpresa, l["codigo_calidad"], porTalle, l["codigo_talle"]).Select(r => Convert.ToInt64(r["id"])).ToList();
 
         static string Precios(QueryHelper q, List<long> skus, Dictionary<string, object> l, long idEmpresa, bool precioIva, bool ignorarActualizacion, bool procesarCeros, long?[] listas)

@@ -3,6 +3,12 @@ namespace IPoint.Entities
     // SKU-level data edited by ConfiguracionSKUEmpresa.
     public partial class SKUEmpresa
     {
+        string _motivoCambioEstado, _comentario;
+        public string MotivoCambioEstado { get => _motivoCambioEstado; set => Set(ref _motivoCambioEstado, value); }
+        public string Comentario { get => _comentario; set => Set(ref _comentario, value); }
+        /// <summary>The SKU grid's flags: blocked, and no longer active in the company.</summary>
+        public bool Bloqueado => EstadoSKU == EstadoSKU.Bloqueado;
+        public bool Borrado => !Activo;
         public long? IDEmpresa => ProductoEmpresa?.IDEmpresa;
         /// <summary>The value of the category for this SKU (its SKU's, else its product's).</summary>
         public ValorCategoria GetValorCategoria(CategoriaProducto categoria) => SKU?.GetValorCategoria(categoria);

@@ -42,7 +42,9 @@ namespace IPoint.Commons.UI.Busquedas
                 Descripcion = p?.Descripcion, TipoProducto = p?.TipoProducto?.Nombre, Temporada = p?.Temporada?.Nombre, tTemporalidad = p?.tTemporalidad,
                 HabilitadoVenta = pe.HabilitadoVenta, Activo = pe.Activo, Empresa = pe.Empresa?.Nombre ?? app?.SessionManager?.Empresa?.Nombre, IDEmpresa = pe.IDEmpresa,
                 ALiquidar = pe.ALiquidar, SaldoANivelProducto = pe.SaldoNivelProducto, TemporadaNivelProducto = p?.TemporadaANivelProducto ?? false, TagOn = pe.TagOn,
-                IDImagen = p?.IDImagenPrincipal
+                IDImagen = p?.IDImagenPrincipal, ALiquidarOriginal = pe.ALiquidar,
+                // As a new search: saldo when any of its SKUs is.
+                EsSaldo = pe.SKUsEmpresa.Any(x => x.EsSaldo), EsSaldoOriginal = pe.SKUsEmpresa.Any(x => x.EsSaldo)
             };
         }
     }

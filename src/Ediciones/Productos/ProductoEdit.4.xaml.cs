@@ -46,7 +46,7 @@ namespace BeldeVik.Ediciones.Productos
 		{
 			// Deactivation of an existing product is blocked while any stock row reports a
 			// non-zero quantity; a new entity has no stock to check.
-			if (!Actual.IsNewEntity() && !ActualEmpresa.Activo)
+			if (!Actual.IsNewEntity() && ActualEmpresa != null && !ActualEmpresa.Activo)
 			{
 				bool hayStock = Facade.GetConsultaStockProducto(Actual.ID, true, null, null).Any(x => !x.AreAllZero());
 
