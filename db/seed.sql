@@ -5,7 +5,8 @@ insert into "GrupoComercial" ("Nombre") values ('Grupo BeldeVik');
 insert into "Moneda" ("Codigo", "Nombre", "Simbolo") values ('UYU', 'Peso uruguayo', '$');
 insert into "Pais" ("Nombre") values ('Uruguay');
 insert into "Empresa" ("Nombre", "RazonSocial", "IDGrupoComercial", "IDMoneda", "IDPais") values ('BeldeVik', 'BeldeVik S.A.', 1, 1, 1);
-insert into "Sucursal" ("Codigo", "Nombre", "IDEmpresa") values ('01', 'Casa Central', 1);
+insert into "Direccion" default values;
+insert into "Sucursal" ("Codigo", "Nombre", "IDEmpresa", "IDDireccion") values ('01', 'Casa Central', 1, 1);
 insert into "Usuario" ("NombreUsuario", "Clave") values ('Admin', '033bd94b1168d7e4f0d644c3c95e35bf');
 -- parameters the main window reads at start (TipoParametro: 0 logical, 2 integer, 4 list, 5 text)
 insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values

@@ -163,6 +163,31 @@ namespace BeldeVik.Tests
         }
 
         [Fact]
+        public void Ventas_NotaCreditoRestaYSuspendidaNoEsVenta()
+        {
+            long tipo = Id($"INSERT INTO \"TipoDocumento\" (\"Codigo\", \"Tipo\") VALUES ('zzNC', {(int)TipoDoc.NotaCrédito}) RETURNING \"IDTipoDocumento\"");
+            long nc = Id($"INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\", \"TotalFinalIVAInc\", \"IDTipoDocumento\") VALUES ('N', 1, '2033-04-10', 1, 122, {tipo}) RETURNING \"IDFactura\"");
+            Sql($"INSERT INTO \"FacturaImpuesto\" (\"IDFactura\", \"Tasa\", \"Base\", \"Importe\") VALUES ({nc}, 22, 100, 22)");
+            long sus = Id("INSERT INTO \"Factura\" (\"SerieInterna\", \"NumeroInterno\", \"FechaDocumento\", \"IDSucursal\", \"TotalFinalIVAInc\", \"Suspendida\") VALUES ('U', 1, '2033-04-11', 1, 50, true) RETURNING \"IDFactura\"");
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "reginfo_" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                DateTime desde = new DateTime(2033, 4, 1), hasta = new DateTime(2033, 4, 30, 23, 59, 59);
+                var linea = Assert.Single(F.GetSubdiarioIVALineas(desde, hasta, null));
+                Assert.Equal((-122m, -22m, -100m), (linea.Total, linea.IVA, linea.Neto));
+                F.GenerateVentasMinoristasReport(desde, hasta, dir);
+                Assert.EndsWith("-00000000012200" + "1", File.ReadAllLines(Path.Combine(dir, "REGINFO_CV_VENTAS_CBTE.txt")).Single());
+                Assert.EndsWith("-00000000010000" + "2200" + "-00000000002200", File.ReadAllLines(Path.Combine(dir, "REGINFO_CV_VENTAS_ALICUOTAS.txt")).Single());
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+                Sql($"DELETE FROM \"Factura\" WHERE \"IDFactura\" IN ({nc}, {sus})");
+                Sql($"DELETE FROM \"TipoDocumento\" WHERE \"IDTipoDocumento\" = {tipo}");
+            }
+        }
+
+        [Fact]
         public void ConfiguracionApp_ConnectionStringItemsAndTry()
         {
             Assert.Equal("db", StringUtils.GetItemFromConnectionString("Data Source=srv;Initial Catalog=db", "initial catalog"));
@@ -170,6 +195,7 @@ namespace BeldeVik.Tests
             Assert.True(CommonFacade.TryConnectionString(Environment.GetEnvironmentVariable("BELDEVIK_CONNECTION"), out string ok));
             Assert.False(CommonFacade.TryConnectionString("Host=127.0.0.1;Port=1;Database=x;Username=y;Timeout=2", out string error));
             Assert.NotEmpty(error);
+            Assert.False(CommonFacade.TryConnectionString("provider connection string=\"Data Source=127.0.0.1,abc;Initial Catalog=x\"", out error));
 
             // What the connection screen saves (its ConnectionString format) opens the database, and reads back as it was typed.
             var pg = new Npgsql.NpgsqlConnectionStringBuilder(Environment.GetEnvironmentVariable("BELDEVIK_CONNECTION"));
@@ -209,6 +235,7 @@ namespace BeldeVik.Tests
             Assert.NotEmpty(F.GetAllEmptyObject<Rol>());
             Assert.NotEmpty(F.GetAllEmptyObject<Area>());
             Assert.NotNull(F.GetPlanVentaDiarioConfig(null).First().Categoria_Producto.Nombre);
+            Assert.NotNull(F.GetSucursal(1).Direccion);
         }
     }
 }

@@ -14,11 +14,11 @@ namespace BeldeVik.Tests
     {
         static string Src([CallerFilePath] string f = "") => Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(f)), "src");
 
-        // The keys whose summary comment gives the text ("Looks up a localized string similar to <text>.").
+        // The keys whose summary comment gives the text ("Looks up a localized string similar to <text>.", or the same in Spanish).
         static Dictionary<string, string> Given()
         {
             var r = new Dictionary<string, string>();
-            var rx = new Regex(@"///   Looks up a localized string similar to (.*?)\.\r?\n\s*/// </summary>\s*public static string (\w+)", RegexOptions.Singleline);
+            var rx = new Regex(@"///   (?:Looks up a localized string similar to|Busca una cadena traducida de) (.*?)\.\r?\n\s*/// </summary>\s*public static string (\w+)", RegexOptions.Singleline);
             foreach (var f in Directory.GetFiles(Path.Combine(Src(), "Properties"), "Labels*.cs"))
                 foreach (Match m in rx.Matches(File.ReadAllText(f)))
                 {

@@ -110,7 +110,11 @@ namespace BeldeVik.Tests
             var sesion = new ServerFacade("Admin", StringUtils.EncryptMD5("TEST"), otra, null, false, null);
             sesion.SavePlanVentaDiaria(lineas);
             Assert.Equal(75m, Assert.Single(F.GetPlanesVentaByFilter(new DateTime(2032, 3, 1), new DateTime(2032, 3, 1), suya.GetEntityID())).Importe);
-            F.DeletePlanDiario(new DateTime(2032, 3, 1), new DateTime(2032, 3, 1), suya.GetEntityID());
+            // The search reads the session company's lines only.
+            lineas[0].Importe = 10;
+            new ServerFacade("Admin", StringUtils.EncryptMD5("TEST"), new Empresa { ID = 1 }, null, false, null).SavePlanVentaDiaria(lineas);
+            Assert.Equal(75m, Assert.Single(sesion.GetPlanesVentaByFilter(new DateTime(2032, 3, 1), new DateTime(2032, 3, 1), null)).Importe);
+            F.DeletePlanDiario(new DateTime(2032, 3, 1), new DateTime(2032, 3, 1), null);
         }
 
         [Fact]

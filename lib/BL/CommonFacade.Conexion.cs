@@ -27,7 +27,7 @@ namespace IPoint.Common.BL
                 resultMessage = "";
                 return true;
             }
-            catch (Exception ex) when (ex is NpgsqlException || ex is ArgumentException || ex is InvalidOperationException || ex is System.Net.Sockets.SocketException)
+            catch (Exception ex) when (ex is NpgsqlException || ex is ArgumentException || ex is InvalidOperationException || ex is System.Net.Sockets.SocketException || ex is FormatException)
             {
                 resultMessage = ex.Message;
                 return false;

@@ -42,11 +42,11 @@ namespace IPoint.Server.BL
             }));
         }
 
-        /// <summary>The stored plan lines between the dates, of one branch or of all for null.</summary>
+        /// <summary>The stored plan lines between the dates, of one branch or of all for null; only the session company's branches (any, without one).</summary>
         public List<ImportPlanDiarioSelectionData> GetPlanesVentaByFilter(DateTime desde, DateTime hasta, EntityID<Sucursal> sucursal)
             => Run(null, q => Store.Rows(q, "SELECT p.*, s.\"Codigo\" FROM \"PlanVentaDiaria\" p JOIN \"Sucursal\" s ON s.\"IDSucursal\" = p.\"IDSucursal\" " +
-                    "WHERE p.\"Fecha\" BETWEEN @p0 AND @p1 AND (@p2::bigint IS NULL OR p.\"IDSucursal\" = @p2) ORDER BY p.\"Fecha\", s.\"Codigo\"",
-                    desde.Date, hasta.Date, sucursal?.ID))
+                    "WHERE p.\"Fecha\" BETWEEN @p0 AND @p1 AND (@p2::bigint IS NULL OR p.\"IDSucursal\" = @p2) AND (@p3::bigint IS NULL OR s.\"IDEmpresa\" = @p3) ORDER BY p.\"Fecha\", s.\"Codigo\"",
+                    desde.Date, hasta.Date, sucursal?.ID, EmpresaSesion))
                 .Select(r => new ImportPlanDiarioSelectionData
                 {
                     ID = (long)r["IDPlanVentaDiaria"], Fecha = (DateTime)r["Fecha"], CodigoSucursal = (string)r["Codigo"],

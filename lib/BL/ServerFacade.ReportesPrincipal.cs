@@ -13,18 +13,20 @@ namespace IPoint.Server.BL
     // The reports and the cost update of the main window's menu.
     public partial class ServerFacade
     {
-        // Per invoice and tax: the invoice's stored total and each of its stored taxes (rate, taxed base, amount); one row with none when it has no tax.
+        // Per issued invoice and tax: the invoice's stored total and each of its stored taxes (rate, taxed base, amount); one row with none when it has no tax.
+        // Amounts signed by the document type, as the invoice search does: a credit note counts negative.
         const string LineasVentaSql =
             "SELECT f.\"IDFactura\", f.\"FechaDocumento\", f.\"SerieInterna\", f.\"NumeroInterno\", c.\"Nombre\" AS \"Cliente\", s.\"Nombre\" AS \"Sucursal\", " +
-            "f.\"TotalFinalIVAInc\" AS \"Total\", COALESCE(i.\"Tasa\", 0) AS \"Tasa\", COALESCE(i.\"Base\", f.\"TotalFinalIVAInc\") AS \"Base\", COALESCE(i.\"Importe\", 0) AS \"Importe\" " +
+            "g.\"Signo\" * f.\"TotalFinalIVAInc\" AS \"Total\", COALESCE(i.\"Tasa\", 0) AS \"Tasa\", g.\"Signo\" * COALESCE(i.\"Base\", f.\"TotalFinalIVAInc\") AS \"Base\", g.\"Signo\" * COALESCE(i.\"Importe\", 0) AS \"Importe\" " +
             "FROM \"Factura\" f JOIN \"Sucursal\" s ON s.\"IDSucursal\" = f.\"IDSucursal\" LEFT JOIN \"Cliente\" c ON c.\"IDCliente\" = f.\"IDCliente\" " +
-            "LEFT JOIN \"FacturaImpuesto\" i ON i.\"IDFactura\" = f.\"IDFactura\" " +
-            "WHERE NOT f.\"EsSimulacion\" AND f.\"FechaDocumento\" >= @p0 AND f.\"FechaDocumento\" <= @p1 AND (@p2::bigint IS NULL OR f.\"IDSucursal\" = @p2) " +
+            "LEFT JOIN \"FacturaImpuesto\" i ON i.\"IDFactura\" = f.\"IDFactura\" LEFT JOIN \"TipoDocumento\" t ON t.\"IDTipoDocumento\" = f.\"IDTipoDocumento\" " +
+            "CROSS JOIN LATERAL (SELECT CASE WHEN t.\"Tipo\" = @p3 THEN -1 ELSE 1 END AS \"Signo\") g " +
+            "WHERE NOT f.\"EsSimulacion\" AND NOT f.\"Suspendida\" AND f.\"FechaDocumento\" >= @p0 AND f.\"FechaDocumento\" <= @p1 AND (@p2::bigint IS NULL OR f.\"IDSucursal\" = @p2) " +
             "ORDER BY f.\"FechaDocumento\", f.\"IDFactura\", i.\"Tasa\"";
 
         /// <summary>Sales invoices of the period (and branch, none for all) with their stored total, VAT (the sum of their stored taxes) and net (the rest).</summary>
         public List<SubdiarioIVALinea> GetSubdiarioIVALineas(DateTime desde, DateTime hasta, long? idSucursal)
-            => Run(null, q => Store.Rows(q, LineasVentaSql, desde, hasta, (object)idSucursal ?? DBNull.Value))
+            => Run(null, q => Store.Rows(q, LineasVentaSql, desde, hasta, (object)idSucursal ?? DBNull.Value, (int)TipoDoc.NotaCrédito))
                 .GroupBy(r => (long)r["IDFactura"]).Select(g =>
                 {
                     var r = g.First();
@@ -53,8 +55,8 @@ namespace IPoint.Server.BL
         public void GenerateVentasMinoristasReport(DateTime desde, DateTime hasta, string rootPath)
         {
             if (!Directory.Exists(rootPath)) throw new BusinessException("No se encontró el directorio: " + rootPath, ExceptionType.ErrorCargaDatos);
-            var rows = Run(null, q => Store.Rows(q, LineasVentaSql, desde, hasta, DBNull.Value));
-            string Imp(decimal d) => ((long)Math.Round(d * 100)).ToString(CultureInfo.InvariantCulture).PadLeft(15, '0');
+            var rows = Run(null, q => Store.Rows(q, LineasVentaSql, desde, hasta, DBNull.Value, (int)TipoDoc.NotaCrédito));
+            string Imp(decimal d) => ((long)Math.Round(d * 100)).ToString("000000000000000;-00000000000000", CultureInfo.InvariantCulture);
             string Txt(object o, int n) => (Convert.ToString(o) ?? "").PadRight(n).Substring(0, n);
             var cbte = rows.GroupBy(r => (long)r["IDFactura"]).Select(g =>
             {

@@ -18,6 +18,9 @@ namespace IPoint.Entities
         public bool Borrado { get; set; }
         public Empresa Empresa { get => Ref<Empresa>(); set => Ref(value); }
         public Usuario User { get => Ref<Usuario>(); set => Ref(value); }
+        /// <summary>The document number the employee screen stores; an employee has no stored tax number.</summary>
+        public string DocumentoIdentidad => NumeroDocumento;
+        public string NumeroRegistroImpositivo => null;
     }
 
     public partial class TipoEmpleado : NombreEntity { }

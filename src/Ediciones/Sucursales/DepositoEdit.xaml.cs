@@ -108,6 +108,8 @@ namespace BeldeVik.Ediciones.Sucursales {
             {
                 using (var wait = WaitCursor())
                 {                    
+                    // A deposit without an address gets a new, empty one for the popup to fill.
+                    if (Actual.Direccion == null) Actual.Direccion = new Direccion();
                     var popup = new DireccionPopup(ContainerWindow, Actual.Direccion);
                     if (popup.ShowWindowDialog(wait) == true)
                     {
@@ -128,8 +130,7 @@ namespace BeldeVik.Ediciones.Sucursales {
         {
             try
             {                
-                    // Removing the address sets it to null; BtnChangeDir then passes that null
-                    // address to the popup.
+                    // Removing the address sets it to null; BtnChangeDir then gives the popup a new one.
                     Actual.Direccion = null;
                     this.SetModified(Direccion);                
             }
