@@ -85,15 +85,27 @@ namespace BeldeVik.Tests
             Assert.StartsWith("OK: 1 SKU(s), 1 precio(s)", (string)F.GetImportProductosLog(proceso).Rows[1]["Resultado"]);
         }
 
-        /// <summary>Issue 27: a size code given in another case than stored reaches the SKU's cost and price.</summary>
+        /// <summary>Codes given in another case than stored: the size reaches the SKU's cost and price and names the SKU as stored;
+        /// the product is the stored one, for the import and the price update.</summary>
         [Fact]
-        public void ImportProductos_SizeCodeInAnotherCase_GetsCostAndPrice()
+        public void ImportProductos_CodesInAnotherCase_TheStoredSizeAndProduct()
         {
             var (ug, talle, lista) = Datos();
+            string cod = "P" + U();
             int proceso = Proceso();
-            F.ImportProductos_CopyToEntryTable(Parse(DataImportType.Productos, "CodigoProducto,CodigoUnidadGestion,CodigoTalle,Costo,PrecioLista1", $"P{U()};{ug.Codigo};{talle.Codigo.ToLower()};40;100"), proceso);
+            F.ImportProductos_CopyToEntryTable(Parse(DataImportType.Productos, "CodigoProducto,CodigoUnidadGestion,CodigoTalle,Costo,PrecioLista1", $"{cod};{ug.Codigo};{talle.Codigo.ToLower()};40;100"), proceso);
             F.ImporProductosExcecute(proceso, 1, true, false, true, "", false, true, false, false, lista.ID, null, null, null, null, null);
             Assert.EndsWith("1 SKU(s), 1 precio(s)", (string)F.GetImportProductosLog(proceso).Rows[0]["Resultado"]);
+            Assert.Equal(cod + "-" + talle.Codigo, Valor("SELECT s.\"Codigo\" FROM \"SKU\" s JOIN \"Producto\" p USING (\"IDProducto\") WHERE p.\"Codigo\" = '{0}'", cod));
+
+            proceso = Proceso();
+            F.ImportProductos_CopyToEntryTable(Parse(DataImportType.Productos, "CodigoProducto,CodigoUnidadGestion", $"{cod.ToLower()};{ug.Codigo}"), proceso);
+            F.ImporProductosExcecute(proceso, 1, true, false, true, "", false, true, false, false, new long?[6]);
+            Assert.Equal(1L, Valor("SELECT count(*) FROM \"Producto\" WHERE upper(\"Codigo\") = upper('{0}')", cod));
+            proceso = Proceso();
+            F.UpdatePrecios_CopyToEntryTable(Parse(DataImportType.PreciosProductos, "CodigoProducto,PrecioLista1", $"{cod.ToLower()};80"), proceso);
+            F.UpdatePreciosExcecute(proceso, 1, true, true, false, true, false, lista.ID, null, null, null, null, null);
+            Assert.StartsWith("OK: ", (string)F.GetImportProductosLog(proceso).Rows[0]["Resultado"]);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using IPoint.Commons.Utils;
 using IPoint.Entities;
 using IPoint.Server.BL;
 using Xunit;
@@ -16,7 +18,7 @@ namespace BeldeVik.Tests
         static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
         // A new product with sizes S/M and the company's row; SaveProducto makes its SKUs as "Add SKUs" does. Read as the SKU configuration reads it.
-        ProductoEmpresa Nuevo()
+        ProductoEmpresa Nuevo(Empresa otra = null)
         {
             var ug = new UnidadGestion { Codigo = U(), Nombre = "UG", Nivel = 1 };
             G.SaveUnidadGestion(ug);
@@ -26,8 +28,9 @@ namespace BeldeVik.Tests
             G.SaveTalleriaProducto(t);
             var p = new Producto { CodigoInterno = "PI" + U(), Nombre = "Remera", UnidadGestion = ug, RequiereTalle = true, IDTalleria = t.ID };
             p.ProductosEmpresa.Add(new ProductoEmpresa { IDEmpresa = 1 });
+            if (otra != null) p.ProductosEmpresa.Add(new ProductoEmpresa { IDEmpresa = otra.ID });
             G.SaveProducto(p, null, false, null, true, null);
-            return G.GetProductoForEditSKUs(p.ProductosEmpresa.Single().ID);
+            return G.GetProductoForEditSKUs(p.ProductosEmpresa.First(x => x.IDEmpresa == (otra?.ID ?? 1)).ID);
         }
 
         [Fact]
@@ -41,6 +44,12 @@ namespace BeldeVik.Tests
                 (s.ProductoEmpresa?.ID ?? 0, s.IDEmpresa, s.IDCalidad ?? 0, s.CodigoInterno?.CodigoBarras)));
             // The by-code look-up ignores case.
             Assert.Equal(pe.ID, G.GetProductoEmpresaByCodigo(pe.Producto.CodigoInterno.ToLower(), false, null)?.ID);
+            // Each SKU's description, in the grid and in a component's column, names its size.
+            var skus = pe.SKUsEmpresa.OrderBy(s => s.ID).ToList();
+            G.SaveSKUEmpresa(skus[0], new List<SKUComponente> { new SKUComponente { Componente = skus[1], Cantidad = 1 } });
+            skus = G.GetProductoForEditSKUs(pe.ID).SKUsEmpresa.OrderBy(s => s.ID).ToList();
+            Assert.Equal(new[] { "Remera S", "Remera M" }, skus.Select(s => s.Descripcion));
+            Assert.Equal("Remera M", skus[0].Componentes.Single().Componente.Descripcion);
         }
 
         [Fact]
@@ -50,6 +59,16 @@ namespace BeldeVik.Tests
             var sku = G.GetSKUEmpersaForFacturacion(null, se.CodigoInterno.CodigoBarras, G.GetAllEmptyObject<Calidad>(), null, false);
             Assert.Equal(se.ID, sku?.ID);
             Assert.Equal(se.SKU.Producto.ID, sku.ProductoEmpresa.Producto?.ID);
+        }
+
+        [Fact]
+        public void ConsultaArticulo_InternalCodeOfAProductOfTwoCompanies_FindsTheSessionCompanysSKU()
+        {
+            var otra = new Empresa { Nombre = "Otra " + U() };
+            G.SaveObject(otra);
+            var se = Nuevo(otra).SKUsEmpresa.First();
+            var sesion = new ServerFacade("Admin", StringUtils.EncryptMD5("TEST"), otra, null, false, null);
+            Assert.Equal(se.ID, sesion.GetSKUEmpersaForFacturacion(null, se.CodigoInterno.CodigoBarras, null, null, false)?.ID);
         }
     }
 }

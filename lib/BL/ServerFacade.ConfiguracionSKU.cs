@@ -48,8 +48,8 @@ namespace IPoint.Server.BL
 
         /// <summary>A company's product with its SKUs and their bar codes, cost, properties, prices and components, as the SKU configuration edits them.</summary>
         public ProductoEmpresa GetProductoForEditSKUs(long idProductoEmpresa, QueryHelper qh = null)
-            => Run(qh, q => GetObjectByID<ProductoEmpresa>(idProductoEmpresa, q, true, x => x.Producto.UnidadMedida, x => x.Producto.SKUs[0].Valores, x => x.Producto.Talleria, x => x.SKUsEmpresa[0].SKU.Valores, x => x.SKUsEmpresa[0].SKU.Producto, x => x.SKUsEmpresa[0].ProductoEmpresa,
-                x => x.SKUsEmpresa[0].Costo.Moneda, x => x.SKUsEmpresa[0].Componentes[0].Componente.SKU.Producto.UnidadMedida,
+            => Run(qh, q => GetObjectByID<ProductoEmpresa>(idProductoEmpresa, q, true, x => x.Producto.UnidadMedida, x => x.Producto.SKUs[0].Valores, x => x.Producto.Talleria, x => x.SKUsEmpresa[0].SKU.Valores, x => x.SKUsEmpresa[0].SKU.Producto, x => x.SKUsEmpresa[0].SKU.Talle, x => x.SKUsEmpresa[0].ProductoEmpresa,
+                x => x.SKUsEmpresa[0].Costo.Moneda, x => x.SKUsEmpresa[0].Componentes[0].Componente.SKU.Producto.UnidadMedida, x => x.SKUsEmpresa[0].Componentes[0].Componente.SKU.Talle,
                 x => x.SKUsEmpresa[0].PreciosCompetencia[0].Moneda, x => x.SKUsEmpresa[0].PreciosProveedores[0].Proveedor,
                 x => x.SKUsEmpresa[0].PreciosProveedores[0].Moneda, x => x.SKUsEmpresa[0].CodigosBarras));
 

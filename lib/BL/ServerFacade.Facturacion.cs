@@ -22,7 +22,8 @@ namespace IPoint.Server.BL
         {
             long? idSku = id?.ID;
             if (idSku == null && !string.IsNullOrWhiteSpace(codigo))
-                idSku = Filter<CodigoBarra>(q, false, "\"CodigoBarras\" = @p0", codigo.Trim()).Select(x => x.IDSKUEmpresa).FirstOrDefault();
+                idSku = Filter<CodigoBarra>(q, false, "\"CodigoBarras\" = @p0 AND (@p1::bigint IS NULL OR \"IDSKUEmpresa\" IN (SELECT se.\"IDSKUEmpresa\" FROM \"SKUEmpresa\" se " +
+                    "JOIN \"ProductoEmpresa\" pe ON pe.\"IDProductoEmpresa\" = se.\"IDProductoEmpresa\" WHERE pe.\"IDEmpresa\" = @p1))", codigo.Trim(), EmpresaSesion).Select(x => x.IDSKUEmpresa).FirstOrDefault();
             if (idSku == null) return null;
             var sku = GetObjectByID<SKUEmpresa>(idSku.Value, q, false, x => x.SKU.Producto.ValoresCategoria, x => x.SKU.Valores, x => x.SKU.Talle,
                 x => x.Calidad, x => x.ProductoEmpresa.ImpuestoIVA, x => x.ProductoEmpresa.Propiedades, x => x.ProductoEmpresa.Producto, x => x.Propiedades, x => x.CodigosBarras);

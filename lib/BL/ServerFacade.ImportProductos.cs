@@ -68,7 +68,7 @@ namespace IPoint.Server.BL
             => Procesar(processID, esActualizacion, (q, l) =>
             {
                 var msg = new List<string>(); // empty while the product existed before
-                var prod = Id(q, "SELECT \"IDProducto\" FROM \"Producto\" WHERE \"Codigo\" = @p0", l["codigo_producto"]);
+                var prod = IdPorCodigo(q, "Producto", l["codigo_producto"]);
                 var idTemporada = IdPorCodigo(q, "Temporada", l["codigo_temporada"]);
                 if (prod == null)
                 {
@@ -89,8 +89,9 @@ namespace IPoint.Server.BL
                 if (l["codigo_talle"] != null && idTalle == null) throw new FormatException("no existe el talle " + l["codigo_talle"]);
                 var sku = Id(q, "SELECT \"IDSKU\" FROM \"SKU\" WHERE \"IDProducto\" = @p0 AND \"IDTalle\" IS NOT DISTINCT FROM @p1::bigint", prod, idTalle);
                 if (sku == null && bloquearSKUs && msg.Count == 0) throw new FormatException("el SKU no existe");
-                sku = sku ?? Id(q, "INSERT INTO \"SKU\" (\"Codigo\", \"IDProducto\", \"IDTalle\", \"IDTemporada\") VALUES (@p0, @p1, @p2, @p3) RETURNING \"IDSKU\"",
-                             l["codigo_producto"] + (l["codigo_talle"] == null ? "" : "-" + l["codigo_talle"]), prod, idTalle, idTemporada);
+                // named as ProductoEdit names it: the stored product's code and the stored size's
+                sku = sku ?? Id(q, "INSERT INTO \"SKU\" (\"Codigo\", \"IDProducto\", \"IDTalle\", \"IDTemporada\") SELECT p.\"Codigo\" || coalesce('-' || t.\"Codigo\", ''), @p0, @p1, @p2::bigint " +
+                             "FROM \"Producto\" p LEFT JOIN \"Talle\" t ON t.\"IDTalle\" = @p1 WHERE p.\"IDProducto\" = @p0 RETURNING \"IDSKU\"", prod, idTalle, idTemporada);
                 var idCalidad = IdPorCodigo(q, "Calidad", l["codigo_calidad"]);
                 if (l["codigo_calidad"] != null && idCalidad == null) throw new FormatException("no existe la calidad " + l["codigo_calidad"]);
                 if (Id(q, "SELECT \"IDSKUEmpresa\" FROM \"SKUEmpresa\" WHERE \"IDProductoEmpresa\" = @p0 AND \"IDSKU\" = @p1 AND \"IDCalidad\" IS NOT DISTINCT FROM @p2::bigint", pe, sku, idCalidad) == null)
@@ -126,7 +127,7 @@ namespace IPoint.Server.BL
             bool procesarCeros, params long?[] listas)
             => Procesar(processID, esActualizacion, (q, l) =>
             {
-                var prod = Id(q, "SELECT \"IDProducto\" FROM \"Producto\" WHERE \"Codigo\" = @p0", l["codigo_producto"]) ?? throw new FormatException("no existe el producto");
+                var prod = IdPorCodigo(q, "Producto", l["codigo_producto"]) ?? throw new FormatException("no existe el producto");
                 var skus = SkuEmpresas(q, prod, idEmpresa, l, !porProducto);
                 if (skus.Count == 0) throw new FormatException("el producto no tiene SKUs en la empresa" + (porProducto ? "" : " con ese talle"));
                 return Precios(q, skus, l, idEmpresa, precioIva, ignorarActualizacionPrecio, procesarCeros, listas);

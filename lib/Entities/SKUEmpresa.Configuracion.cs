@@ -9,6 +9,8 @@ namespace IPoint.Entities
         /// <summary>The SKU grid's flags: blocked, and no longer active in the company.</summary>
         public bool Bloqueado => EstadoSKU == EstadoSKU.Bloqueado;
         public bool Borrado => !Activo;
+        /// <summary>The state by name, as the state box lists it (not stored).</summary>
+        public string Estado { get => EstadoSKU.ToString(); set => EstadoSKU = (EstadoSKU)System.Enum.Parse(typeof(EstadoSKU), value); }
         public long? IDEmpresa => ProductoEmpresa?.IDEmpresa;
         /// <summary>The value of the category for this SKU (its SKU's, else its product's).</summary>
         public ValorCategoria GetValorCategoria(CategoriaProducto categoria) => SKU?.GetValorCategoria(categoria);

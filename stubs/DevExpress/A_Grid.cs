@@ -806,8 +806,11 @@ namespace DevExpress.Xpf.Grid
         }
         protected virtual void OnRefresh(DataGrid dg) { }
 
+        // Set while CellValueChanged is raised from inside the cell's commit: a refresh asked for then runs once the commit is over.
+        bool inCellCommit;
         internal void RefreshRows(bool commit = true)
         {
+            if (inCellCommit) { Dispatcher.BeginInvoke(new Action(() => RefreshRows(commit))); return; }
             IEditableCollectionView ev = Data.Items;
             if (Data.ItemsSource == null || (commit ? !Commit() : ev.IsAddingNew || ev.IsEditingItem)) return;
             if (Data.Items.CanFilter && Grid != null) Data.Items.Filter = Grid.Filter;
@@ -984,7 +987,9 @@ namespace DevExpress.Xpf.Grid
             if (c.IsUnbound) Grid.RaiseUnbound(c, h, false, v);
             else if (Writable(Grid, c.FieldName) && (c.Binding as Binding)?.Converter == null)
                 try { R.SetPath(row, c.FieldName, v); } catch (Exception x) when (x is ArgumentException || x is System.Reflection.TargetInvocationException) { return; }
-            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(null, this, h, c, Grid.Value(row, h, c, c.FieldName), old));
+            inCellCommit = true;
+            try { CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(null, this, h, c, Grid.Value(row, h, c, c.FieldName), old)); }
+            finally { inCellCommit = false; }
             Grid.UpdateTotalSummary();
         }
 
