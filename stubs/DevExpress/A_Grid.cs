@@ -15,6 +15,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
+using System.Windows.Threading;
 using DevExpress.Data;
 using DevExpress.Utils;
 using DevExpress.Xpf.Bars;
@@ -806,11 +807,13 @@ namespace DevExpress.Xpf.Grid
         }
         protected virtual void OnRefresh(DataGrid dg) { }
 
-        // Set while CellValueChanged is raised from inside the cell's commit: a refresh asked for then runs once the commit is over.
+        // Set while CellValueChanged is raised from inside the cell's commit: a refresh asked for then is recorded
+        // (refreshAsked holds its commit flag) and done once, after the commit is over.
         bool inCellCommit;
+        bool? refreshAsked;
         internal void RefreshRows(bool commit = true)
         {
-            if (inCellCommit) { Dispatcher.BeginInvoke(new Action(() => RefreshRows(commit))); return; }
+            if (inCellCommit) { refreshAsked = refreshAsked == true || commit; return; }
             IEditableCollectionView ev = Data.Items;
             if (Data.ItemsSource == null || (commit ? !Commit() : ev.IsAddingNew || ev.IsEditingItem)) return;
             if (Data.Items.CanFilter && Grid != null) Data.Items.Filter = Grid.Filter;
@@ -924,8 +927,11 @@ namespace DevExpress.Xpf.Grid
                 var cp = (ContentPresenter)s;
                 if (cp.ContentTemplate?.FindName("PART_Editor", cp) is BaseEdit ed && cp.Content is EditGridCellData cd)
                 {
-                    R.Bind(ed, BaseEdit.EditValueProperty, cd, "Value", BindingMode.TwoWay);
+                    // The value typed is posted to the cell once, when the editor is left (Enter, or the focus goes elsewhere).
+                    ed.SetBinding(BaseEdit.EditValueProperty, new Binding("Value") { Source = cd, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.Explicit });
                     ed.GotKeyboardFocus += (s2, e2) => { ActiveEditor = ed; FocusedRowHandle = Handle(cd.Row); };
+                    ed.IsKeyboardFocusWithinChanged += (s2, e2) => { if (!(bool)e2.NewValue) PostEditor(ed); };
+                    ed.KeyDown += (s2, e2) => { if (e2.Key == Key.Enter) PostEditor(ed); };
                 }
             }));
             return new DataTemplate { VisualTree = f };
@@ -961,7 +967,21 @@ namespace DevExpress.Xpf.Grid
             var a = new GridCellValidationEventArgs(d.Value, d.Row, h, c, this);
             if (!c.RaiseValidate(a)) return;
             if (c.IsUnbound) Grid.RaiseUnbound(c, h, false, d.Value); else R.SetPath(d.Row, c.FieldName, d.Value);
-            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(null, this, h, c, d.Value, old));
+            RaiseCellValueChanged(new CellValueChangedEventArgs(null, this, h, c, d.Value, old));
+        }
+        // Posts a cell template editor's value (ActiveEditor: the one last edited, as leaving it does).
+        static void PostEditor(FrameworkElement ed) => (ed as BaseEdit)?.GetBindingExpression(BaseEdit.EditValueProperty)?.UpdateSource();
+
+        void RaiseCellValueChanged(CellValueChangedEventArgs a)
+        {
+            if (inCellCommit) { CellValueChanged?.Invoke(this, a); return; }
+            inCellCommit = true;
+            try { CellValueChanged?.Invoke(this, a); }
+            finally
+            {
+                inCellCommit = false;
+                if (refreshAsked is bool commit) { refreshAsked = null; Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => RefreshRows(commit))); }
+            }
         }
 
         void OnCellEditEnding(object s, DataGridCellEditEndingEventArgs e)
@@ -987,9 +1007,7 @@ namespace DevExpress.Xpf.Grid
             if (c.IsUnbound) Grid.RaiseUnbound(c, h, false, v);
             else if (Writable(Grid, c.FieldName) && (c.Binding as Binding)?.Converter == null)
                 try { R.SetPath(row, c.FieldName, v); } catch (Exception x) when (x is ArgumentException || x is System.Reflection.TargetInvocationException) { return; }
-            inCellCommit = true;
-            try { CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(null, this, h, c, Grid.Value(row, h, c, c.FieldName), old)); }
-            finally { inCellCommit = false; }
+            RaiseCellValueChanged(new CellValueChangedEventArgs(null, this, h, c, Grid.Value(row, h, c, c.FieldName), old));
             Grid.UpdateTotalSummary();
         }
 
@@ -1035,9 +1053,9 @@ namespace DevExpress.Xpf.Grid
             return i >= 0 && i < items.Count && Grid != null ? Grid.IndexOf(items[i]) : DataControlBase.InvalidRowHandle;
         }
 
-        public override void CloseEditor() => Data.CommitEdit(DataGridEditingUnit.Cell, true);
+        public override void CloseEditor() { PostEditor(ActiveEditor); Data.CommitEdit(DataGridEditingUnit.Cell, true); }
         /// <summary>Ends the cell and row being edited; false when the row stays in edit.</summary>
-        public bool CommitEditing() => Commit();
+        public bool CommitEditing() { PostEditor(ActiveEditor); return Commit(); }
         /// <summary>Adds a new row, as the new-item row does (its handle is NewItemRowHandle until it is committed), and focuses it.</summary>
         public void AddNewRow()
         {

@@ -36,7 +36,7 @@ namespace IPoint.Commons.UI.Busquedas
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             var pe = app.Facade.GetObjectByID<ProductoEmpresa>(producto.ID, null, false, x => x.Producto, x => x.SKUsEmpresa[0].SKU.Talle,
                 x => x.SKUsEmpresa[0].Calidad, x => x.SKUsEmpresa[0].CodigosBarras);
-            var skus = pe.SKUsEmpresa.Where(x => !soloActivos || x.Activo).ToList();
+            var skus = pe.SKUsEmpresa.Where(x => !soloActivos || x.Activo && x.EstadoSKU != EstadoSKU.Bloqueado).ToList();
             var stock = sucursal != null && app.Facade is ServerFacade sf && skus.Any()
                 ? sf.GetStockSKUsEmpresa(skus.Select(x => x.ID).ToList(), null, new List<long> { sucursal.ID })
                 : new Dictionary<long, double>();
