@@ -339,6 +339,10 @@ namespace BeldeVik.Tests
             Assert.Equal(new[] { "tarde", "mañana" }, v.Comentarios.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
             Assert.Equal(new long[] { 13, 8, 17 }, v.IDs);
             Assert.Throws<ArgumentNullException>(() => new EntradaSalidaModelView(new List<EntradaSalida>()));
+
+            // A day whose first record was left open still gives its row, with no first break.
+            v = new EntradaSalidaModelView(new List<EntradaSalida> { R(u, 8, null), R(u, 13, 17) });
+            Assert.Equal((1, (DateTime?)null, (TimeSpan?)TimeSpan.Zero), (v.CantidadDescansos, v.PrimerDescanso, v.TiempoDescanso));
         }
 
         [Fact]

@@ -100,10 +100,10 @@ namespace BeldeVik.Busquedas
             // Salida stays null even when earlier records have exits.
             Salida = pListEntradaSalida.OrderByDescending(x => x.Entrada).First().Salida;
             TiempoTrabajado = new TimeSpan();
-            if (pListEntradaSalida.Count > 1)
+            if (pListEntradaSalida.Count > 1 && pListEntradaSalida.OrderBy(x => x.Entrada).First().Salida.HasValue)
             {
-                // Keeps only the time of day on the first day of year 1, dropping the date. Throws
-                // if the earliest record has no Salida.
+                // Keeps only the time of day on the first day of year 1, dropping the date. Stays
+                // null if the earliest record has no Salida.
                 PrimerDescanso = new DateTime().Add(pListEntradaSalida.OrderBy(x => x.Entrada).First().Salida.Value.TimeOfDay);
             }
 
