@@ -164,8 +164,9 @@ namespace BeldeVik.Busquedas
             // A FechaDesde of DateTime.MinValue is set only by SetCliente. When no customer ends
             // up selected, the range falls back to the 15 days before FechaHasta so the search is
             // not unbounded. For example, FechaHasta 20/05 gives FechaDesde 05/05. With a customer
-            // selected, MinValue stays and all of that customer's history is searched.
-            if (FechaDesde.Equals(DateTime.MinValue) && ClienteSel.Cliente == null)
+            // selected, MinValue stays and all of that customer's history is searched. Until the
+            // customer editor has loaded, the customer preset by SetCliente is the one searched.
+            if (FechaDesde.Equals(DateTime.MinValue) && (ClienteSel == null ? ClienteACargarPorConstructor : ClienteSel.Cliente) == null)
             {
                 FechaDesde = FechaHasta.AddDays(-15);
                 RaisePropertyChanged(nameof(FechaDesde));
@@ -177,7 +178,7 @@ namespace BeldeVik.Busquedas
             // no Pos, which filters by the whole caja.
             var result = Facade.GetFacturas(null, idFactura, idArqueo, Suspendidas, TipoDocumento, Moneda, DateTimeUtil.GetDateFloor(FechaDesde),
                 DateTimeUtil.GetDateCeiling(FechaHasta), FacturaSerieInterna, (FacturaNumeroInterno != null) ? (long?)FacturaNumeroInterno : null,
-                FacturaSeriePreImpresa, (FacturaNumeroPreImpreso != null) ? (long?)FacturaNumeroPreImpreso : null, IDsHelper.GetEntityID(Sucursal), (ClienteSel == null) ? null : ClienteSel.Cliente, (CajaPos != null) ? CajaPos.Pos : null, (CajaPos != null) ? CajaPos.Caja : null, null, Pendientes,NumeroSerie_Lote);
+                FacturaSeriePreImpresa, (FacturaNumeroPreImpreso != null) ? (long?)FacturaNumeroPreImpreso : null, IDsHelper.GetEntityID(Sucursal), (ClienteSel == null) ? ClienteACargarPorConstructor : ClienteSel.Cliente, (CajaPos != null) ? CajaPos.Pos : null, (CajaPos != null) ? CajaPos.Caja : null, null, Pendientes,NumeroSerie_Lote);
 
             // The column and summary adjustments depend on the rows just fetched, so they must run
             // on every search before the rows are handed to the grid.
@@ -324,7 +325,11 @@ namespace BeldeVik.Busquedas
                     // Because the window is a singleton that is reopened, the customer editor is
                     // initialised again on every Opened. This restores the preset customer, or a
                     // blank editor, each time.
-                    Opened += (a, b) => { ClienteSel.Init(this, ClienteACargarPorConstructor.ID, tipoCliente, _QueryHelper); };
+                    Opened += (a, b) =>
+                    {
+                        if (ClienteACargarPorConstructor != null) ClienteSel.Init(this, ClienteACargarPorConstructor.ID, ClienteSel.GetTipoCliente(ClienteACargarPorConstructor), _QueryHelper);
+                        else ClienteSel.Init(this);
+                    };
                 }
                 else
                 {
