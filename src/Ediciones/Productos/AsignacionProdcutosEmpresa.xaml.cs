@@ -467,6 +467,9 @@ namespace BeldeVik.Ediciones.Productos
 
                 GridProductos.RefreshData();
             }
+
+            if (productosAsignados.Any() || productosDesAsignados.Any())
+                SetModified(GridProductos);
         }
 
         #endregion
