@@ -67,7 +67,8 @@ namespace BeldeVik.Ediciones.Productos {
         /// <summary>
         /// Runs before row validation and records the row's previous WEB and Atributo for the
         /// Update calls. The field that changed takes its old value from the event, and the other
-        /// one is read from the focused row.
+        /// one is read from the focused row. A value already recorded is kept until the row is
+        /// validated or its edit is cancelled.
         /// </summary>
         private void TableView_CellValueChanged( object sender, DevExpress.Xpf.Grid.CellValueChangedEventArgs e ) {
             try {
@@ -82,34 +83,39 @@ namespace BeldeVik.Ediciones.Productos {
                     // The attribute column is bound through AtributeConverter, so its field name
                     // is the binding path and its old value is only the number.
                     if ( columnName.Equals( "RowData.Row.Atributo" ) ) {
-                        OldProductWebAtributes.Atribute = oldValue;
-                        OldProductWebAtributes.WebName = ( this.DataGrid.GetFocusedRow() as DataRowView )?.Row["WEB"] as string;
+                        OldProductWebAtributes.Atribute = OldProductWebAtributes.Atribute ?? oldValue;
+                        OldProductWebAtributes.WebName = OldProductWebAtributes.WebName ?? ( this.DataGrid.GetFocusedRow() as DataRowView )?.Row["WEB"] as string;
                     } else if ( columnName.Equals( "WEB" ) ) {
-                        OldProductWebAtributes.WebName = oldValue;
-                        OldProductWebAtributes.Atribute = ( this.DataGrid.GetFocusedRow() as DataRowView )?.Row["Atributo"] as string;
+                        OldProductWebAtributes.WebName = OldProductWebAtributes.WebName ?? oldValue;
+                        OldProductWebAtributes.Atribute = OldProductWebAtributes.Atribute ?? ( this.DataGrid.GetFocusedRow() as DataRowView )?.Row["Atributo"] as string;
                     } else {
-                        OldProductWebAtributes.WebName = ( this.DataGrid.GetFocusedRow() as DataRowView )?.Row["WEB"] as string;
-                        OldProductWebAtributes.Atribute = ( this.DataGrid.GetFocusedRow() as DataRowView )?.Row["Atributo"] as string;
+                        OldProductWebAtributes.WebName = OldProductWebAtributes.WebName ?? ( this.DataGrid.GetFocusedRow() as DataRowView )?.Row["WEB"] as string;
+                        OldProductWebAtributes.Atribute = OldProductWebAtributes.Atribute ?? ( this.DataGrid.GetFocusedRow() as DataRowView )?.Row["Atributo"] as string;
                     }
                 } else if ( gridName.Equals( "DataGridSKU" ) ) {
                     if ( columnName.Equals( "RowData.Row.Atributo" ) ) {
                         // The SKU grid rebuilds the stored "Atributo_n" form from the bare number.
                         // The product grid stores the old value as it came, so the two grids keep
                         // different forms in Atribute.
-                        OldSKUWebAtributes.Atribute = "Atributo_" + oldValue;
-                        OldSKUWebAtributes.WebName = ( this.DataGridSKU.GetFocusedRow() as DataRowView )?.Row["WEB"] as string;
+                        OldSKUWebAtributes.Atribute = OldSKUWebAtributes.Atribute ?? "Atributo_" + oldValue;
+                        OldSKUWebAtributes.WebName = OldSKUWebAtributes.WebName ?? ( this.DataGridSKU.GetFocusedRow() as DataRowView )?.Row["WEB"] as string;
                     } else if ( columnName.Equals( "WEB" ) ) {
-                        OldSKUWebAtributes.WebName = oldValue;
-                        OldSKUWebAtributes.Atribute = ( this.DataGridSKU.GetFocusedRow() as DataRowView )?.Row["Atributo"] as string;
+                        OldSKUWebAtributes.WebName = OldSKUWebAtributes.WebName ?? oldValue;
+                        OldSKUWebAtributes.Atribute = OldSKUWebAtributes.Atribute ?? ( this.DataGridSKU.GetFocusedRow() as DataRowView )?.Row["Atributo"] as string;
                     } else {
-                        OldSKUWebAtributes.WebName = ( this.DataGridSKU.GetFocusedRow() as DataRowView )?.Row["WEB"] as string;
-                        OldSKUWebAtributes.Atribute = ( this.DataGridSKU.GetFocusedRow() as DataRowView )?.Row["Atributo"] as string;
+                        OldSKUWebAtributes.WebName = OldSKUWebAtributes.WebName ?? ( this.DataGridSKU.GetFocusedRow() as DataRowView )?.Row["WEB"] as string;
+                        OldSKUWebAtributes.Atribute = OldSKUWebAtributes.Atribute ?? ( this.DataGridSKU.GetFocusedRow() as DataRowView )?.Row["Atributo"] as string;
                     }
                 }
             }
             catch ( Exception ex ) {
                 ExceptionHandler.HandleException( ex, this );
             }
+        }
+
+        private void TableView_RowCanceled( object sender, DevExpress.Xpf.Grid.RowEventArgs e ) {
+            this.OldProductWebAtributes = new ProductWebAtributesOldValues();
+            this.OldSKUWebAtributes = new SKUWebAtributesOldValues();
         }
 
         private void TableView_InitNewRow( object sender, DevExpress.Xpf.Grid.InitNewRowEventArgs e ) {
@@ -131,6 +137,9 @@ namespace BeldeVik.Ediciones.Productos {
             }
 
             
+            this.OldProductWebAtributes = new ProductWebAtributesOldValues();
+            this.OldSKUWebAtributes = new SKUWebAtributesOldValues();
+
             // Reloads both grids even after a failed save, so invalid edits are thrown away and
             // the grids show the server's state.
             this.SearchBtn_Click(null, null);
@@ -415,9 +424,9 @@ namespace BeldeVik.Ediciones.Productos {
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-             // Whatever value the editor returns is put into the text. It comes out in the space
-             // form, and ValidateRow then turns the space into an underscore.
-             return $"ComboBox { value }";
+             // The editor returns the list index, and the text uses index plus one. It comes out
+             // in the space form, and ValidateRow then turns the space into an underscore.
+             return $"ComboBox { System.Convert.ToInt32( value ) + 1 }";
         }
 
         public override object ProvideValue(IServiceProvider serviceProvider)
