@@ -51,6 +51,7 @@ namespace BeldeVik.Ediciones.Productos
             }
         }
         bool itemRemoved = false;
+        private bool _revirtiendoContabilizaStock = false;
         private ServerFacade Facade => base.Facade as ServerFacade;
         public ObservableCollection<IPoint.Commons.UI.Busquedas.SkuOfProductoSelection.Categoria> Categorias { get; set; }
         List<EstructuraUnidadGestion> estructurasForSKUs = null;
@@ -151,12 +152,12 @@ namespace BeldeVik.Ediciones.Productos
             if (IsModified)
             {
                 // When the season is set at product level, the SKU's season is forced back to the
-                // product's before the combo value is applied.
+                // product's and the combo value is not applied.
                 if (Actual.SKU.Producto.TemporadaANivelProducto && Actual.SKU.IDTemporada != Actual.SKU.Producto.IDTemporada)
                     Actual.SKU.IDTemporada = Actual.SKU.Producto.IDTemporada;
                 // Applies the season chosen in the combo only when it differs from the SKU's
                 // current season; tracking starts first so the change is recorded.
-                if (CmbTemporada.SelectedItem != null && Actual.SKU.IDTemporada != (CmbTemporada.SelectedItem as Temporada).IDTemporada)
+                if (!Actual.SKU.Producto.TemporadaANivelProducto && CmbTemporada.SelectedItem != null && Actual.SKU.IDTemporada != (CmbTemporada.SelectedItem as Temporada).IDTemporada)
                 {
                     Actual.SKU.StartTracking();
                     Actual.SKU.IDTemporada = (CmbTemporada.SelectedItem as Temporada).IDTemporada;
@@ -654,7 +655,7 @@ namespace BeldeVik.Ediciones.Productos
                             Facade.UpateCodigoBarrasInterno(antInterno, cb);
                             cb.AcceptChanges();
                             // antInterno is null when no barcode was internal before.
-                            antInterno.AcceptChanges();
+                            antInterno?.AcceptChanges();
                             SetModified(LstCodigos);
                         }
                     }
@@ -1393,6 +1394,7 @@ namespace BeldeVik.Ediciones.Productos
             try
             {
                 if (!IsEditing) return;
+                if (_revirtiendoContabilizaStock) return;
                 if (Actual == null) return;
                 using (var wait = WaitCursor())
                 {
@@ -1400,6 +1402,15 @@ namespace BeldeVik.Ediciones.Productos
                     {
                         MessageHandler.ShowErrorMessage(ContainerWindow, Messages.ConfiguracionSKUEmpresa_ChangeContabilizaStockNotZero, wait);
                         e.Handled = true;
+                        _revirtiendoContabilizaStock = true;
+                        try
+                        {
+                            ChkContabilizaStock.IsChecked = !ChkContabilizaStock.IsChecked;
+                        }
+                        finally
+                        {
+                            _revirtiendoContabilizaStock = false;
+                        }
                     }
                 }
             }
