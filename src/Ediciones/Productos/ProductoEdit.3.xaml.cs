@@ -285,6 +285,7 @@ namespace BeldeVik.Ediciones.Productos
                     this.GridPreciosProveedor.View.FocusedRowHandle = rowHandle;
                     var row = (PrecioProveedor)this.GridPreciosProveedor.GetRow(rowHandle);
                     ActualEmpresa.PreciosProveedores.RemoveWithDelete(row);
+                    this.SetModified(GridPreciosProveedor);
                 }
             }
             catch (Exception ex) { ex.HandleException(this); }
