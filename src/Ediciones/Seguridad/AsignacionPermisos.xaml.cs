@@ -416,17 +416,22 @@ namespace BeldeVik.Ediciones.Seguridad
       {
         if (_rol == null)
           return false;
+        // Permissions of disabled employees are not listed, but they stay as they are.
+        _permisosSelected.AddRange(_rol.PermisosSeguridad.Where(x => !x.Usuario.Empleado.EmpleadoHabilitado).Except(_permisosSelected).ToList());
         DoSavePrivate(_rol.PermisosSeguridad);
       }
       else
         return true;
 
-      // Reloads the saved user or role through the change handlers. A null argument tells
-      // SelectUsuario_EntityChanged to reuse _usuario.ID.
-      if (_usuario != null)
+      // Reloads the saved user and role through the change handlers. A null argument tells
+      // SelectUsuario_EntityChanged to reuse _usuario.ID. The active tab's reload runs last,
+      // because each reload replaces the working list.
+      if (Tabs.SelectedItem == TabUsuarios && _usuario != null)
         SelectUsuario_EntityChanged(null, null);
       if (CmbRoles.SelectedItem != null)
         CmbRoles_EditValueChanged(null, null);
+      if (Tabs.SelectedItem == TabRoles && _usuario != null)
+        SelectUsuario_EntityChanged(null, null);
 
       return true;
     }
