@@ -132,6 +132,7 @@ namespace BeldeVik.Ediciones.Seguridad
 
         protected override void OnActualSetted(WaitCursorHelper wait)
         {
+            isCreation = Actual.IsNewEntity();
             base.OnActualSetted(wait);
             if (!Actual.IsNewEntity())
             {
