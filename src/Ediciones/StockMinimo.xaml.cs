@@ -591,12 +591,15 @@ namespace BeldeVik.Ediciones
         }
 
         /// <summary>
-        /// Both dictionaries are replaced wholesale with just the given items, so entries not in
-        /// the list are no longer held. Keys join code and branch with an underscore: item P1 at
-        /// branch S01 becomes "P1_S01".
+        /// The given items replace the held items with the same IDSKUSucursal, all other items are
+        /// kept, and both dictionaries are rebuilt from the result. Keys join code and branch with
+        /// an underscore: item P1 at branch S01 becomes "P1_S01".
         /// </summary>
         private void ReconstruirDiccionariosStockMinimo(List<StockMinimoItem> items)
         {
+            var nuevos = items.GroupBy(x => x.IDSKUSucursal).ToDictionary(g => g.Key, g => g.First());
+            items = _stockMinimoDictionaries.DiccionarioPorProducto.Values.SelectMany(v => v)
+                .Where(x => !nuevos.ContainsKey(x.IDSKUSucursal)).Concat(nuevos.Values).ToList();
             var productoDict = new Dictionary<string, List<StockMinimoItem>>();
             var skuDict = new Dictionary<string, List<StockMinimoItem>>();
 
