@@ -88,7 +88,7 @@ namespace BeldeVik.Ediciones.Sucursales
                             configMenu.Add(new ConfiguracionMenuPOS
                             {
                                 IDPOS = pos.ID,
-                                IDMoneda = SelectedMoneda.ID,
+                                IDMoneda = SelectedMoneda?.ID,
                                 IDTipoDocumento = tipoDoc.ID,
                                 Orden = pos.TiposDocumentoUsuarios.Count + j++
                             });
