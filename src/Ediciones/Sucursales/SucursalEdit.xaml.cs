@@ -1312,23 +1312,33 @@ namespace BeldeVik.Ediciones.Sucursales
         #region MapaSucursal
         private void btnBuscarMapa_Click(object sender, RoutedEventArgs e)
         {
-            string numero = Actual.Direccion.Numero;
-            string calle = Actual.Direccion.Calle;
-            string ciudad = Actual.Direccion.Ciudad;
-            string pais = Actual.Direccion.Pais;
-            //Obtengo coordenadas por ubicacion de direccion
-            Tuple<double, double> ubicacion = Facade.GetCoordenadasDireccion(numero, calle, ciudad, pais);
-            //Elimino marcadores anteriores
-            objetosMapa.Items.Clear();
+            try
+            {
+                string numero = Actual.Direccion.Numero;
+                string calle = Actual.Direccion.Calle;
+                string ciudad = Actual.Direccion.Ciudad;
+                string pais = Actual.Direccion.Pais;
+                //Obtengo coordenadas por ubicacion de direccion
+                Tuple<double, double> ubicacion = Facade.GetCoordenadasDireccion(numero, calle, ciudad, pais);
+                //Elimino marcadores anteriores
+                objetosMapa.Items.Clear();
 
-            // The geocoder returns a pair with latitude first and longitude second.
-            GeoPoint untPoint = new GeoPoint(ubicacion.Item1, ubicacion.Item2);
-            objetosMapa.Items.Add(new MapPushpin { Location = untPoint, Text = "" });
+                // The geocoder returns a pair with latitude first and longitude second.
+                GeoPoint untPoint = new GeoPoint(ubicacion.Item1, ubicacion.Item2);
+                objetosMapa.Items.Add(new MapPushpin { Location = untPoint, Text = "" });
 
-            ZoomMapaAGeoPt(untPoint);
+                ZoomMapaAGeoPt(untPoint);
 
-            Actual.UbicacionLatitud = (decimal)ubicacion.Item1;
-            Actual.UbicacionLongitud = (decimal)ubicacion.Item2;
+                Actual.UbicacionLatitud = (decimal)ubicacion.Item1;
+                Actual.UbicacionLongitud = (decimal)ubicacion.Item2;
+            }
+            catch (Exception ex)
+            {
+                // SaveEntity calls this without a sender and handles the failure itself.
+                if (sender == null)
+                    throw;
+                ExceptionHandler.HandleException(ex, this);
+            }
         }
 
         private void ImageTilesLayer_MouseDoubleClick(object sender, MouseButtonEventArgs e)
