@@ -207,6 +207,9 @@ namespace BeldeVik.Ediciones
                     ItemTipoDocGenVale.Label = EntitiesFields.Property_TipoDocGeneracionVale;
                 }
 
+                // El signo de los movimientos de caja depende del Tipo.
+                UpdateTipoMovimientoCajaSource();
+
                 // Solo si es nuevo actualizo la configuración por defecto del tipo de documento.
                 if (!Actual.IsNewEntity()) return;
 
@@ -843,13 +846,14 @@ namespace BeldeVik.Ediciones
             CmbTipoContraDoc.IsEnabled = Actual.AdmiteCancelacion;
             if (!CmbTipoContraDoc.IsEnabled) Actual.TipoDocContraDoc = null;
 
-            // Only Factura and Remito keep a contradocument here, so a NotaCrédito loses it on
-            // every refresh, even though the validator requires it.
-            if (Actual.Tipo != TipoDoc.Factura && Actual.Tipo != TipoDoc.Remito) Actual.TipoDocContraDoc = null;
+            // Only Factura, NotaCrédito and Remito keep a contradocument here, matching the
+            // validator.
+            if (Actual.Tipo != TipoDoc.Factura && Actual.Tipo != TipoDoc.NotaCrédito &&
+                Actual.Tipo != TipoDoc.Remito) Actual.TipoDocContraDoc = null;
 
-            // Any type other than Factura loses TipoDocGeneracionVale on every refresh, and that
-            // includes Pedido, where this field holds the Remito to serve.
-            if (Actual.Tipo != TipoDoc.Factura) Actual.TipoDocGeneracionVale = null;
+            // Any type other than Factura or Pedido loses TipoDocGeneracionVale on every refresh.
+            // For Pedido this field holds the Remito to serve.
+            if (Actual.Tipo != TipoDoc.Factura && Actual.Tipo != TipoDoc.Pedido) Actual.TipoDocGeneracionVale = null;
 
             // Validación
             UIHelper.DoValidateInVisual(ValidationContainer);
