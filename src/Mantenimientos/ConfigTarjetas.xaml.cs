@@ -80,6 +80,7 @@ namespace BeldeVik.Mantenimientos
             // The full list is sent together with the removed cards so the server can delete them
             // in the same save.
             Facade.SaveTarjetaCreditoList(Tarjetas.ToList(), Removed);
+            Removed = new List<TarjetaCredito>();
             if (!closing)
                 Close(wait);
             return true;
@@ -515,7 +516,8 @@ namespace BeldeVik.Mantenimientos
                     if (IsModified == true)
                     {
                         if (MessageHandler.ShowConfirmationMessage(ContainerWindow, Labels.ConfigTarjetas_SaveBeforeEditPromociones, wait))
-                            Save(false, wait);
+                            // closing=true makes DoSave keep this screen open for the reload below.
+                            cancelar = !Save(true, wait);
                         else
                             cancelar = true;
                     }
