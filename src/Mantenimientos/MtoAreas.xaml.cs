@@ -133,7 +133,11 @@ namespace BeldeVik.Mantenimientos
             // ToList() takes a snapshot before the loop, because removing from a.Empleados while
             // Except is still enumerating it would throw. Removals run before additions, and both
             // compare employees by Equals, so an employee in both lists stays untouched.
-            a.Empleados.Except(ListDetail).ToList().ForEach(x => a.Empleados.Remove(x));
+            // Only employees that the detail list could show are removed; hidden ones are kept.
+            Empresa empresa = SessionManager.GetInstance().Empresa;
+            a.Empleados.Except(ListDetail)
+                .Where(x => !x.Borrado && (empresa == null || x.Empresa == null || x.Empresa.Equals(empresa)))
+                .ToList().ForEach(x => a.Empleados.Remove(x));
 
             // Except also drops duplicates, so an employee listed twice in ListDetail is added to
             // the area only once.
