@@ -234,10 +234,10 @@ namespace BeldeVik.Mantenimientos
 
                         if (valorPadre != null)
                             Actual.ValorPadre = valorPadre;
-                        // With a non-root item selected, valorPadre is dereferenced here; for a
-                        // first-level category the new value is therefore placed under the
-                        // selected value's children.
-                        if (selected != Root)
+                        // With a value selected (not the root), the new value is placed under
+                        // that value's children, for a first-level category too; with no value
+                        // selected it goes to the top-level list.
+                        if (selected != Root && valorPadre != null)
                             valorPadre.Hijos.Add(Actual);
                         else
                             ListItems.Add(Actual);
@@ -443,10 +443,24 @@ namespace BeldeVik.Mantenimientos
                 if (Actual != null)
                 {
                     // Edit changes are discarded by reloading the value from the server and
-                    // swapping it into the top-level list.
+                    // swapping it into the list that shows it.
                     var origin = (Facade as ServerFacade).GetValoCategoriaByID(Actual.ID);
-                    ListItems.Remove(Actual);
-                    ListItems.Add(origin);
+                    var padre = Actual.ValorPadre;
+                    // The reloaded copy keeps the screen state and the parent shown in the tree,
+                    // so a later cancel or delete finds it there.
+                    origin.Level = Actual.Level;
+                    origin.Hijos = Actual.Hijos;
+                    if (padre != null)
+                    {
+                        origin.ValorPadre = padre;
+                        padre.Hijos.Remove(Actual);
+                        padre.Hijos.Add(origin);
+                    }
+                    else
+                    {
+                        ListItems.Remove(Actual);
+                        ListItems.Add(origin);
+                    }
                     Actual = origin;
                     RaisePropertyChanged(nameof(ListItems));
                 }
