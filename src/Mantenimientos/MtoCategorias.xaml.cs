@@ -205,12 +205,14 @@ namespace BeldeVik.Mantenimientos
                 if(parent != null)
                     cat.IDCatProdpadre = parent.ID;
                 EditCatgoria(cat);
+                if (cat.IsNewEntity() == true)
+                    return;
 
                 using (WaitCursor())
                 {
                     // The category is read again by its ID after the editor returns, so the tree
                     // holds the saved object rather than the draft. When the popup was cancelled,
-                    // this read uses the ID of an entity that was never saved.
+                    // nothing was saved and the tree is left as it was.
                     cat = Facade.GetEmptyObjectByID<CategoriaProducto>(cat.ID, _QueryHelper);
 
                     // A new child is added only to the data store here. It shows in the tree only
