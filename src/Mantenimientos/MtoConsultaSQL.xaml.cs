@@ -566,8 +566,7 @@ namespace BeldeVik.Mantenimientos
 				{
 					EntidadParametroConsultaSQL ent;
 					// If Entidad does not parse, ent stays at its default value and goes to the
-					// matching case or to the default throw. The CLIENTE and PRODUCTO branches do
-					// not store the selection, so retObj stays null for them.
+					// matching case or to the default throw.
 					Enum.TryParse(param.Entidad, out ent);
 
 					EntitySelectionData retObj = null;
@@ -583,10 +582,10 @@ namespace BeldeVik.Mantenimientos
 							retObj = base.App.SelectEntity<Usuario>(ContainerWindow, wait);
 							break;
 						case EntidadParametroConsultaSQL.CLIENTE:
-							base.App.SelectEntity<Cliente>(ContainerWindow, null);
+							retObj = base.App.SelectEntity<Cliente>(ContainerWindow, null);
 							break;
 						case EntidadParametroConsultaSQL.PRODUCTO:
-							base.App.SelectEntity<ProductoEmpresa>(ContainerWindow, null);
+							retObj = base.App.SelectEntity<ProductoEmpresa>(ContainerWindow, null);
 							break;
 						case EntidadParametroConsultaSQL.TEMPORADA:
 							retObj = base.App.SelectEntity<Temporada>(ContainerWindow, wait);
