@@ -692,7 +692,10 @@ namespace BeldeVik.Mantenimientos
             {
                 // RemoveWithDelete is used for the removal, and the form is marked modified, so
                 // saving sends the change.
+                int orden = estructura.OrdenDespliegue;
                 SelectedUnidad.EstructurasUnidadesGestion.RemoveWithDelete(estructura);
+                foreach (var item in SelectedUnidad.EstructurasUnidadesGestion.Where(x => x.OrdenDespliegue > orden).ToList())
+                    item.OrdenDespliegue--;
                 SetModified(this);
             }
         }
