@@ -114,9 +114,9 @@ namespace BeldeVik.Mantenimientos
                 List<PropiedadProductoEdit> changes = new List<PropiedadProductoEdit>();
                 foreach (var item in allRows)
                 {                    
-                    foreach (var propObj in PropiedadesSeleccionadas)
+                    foreach (var propNombre in updatedProductData.Columns.Cast<DataColumn>().Where(c => c.ColumnName.StartsWith(COLUMN_NAME_NAME_PROP_PREFIX)).Select(c => c.ColumnName.Substring(COLUMN_NAME_NAME_PROP_PREFIX.Length)).ToList())
                     { 
-                        PropiedadProductoLOV prop = propObj as PropiedadProductoLOV;
+                        PropiedadProductoLOV prop = new PropiedadProductoLOV() { Nombre = propNombre };
                         var valActual = item.Field<string>(COLUMN_NAME_NAME_PROP_PREFIX + prop.Nombre);
                         var valOrigen = item.Field<string>("VALPROPORIGINAL_" + prop.Nombre);
                         // A value is saved only when it differs from the one loaded, ignoring
@@ -194,6 +194,7 @@ namespace BeldeVik.Mantenimientos
                     // This must run before the columns are created, because it replaces
                     // PropiedadesData with a new table that holds only the five fixed columns.
                     PrepareDataStructures();
+                    _PosColumnas.Clear();
                     foreach (var prop in PropiedadesSeleccionadas)
                         this.CreatePropiedadesColumn(prop as PropiedadProductoLOV);
 
@@ -299,7 +300,8 @@ namespace BeldeVik.Mantenimientos
                         string NombrePropiedad = popup.GetFieldValue(Properties.Labels.MtoPropiedades_Propiedad) as string;
                         // Names are compared trimmed and ignoring case, so a name that differs
                         // only in case or surrounding spaces is rejected as existing.
-                        if (Propiedades.Where(x => x.Nombre.EqualsIgnoreCaseTrimmed(NombrePropiedad)).Any())
+                        if (Propiedades.Where(x => x.Nombre.EqualsIgnoreCaseTrimmed(NombrePropiedad) || x.Nombre.EqualsIgnoreCaseTrimmed(NombrePropiedad.Trim().Replace(" ", "_"))).Any()
+                            || (PropiedadesSeleccionadas != null && PropiedadesSeleccionadas.OfType<PropiedadProductoLOV>().Any(x => x.Nombre.EqualsIgnoreCaseTrimmed(NombrePropiedad.Trim().Replace(" ", "_")))))
                         {
                             MessageHandler.ShowErrorMessage(ContainerWindow, Properties.Labels.MtoPropiedades_PropiedadExistente.FormatString(new object[] { NombrePropiedad.ToUpper() }), waitCursor);
                             return;
