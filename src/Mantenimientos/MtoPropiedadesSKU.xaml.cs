@@ -98,9 +98,9 @@ namespace BeldeVik.Mantenimientos
                 var changedPropiedades = new List<PropiedadSKUEdit>();
                 foreach (var row in changedRows)
                 {
-                    foreach (var prop in PropiedadesSeleccionadas)
+                    foreach (var column in changes.Columns.Cast<DataColumn>().Where(c => c.ColumnName.StartsWith(COLUMN_NAME_NAME_PROP_PREFIX)).ToList())
                     {
-                        var propEdit = prop as PropiedadProductoLOV;
+                        var propEdit = new PropiedadProductoLOV() { Nombre = column.ColumnName.Substring(COLUMN_NAME_NAME_PROP_PREFIX.Length) };
 
                         var nuevoValorProp = row.Field<string>(COLUMN_NAME_NAME_PROP_PREFIX + propEdit.Nombre);
                         var valorPropiedadOriginalColumnName = "VALPROPORIGINAL_" + propEdit.Nombre;
@@ -172,6 +172,7 @@ namespace BeldeVik.Mantenimientos
                     GridData.ItemsSource = null;
 
                     PrepareDataStructures();
+                    _PosColumnas.Clear();
 
                     foreach (var prop in PropiedadesSeleccionadas)
                     {
@@ -304,10 +305,10 @@ namespace BeldeVik.Mantenimientos
                     if (window.ShowWindowDialog(waitCursor) == true)
                     {
                         string NombrePropiedad = window.GetFieldValue(lerLovRequired) as string;
-                        // The name is compared trimmed and ignoring case against existing
-                        // properties, before spaces are replaced, so "a b" is not found as a match
-                        // for an existing "a_b".
-                        if (this.Propiedades.Where(x => x.Nombre.EqualsIgnoreCaseTrimmed(NombrePropiedad)).Any())
+                        // The name is compared trimmed and ignoring case against existing and
+                        // selected properties, also with spaces replaced, so "a b" matches "a_b".
+                        if (this.Propiedades.Where(x => x.Nombre.EqualsIgnoreCaseTrimmed(NombrePropiedad) || x.Nombre.EqualsIgnoreCaseTrimmed(NombrePropiedad.Trim().Replace(" ", "_"))).Any()
+                            || (this.PropiedadesSeleccionadas != null && this.PropiedadesSeleccionadas.OfType<PropiedadProductoLOV>().Any(x => x.Nombre.EqualsIgnoreCaseTrimmed(NombrePropiedad.Trim().Replace(" ", "_")))))
                         {
                             MessageHandler.ShowErrorMessage(this.ContainerWindow, StringUtils.FormatString(Labels.MtoPropiedades_PropiedadExistente, NombrePropiedad.ToUpper()), waitCursor);
                             return;
