@@ -188,7 +188,8 @@ namespace BeldeVik.Mantenimientos
                 // ToList is needed because Lineas is not assumed to be a List<T> exposing ForEach.
                 x.Factura.Lineas.ToList().ForEach(l => l.DescuentoPromoReglas = 0);
             });
-            GridTest.RefreshData();
+            if (GridTest != null)
+                GridTest.RefreshData();
             // Recomputed on every record change; a null Actual yields false without calling the
             // server.
             ReglaUtilizada = Actual != null && Facade.IsReglaPromocionUtilizada(Actual.GetEntityID(), _QueryHelper);
