@@ -85,7 +85,7 @@ namespace BeldeVik.Mantenimientos
         protected override bool DoSave(bool closing, WaitCursorHelper wait)
         {
             var result = base.DoSave(closing, wait);
-            if (SetDialogResultAfterSave)
+            if (result && SetDialogResultAfterSave)
             {
                 CasoResult = true;
                 Close(wait);
