@@ -98,11 +98,14 @@ namespace BeldeVik.Mantenimientos
                     Actual.Empresas.RemoveWithDelete(selected);
             }
 
-            // Monthly instalments can only be switched on here; unchecking the option never clears
-            // EsMensualidades on the entity.
+            // EsMensualidades on the entity follows the monthly option.
             if(GenerarMensualidades)
             {
                 Actual.EsMensualidades = true;
+            }
+            else
+            {
+                Actual.EsMensualidades = false;
             }
 
             Facade.SaveTerminoPago(e);
