@@ -74,7 +74,7 @@ namespace BeldeVik.Mantenimientos
             if(_Edition)
                 ChBxCodProdAuto.IsChecked = unidad.CodigoProducoAutomatico;
 
-            BtnDelete.IsEnabled = false;
+            BtnDelete.IsEnabled = _Edition;
             if (!_Edition)
             {
                 BtnSave.Style = (Style)Application.Current.Resources["buttonNew"];
