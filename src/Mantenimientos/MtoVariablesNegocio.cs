@@ -113,6 +113,7 @@ namespace BeldeVik.Mantenimientos
                 item.Nombre = Nombre;
             }
             Facade.SaveValoresVariableNegocio(Valores.ToList(), DeletedVariables);
+            DeletedVariables.Clear();
 
             // After saving, Actual takes its name and IDVariableNegocio from the first row so the
             // form stays bound to the stored variable; with no rows left, Actual keeps its
