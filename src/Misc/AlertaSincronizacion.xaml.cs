@@ -162,9 +162,8 @@ namespace BeldeVik.Misc
 
         private string GetValidationStatus(string branch)
         {
-            // ContainsKey throws on a null key, so a row whose description is null would throw
-            // while the grid asks for this cell.
-            if (ValidationData.ContainsKey(branch))
+            // A row whose description is null has no status.
+            if (branch != null && ValidationData.ContainsKey(branch))
             {
                 return ValidationData[branch];
             }
@@ -177,7 +176,7 @@ namespace BeldeVik.Misc
 
         private string GetSpaceStatus(string branch)
         {
-            if (SpaceData.ContainsKey(branch))
+            if (branch != null && SpaceData.ContainsKey(branch))
             {
                 return SpaceData[branch];
             }
@@ -197,13 +196,20 @@ namespace BeldeVik.Misc
 
         private void ValidateData_Click(object sender, RoutedEventArgs e)
         {
-            // Se obtiene la fila seleccionada
-            string description = GridData.GetFocusedRowCellValue(DescriptionColumn) as string;
-            // Se envía a procesar a los servidores
-            string table = Facade.SendSincroControlRequest(description);
-            // Se actualiza el estado y el grid
-            ValidationData[description] = "Validacion Solicitada";
-            GridData.RefreshData();
+            try
+            {
+                // Se obtiene la fila seleccionada
+                string description = GridData.GetFocusedRowCellValue(DescriptionColumn) as string;
+                // Se envía a procesar a los servidores; sin sucursal el facade avisa
+                string table = Facade.SendSincroControlRequest(description);
+                // Se actualiza el estado y el grid
+                ValidationData[description] = "Validacion Solicitada";
+                GridData.RefreshData();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, this);
+            }
         } // ValidateData_Click
 
 
@@ -213,14 +219,21 @@ namespace BeldeVik.Misc
         /// </summary>
         private void SincroControlStatusBG_Tick(object sender, EventArgs e)
         {
-            if (Thread.CurrentThread.Name == null)
-                Thread.CurrentThread.Name = "SincroControlStatusBG";
-            // Pedir los resultados
-            var statusTable = Facade.GetCurrentSincroControlStatus();
-            // Actualizar el estado
-            this.ValidationData = statusTable;
-            // Actualizar el grid
-            GridData.RefreshData();
+            try
+            {
+                if (Thread.CurrentThread.Name == null)
+                    Thread.CurrentThread.Name = "SincroControlStatusBG";
+                // Pedir los resultados
+                var statusTable = Facade.GetCurrentSincroControlStatus();
+                // Actualizar el estado
+                this.ValidationData = statusTable;
+                // Actualizar el grid
+                GridData.RefreshData();
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex, this);
+            }
         }
 
         private void Label_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
