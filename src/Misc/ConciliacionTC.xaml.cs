@@ -130,10 +130,9 @@ namespace BeldeVik.Misc {
 
         protected override void OnClosing(object sender, CancelEventArgs e, WaitCursorHelper wait) {
 
-            // Unlike DoSearch, this check looks only at modified rows, so pending coupon deletions
-            // alone do not trigger the prompt on close.
+            // As in DoSearch, pending coupon deletions alone also trigger the prompt on close.
             var changes = GetChanges();
-            if ( changes.Any() ) {
+            if ( changes.Any() || CuponesToDelete.Any() ) {
                 var result = MessageHandler.ShowConfirmationMessageCancel(
                                                base.ContainerWindow,
                                                Messages.Confimation_SaveBeforeExit,
