@@ -196,6 +196,7 @@ namespace BeldeVik.Misc
                         var.Posicion--;
                 }
                 this.Actual.RemoveItem(item);
+                RecaulculateTotalDigitos();
                 SetModified(this.ItemsContainerControl);
             }
             catch (Exception ex)
@@ -437,7 +438,7 @@ namespace BeldeVik.Misc
                 Actual.AddItem(codBarrasItem);
                 // A new item starts at its segment's maximum length.
                 codBarrasItem.Digitos = codBarrasItem.MaxLargo;
-                TotalDigitos++;
+                TotalDigitos += codBarrasItem.Digitos;
             }
         }
 
