@@ -107,15 +107,16 @@ namespace BeldeVik.Misc
         }
 
         /// <summary>
-        /// Every committed row saves the whole grid DataTable, named after the selected table, so
-        /// the grid must have been loaded by a search first.
+        /// Every committed row saves the whole grid DataTable, named after the table it was loaded
+        /// from, so the grid must have been loaded by a search first.
         /// </summary>
         private void TableView_ValidateRow(object sender, GridRowValidationEventArgs e)
         {
             var dt = GridData.ItemsSource as DataTable;
-            // Tabla is dereferenced here without a null check, unlike the search handler.
-            dt.TableName = Tabla.Nombre;
-            Facade.UpdateTableCustom(dt, Tabla.Nombre);
+            // The table name was set by the search that loaded the grid.
+            if (dt == null || string.IsNullOrEmpty(dt.TableName))
+                return;
+            Facade.UpdateTableCustom(dt, dt.TableName);
         }
 
         private void TableView_InitNewRow(object sender, InitNewRowEventArgs e)
