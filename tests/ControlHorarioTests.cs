@@ -49,6 +49,10 @@ namespace BeldeVik.Tests
             F.SaveEntrada(usr.GetEntityID(), s.GetEntityID(), d.AddDays(1).AddHours(9), d.AddDays(1).AddHours(9), fijo.GetEntityID(), null);
             var r = F.GetUltimosRegistrosEntradaSalida(usr.GetEntityID(), s.GetEntityID(), 10, null);
             Assert.Equal(new[] { false, true }, r.Select(x => x.EsRegistroFalta));
+
+            // An arrival saved without its exit stays open.
+            F.SaveEntrada(usr.GetEntityID(), s.GetEntityID(), d.AddDays(2).AddHours(8), null, fijo.GetEntityID(), null);
+            Assert.False(F.GetUltimosRegistrosEntradaSalida(usr.GetEntityID(), s.GetEntityID(), 1, null).Single().Cerrada);
         }
     }
 }

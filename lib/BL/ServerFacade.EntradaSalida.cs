@@ -29,11 +29,11 @@ namespace IPoint.Server.BL
             => FindEntradasSalidas(qh, "\"IDUsuario\" = @p0 AND \"IDSucursal\" = @p1", usuario.ID, sucursal.ID)
                 .OrderByDescending(x => x.Entrada).Take(cantidad).ToList();
 
-        /// <summary>Records an entry (and its exit) of the user at the branch in the given role.</summary>
-        public void SaveEntrada(EntityID<Usuario> usuario, EntityID<Sucursal> sucursal, DateTime entrada, DateTime salida, EntityID<TipoEmpleado> puesto, string comentarios)
+        /// <summary>Records an entry (and its exit, null while open) of the user at the branch in the given role.</summary>
+        public void SaveEntrada(EntityID<Usuario> usuario, EntityID<Sucursal> sucursal, DateTime entrada, DateTime? salida, EntityID<TipoEmpleado> puesto, string comentarios)
         {
             if (usuario == null || sucursal == null) throw new BusinessException(Messages.Validation_Empty);
-            CheckSalida(entrada, salida);
+            if (salida.HasValue) CheckSalida(entrada, salida.Value);
             var e = new EntradaSalida { IDUsuario = usuario.ID, IDSucursal = sucursal.ID, Entrada = entrada, Salida = salida, ComentariosRegistro = comentarios };
             if (puesto != null) e.SetFK("IDTipoEmpleado", puesto.ID);
             SaveObject(e);

@@ -127,7 +127,7 @@ namespace BeldeVik.Misc
                     MessageHandler.ShowErrorMessage(ContainerWindow, Labels.EntradaSalida_DoSave_LargoMaxComentario, wait);
                     return false;
                 }
-                if (HoraSalida.Value < HoraEntrada.Value)
+                if (HoraSalida < HoraEntrada)
                 {
                     MessageHandler.ShowErrorMessage(ContainerWindow, Labels.EntradaSalida_FechaSalidaAnteriorEntrada, wait);
                     return false;
@@ -143,7 +143,7 @@ namespace BeldeVik.Misc
 
                 // A non-absence record may span at most 24 hours. Absence ranges skip this check
                 // because they cover several days.
-                if ((HoraSalida.Value - HoraEntrada.Value) > TimeSpan.FromHours(24) && !EsFaltaFranco)
+                if ((HoraSalida - HoraEntrada) > TimeSpan.FromHours(24) && !EsFaltaFranco)
                 {
                     MessageHandler.ShowErrorMessage(ContainerWindow, Labels.EntradaSalida_FechaEntradaSalidaDifDia, wait);
                     return false;
@@ -171,7 +171,7 @@ namespace BeldeVik.Misc
                 }
                 else
                 {
-                    Facade.SaveEntrada(IDsHelper.GetEntityID(Usuario), IDsHelper.GetEntityID(Sucursal), HoraEntrada.Value, HoraSalida.Value,
+                    Facade.SaveEntrada(IDsHelper.GetEntityID(Usuario), IDsHelper.GetEntityID(Sucursal), HoraEntrada.Value, HoraSalida,
                        puesto, ComentariosRegistro);
                 }
                 UpdateUser();
