@@ -35,7 +35,7 @@ namespace BeldeVik.Misc
         public Sucursal Sucursal { get; set; }
         private int LineasProcesadas = 0;
         private int TamanioLote = 100;
-        private static BackgroundWorker _backgroundWorker;
+        private BackgroundWorker _backgroundWorker;
 
         public ImportPlanDiario():base()
         {
@@ -61,8 +61,7 @@ namespace BeldeVik.Misc
             // Properties are set before InitializeComponent, so the bindings pick up the default
             // month range on load.
             InitializeComponent();
-            // The worker is static and gets reassigned by each new instance. Its handlers point to
-            // the instance built last.
+            // Each instance owns its worker, whose handlers point to this instance.
             _backgroundWorker = new BackgroundWorker();
             _backgroundWorker.DoWork += bw_DoWork;
             _backgroundWorker.WorkerReportsProgress = true;
@@ -119,7 +118,7 @@ namespace BeldeVik.Misc
             LineasProcesadas = 0;
             bkgTaskStatusWnd = new BkgTaskStatus(Labels.ImportPlanDiarioHelper_Tittle, Labels.ImportPlanDiario_LineasProcesadas, Labels.ImportPlanDiario_ProcesandoLineas, LinesToImport.Count, false, true);
             bkgTaskStatusWnd.Show();
-            // This throws if the shared worker is still busy with a previous import.
+            // This throws if this window's worker is still busy with a previous import.
             _backgroundWorker.RunWorkerAsync();
         }
         // Run the background operation
