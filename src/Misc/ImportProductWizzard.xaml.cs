@@ -141,9 +141,8 @@ namespace BeldeVik.Misc
 
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // Also sets CasoResult to true, like confirm, so the caller cannot tell cancel from
-            // confirm by this flag alone.
-            CasoResult = true;
+            // Sets CasoResult to false, so the caller can tell cancel from confirm by this flag.
+            CasoResult = false;
         }
 
         private object SearchProveedorClick(WaitCursorHelper wait)
