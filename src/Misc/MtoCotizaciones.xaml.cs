@@ -153,7 +153,7 @@ namespace BeldeVik.Misc
         private void RefreshMonedas()
         {
             // The company's own currency is left out of the list.
-            this.GrdMonedas.ItemsSource = this.Facade.GetAllObject<Moneda>(this._QueryHelper, true).Where(x => x.IDMoneda != this.Facade.Empresa.Moneda.ID).ToList();
+            this.GrdMonedas.ItemsSource = this.Facade.GetAllObject<Moneda>(this._QueryHelper, true).Where(x => x.IDMoneda != this.Facade.Empresa.Moneda?.ID).ToList();
         }
 
         private void RefreshCotizaciones()
