@@ -123,7 +123,7 @@ namespace BeldeVik.Misc
 					LblCantCampos.Text = StringUtils.FormatString(Labels.MtoDataImportFormat_CantCampos, FieldsSelected.Count);
 			}
 			else
-				if (String.IsNullOrWhiteSpace(Actual.Fields))
+				if (Actual == null || String.IsNullOrWhiteSpace(Actual.Fields))
 				{
 					foreach (var field in AllFields)
 					{
