@@ -92,8 +92,11 @@ namespace BeldeVik.Misc {
                 if (txt != null && firstParam != null && secondParam != null) {
                     string finding = item.Display + "(";
 
-                    // If "Display(" is absent, IndexOf gives -1, so start is finding.Length - 1.
-                    int start = txt.Text.IndexOf(finding) + finding.Length;
+                    // If "Display(" is absent, there is no placeholder to move to.
+                    int found = txt.Text.IndexOf(finding);
+                    if (found == -1)
+                        return false;
+                    int start = found + finding.Length;
                     int end = txt.Text.IndexOf(secondParam, start);
                     if (txt.CaretIndex >= start && (txt.CaretIndex <= end)) {
                         if (!txt.IsFocused) {
