@@ -639,8 +639,8 @@ namespace BeldeVik.Misc
                 CategoriaProducto catProd = txt.Tag as CategoriaProducto;
                 FacturaLinea linea = (txt.DataContext as RowData).Row as FacturaLinea;
 
-                linea.Properties[catProd.NombreWithoutSpaces + "_Codigo"] = e.NewValue;
-                linea.Properties[catProd.NombreWithoutSpaces + "_Valor"] = e.NewValue;
+                linea.Properties["Linea." + catProd.NombreWithoutSpaces + "_Codigo"] = e.NewValue;
+                linea.Properties["Linea." + catProd.NombreWithoutSpaces + "_Valor"] = e.NewValue;
             }
             catch (Exception ctrEx)
             {
@@ -656,7 +656,7 @@ namespace BeldeVik.Misc
                 PropiedadProducto prop = txt.Tag as PropiedadProducto;
                 FacturaLinea linea = (txt.DataContext as RowData).Row as FacturaLinea;
 
-                linea.Properties[prop.Nombre] = e.NewValue;
+                linea.Properties["Linea." + prop.Nombre] = e.NewValue;
             }
             catch (Exception ctrEx)
             {
