@@ -697,8 +697,8 @@ namespace BeldeVik.Misc
         }
 
         /// <summary>
-        /// A Vale payment type must have no account, and any other type must have one. This throws
-        /// if TipoMedioPago is still null, and the exception goes to the handler.
+        /// A Vale payment type must have no account, and any other type must have one. While
+        /// TipoMedioPago is still null the cell is not checked, and the row check reports it.
         /// </summary>
         private void CuentaContable_ConfigMP_Validate(object sender, GridCellValidationEventArgs e)
         {
@@ -707,6 +707,8 @@ namespace BeldeVik.Misc
                 if (e.Column.Visible)
                 {
                     TipoMedioPagoEmpresa medioPago = e.Row as TipoMedioPagoEmpresa;
+                    if (medioPago.TipoMedioPago == null)
+                        return;
                     if (e.Value == null)
                     {
                         if (medioPago.TipoMedioPago.TipoMPago != TipoMPago.Vale)
