@@ -30,8 +30,9 @@ namespace BeldeVik.Misc
         private bool processOK { get; set; }
         private BkgTaskStatus bkgTaskStatusWnd;
 
-        private static BackgroundWorker _backgroundWorkerCopy;
-        private static BackgroundWorker _backgroundWorkerExecute;
+        private BackgroundWorker _backgroundWorkerCopy;
+        private BackgroundWorker _backgroundWorkerExecute;
+        private bool copiaIniciada;
         public List<Values> Valores;
         ServerFacade Facade
         {
@@ -145,8 +146,7 @@ namespace BeldeVik.Misc
 
             // Misc
             InitializeComponent();
-            // The workers are static fields, so opening another instance replaces the handlers of
-            // the one already open.
+            // Each instance has its own workers, bound to its own handlers.
             _backgroundWorkerCopy = new BackgroundWorker();
             _backgroundWorkerCopy.DoWork += new DoWorkEventHandler(bw_DoWorkCopy);
             _backgroundWorkerCopy.WorkerReportsProgress = true;
@@ -204,10 +204,12 @@ namespace BeldeVik.Misc
                             ImportLines = null;
                             List<EntitySelectionData> query = Facade.ParseDataFile(openFileDialog.FileName, SelectedFormat, IgnoreFirstLine);
                             ImportLines = query.Cast<ImportProductoSelectionData>().ToList();
-                            // ProcessID moves forward only after a completed execute pass. This
-                            // way a new file stages under a fresh ID and the old ID's log rows are
-                            // left as they were. Example: process 41 runs, the next load uses 42.
-                            if (processOK) ProcessID++;
+                            // ProcessID moves forward after a completed execute pass or once rows
+                            // were staged. This way a new file stages under a fresh ID and the old
+                            // ID's log rows are left as they were. Example: process 41 runs, the
+                            // next load uses 42.
+                            if (processOK || copiaIniciada) ProcessID++;
+                            copiaIniciada = false;
                             // Busca en la lista si hay productos con mas de una fila.
                             // De ser asi avisa para que tome el ultimo producto y elimina de la ImportLine los anteriores
                             if (EsActualizacionPrecioPorProducto)
@@ -365,6 +367,12 @@ namespace BeldeVik.Misc
                 bkgTaskStatusWnd.Show();
 
                 // Run copy task
+                if (copiaIniciada && !processOK)
+                {
+                    ProcessID++;
+                    copiaIniciada = false;
+                    RaisePropertyChanged("ProcessID");
+                }
                 _backgroundWorkerCopy.RunWorkerAsync();
             }
             catch (Exception ex)
@@ -473,6 +481,7 @@ namespace BeldeVik.Misc
                 // the slices. This holds until a new file is loaded and ProcessID is advanced.
                 if (!processOK)
                 {
+                    copiaIniciada = true;
                     if (EsImportProductos)
                         Facade.ImportProductos_CopyToEntryTable(range, ProcessID);
                     else if (EsActualizacionPrecioPorProducto)
@@ -503,7 +512,7 @@ namespace BeldeVik.Misc
 
             // The progress value repeats the worker's formula, so it reaches 100 only when the
             // loop covered every line.
-            int progress = LineasProcesadas * 100 / ImportLines.Count();
+            int progress = ImportLines.Count() == 0 ? 100 : LineasProcesadas * 100 / ImportLines.Count();
             if (e.Error == null)
             {
                 // Only the debugger call depends on this check. The braced block below runs
