@@ -348,7 +348,7 @@ namespace BeldeVik.Precios
         {
             try
             {
-                DataRowView row = this.GridData.GetRow(e.ListSourceRowIndex) as DataRowView;
+                DataRowView row = this.GridData.GetRowByListIndex(e.ListSourceRowIndex) as DataRowView;
                 if (row != null)
                 {
                     // With "Solo con precio" checked, rows whose prices are all zero are hidden.
@@ -470,7 +470,10 @@ namespace BeldeVik.Precios
             try
             {
                 if (PreciosData == null)
+                {
+                    this.ShowPreciosConIVA = this.chkPreciosIvaInc.IsChecked.Value;
                     return;
+                }
 
                 // Closes the editor and moves focus away and back. This is meant to commit a cell
                 // still being edited to its row before GetChanges is checked.
@@ -555,6 +558,7 @@ namespace BeldeVik.Precios
                 ((CheckBox)obj).Unchecked -= checkBox_Unchecked;
             }
             stkModificacionPrecios.Children.Clear();
+            _selectedIdsCategoriaProducto.Clear();
             // Only categories that define a SKU are offered, in their display order.
             var estructurasCategoria = SelectedUG.EstructurasUnidadesGestionHeredadas.Where(x => x.DefineSKU).OrderBy(x => x.OrdenDespliegue).ToList();
             foreach (EstructuraUnidadGestion cat in estructurasCategoria)
@@ -651,6 +655,8 @@ namespace BeldeVik.Precios
             long idListaPrecios = ((Tuple<long, string>)e.Column.Tag).Item1;
             DataRowView modifiedRow = e.Row as DataRowView;
             decimal? precio = e.Value as decimal?;
+            if (!precio.HasValue)
+                return;
 
             this.ActualizarPreciosIguales(idListaPrecios, modifiedRow, precio.Value);
         }
