@@ -335,6 +335,9 @@ namespace BeldeVik.Precios
                         ListaPrecioBaseNombre = Actual.ListaBase != null && Actual.ListaBase.ListaPrecio != null ? Actual.ListaBase.ListaPrecio.Nombre : null
                     };
 
+                Precios.Clear();
+                PreciosSelected.Clear();
+
                 if (ListaSelectionActual != null)
                 {
                     // Each row pairs the list's stored price with the real price of the same SKU
@@ -686,7 +689,7 @@ namespace BeldeVik.Precios
                     return;
 
                 ListaSelectionActual.Temporada = SelectedTemporada != null ? SelectedTemporada.Nombre : "";
-                Actual.IDTemporada = SelectedTemporada.ID;
+                Actual.IDTemporada = SelectedTemporada != null ? SelectedTemporada.ID : 0;
             }
             catch (Exception ex)
             {
@@ -905,6 +908,7 @@ namespace BeldeVik.Precios
                             // 0.
                             var item = PreciosSelected[0];
                             Precios.Remove(item);
+                            ListaSelectionActual.Precios.Remove(item.Precio.IDSKUEmpresa);
                             PreciosDeleted.Add(item.Precio.ID);
                             PreciosSelected.Remove(item);
                             i--;
@@ -1037,7 +1041,7 @@ namespace BeldeVik.Precios
             {
                 // A row is shown only if it passed the last SKU search (IsVisible) and, with "show
                 // selected" on, is also selected. Handled is set only for hidden rows.
-                var obj = GridData.GetRow((int)e.ListSourceRowIndex) as PrecioSKUObject;
+                var obj = GridData.GetRowByListIndex((int)e.ListSourceRowIndex) as PrecioSKUObject;
                 if (obj != null)
                 {
                     if (bShowSel.IsChecked.Value)
