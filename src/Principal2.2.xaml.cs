@@ -105,7 +105,7 @@ namespace BeldeVik
 
                                     // The continuation runs off the UI thread, so the message is
                                     // marshalled through the Dispatcher; it also runs when the
-                                    // update task fails, still showing the downloaded message.
+                                    // update task fails, then reporting the error instead.
                                     updateTask.ContinueWith((release) =>
                                     {
                                         SquirrelUpdateProgressEvent(100);
@@ -114,7 +114,10 @@ namespace BeldeVik
                                         // returns that same object.
                                         GetUpdateManager().Dispose();
                                         AppUpdateingVersion = null;
-                                        Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => { MessageHandler.ShowInformationMessage(this, "Se descargo una nueva versión se instalará al reiniciar el programa", wait); }));
+                                        if (release.IsFaulted)
+                                            Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => { ExceptionHandler.HandleException(release.Exception.GetBaseException(), this); }));
+                                        else
+                                            Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => { MessageHandler.ShowInformationMessage(this, "Se descargo una nueva versión se instalará al reiniciar el programa", wait); }));
                                     });
                                 }
 
