@@ -159,19 +159,24 @@ namespace BeldeVik.Stock
         }
 
         /// <summary>
-        /// The static lists are cleared before asking, so they are empty even if the user cancels
-        /// closing.
+        /// The static lists are cleared only once the window really closes, so they stay filled if
+        /// the user cancels closing at either prompt.
         /// </summary>
         protected override void OnClosing(object sender, System.ComponentModel.CancelEventArgs e, WaitCursorHelper wait)
         {
-            SKUsSucursal = null;
-            CurvasTalles = null;
             if (!MessageHandler.ShowConfirmationMessage(ContainerWindow, IPoint.Commons.Properties.Messages.ClossingWindows, wait))
             {
                 e.Cancel = true;
             }
             else
+            {
                 base.OnClosing(sender, e, wait);
+                if (!e.Cancel)
+                {
+                    SKUsSucursal = null;
+                    CurvasTalles = null;
+                }
+            }
         }
 
         private void ComboBoxEdit_SelectedIndexChanged(object sender, RoutedEventArgs e)
@@ -231,12 +236,13 @@ namespace BeldeVik.Stock
                         List<ConsultaStock> stocks = Facade.GetConsultaStockSKUsEmpresa(_Productos, _SucursalesDestYOrigen, true, _QueryHelper);
                         // Producto agregado, volvemos a cargar los datos, así aplica tallas y curvas
                         List<long> idsSKUs = stocks.Select(x => x.SKUEmpresaData.ID).Distinct().ToList();
-                        // These static lists are replaced by the latest product batch only. The
-                        // suggestion algorithms read them for every line.
+                        // SKUsSucursal is replaced by the latest product batch, while CurvasTalles
+                        // accumulates across batches. The suggestion algorithms read the curves for
+                        // every line.
                         SKUsSucursal = Facade.GetSKUsSucursal(idsSKUs, _SucursalesDestYOrigen, _QueryHelper);
                        
                         List<long> idsProductos = stocks.Select(x => x.SKUEmpresaData.IDProducto).Distinct().ToList();
-                        CurvasTalles = Facade.GetCurvasTallesProductos(idsProductos, _QueryHelper);
+                        CurvasTalles = (CurvasTalles ?? new List<CurvaTalles>()).Concat(Facade.GetCurvasTallesProductos(idsProductos, _QueryHelper)).ToList();
 
                         List<long> SKUEmpresaDataSinStockEnOrigen = new List<long>();
                         foreach (var s in stocks)
@@ -1409,6 +1415,8 @@ namespace BeldeVik.Stock
                         // Example: maximum 6 and balance 2 give 4. If the origin has 3 left and
                         // the limit is on, the branch gets 3.
                         double aGenerarPedido = Math.Truncate(stockMaxSit) - itemSucDest.Saldo;
+                        if (aGenerarPedido <= 0)
+                            continue;
                         //Si el origen no tiene suficiente stock
                         if (aGenerarPedido >= aAsignar && sugerencia.UtilizarStockDisponibleOrigen)
                             aGenerarPedido = aAsignar;
@@ -1450,7 +1458,9 @@ namespace BeldeVik.Stock
                         if (stockMaxSit == 0)
                             continue;
                         double aGenerarPedido = Math.Truncate(stockMaxSit) - itemDestino.Saldo;
-                        if (aGenerarPedido >= aAsignar)
+                        if (aGenerarPedido <= 0)
+                            continue;
+                        if (aGenerarPedido >= aAsignar && sugerencia.UtilizarStockDisponibleOrigen)
                             aGenerarPedido = aAsignar;
                         if (!sugerencia.UtilizarStockDisponibleOrigen)
                         {
@@ -1679,9 +1689,9 @@ namespace BeldeVik.Stock
                             throw new ErrorDeProgramacionException(
                                 $"No se cargaron los Porcentajes para la Sucursal: {suc.Nombre}");
 
-                        // Each branch's percentage is applied to the full origin balance, not to
-                        // the amount after the reserve. Example: balance 50 at 30% gives 15.
-                        double pedidoSuc = Math.Round(cantidadDisponibleOrigen * SucPorcentaje.Ptaje / 100, 0, MidpointRounding.ToEven);
+                        // Each branch's percentage is applied to the amount after the reserve.
+                        // Example: balance 50 with 10% reserve leaves 45, and 30% of it gives 14.
+                        double pedidoSuc = Math.Round(aGenerarPedido * SucPorcentaje.Ptaje / 100, 0, MidpointRounding.ToEven);
                         if (pedidoSuc <= 0)
                             continue;
 
@@ -1861,9 +1871,8 @@ namespace BeldeVik.Stock
                             continue;
 
                         SugerenciaRepo repo = null;
-                        // CantidadPedida is never lowered after a partial grant. A later round
-                        // compares the share against the original request, not against what is
-                        // still missing.
+                        // CantidadPedida is lowered after a partial grant. A later round compares
+                        // the share against what is still missing.
                         if (pedido.CantidadPedida <= repartirAEquipo)
                         {
                             PedidosSucursal.Remove(pedido);
@@ -1879,6 +1888,7 @@ namespace BeldeVik.Stock
                         else
                         {
                             pedido.item.Cantidad += repartirAEquipo;
+                            pedido.CantidadPedida -= repartirAEquipo;
                             repo = new SugerenciaRepo
                             {
                                 IDSKU = pedido.item.SKU.ID,
