@@ -283,6 +283,8 @@ namespace BeldeVik.Stock
 							foreach(var undoRotacionStock in lastMove)
 								RemoveMovimiento(undoRotacionStock.Origen, undoRotacionStock.Destino, undoRotacionStock.Cantidad);
 
+							if (Persistente.Movimientos.Any())
+								Persistente.Movimientos.Remove(Persistente.Movimientos.Last());
 							LastMoves.Remove(lastMove);
 							PvtGrid.ReloadData();
 						}
@@ -819,6 +821,7 @@ namespace BeldeVik.Stock
 		private void AddMovimiento(RotacionStockClass origen, RotacionStockClass destino, double cantidad)
 		{
 			List<UndoRotacionStock> Movimientos = new List<UndoRotacionStock>();
+			double cantidadTotal = cantidad;
 			// A same-branch drop falls through to the final return. It adds no undo group and no
 			// persisted record.
 			if (!(origen.Sucursal != null && origen.Sucursal.Equals(destino.Sucursal)))
@@ -879,7 +882,7 @@ namespace BeldeVik.Stock
 					destino.Recibir += cantidad;
 
 					Movimientos.Add(new UndoRotacionStock() { Origen = origen, Destino = destino, Cantidad = cantidad  });
-					Persistente.Movimientos.Add(new RegistroMovimientosSerializable(origen, destino, cantidad));
+					Persistente.Movimientos.Add(new RegistroMovimientosSerializable(origen, destino, cantidadTotal));
 				}
 				finally
 				{
@@ -906,6 +909,9 @@ namespace BeldeVik.Stock
 				if (origen.Envios[destino.Sucursal] == 0)
 					origen.Envios.Remove(destino.Sucursal);
 			}				
+
+			else
+				origen.Envios.Add(destino.Sucursal, -cantidad);
 
 			destino.Recibir = destino.Recibir - cantidad;
 		}
@@ -940,7 +946,10 @@ namespace BeldeVik.Stock
 						}
 						
 						if (FileMovements.IDSKUEmpresa.Any())
+						{
 							AddProduct(FileMovements.IDSKUEmpresa, FileMovements.IDSucursales);
+							IDProductosSel.AddRange(FileMovements.IDSKUEmpresa);
+						}
 
 						if (FileMovements.Movimientos.Any())
 						{
