@@ -17,5 +17,13 @@ namespace BeldeVik.Stock
             return this.IDSKU == ((SugerenciaRepo)obj).IDSKU && this.IDSucursal == ((SugerenciaRepo)obj).IDSucursal;
         }
 
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                return (this.IDSKU.GetHashCode() * 397) ^ this.IDSucursal.GetHashCode();
+            }
+        }
+
     }
 }
