@@ -26,9 +26,10 @@ namespace BeldeVik.Tests
 
         private void btnNuevoLlamado_Click(object sender, RoutedEventArgs e)
         {
-            // int.Parse throws on empty or non-numeric text; zero or a negative number skips the
+            // Empty or non-numeric text does nothing; zero or a negative number skips the
             // loop.
-            int count = int.Parse(cantNuevoLlamado.Text);
+            int count;
+            if (!int.TryParse(cantNuevoLlamado.Text, out count)) return;
             for (int i = 0; i < count; i++)
             {
                 Llamados += 1;
