@@ -100,6 +100,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
 
                     //me aseguro de que el codigo de producto sea único
                     UneditableCode.Text = MainWizard.Facade.GetNextNumeroProducto(EditableCode.Text);
+                    txtBoxInternalCode.Text = EditableCode.Text + UneditableCode.Text;
                 }
                 else
                 {
@@ -199,7 +200,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
 
         }
 
-        public string Title { get { return "Cabezal"; } set => Title = value; }
+        public string Title { get { return "Cabezal"; } set { } }
         public bool Skippable { get; set; }
 
         public bool WebChannelsEnabled { get; set; }
@@ -264,6 +265,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             {
                 this.UneditableCode.Text = MainWizard.Facade.GetNextNumeroProducto(EditableCode.Text);
                 string codigo = EditableCode.Text + UneditableCode.Text;
+                this.txtBoxInternalCode.Text = codigo;
                 this.MainWizard.StockControl.txtBoxProviderDoc.Text = codigo;
             }
         }
