@@ -28,7 +28,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct {
 
         public bool Valid { get; set; }
 
-        public string Title { get { return "Descripciones"; } set => Title = value; }
+        public string Title { get { return "Descripciones"; } set { } }
         public bool Skippable { get; set; }
 
         public AddProductCategorias()
