@@ -296,8 +296,8 @@ namespace BeldeVik.Wizzard.Products.AddProduct
 
         /// <summary>
         /// Keeps the combo text as a comma-joined list of the checked items. A check appends
-        /// ",item" or just "item" when the text is empty. An uncheck removes the first form found
-        /// among "item,", ",item" and "item", so "a,b" becomes "b" when a is cleared.
+        /// ",item" or just "item" when the text is empty. An uncheck removes the first entry that
+        /// equals the item exactly, so "a,b" becomes "b" when a is cleared.
         /// </summary>
         private void MultiSelectChanged(object sender, RoutedEventArgs e)
         {
@@ -331,17 +331,10 @@ namespace BeldeVik.Wizzard.Products.AddProduct
                     var combo = ElementsList.Where(x => x.Tag.ToString() == chkbox.Tag.ToString()).FirstOrDefault() as ComboBox;
                     string oldItems = combo.Text;
                     string newItems = oldItems;
-                    if (oldItems.Contains(getSelection + ","))
+                    List<string> parts = oldItems.Split(',').ToList();
+                    if (parts.Remove(getSelection))
                     {
-                        newItems = oldItems.Replace(getSelection + ",", "");
-                    }
-                    else if (oldItems.Contains("," + getSelection))
-                    {
-                        newItems = oldItems.Replace("," + getSelection, "");
-                    }
-                    else if (oldItems.Contains(getSelection))
-                    {
-                        newItems = oldItems.Replace(getSelection, "");
+                        newItems = string.Join(",", parts);
                     }
                     combo.Text = newItems;
                 }
