@@ -85,7 +85,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
         public void SelectedEntityChanged(EntitySelectionData data)
         {
             var proveedorData = (ProveedorSelectionData)data;
-            this.txtBoxProvider.Text = proveedorData.Nombre;
+            this.txtBoxProvider.Text = proveedorData?.Nombre;
             this.SelectedProveedor = proveedorData;
             if (this.SelectedProveedor != null)
             {
@@ -127,7 +127,14 @@ namespace BeldeVik.Wizzard.Products.AddProduct
         /// </summary>
         private void txtOriginCode_TextChanged(object sender, TextChangedEventArgs e)
         {
-            this.txtBoxOriginCode.Text = RemoveWhitespace(this.txtBoxOriginCode.Text);
+            string current = this.txtBoxOriginCode.Text;
+            string stripped = RemoveWhitespace(current);
+            if (stripped != current)
+            {
+                int caret = RemoveWhitespace(current.Substring(0, Math.Min(this.txtBoxOriginCode.CaretIndex, current.Length))).Length;
+                this.txtBoxOriginCode.Text = stripped;
+                this.txtBoxOriginCode.CaretIndex = caret;
+            }
             this.OriginCode = this.txtBoxOriginCode.Text;
             this.txtBoxOriginCode.BorderBrush = Brushes.Black;
         }
