@@ -59,15 +59,17 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             this.cmbCurrencyType.SelectedIndex = defaultMoneda != null ? mList.IndexOf(defaultMoneda) : 0;
         }
 
+        private string title = "Costo y Precio";
+
         public string Title
         {
             get
             {
-                return "Costo y Precio";
+                return this.title;
             }
             set
             {
-                this.Title = value;
+                this.title = value;
             }
         }
 
