@@ -23,15 +23,17 @@ namespace BeldeVik.Wizzard.Products.AddProduct
 
         public bool Valid { get; set; }
 
+        private string title = "Descripciones";
+
         public string Title
         {
             get
             {
-                return "Descripciones";
+                return title;
             }
             set
             {
-                this.Title = value;
+                title = value;
             }
         }
 
