@@ -24,7 +24,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
         public EventHandler<EventArgs> RequiredComplete { get; set; }
         public EventHandler<EventArgs> RequiredIncomplete { get; set; }
         public bool Valid { get; set; }
-        public string Title { get => "Multimedia"; set { Title = value; } }
+        public string Title { get => "Multimedia"; set { } }
         public bool Skippable { get; set; }
         private Image CurrentImage { get; set; }
         private List<Image> ImageElementList { get; set; }
@@ -103,9 +103,9 @@ namespace BeldeVik.Wizzard.Products.AddProduct
         {
             foreach (var valor in tallesYColoresWindow.SelectedValoresCategorias)
             {
-                // Any panel whose key is no longer selected is replaced by an empty one, so images
-                // of a deselected colour stop being shown, though their ImgItem entries remain in
-                // ImgItemList. This runs once per selected value, which repeats the same check.
+                // Any panel whose key is no longer selected is replaced by an empty one, and the
+                // ImgItem entries of its images are removed from ImgItemList. This runs once per
+                // selected value, which repeats the same check.
                 VcatIsRemoved();
 
                 // Existing panels are kept so images already added to a colour survive a new
@@ -127,6 +127,12 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             {
                 if (!tallesYColoresWindow.SelectedValoresCategorias.Contains(key))
                 {
+                    foreach (var child in StackValorDictionary[key].Children.OfType<StackPanel>())
+                    {
+                        Image image = (child.Children[0] as GroupBox).Content as Image;
+                        ImageElementList.Remove(image);
+                        ImgItemList.RemoveAll(x => x.Image == image);
+                    }
                     StackPanel panel = new StackPanel();
                     panel.Orientation = Orientation.Horizontal;
                     StackValorDictionary[key] = panel;
