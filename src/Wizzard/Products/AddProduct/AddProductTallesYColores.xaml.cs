@@ -130,6 +130,8 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             if(status == false)
             {
                 SelectedTalleria = null;
+                stkTallesContainer.Children.Clear();
+                SelectedTalles.Clear();
                 stkTalles.Visibility = Visibility.Collapsed;
             }
         }
