@@ -389,8 +389,8 @@ namespace BeldeVik.Mantenimientos
 
         /// <summary>
         /// Opens the promotion configuration window. Unsaved changes must be saved first; if the
-        /// user declines, the window does not open. Save closes this screen through DoSave, so the
-        /// window opens only after that close.
+        /// user declines or the save fails, the window does not open. Save closes this screen
+        /// through DoSave, so the window opens only after that close.
         /// </summary>
         private void LnkAddPromociones_Click(object sender, RoutedEventArgs e)
         {
@@ -402,7 +402,7 @@ namespace BeldeVik.Mantenimientos
                     if (IsModified)
                     {
                         if (MessageHandler.ShowConfirmationMessage(ContainerWindow, Properties.Labels.ConfigTarjetas_SaveBeforeEditPromociones, wait) == true)
-                            Save(false, wait);
+                            isSaved = Save(false, wait);
                         else
                             isSaved = false;
                     }
