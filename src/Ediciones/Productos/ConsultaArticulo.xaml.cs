@@ -612,7 +612,7 @@ namespace BeldeVik.Ediciones.Productos
 		{
 			try
 			{
-				if (GridData.GetRow(e.ListSourceRowIndex) is IPoint.Commons.UI.Busquedas.SkuOfProductoSelection.SKUClass sKUClass)
+				if (GridData.GetRowByListIndex(e.ListSourceRowIndex) is IPoint.Commons.UI.Busquedas.SkuOfProductoSelection.SKUClass sKUClass)
 				{
 					e.Visible = ((bShowSinStock.IsChecked == false) ? (sKUClass.Stock > 0.0) : true);
 					e.Handled = !e.Visible;
