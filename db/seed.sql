@@ -32,7 +32,7 @@ insert into "ParametroInst" ("IDParametro", "Entidad", "IDEntidadSistema", "Valo
 -- the built-in payment methods (TipoMPago: 1 voucher, 2 cash, 3 cheque, 4 credit card, 5 loyalty card)
 insert into "TipoMedioPago" ("Codigo", "Nombre", "TipoMPago") values ('EFE', 'Efectivo', 2), ('CHE', 'Cheque', 3),
   ('TCR', 'Tarjeta de crédito', 4), ('TFI', 'Tarjeta de fidelización', 5), ('VAL', 'Vale', 1);
--- barcode layout: whether a separator may be typed between segments (issue 10)
+-- barcode layout: whether a separator may be typed between segments
 insert into "Parametro" ("Codigo", "Nombre", "Categoria", "TipoParametro") values
   ('PERMITIR_SEPARADOR_DE_CODIGOS_BARRA', 'Permitir separador de códigos de barra', 'Productos', 0);
 -- the system movement type of quality transfers (each row carries its own sign)

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 4: the facade paths of the add-product wizard pages (sizes and colours, stock), on the CI PostgreSQL.</summary>
+    /// <summary>The facade paths of the add-product wizard pages (sizes and colours, stock), on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class AddProductPagesTests
     {

@@ -29,7 +29,7 @@ namespace BeldeVik.Tests
         public string GetSettingsAsString() => "";
     }
 
-    /// <summary>The start (issue 7): what the main window loads and the actions of its menu, through the facade.</summary>
+    /// <summary>The start: what the main window loads and the actions of its menu, through the facade.</summary>
     [Collection("db")]
     public class ArranqueTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 8: MtoCategorias and MtoCategoriaValores through the facade, on the CI PostgreSQL.</summary>
+    /// <summary>MtoCategorias and MtoCategoriaValores through the facade, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class CategoriasTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Card coupon reconciliation (issue 11, ConciliacionTC).</summary>
+    /// <summary>Card coupon reconciliation (ConciliacionTC).</summary>
     [Collection("db")]
     public class ConciliacionTCTests
     {

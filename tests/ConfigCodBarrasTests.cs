@@ -10,7 +10,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Barcode layout per company and management unit (issue 10, ConfiguracionCodBarras).</summary>
+    /// <summary>Barcode layout per company and management unit (ConfiguracionCodBarras).</summary>
     [Collection("db")]
     public class ConfigCodBarrasTests
     {

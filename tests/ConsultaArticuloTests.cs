@@ -10,7 +10,7 @@ using static BeldeVik.Tests.PreciosTestData;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The article enquiry (issue 4) and the consolidated stock it opens, through the facade paths the screens take.</summary>
+    /// <summary>The article enquiry and the consolidated stock it opens, through the facade paths the screens take.</summary>
     [Collection("db")]
     public class ConsultaArticuloTests
     {

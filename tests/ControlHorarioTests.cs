@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The entry/exit form (Misc.EntradaSalida, issue 9) through the facade path it takes, on the CI PostgreSQL.</summary>
+    /// <summary>The entry/exit form (Misc.EntradaSalida) through the facade path it takes, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class ControlHorarioTests
     {

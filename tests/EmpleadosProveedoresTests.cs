@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Employees, their limits, suppliers and business variables in promotions (issue 5, round 2), on the CI PostgreSQL.</summary>
+    /// <summary>Employees, their limits, suppliers and business variables in promotions, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class EmpleadosProveedoresTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 6: the invoice search (FacturaSelection) and the cash movements of an opening (ConsultaMovimientosCaja), on the CI PostgreSQL.</summary>
+    /// <summary>The invoice search (FacturaSelection) and the cash movements of an opening (ConsultaMovimientosCaja), on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class FacturaSelectionTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The facade paths of invoices, price lists, cash and held stock movements (issue 6).</summary>
+    /// <summary>The facade paths of invoices, price lists, cash and held stock movements.</summary>
     [Collection("db")]
     public class FacturasPreciosTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The product card (issue 4): a stored product read back as the card shows it, its stock by branch, its prices.</summary>
+    /// <summary>The product card: a stored product read back as the card shows it, its stock by branch, its prices.</summary>
     [Collection("db")]
     public class FichaProductoTests
     {

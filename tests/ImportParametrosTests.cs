@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Import formats and the data file parser; parameters by scope (issue 10).</summary>
+    /// <summary>Import formats and the data file parser; parameters by scope.</summary>
     [Collection("db")]
     public class ImportParametrosTests
     {

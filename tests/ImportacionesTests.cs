@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Product and price imports through the staging table (issue 10, ImportProductos).</summary>
+    /// <summary>Product and price imports through the staging table (ImportProductos).</summary>
     [Collection("db")]
     public class ImportacionesTests
     {

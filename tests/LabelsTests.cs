@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Labels.resx carries the texts its designer comments give and the placeholders its formatted uses fill (issue 18).</summary>
+    /// <summary>Labels.resx carries the texts its designer comments give and the placeholders its formatted uses fill.</summary>
     public class LabelsTests
     {
         static string Src([CallerFilePath] string f = "") => Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(f)), "src");

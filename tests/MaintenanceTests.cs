@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The facade paths of the maintenance screens (issue 3), on the CI PostgreSQL.</summary>
+    /// <summary>The facade paths of the maintenance screens, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class MaintenanceTests
     {

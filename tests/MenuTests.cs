@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The main window's menu and the selection windows' actions (issue 17), read from the program's files.</summary>
+    /// <summary>The main window's menu and the selection windows' actions, read from the program's files.</summary>
     public class MenuTests
     {
         static string SrcDir()

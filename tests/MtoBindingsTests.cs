@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 17: the maintenance views (MtoBasico, the screen is the DataContext) reach the entity through Actual.</summary>
+    /// <summary>The maintenance views (MtoBasico, the screen is the DataContext) reach the entity through Actual.</summary>
     public class MtoBindingsTests
     {
         // Views that bound the entity's properties by bare name.
@@ -38,7 +38,7 @@ namespace BeldeVik.Tests
             Assert.Empty(errores);
         }
 
-        /// <summary>Issue 27: ConfiguracionSKUEmpresa (the screen is the DataContext) binds its SKU, its cost and its grids' rows by the entities' names.</summary>
+        /// <summary>ConfiguracionSKUEmpresa (the screen is the DataContext) binds its SKU, its cost and its grids' rows by the entities' names.</summary>
         [Fact]
         public void ConfiguracionSKUEmpresa_BindsTheEntitiesNames()
         {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Configuration and branch screens (issue 22): recycle bin, branch stock limits, stored queries, daily plan import, import formats.</summary>
+    /// <summary>Configuration and branch screens: recycle bin, branch stock limits, stored queries, daily plan import, import formats.</summary>
     [Collection("db")]
     public class PapeleraConfigTests
     {

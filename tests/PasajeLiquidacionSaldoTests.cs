@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The clearance/remainder screen (Stock.PasajeLiquidacionSaldo, issue 9) through the facade path it takes, on the CI PostgreSQL.</summary>
+    /// <summary>The clearance/remainder screen (Stock.PasajeLiquidacionSaldo) through the facade path it takes, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class PasajeLiquidacionSaldoTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The start (issue 7): login behind the licence check, gadget pages, notifications.</summary>
+    /// <summary>The start: login behind the licence check, gadget pages, notifications.</summary>
     [Collection("db")]
     public class PrincipalTests
     {

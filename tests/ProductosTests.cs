@@ -10,7 +10,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The product jobs (issue 4): searches, bar codes, company assignment, deletes; wizard item rules.</summary>
+    /// <summary>The product jobs: searches, bar codes, company assignment, deletes; wizard item rules.</summary>
     [Collection("db")]
     public class ProductosTests
     {
@@ -172,7 +172,7 @@ namespace BeldeVik.Tests
             Assert.Empty(G.GetSKUsEmpresaByFilter(new ProductoFilterParam { IDProducto = d.Producto.ID }, empresa: otra.GetEntityID()));
         }
 
-        /// <summary>Issue 27: a company SKU assigned without codes gets its internal code as SaveProducto gives it; un-assigning it with stock is refused as in use.</summary>
+        /// <summary>A company SKU assigned without codes gets its internal code as SaveProducto gives it; un-assigning it with stock is refused as in use.</summary>
         [Fact]
         public void Assignment_GivesInternalCodes_AndWithStockIsRefused()
         {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 8: rules, categories, conversions and code mappings, on the CI PostgreSQL.</summary>
+    /// <summary>Rules, categories, conversions and code mappings, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class PromocionesTests
     {

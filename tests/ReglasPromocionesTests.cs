@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 8, rule maintenance screens: their facade paths on the CI PostgreSQL.</summary>
+    /// <summary>Rule maintenance screens: their facade paths on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class ReglasPromocionesTests
     {

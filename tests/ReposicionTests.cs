@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Branch replenishment and stock rotation (issue 9): the facade paths the screens take, on the CI PostgreSQL.</summary>
+    /// <summary>Branch replenishment and stock rotation: the facade paths the screens take, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class ReposicionTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 6: the register balance ConsultaMovimientosCaja opens (SaldoCaja).</summary>
+    /// <summary>The register balance ConsultaMovimientosCaja opens (SaldoCaja).</summary>
     [Collection("db")]
     public class SaldoCajaTests
     {

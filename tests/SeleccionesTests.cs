@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The facade paths of the selection windows brought in round 3.</summary>
+    /// <summary>The facade paths of the selection windows.</summary>
     [Collection("db")]
     public class SeleccionesTests
     {

@@ -9,7 +9,7 @@ using static BeldeVik.Tests.PreciosTestData;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issues 6 and 11: the invoice simulation (prices, taxes, totals) and the generated commissions, on the CI PostgreSQL.</summary>
+    /// <summary>The invoice simulation (prices, taxes, totals) and the generated commissions, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class SimulacionFacturasTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Branch synchronisation alerts (issue 10, AlertaSincronizacion).</summary>
+    /// <summary>Branch synchronisation alerts (AlertaSincronizacion).</summary>
     [Collection("db")]
     public class SincronizacionTests
     {

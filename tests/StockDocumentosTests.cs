@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Remitos, receipts of supplier deliveries and availability (issue 9): the facade paths of RemitoEdit, RecepcionOrdenEntregaParcial and Disponible.</summary>
+    /// <summary>Remitos, receipts of supplier deliveries and availability: the facade paths of RemitoEdit, RecepcionOrdenEntregaParcial and Disponible.</summary>
     [Collection("db")]
     public class StockDocumentosTests
     {

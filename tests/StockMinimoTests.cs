@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The minimum stock screen (Ediciones.StockMinimo, issue 9) through the facade path it takes, on the CI PostgreSQL.</summary>
+    /// <summary>The minimum stock screen (Ediciones.StockMinimo) through the facade path it takes, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class StockMinimoTests
     {

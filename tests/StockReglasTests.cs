@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Held movements at a location, structures inherited by a unit, commissions recalculated by category values (issue 23).</summary>
+    /// <summary>Held movements at a location, structures inherited by a unit, commissions recalculated by category values.</summary>
     [Collection("db")]
     public class StockReglasTests
     {

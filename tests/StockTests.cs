@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The first commit's stock logic (issue 9) that runs without WPF.</summary>
+    /// <summary>The first commit's stock logic that runs without WPF.</summary>
     public class StockLogicTests
     {
         static readonly DateTime Ene1 = new DateTime(2024, 1, 1);
@@ -113,7 +113,7 @@ namespace BeldeVik.Tests
     using IPoint.Commons.Exceptions;
     using IPoint.Server.BL;
 
-    /// <summary>The stock jobs' facade paths (issue 9), on the CI PostgreSQL.</summary>
+    /// <summary>The stock jobs' facade paths, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class StockFacadeTests
     {
@@ -180,7 +180,7 @@ namespace BeldeVik.Tests
             Assert.Equal((3d, 2.5d), (stock[a], stock[b]));
         }
 
-        /// <summary>Issue 27: StockMovimientoManual's inventory import loads the SKUs of its bar codes ignoring case and spaces.</summary>
+        /// <summary>StockMovimientoManual's inventory import loads the SKUs of its bar codes ignoring case and spaces.</summary>
         [Fact]
         public void MovimientoManual_InventarioLoadsCodesInAnotherCase()
         {
@@ -303,7 +303,7 @@ namespace BeldeVik.Tests
     using IPoint.Commons.Exceptions;
     using IPoint.Server.BL;
 
-    /// <summary>Entries and exits (issue 9): the first commit's summary rows and the facade path on the CI PostgreSQL.</summary>
+    /// <summary>Entries and exits: the first commit's summary rows and the facade path on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class EntradaSalidaTests
     {

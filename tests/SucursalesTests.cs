@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Deposits, permissions and business variables (issue 5), on the CI PostgreSQL.</summary>
+    /// <summary>Deposits, permissions and business variables, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class SucursalesTests
     {

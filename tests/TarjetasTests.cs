@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 8: card plans and financial promotions through the facade, on the CI PostgreSQL.</summary>
+    /// <summary>Card plans and financial promotions through the facade, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class TarjetasTests
     {

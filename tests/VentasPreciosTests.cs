@@ -11,7 +11,7 @@ using static BeldeVik.Tests.PreciosTestData;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>Issue 21: the legal reports' figures and the VAT of SKUs added to a price list, on the CI PostgreSQL.</summary>
+    /// <summary>The legal reports' figures and the VAT of SKUs added to a price list, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class VentasPreciosTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>The facade paths of vouchers, authorizations and loyalty cards (issue 11), on the CI PostgreSQL.</summary>
+    /// <summary>The facade paths of vouchers, authorizations and loyalty cards, on the CI PostgreSQL.</summary>
     [Collection("db")]
     public class VouchersLoyaltyTests
     {

@@ -9,7 +9,7 @@ using IPoint.Entities;
 
 namespace IPoint.Common.BL
 {
-    // Add-product wizard (issue 4): management units, product codes, pictures and supplier orders.
+    // Add-product wizard: management units, product codes, pictures and supplier orders.
     public partial class CommonFacade
     {
         /// <summary>The top-level management units, by name.</summary>

@@ -8,7 +8,7 @@ using IPoint.Entities;
 
 namespace IPoint.Common.BL
 {
-    // Product card (issue 4)
+    // Product card
     public partial class CommonFacade
     {
         /// <summary>The product as its card shows it: management unit, SKUs with sizes and category values, related products.</summary>

@@ -9,7 +9,7 @@ using IPoint.Entities;
 
 namespace IPoint.Common.BL
 {
-    // Stock documents (issue 9): remitos between deposits and receipts of supplier deliveries.
+    // Stock documents: remitos between deposits and receipts of supplier deliveries.
     public partial class CommonFacade
     {
         /// <summary>Stores the remito: a new one takes its lines out of the origin deposit, a received one puts them into the destination.</summary>

@@ -10,7 +10,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Add-product wizard (issue 4): its saves of the product, the SKUs of its sizes and colours.
+    // Add-product wizard: its saves of the product, the SKUs of its sizes and colours.
     public partial class ServerFacade
     {
         /// <summary>Saves the product (see the full overload), without removed pictures.</summary>

@@ -8,7 +8,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Roles for time keeping (issue 9, EntradaSalida).
+    // Roles for time keeping (EntradaSalida).
     public partial class ServerFacade
     {
         public List<TipoEmpleado> GetAllTipoEmpleadosHabilitadosParaControlHorario(QueryHelper qh = null)

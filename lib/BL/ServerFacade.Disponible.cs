@@ -7,7 +7,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Stock (issue 9): availability of SKUs at a branch over the coming months.
+    // Stock: availability of SKUs at a branch over the coming months.
     public partial class ServerFacade
     {
         /// <summary>

@@ -10,7 +10,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Entries and exits of users at branches (issue 9).
+    // Entries and exits of users at branches.
     public partial class ServerFacade
     {
         static readonly Expression<Func<EntradaSalida, object>>[] EntradaSalidaIncludes =

@@ -7,7 +7,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Product card (issue 4): categories of a management unit, stock of a company product by branch.
+    // Product card: categories of a management unit, stock of a company product by branch.
     public partial class ServerFacade
     {
         /// <summary>The categories that the unit and its parent units give their products, in display order.</summary>

@@ -8,7 +8,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Clearance (a liquidar) and remainder (saldo) flags of company products and SKUs (issue 9, PasajeLiquidacionSaldo).
+    // Clearance (a liquidar) and remainder (saldo) flags of company products and SKUs (PasajeLiquidacionSaldo).
     public partial class ServerFacade
     {
         /// <summary>Stores each product's ALiquidar and, when it was changed, its EsSaldo on all its SKUs.</summary>

@@ -18,7 +18,7 @@ namespace IPoint.Common.BL
 
 namespace IPoint.Server.BL
 {
-    // Branch replenishment and stock rotation (issue 9): stock, size curves and sales of the chosen products at the chosen branches.
+    // Branch replenishment and stock rotation: stock, size curves and sales of the chosen products at the chosen branches.
     public partial class ServerFacade
     {
         /// <summary>Stock of every SKU of the products (company rows of the session company) at each of the branches.</summary>

@@ -9,7 +9,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Stock (issue 9): movements, stock by SKU and location, branch orders, SKU levels per branch.
+    // Stock: movements, stock by SKU and location, branch orders, SKU levels per branch.
     public partial class ServerFacade
     {
         /// <summary>Moves each SKU (key) by its quantity at the location, signed by the movement type.</summary>

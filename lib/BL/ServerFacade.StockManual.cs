@@ -7,7 +7,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Stock (issue 9): manual movements.
+    // Stock: manual movements.
     public partial class ServerFacade
     {
         /// <summary>The movement types a user may apply by hand: those that need no document, are not the system's own and do not resolve held movements.</summary>

@@ -8,7 +8,7 @@ using IPoint.Entities;
 
 namespace IPoint.Server.BL
 {
-    // Minimum stock by product or SKU and branch, and its bulk import (issue 9, StockMinimo).
+    // Minimum stock by product or SKU and branch, and its bulk import (StockMinimo).
     public partial class ServerFacade
     {
         const string StockMinimoSelect =

@@ -8,12 +8,12 @@ using Xunit;
 
 namespace BeldeVik.Tests
 {
-    /// <summary>SKU configuration and the article enquiry on a new product's SKUs (issue 20).</summary>
+    /// <summary>SKU configuration and the article enquiry on a new product's SKUs.</summary>
     [Collection("db")]
-    public class ProductosIssueTests
+    public class ProductoNuevoSKUsTests
     {
         readonly ServerFacade G;
-        public ProductosIssueTests(DbFixture db) { G = db.Facade; }
+        public ProductoNuevoSKUsTests(DbFixture db) { G = db.Facade; }
 
         static string U() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
