@@ -21,7 +21,7 @@ namespace BeldeVik
         /// <summary>
         /// Removes the given link from the gadgets menu; the item itself stays defined.
         /// </summary>
-        private void sb(DevExpress.Xpf.Bars.BarButtonItemLink x)
+        private void RemoveGadgetLink(DevExpress.Xpf.Bars.BarButtonItemLink x)
         {
             Menu_Gadgets.ItemLinks.Remove(x);
         }
