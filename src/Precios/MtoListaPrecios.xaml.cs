@@ -1041,7 +1041,7 @@ namespace BeldeVik.Precios
             {
                 // A row is shown only if it passed the last SKU search (IsVisible) and, with "show
                 // selected" on, is also selected. Handled is set only for hidden rows.
-                var obj = GridData.GetRowByListIndex((int)e.ListSourceRowIndex) as PrecioSKUObject;
+                var obj = GridData.GetRowByListIndex(e.ListSourceRowIndex) as PrecioSKUObject;
                 if (obj != null)
                 {
                     if (bShowSel.IsChecked.Value)
