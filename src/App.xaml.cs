@@ -32,6 +32,10 @@ namespace BeldeVik
             Dispatcher.UnhandledException += Dispatcher_UnhandledException;
             ThemeManager.ApplicationThemeName = "Office2007Blue";
 
+            // Runs before any setting is read, so a restored config applies from this session on.
+            try{ RestoreSettings(); }
+            catch { }
+
             // Fallbacks used when the saved Culture setting cannot be read; the UI culture is only
             // the language part.
             string cultureName = "es-AR";
@@ -45,11 +49,6 @@ namespace BeldeVik
                 if (cultureName.IndexOf("-") != -1)
                     uiCultureName = cultureName.Substring(0, cultureName.IndexOf("-"));
             }
-            catch { }
-
-            // Runs after the Culture setting has already been read, so a restored config only
-            // affects settings read later.
-            try{ RestoreSettings(); }
             catch { }
 
             CultureInfo defaultCulture = Thread.CurrentThread.CurrentCulture;
