@@ -1039,14 +1039,14 @@ namespace BeldeVik.Ediciones.Productos
                 // The dictionary order is the same as the display order, OrdenDespliegue.
                 // RestoreSavedData maps saved selections by position in this dictionary.
                 CategorizacionControl.CategorizacionCategoriasUserControl.AddComboBoxToDict(CategoryValueCmb, category);
-
-                // The selected categories and colours are cleared, and the stock rows refreshed,
-                // each time a category row is built. These selections belong to the previous
-                // management unit.
-                CategorizacionControl.CategorizacionCategoriasUserControl.LstProductCategories.Clear();
-                TallesYColoresControl.SelectedValoresCategorias.Clear();
-                StockControl.RefreshStockItems();
             }
+
+            // The selected categories and colours are cleared, and the stock rows refreshed,
+            // each time the categories are loaded, even for a unit with none. These selections
+            // belong to the previous management unit.
+            CategorizacionControl.CategorizacionCategoriasUserControl.LstProductCategories.Clear();
+            TallesYColoresControl.SelectedValoresCategorias.Clear();
+            StockControl.RefreshStockItems();
         }
 
         private System.Collections.ObjectModel.ObservableCollection<ValorCategoria> ValorCategoriaItemsSelection(List<ValorCategoria> vcatlist)
