@@ -117,8 +117,7 @@ namespace BeldeVik.Stock
                         // surrounding spaces matter. Repeats are dropped but still counted in all.
                         // For example, 5 lines with one blank and one repeat give list.Count 3 and
                         // all 5.
-                        StreamReader reader = new StreamReader(fileDialog.FileName);
-
+                        using (StreamReader reader = new StreamReader(fileDialog.FileName))
                         while ((line = reader.ReadLine()) != null)
                         {
                             if (!StringUtils.IsNullOrWhiteSpace(line))
@@ -187,8 +186,7 @@ namespace BeldeVik.Stock
                         string line;
                         List<string> list = new List<string>();
 
-                        StreamReader reader = new StreamReader(fileDialog.FileName);
-
+                        using (StreamReader reader = new StreamReader(fileDialog.FileName))
                         while ((line = reader.ReadLine()) != null)
                         {
                             if (!StringUtils.IsNullOrWhiteSpace(line))
