@@ -220,15 +220,12 @@ namespace BeldeVik.Misc
                     System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
 
                     if (this.Promocion != null)
-                        messages = this.AnalizePromo(new PromocionEnGrupo() { Promocion = this.Promocion}, wait);
+                        messages = this.AnalizePromo(new PromocionesGrupo() { PromocionesEnGrupo = { new PromocionEnGrupo() { Promocion = this.Promocion } } }, wait);
                     else if (this.GrupoPromociones != null)
-                    {
-                        // Each group member is analysed on its own. AnalizePromo resets the
-                        // discounts on every call, so the discounts left on the invoice come from
-                        // the last member analysed, while the messages of all members add up.
-                        foreach (PromocionEnGrupo promo in this.GrupoPromociones.PromocionesEnGrupo)
-                            messages.AddRange(this.AnalizePromo(promo, wait));
-                    }
+                        // The members run together in their order, as at a sale: one that applies
+                        // disables the later ones it names, and the discounts of all that apply are
+                        // kept.
+                        messages = this.AnalizePromo(this.GrupoPromociones, wait);
 
                     if (messages.Any())
                         MessageHandler.ShowInformationMessage(base.ContainerWindow, StringUtils.Flatten(messages, Environment.NewLine), wait);
@@ -807,25 +804,22 @@ namespace BeldeVik.Misc
         }
 
         /// <summary>
-        /// Runs one promotion against the invoice and overwrites the promotion discounts with its
-        /// result. Returns the screen messages it produced.
+        /// Runs the group's promotions against the invoice and overwrites the promotion discounts
+        /// with their result. Returns the screen messages they produced.
         /// </summary>
-        private System.Collections.Generic.List<string> AnalizePromo(PromocionEnGrupo promo, WaitCursorHelper wait)
+        private System.Collections.Generic.List<string> AnalizePromo(PromocionesGrupo grupoPromocion, WaitCursorHelper wait)
         {
             System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
 
-            if(promo != null)
+            if(grupoPromocion != null)
             {
-                PromocionesGrupo grupoPromocion = new PromocionesGrupo();
-                grupoPromocion.PromocionesEnGrupo.Add(promo);
-
                 // GrupoPromociones != null is passed as usePromoHabilitada, so disabled promotions
                 // are skipped only in group mode.
                 System.Collections.Generic.List<PromoAction> actions = EjecutarPromocionesComisiones(this.Facade, this.Invoice, grupoPromocion, this.GrupoPromociones != null, this.AllCategorias, this.VariablesNegocio, TipoPromocionComision.Promociones);
 
                 decimal promoDiscount = 0;
                 // The discounts are reset before any action is applied, so each run reflects only
-                // this promotion.
+                // these promotions.
                 this.Invoice.DescuentoPromoReglas = 0;
                 this.Invoice.Lineas.ToList().ForEach(x => x.DescuentoPromoReglas = 0);
 
@@ -852,7 +846,7 @@ namespace BeldeVik.Misc
                         {
                             // One message is added per action that asks for it, so the same text
                             // can appear more than once.
-                            messages.Add(promo.Promocion.MensajePantalla);
+                            messages.Add(action.Message);
                         }
                     }
                 }

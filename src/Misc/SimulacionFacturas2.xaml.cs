@@ -220,15 +220,12 @@ namespace BeldeVik.Misc
                     System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
 
                     if (this.Promocion != null)
-                        messages = this.AnalizePromo(new PromocionEnGrupo() { Promocion = this.Promocion}, wait);
+                        messages = this.AnalizePromo(new PromocionesGrupo() { PromocionesEnGrupo = { new PromocionEnGrupo() { Promocion = this.Promocion } } }, wait);
                     else if (this.GrupoPromociones != null)
-                    {
-                        // Each member is analysed on its own. AnalizePromo resets the discounts on
-                        // every call, so the discounts left are those of the last member, while
-                        // the messages add up.
-                        foreach (PromocionEnGrupo promo in this.GrupoPromociones.PromocionesEnGrupo)
-                            messages.AddRange(this.AnalizePromo(promo, wait));
-                    }
+                        // The members run together in their order, as at a sale: one that applies
+                        // disables the later ones it names, and the discounts of all that apply are
+                        // kept.
+                        messages = this.AnalizePromo(this.GrupoPromociones, wait);
 
                     if (messages.Any())
                         MessageHandler.ShowInformationMessage(base.ContainerWindow, StringUtils.Flatten(messages, Environment.NewLine), wait);
@@ -792,23 +789,20 @@ namespace BeldeVik.Misc
         }
 
         /// <summary>
-        /// Runs one promotion and overwrites the promotion discounts with its result. Returns its
-        /// screen messages.
+        /// Runs the group's promotions and overwrites the promotion discounts with their result.
+        /// Returns their screen messages.
         /// </summary>
-        private System.Collections.Generic.List<string> AnalizePromo(PromocionEnGrupo promo, WaitCursorHelper wait)
+        private System.Collections.Generic.List<string> AnalizePromo(PromocionesGrupo grupoPromocion, WaitCursorHelper wait)
         {
             System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
 
-            if(promo != null)
+            if(grupoPromocion != null)
             {
-                PromocionesGrupo grupoPromocion = new PromocionesGrupo();
-                grupoPromocion.PromocionesEnGrupo.Add(promo);
-
                 // Disabled promotions are skipped only when a group is being analysed.
                 System.Collections.Generic.List<PromoAction> actions = EjecutarPromocionesComisiones(this.Facade, this.Invoice, grupoPromocion, this.GrupoPromociones != null, this.AllCategorias, this.VariablesNegocio, TipoPromocionComision.Promociones);
 
                 decimal promoDiscount = 0;
-                // The discounts are reset first, so each run reflects only this promotion.
+                // The discounts are reset first, so each run reflects only these promotions.
                 this.Invoice.DescuentoPromoReglas = 0;
                 this.Invoice.Lineas.ToList().ForEach(x => x.DescuentoPromoReglas = 0);
 
@@ -835,7 +829,7 @@ namespace BeldeVik.Misc
                         {
                             // One message is added per action that asks for it, so repeats are
                             // possible.
-                            messages.Add(promo.Promocion.MensajePantalla);
+                            messages.Add(action.Message);
                         }
                     }
                 }
