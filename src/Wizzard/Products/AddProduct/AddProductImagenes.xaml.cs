@@ -541,13 +541,24 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             }
             else
             {
-                // Panels from different parents are both appended to the first parent, so the
-                // second parent loses its child and ImgItemList is left unchanged.
+                // Panels of different colours swap places, and their items swap order and colour
+                // with them, so what is saved matches what is shown.
+                int firstIndex = firstParent.Children.IndexOf(firstChild);
+                int secondIndex = secondParent.Children.IndexOf(secondChild);
                 firstParent.Children.Remove(firstChild);
                 secondParent.Children.Remove(secondChild);
 
-                firstParent.Children.Add(secondChild);
-                firstParent.Children.Add(firstChild);
+                firstParent.Children.Insert(firstIndex, secondChild);
+                secondParent.Children.Insert(secondIndex, firstChild);
+
+                int firstItemIndex = ImgItemList.FindIndex(x => x.Image == (firstChild.Children[0] as GroupBox).Content as Image);
+                int secondItemIndex = ImgItemList.FindIndex(x => x.Image == (secondChild.Children[0] as GroupBox).Content as Image);
+                ImgItem savedItem = ImgItemList[firstItemIndex];
+                ImgItemList[firstItemIndex] = ImgItemList[secondItemIndex];
+                ImgItemList[secondItemIndex] = savedItem;
+                ValorCategoria savedCategory = savedItem.Category;
+                savedItem.Category = ImgItemList[firstItemIndex].Category;
+                ImgItemList[firstItemIndex].Category = savedCategory;
             }
         }
 
