@@ -43,18 +43,17 @@ namespace BeldeVik.Stock
         }
 
         /// <summary>
-        /// Saves only the tab that is currently selected; the other tab's pending edits stay in
-        /// memory unsaved. Returns true even when no row was modified, so an empty save still
-        /// counts as successful.
+        /// Saves the modified rows of both tabs, the products first, whichever tab is showing.
+        /// Returns true even when no row was modified, so an empty save still counts as
+        /// successful.
         /// </summary>
         protected override bool DoSave(bool closing, WaitCursorHelper wait)
         {
-            if (TabProd.IsSelected)
+            if (ListProductos != null)
             {
                 List<ProductoEmpresaSelectionData> toUpdate = ListProductos.Where(x => x.Modified).ToList();
-                if (!toUpdate.Any())
-                    return true;
-                Facade.PasajeLiquidacionSaldo(toUpdate);
+                if (toUpdate.Any())
+                    Facade.PasajeLiquidacionSaldo(toUpdate);
 
                 // Originals are reset only after the server call returns; if it throws, the rows
                 // keep their old originals and still differ from the edited values.
@@ -66,12 +65,11 @@ namespace BeldeVik.Stock
                 GridDataProd.RefreshData();
             }
             // The SKU tab edits only EsSaldo, so only that original is reset here.
-            if (TabSKU.IsSelected)
+            if (ListSKUs != null)
             {
                 List<SKUEmpresaSelectionData> toUpdate = ListSKUs.Where(x => x.Modified).ToList();
-                if (!toUpdate.Any())
-                    return true;
-                Facade.PasajeLiquidacionSaldo(toUpdate);
+                if (toUpdate.Any())
+                    Facade.PasajeLiquidacionSaldo(toUpdate);
 
                 foreach (var item in toUpdate)
                 {
@@ -358,10 +356,10 @@ namespace BeldeVik.Stock
                             Calidad calidadMin = null;
                             foreach (var sku in item)
                             {
-                                // First throws if a row's IDCalidad is missing from the loaded
-                                // calidades.
-                                Calidad cal = calidades.Where(x => x.ID == sku.IDCalidad).First();
-                                if (calidadMin == null || cal.Orden < calidadMin.Orden)
+                                // A row with no quality, or one missing from the loaded
+                                // calidades, is not chosen.
+                                Calidad cal = calidades.Where(x => x.ID == sku.IDCalidad).FirstOrDefault();
+                                if (cal != null && (calidadMin == null || cal.Orden < calidadMin.Orden))
                                     calidadMin = cal;
                             }
                             if (calidadMin != null)
