@@ -294,8 +294,8 @@ namespace BeldeVik.Ediciones.Productos
         }
 
         /// <summary>
-        /// Both IDs are always sent. Only the selector that matches the radio button is required,
-        /// so the other one is usually null.
+        /// Only the ID of the selector that matches the radio button is sent, so a value left in
+        /// the hidden one is not used.
         /// </summary>
         private void BtnConfirmarNueva_Click(object sender, RoutedEventArgs e)
         {
@@ -305,7 +305,7 @@ namespace BeldeVik.Ediciones.Productos
                 {
                     // The result is true when the variants were created and false when they
                     // already existed. Only the message differs.
-                    bool restul = this.Facade.CrearNuevaCalidad(this.SKUNueva.GetEntityID(), this.ProductoNueva.GetEntityID(), this.Calidad.GetEntityID());
+                    bool restul = this.Facade.CrearNuevaCalidad(this.RbCalidadSKU.IsSelected ? this.SKUNueva.GetEntityID() : null, this.RbCalidadSKU.IsSelected ? null : this.ProductoNueva.GetEntityID(), this.Calidad.GetEntityID());
 
                     if (this.RbCalidadSKU.IsSelected)
                     {
