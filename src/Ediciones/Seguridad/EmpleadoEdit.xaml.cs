@@ -113,7 +113,7 @@ namespace BeldeVik.Ediciones.Seguridad
                 MessageInputPopup popup = new MessageInputPopup(Labels.EmpleadoEdit_AsignarPermisosEmpleado, null, true, true);
                 popup.SetCancelButtonText(Labels.EmpleadoEdit_NoAsignarPermisos);
                 string campoPermiso = EntitiesFields.Entity_PermisoSeguridad;
-                popup.AddComboField(campoPermiso, null, false, roles, "Nombre");
+                popup.AddComboField(campoPermiso, null, true, roles, "Nombre");
                 if (popup.ShowWindowDialog(wait).Value)
                 {
                     Rol rol = (Rol)popup.GetFieldValue(campoPermiso);
