@@ -350,7 +350,11 @@ namespace BeldeVik
             }
 
             if (principal != null)
+            {
                 principal.Close();
+                if (principal.IsVisible)
+                    return false;
+            }
 
             return true;
         }
