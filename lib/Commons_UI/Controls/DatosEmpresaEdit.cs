@@ -7,7 +7,7 @@ using IPoint.Commons.UI.BaseWindows;
 
 namespace IPoint.Commons.UI.Controls
 {
-    /// <summary>Edits a DatosEmpresa (its DataContext): legal name, contact and principal address. Edits reach it on UpdateSource.</summary>
+    /// <summary>Edits a DatosEmpresa (its DataContext): legal name, contact and first address. Edits reach it on UpdateSource.</summary>
     public partial class DatosEmpresaEdit : UserControl
     {
         readonly List<BindingExpressionBase> _bindings = new List<BindingExpressionBase>();
@@ -24,9 +24,9 @@ namespace IPoint.Commons.UI.Controls
             Campo("Contacto", "Contacto.Nombre");
             Campo("Teléfono", "Contacto.Telefono");
             Campo("Email", "Contacto.Email");
-            Campo("Calle", "DireccionPrincipal.Calle");
-            Campo("Número", "DireccionPrincipal.Numero");
-            Campo("Ciudad", "DireccionPrincipal.Ciudad");
+            Campo("Calle", "Direcciones[0].Direccion.Calle");
+            Campo("Número", "Direcciones[0].Direccion.Numero");
+            Campo("Ciudad", "Direcciones[0].Direccion.Ciudad");
             Content = _grid;
         }
 
