@@ -798,13 +798,14 @@ namespace BeldeVik.Misc
 
             if(grupoPromocion != null)
             {
+                // The discounts of an earlier run are reset before the rules run, so the totals
+                // the rules read, and the result, reflect only these promotions.
+                this.Invoice.DescuentoPromoReglas = 0;
+                this.Invoice.Lineas.ToList().ForEach(x => x.DescuentoPromoReglas = 0);
                 // Disabled promotions are skipped only when a group is being analysed.
                 System.Collections.Generic.List<PromoAction> actions = EjecutarPromocionesComisiones(this.Facade, this.Invoice, grupoPromocion, this.GrupoPromociones != null, this.AllCategorias, this.VariablesNegocio, TipoPromocionComision.Promociones);
 
                 decimal promoDiscount = 0;
-                // The discounts are reset first, so each run reflects only these promotions.
-                this.Invoice.DescuentoPromoReglas = 0;
-                this.Invoice.Lineas.ToList().ForEach(x => x.DescuentoPromoReglas = 0);
 
 
                 if (actions != null)
@@ -849,8 +850,10 @@ namespace BeldeVik.Misc
             {
                 foreach (CategoriaProducto catPord in allCategorias)
                 {
-                    // Category values are set on every line before the rules are evaluated.
-                    fLinea.SetValorCategoriaPropertiesForRules(catPord);
+                    // Category values are set on every line before the rules are evaluated, unless
+                    // the line already holds them, as after an edit in the detail panel.
+                    if (!fLinea.Properties.ContainsKey("Linea." + catPord.NombreWithoutSpaces + "_Valor"))
+                        fLinea.SetValorCategoriaPropertiesForRules(catPord);
                 }
             }
             fields.setProperty("DateFunctions", new DateFunctions());
