@@ -101,13 +101,13 @@ namespace BeldeVik.Wizzard.Products.AddProduct
 
         private void InitializeCategoriaStackDict()
         {
+            // Any panel whose key is no longer selected is replaced by an empty one, and the
+            // ImgItem entries of its images are removed from ImgItemList, also when no colour is
+            // left.
+            VcatIsRemoved();
+
             foreach (var valor in tallesYColoresWindow.SelectedValoresCategorias)
             {
-                // Any panel whose key is no longer selected is replaced by an empty one, and the
-                // ImgItem entries of its images are removed from ImgItemList. This runs once per
-                // selected value, which repeats the same check.
-                VcatIsRemoved();
-
                 // Existing panels are kept so images already added to a colour survive a new
                 // selection.
                 if (!StackValorDictionary.TryGetValue(valor, out StackPanel _))
@@ -121,7 +121,9 @@ namespace BeldeVik.Wizzard.Products.AddProduct
 
         private void VcatIsRemoved()
         {
-            var keys = StackValorDictionary.Keys.ToList();
+            // While no colour is selected, the first entry, the placeholder bucket, is the
+            // target for new images and is kept.
+            var keys = StackValorDictionary.Keys.Skip(tallesYColoresWindow.SelectedValoresCategorias.Any() ? 0 : 1).ToList();
 
             foreach (var key in keys)
             {
@@ -160,8 +162,11 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             if (tallesYColoresWindow.SelectedValoresCategorias.Count == 0)
             {
                 // With no colours selected, the first dictionary entry, the placeholder bucket,
-                // becomes the target again and the colour row is hidden.
+                // becomes the target again, new images get no colour and the colour row is
+                // hidden.
                 CurrentStackPanel = StackValorDictionary.Values.ElementAt(0);
+                SelectedValorCategoria = null;
+                txtBoxColor.Text = "";
                 ColorHelpStack.Visibility = Visibility.Hidden;
                 MainStackPanel.Children.Add(CurrentStackPanel);
             }
