@@ -117,7 +117,7 @@ namespace BeldeVik.Wizzard.Products.AddProduct
             this.txtBlockPercentage.Text = this.SelectedTax != null ? string.Format(" ({0}%)", this.SelectedTax.Tasa) : null;
             
             // Any price with tax was entered against the previous rate, so every nonzero
-            // PriceWithTax is reset to 0 when the tax changes. Net prices are kept. ToList
+            // PriceWithTax is reset to 0, with its net price, when the tax changes. ToList
             // iterates over a copy of the list.
             foreach (var item in GridElementsList.ToList())
             {
@@ -126,6 +126,11 @@ namespace BeldeVik.Wizzard.Products.AddProduct
                     item.PriceWithTax = 0;
                 }
             }
+
+            // The rows are rebuilt with the new tax, which splits each price typed next into its
+            // net and taxed parts.
+            if (this.PricesLists != null)
+                this.InitializePriceGrid();
 
             // Rebinding and calling Items.Refresh redraw the rows so the zeroed taxed prices show
             // up.
