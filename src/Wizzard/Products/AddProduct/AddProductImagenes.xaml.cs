@@ -558,12 +558,13 @@ namespace BeldeVik.Wizzard.Products.AddProduct
 
                 int firstItemIndex = ImgItemList.FindIndex(x => x.Image == (firstChild.Children[0] as GroupBox).Content as Image);
                 int secondItemIndex = ImgItemList.FindIndex(x => x.Image == (secondChild.Children[0] as GroupBox).Content as Image);
-                ImgItem savedItem = ImgItemList[firstItemIndex];
-                ImgItemList[firstItemIndex] = ImgItemList[secondItemIndex];
-                ImgItemList[secondItemIndex] = savedItem;
-                ValorCategoria savedCategory = savedItem.Category;
-                savedItem.Category = ImgItemList[firstItemIndex].Category;
-                ImgItemList[firstItemIndex].Category = savedCategory;
+                ImgItem firstItem = ImgItemList[firstItemIndex];
+                ImgItem secondItem = ImgItemList[secondItemIndex];
+                ImgItemList[firstItemIndex] = secondItem;
+                ImgItemList[secondItemIndex] = firstItem;
+                ValorCategoria firstCategory = firstItem.Category;
+                firstItem.Category = secondItem.Category;
+                secondItem.Category = firstCategory;
             }
         }
 
